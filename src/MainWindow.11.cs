@@ -16,7 +16,6 @@ using Microsoft.Graph.Models.ODataErrors;
 using Microsoft.Identity.Client;
 using NReco.PdfGenerator;
 using App.Strings;
-using VCard = FolkerKinzel.VCards;
 
 namespace WelneLix
 {

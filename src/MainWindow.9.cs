@@ -916,18 +916,6 @@ namespace WelneLix
 
             return sExt;
         }
-        /// <summary>
-        /// Both paths are made absolute before comparing; the trailing backslash keeps a sibling
-        /// folder whose name starts with the same text from matching. The comparison ignores case,
-        /// as Windows paths do.
-        /// </summary>
-        private static bool IsPathInsideFolder(string sFolder, string sPath)
-        {
-            string sFullFolder = Path.GetFullPath(sFolder);
-            if (!sFullFolder.EndsWith("\\"))
-                sFullFolder += "\\";
-            return Path.GetFullPath(sPath).StartsWith(sFullFolder, StringComparison.OrdinalIgnoreCase);
-        }
         public string BinaryToText(byte[] data)
         {
             return Encoding.UTF8.GetString(data);

@@ -233,7 +233,7 @@ namespace WelneLix
                 // not used.
                 try
                 {
-                    result = await graphClientTarget
+                    result = await Constants.graphClientTarget
                     .Users[strTargetOutlookUserName]
                     .Calendars[this.strTargetEventfolderId]
                     .Events[event1.Id]
@@ -284,7 +284,7 @@ namespace WelneLix
             var newEvent = new GraphEvent();
             try
             {
-                 newEvent = await graphClientTarget
+                 newEvent = await Constants.graphClientTarget
                 .Users[strTargetOutlookUserName]
                 .Calendars[this.strTargetEventfolderId]
                 .Events

@@ -20,8 +20,8 @@ namespace WelneLix
         {
             if (e.RowIndex >= 0 && e.ColumnIndex == 2)
             {
-                resultContextMenu.Tag = e.RowIndex;
-                resultContextMenu.Show(Cursor.Position);
+                gridContextMenu.Tag = e.RowIndex;
+                gridContextMenu.Show(Cursor.Position);
             }
         }
 
@@ -34,7 +34,7 @@ namespace WelneLix
         {
             bool allUnset = true;
             MailboxAddresses.Clear();
-            foreach (DataGridViewRow row in resultGrid.Rows)
+            foreach (DataGridViewRow row in reportGrid.Rows)
             {
                 try
                 {
@@ -140,9 +140,9 @@ namespace WelneLix
             }
         }
 
-        private void OnProfileIndexChanged(object sender, EventArgs e)
+        private void OnFileNamingChanged(object sender, EventArgs e)
         {
-            PresetIndex = presetComboBox.SelectedIndex;
+            PresetIndex = fileNamingComboBox.SelectedIndex;
         }
 
         private void OnModeCheckedChanged(object sender, EventArgs e)
@@ -691,7 +691,7 @@ namespace WelneLix
             return false;
         }
 
-        private void OnNoOpClick(object sender, EventArgs e)
+        private void OnPlaceholderClicked(object sender, EventArgs e)
         {
         }
 
@@ -717,14 +717,14 @@ namespace WelneLix
         private void OnAdvancedOptionsToggled(object sender, EventArgs e)
         {
             bool visible = filterEnabledCheck.Checked;
-            filterDateLabel.Visible = visible;
+            filterPanel.Visible = visible;
             dateFilterCheck2.Visible = visible;
             senderFilterCheck.Visible = visible;
             fromFilterCheck.Visible = visible;
             ccFilterCheck.Visible = visible;
             dateFilterCheck.Visible = visible;
             customNameCheck.Visible = visible;
-            filterRangeLabel.Visible = visible;
+            dateSeparatorLabel.Visible = visible;
             fromDatePicker.Visible = visible;
             toDatePicker.Visible = visible;
             filterSenderLabel.Visible = visible;
@@ -737,7 +737,7 @@ namespace WelneLix
 
         private void OnLoadSettingsClick(object sender, EventArgs e)
         {
-            DialogResult dialogResult = settingsOpenFileDialog.ShowDialog();
+            DialogResult dialogResult = settingsOpenDialog.ShowDialog();
             if (dialogResult == DialogResult.Cancel)
             {
                 return;
@@ -748,7 +748,7 @@ namespace WelneLix
                 // The settings file is Base64 text; decoding fails with an exception for any other
                 // content, and the catch below reports it with the same error message as a missing
                 // marker.
-                string encoded = Encoding.UTF8.GetString(File.ReadAllBytes(settingsOpenFileDialog.FileName));
+                string encoded = Encoding.UTF8.GetString(File.ReadAllBytes(settingsOpenDialog.FileName));
                 string content = Encoding.UTF8.GetString(Convert.FromBase64String(encoded));
                 if (content.IndexOf(StringTable.GetString1456(), 0) == -1)
                 {

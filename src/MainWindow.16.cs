@@ -685,6 +685,17 @@ namespace WelneLix
 
 
 			public static string TWELVE = App.Strings.StringTable.StringAt853();
+
+			// Public client of the target tenant, kept for the silent token refresh.
+			public static Microsoft.Identity.Client.IPublicClientApplication clientApplicationTarget = null;
+
+			// Graph $select lists for the contact folder queries.
+			public static string[] SELECT_CONTACT_FOLDERS = new String[] { "id", "displayName", "parentFolderId" };
+
+			public static string[] SELECT_ONLY_ID = new String[] { "id" };
+
+			// Leads every line of the transform error log.
+			public static string SPACE = " ";
 		}
 
     /// <summary>

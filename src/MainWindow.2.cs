@@ -153,6 +153,10 @@ namespace WelneLix
             this.folderImages = new ImageList(this.components);
             this.settingsOpenDialog = new OpenFileDialog();
             this.saveDialog = new SaveFileDialog();
+            this.chxAdvanceSetting = new CheckBox();
+            this.loginOptionsGroup = new GroupBox();
+            this.accountOptionsGroup = new GroupBox();
+            this.filterSenderLabel = new Label();
             this.aboutTab.SuspendLayout();
             this.headerPanel.SuspendLayout();
             this.reportTab.SuspendLayout();
@@ -441,6 +445,12 @@ namespace WelneLix
             this.reportGrid.BackgroundColor = SystemColors.Control;
             this.reportGrid.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.reportGrid.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.reportGrid.Columns.AddRange(new DataGridViewColumn[]
+            {
+                this.statusColumn,
+                this.detailColumn,
+                this.actionColumn
+            });
             this.reportGrid.Location = new Point(19, 27);
             this.reportGrid.Margin = new Padding(4, 3, 4, 3);
             this.reportGrid.MultiSelect = false;
@@ -507,6 +517,7 @@ namespace WelneLix
             this.filterPanel.Controls.Add(this.fromDatePicker);
             this.filterPanel.Controls.Add(this.fromFilterCheck);
             this.filterPanel.Controls.Add(this.ccFilterCheck);
+            this.filterPanel.Controls.Add(this.filterSenderLabel);
             this.filterPanel.Location = new Point(10, 28);
             this.filterPanel.Margin = new Padding(4);
             this.filterPanel.Name = StringTable.StringAt372();
@@ -1904,6 +1915,9 @@ namespace WelneLix
             this.optionsPanel.Controls.Add(this.outputPathBox);
             this.optionsPanel.Controls.Add(this.progressLabel);
             this.optionsPanel.Controls.Add(this.progressBar);
+            this.optionsPanel.Controls.Add(this.chxAdvanceSetting);
+            this.optionsPanel.Controls.Add(this.loginOptionsGroup);
+            this.optionsPanel.Controls.Add(this.accountOptionsGroup);
             this.optionsPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.optionsPanel.Location = new Point(0, 0);
             this.optionsPanel.Margin = new Padding(4);
@@ -2004,6 +2018,30 @@ namespace WelneLix
             //
             this.saveDialog.Filter = StringTable.StringAt470();
             //
+            // chxAdvanceSetting
+            //
+            this.chxAdvanceSetting.AutoSize = true;
+            this.chxAdvanceSetting.Name = "chxAdvanceSetting";
+            this.chxAdvanceSetting.UseVisualStyleBackColor = true;
+            this.chxAdvanceSetting.Visible = false;
+            //
+            // loginOptionsGroup
+            //
+            this.loginOptionsGroup.Name = "loginOptionsGroup";
+            this.loginOptionsGroup.TabStop = false;
+            this.loginOptionsGroup.Visible = false;
+            //
+            // accountOptionsGroup
+            //
+            this.accountOptionsGroup.Name = "accountOptionsGroup";
+            this.accountOptionsGroup.TabStop = false;
+            this.accountOptionsGroup.Visible = false;
+            //
+            // filterSenderLabel
+            //
+            this.filterSenderLabel.AutoSize = true;
+            this.filterSenderLabel.Name = "filterSenderLabel";
+            //
             // MainWindow
             //
             this.AllowDrop = true;
@@ -2052,5 +2090,146 @@ namespace WelneLix
             this.ResumeLayout(false);
             this.PerformLayout();
         }
+
+        private CheckBox hideDetailsCheckBox;
+        private IContainer components;
+        private TabPage aboutTab;
+        private Label purchaseCaptionLabel;
+        private LinkLabel purchaseLinkLabel;
+        private Label supportCaptionLabel;
+        private LinkLabel supportLinkLabel;
+        private Label productCaptionLabel;
+        private LinkLabel productLinkLabel;
+        private Label aboutDescriptionLabel;
+        private Label aboutVersionLabel;
+        private Label aboutTitleLabel;
+        private Panel headerPanel;
+        private Label headerSubtitleLabel;
+        private Label headerTitleLabel;
+        private TabPage reportTab;
+        private Panel reportPanel;
+        private Panel reportButtonPanel;
+        private Button validateButton;
+        private Button reportBackButton;
+        private GroupBox reportGroupBox;
+        private DataGridView reportGrid;
+        private TabPage filterTab;
+        private CheckBox filterEnabledCheck;
+        private Panel filterPanel;
+        private CheckBox filterOptionCheck;
+        private Button exportSettingsButton;
+        private Button loadSettingsButton;
+        private TextBox customNameBox;
+        private CheckBox customNameCheck;
+        private Label customNameHintLabel;
+        private TextBox dateFilterBox;
+        private CheckBox dateFilterCheck;
+        private Label passwordHintLabel;
+        private Button clearPasswordButton;
+        private TextBox passwordTextBox;
+        private CheckBox passwordCheckBox;
+        private Label websiteLabel;
+        private CheckBox senderFilterCheck;
+        private Label dateSeparatorLabel;
+        private TextBox senderFilterBox;
+        private CheckBox dateFilterCheck2;
+        private TextBox ccFilterBox;
+        private DateTimePicker toDatePicker;
+        private TextBox fromFilterBox;
+        private DateTimePicker fromDatePicker;
+        private CheckBox fromFilterCheck;
+        private CheckBox ccFilterCheck;
+        private LinkLabel helpLinkLabel;
+        private Label encodingLabel;
+        private ComboBox encodingComboBox;
+        private Label progressDetailLabel;
+        private Label impersonationNoteLabel;
+        private CheckBox ImpersonateUsersCheckBox;
+        private ComboBox fileNamingComboBox;
+        private CheckBox sanitizeNamesCheck;
+        private CheckBox detailsCheckBox;
+        private CheckBox MergeIntoSingleFolderCheckBox;
+        private TextBox secondaryValueBox;
+        private Label secondaryValueLabel;
+        private TextBox primaryValueBox;
+        private Label primaryValueLabel;
+        private CheckBox AppendSuffixCheckBox;
+        private CheckBox extraOptionCheck;
+        private ComboBox suffixComboBox;
+        private CheckBox CreatePstPerFileCheckBox;
+        private CheckBox sourceFolderOption;
+        private ComboBox folderComboBox;
+        private Label folderLabel;
+        private Label userNameLabel;
+        private TextBox userNameBox;
+        private Label statusLabel;
+        private TextBox passwordBox;
+        private Button browseButton;
+        private Label outputPathLabel;
+        private Label formatLabel;
+        private ComboBox formatComboBox;
+        private TextBox outputPathBox;
+        private Label progressLabel;
+        private ProgressBar progressBar;
+        private Label orLabel;
+        private Button browseFilesButton;
+        private Button browseFolderButton;
+        private TextBox sourcePathBox;
+        private Label sourceHintLabel;
+        private TreeView sourceTreeView;
+        private ImageList treeImages;
+        private RichTextBox infoTextBox;
+        private Button helpButton;
+        private Panel legendPanel;
+        private Label legendLabel3;
+        private Panel legendColor3;
+        private Panel legendDivider;
+        private Label legendLabel2;
+        private Panel legendColor2;
+        private Label legendLabel1;
+        private Panel legendColor1;
+        private Label legendTitleLabel;
+        private Label placeholderLabel;
+        private Panel sourceButtonPanel;
+        private Button installButton;
+        private Button sourceHelpButton;
+        private ToolStripMenuItem menuItem1;
+        private ToolStripSeparator menuSeparator1;
+        private ToolStripMenuItem menuItem2;
+        private ToolStripSeparator menuSeparator2;
+        private ToolStripMenuItem menuItem3;
+        private ToolStripMenuItem menuItem4;
+        private ToolStripSeparator menuSeparator3;
+        private ToolStripMenuItem menuItem5;
+        private ToolStripMenuItem menuItem6;
+        private ContextMenuStrip treeContextMenu;
+        private TabControl mainTabs;
+        private TabPage wizardTab;
+        private Button actionButton;
+        private ImageList buttonImages;
+        private Button backButton;
+        private Panel sourcePanel;
+        private GroupBox optionsGroup;
+        private Button optionsButton;
+        private Label statusLabel2;
+        private ProgressBar optionsProgressBar;
+        private Panel optionsPanel;
+        private FolderBrowserDialog folderDialog;
+        private SaveFileDialog SaveDialog;
+        private OpenFileDialog openDialog;
+        private BackgroundWorker exchangeWorker;
+        private BackgroundWorker scanWorker;
+        private OpenFileDialog filesDialog;
+        private DataGridViewTextBoxColumn statusColumn;
+        private DataGridViewTextBoxColumn detailColumn;
+        private DataGridViewButtonColumn actionColumn;
+        private ContextMenuStrip gridContextMenu;
+        private ImageList folderImages;
+        private OpenFileDialog settingsOpenDialog;
+        private SaveFileDialog saveDialog;
+        private CheckBox chxAdvanceSetting;
+        private GroupBox loginOptionsGroup;
+        private GroupBox accountOptionsGroup;
+        private Label filterSenderLabel;
     }
 }

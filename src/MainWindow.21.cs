@@ -226,7 +226,7 @@ namespace WelneLix
                         {
                             try
                             {
-                                _ewsMbx = Client.GetMailboxes();
+                                sourceContacts = Client.GetMailboxes();
                                 rbTruAdminMbxLst = true;
                                 ReportProgress(1);
                                 return;
@@ -285,9 +285,9 @@ namespace WelneLix
                                     try
                                     {
                                         string pattern = Constants.adminTenantName + Constants.AdminTenantTargetID;
-                                        IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(clientSettings.ClientId).WithAuthority(new Uri(pattern))
+                                        IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(pattern))
                                             .WithRedirectUri(Constants.redirectUri)
-                                            .WithClientSecret(clientSettings.ClientSecret)
+                                            .WithClientSecret(graphAccessTarget.ClientSecret)
                                             .Build();
                                         flag = true;
                                         pattern = null;
@@ -321,7 +321,7 @@ namespace WelneLix
                                     try
                                     {
                                         string str8 = strInstallationPath + StringTable.aO() + StringTable.an();
-                                        Process process = new Process();
+                                        System.Diagnostics.Process process = new System.Diagnostics.Process();
                                         process.StartInfo.FileName = str8;
                                         // Runs the helper from the install folder and blocks until
                                         // it exits. Only exit code 0 makes the registry be read
@@ -369,9 +369,9 @@ namespace WelneLix
                                 // failure from here is handled by the catch below with a single
                                 // message.
                                 string pattern2 = Constants.adminTenantName + Constants.AdminTenantTargetID;
-                                IConfidentialClientApplication client2 = ConfidentialClientApplicationBuilder.Create(clientSettings.ClientId).WithAuthority(new Uri(pattern2))
+                                IConfidentialClientApplication client2 = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(pattern2))
                                     .WithRedirectUri(Constants.redirectUri)
-                                    .WithClientSecret(clientSettings.ClientSecret)
+                                    .WithClientSecret(graphAccessTarget.ClientSecret)
                                     .Build();
                                 AuthenticationResult result2 = await client2.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
                                 Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(result2.AccessToken));
@@ -436,8 +436,8 @@ namespace WelneLix
                         }
                         // Non-admin Graph path. Listing folders proves the token works before the
                         // Graph client is built from Constants.resultTarget.
-                        Constants.tokenProviderTarget = new GraphTokenProviderTarget(targetAccessParameters);
-                        Constants.clientTarget = GraphClient.GetClient(Constants.tokenProviderTarget, targetAccessParameters.TenantId);
+                        Constants.tokenProviderTarget = new GraphTokenProviderTarget(graphAccessTarget);
+                        Constants.clientTarget = GraphClient.GetClient(Constants.tokenProviderTarget, graphAccessTarget.TenantId);
                         try
                         {
                             Constants.clientTarget.ResourceId = StringTable.aj();
@@ -489,8 +489,8 @@ namespace WelneLix
             try
             {
                 string pattern = Constants.adminTenantName + Constants.AdminTenantTargetID;
-                IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(clientSettings.ClientId).WithAuthority(new Uri(pattern)).WithRedirectUri(Constants.redirectUri)
-                    .WithClientSecret(clientSettings.ClientSecret)
+                IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(pattern)).WithRedirectUri(Constants.redirectUri)
+                    .WithClientSecret(graphAccessTarget.ClientSecret)
                     .Build();
                 AuthenticationResult result = await client.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
                 Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(result.AccessToken));

@@ -30,7 +30,7 @@ namespace WelneLix
 		{
 			try
 			{
-				this.sourceNodes.Clear();
+				this.scanningNodes.Clear();
 				FolderSelect.FolderSelectDialog folderSelectDialog = new FolderSelect.FolderSelectDialog();
 				if (folderSelectDialog.ShowDialog(this.Handle))
 				{
@@ -248,11 +248,11 @@ namespace WelneLix
 		{
 			this.actionButton.Text = StringTable.ax();
 
-			this.policyCheckBox.Visible = false;
-			this.policyOption.Visible = false;
-			this.policyDateLabel.Visible = false;
-			this.policyDateBox.Visible = false;
-			this.serverLabel.Visible = false;
+			this.primaryValueLabel.Visible = false;
+			this.primaryValueBox.Visible = false;
+			this.secondaryValueLabel.Visible = false;
+			this.secondaryValueBox.Visible = false;
+			this.impersonationNoteLabel.Visible = false;
 			this.ImpersonateUsersCheckBox.Visible = false;
 
 			this.outputPathBox.Text = StringTable.aj();
@@ -268,40 +268,40 @@ namespace WelneLix
 			this.detailsCheckBox.Visible = false;
 			this.encodingLabel.Visible = false;
 			this.encodingComboBox.Visible = false;
-			this.accountHintLabel.Visible = false;
+			this.helpLinkLabel.Visible = false;
 
 			// The mapping page is taken off here on every format change. It is added back only
 			// after a successful account lookup.
-			this.mainTabs.TabPages.Remove(accountMappingPage);
+			this.mainTabs.TabPages.Remove(reportTab);
 
 			conversionMode = this.formatComboBox.SelectedIndex;
 
 			// Mode 0 writes to a single file: the default target is Desktop\name-date plus the
-			// extension. The date-filter box is enabled only while sanitizeNamesCheck is ticked.
+			// extension. The fileNamingComboBox is enabled only while sanitizeNamesCheck is ticked.
 			if (conversionMode == 0)
 			{
 				this.outputPathLabel.Visible = true;
 				this.outputPathBox.Visible = true;
 				this.browseButton.Visible = true;
 
-				this.hostBox.Visible = false;
+				this.userNameLabel.Visible = false;
 				this.userNameBox.Visible = false;
 				this.statusLabel.Visible = false;
 				this.passwordBox.Visible = false;
-				this.policyCheckBox.Visible = false;
-				this.policyDateLabel.Visible = false;
-				this.policyOption.Visible = false;
-				this.policyDateBox.Visible = false;
+				this.primaryValueLabel.Visible = false;
+				this.secondaryValueLabel.Visible = false;
+				this.primaryValueBox.Visible = false;
+				this.secondaryValueBox.Visible = false;
 				this.sanitizeNamesCheck.Visible = true;
-				this.dateFilterBox.Visible = true;
+				this.fileNamingComboBox.Visible = true;
 				this.sanitizeNamesCheck.Enabled = true;
 				if (this.sanitizeNamesCheck.Checked)
 				{
-					this.dateFilterBox.Enabled = true;
+					this.fileNamingComboBox.Enabled = true;
 				}
 				else
 				{
-					this.dateFilterBox.Enabled = false;
+					this.fileNamingComboBox.Enabled = false;
 				}
 				this.folderComboBox.Enabled = false;
 				this.folderComboBox.Visible = false;
@@ -320,21 +320,21 @@ namespace WelneLix
 				this.CreatePstPerFileCheckBox.Enabled = true;
 				this.AppendSuffixCheckBox.Enabled = true;
 
-				this.allMailCheckBox.Enabled = true;
+				this.suffixComboBox.Enabled = true;
 
-				this.openOutputCheckBox.Enabled = false;
+				this.extraOptionCheck.Enabled = false;
 			}
 			else
 			{
 				this.sanitizeNamesCheck.Visible = false;
-				this.dateFilterBox.Visible = false;
+				this.fileNamingComboBox.Visible = false;
 				this.sanitizeNamesCheck.Enabled = false;
-				this.dateFilterBox.Enabled = false;
-				this.openOutputCheckBox.Enabled = true;
+				this.fileNamingComboBox.Enabled = false;
+				this.extraOptionCheck.Enabled = true;
 				this.CreatePstPerFileCheckBox.Visible = false;
 				this.CreatePstPerFileCheckBox.Enabled = false;
 				this.AppendSuffixCheckBox.Enabled = false;
-				this.allMailCheckBox.Enabled = false;
+				this.suffixComboBox.Enabled = false;
 
 				// Modes 22 to 34 are online targets. They show the host and user boxes instead of
 				// the output path, and each mode sets its own default host text.
@@ -344,19 +344,19 @@ namespace WelneLix
 					{
 						hideDetailsCheckBox.Visible = true;
 						hideDetailsCheckBox.Checked = true;
-						hostBox.Text = StringTable.StringAt476();
+						userNameLabel.Text = StringTable.StringAt476();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
-						accountHintLabel.Visible = true;
+						helpLinkLabel.Visible = true;
 						this.sanitizeNamesCheck.Visible = true;
-						this.dateFilterBox.Visible = true;
+						this.fileNamingComboBox.Visible = true;
 						this.sanitizeNamesCheck.Enabled = true;
 						if (this.sanitizeNamesCheck.Checked)
 						{
-							this.dateFilterBox.Enabled = true;
+							this.fileNamingComboBox.Enabled = true;
 						}
 						else
 						{
-							this.dateFilterBox.Enabled = false;
+							this.fileNamingComboBox.Enabled = false;
 						}
 						// hideDetailsCheckBox was just set checked, so in modes 22 and 28 this
 						// always hides the password fields. Those modes sign in without a typed
@@ -370,34 +370,34 @@ namespace WelneLix
 					}
 					else if (conversionMode == 23)
 					{
-						hostBox.Text = StringTable.CZ();
+						userNameLabel.Text = StringTable.CZ();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 					}
 					else if (conversionMode == 24)
 					{
-						hostBox.Text = StringTable.StringAt477();
+						userNameLabel.Text = StringTable.StringAt477();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 					}
 					else if (conversionMode == 25)
 					{
-						accountMappingPage.Text = StringTable.StringAt478();
-						clientSecretBox.Text = StringTable.StringAt479();
-						hostBox.Text = StringTable.StringAt480();
+						reportTab.Text = StringTable.StringAt478();
+						reportGroupBox.Text = StringTable.StringAt479();
+						userNameLabel.Text = StringTable.StringAt480();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 						this.sanitizeNamesCheck.Visible = true;
-						this.dateFilterBox.Visible = true;
+						this.fileNamingComboBox.Visible = true;
 						this.sanitizeNamesCheck.Enabled = true;
 						if (this.sanitizeNamesCheck.Checked)
 						{
-							this.dateFilterBox.Enabled = true;
+							this.fileNamingComboBox.Enabled = true;
 						}
 						else
 						{
-							this.dateFilterBox.Enabled = false;
+							this.fileNamingComboBox.Enabled = false;
 						}
 						ImpersonateUsersCheckBox.Visible = true;
-						this.serverLabel.Visible = true;
-						serverLabel.Text = StringTable.StringAt481();
+						this.impersonationNoteLabel.Visible = true;
+						impersonationNoteLabel.Text = StringTable.StringAt481();
 						if (this.ImpersonateUsersCheckBox.Checked)
 						{
 							actionButton.Text = StringTable.aZ();
@@ -405,25 +405,25 @@ namespace WelneLix
 					}
 					else if (conversionMode == 26)
 					{
-						accountMappingPage.Text = StringTable.StringAt478();
-						clientSecretBox.Text = StringTable.StringAt479();
-						hostBox.Text = StringTable.StringAt482();
+						reportTab.Text = StringTable.StringAt478();
+						reportGroupBox.Text = StringTable.StringAt479();
+						userNameLabel.Text = StringTable.StringAt482();
 
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 						this.sanitizeNamesCheck.Visible = true;
-						this.dateFilterBox.Visible = true;
+						this.fileNamingComboBox.Visible = true;
 						this.sanitizeNamesCheck.Enabled = true;
 						if (this.sanitizeNamesCheck.Checked)
 						{
-							this.dateFilterBox.Enabled = true;
+							this.fileNamingComboBox.Enabled = true;
 						}
 						else
 						{
-							this.dateFilterBox.Enabled = false;
+							this.fileNamingComboBox.Enabled = false;
 						}
 						ImpersonateUsersCheckBox.Visible = true;
-						this.serverLabel.Visible = true;
-						serverLabel.Text = StringTable.by();
+						this.impersonationNoteLabel.Visible = true;
+						impersonationNoteLabel.Text = StringTable.by();
 						if (this.ImpersonateUsersCheckBox.Checked)
 						{
 							actionButton.Text = StringTable.aZ();
@@ -431,26 +431,26 @@ namespace WelneLix
 					}
 					else if (conversionMode == 27)
 					{
-						accountMappingPage.Text = StringTable.StringAt478();
-						clientSecretBox.Text = StringTable.StringAt479();
+						reportTab.Text = StringTable.StringAt478();
+						reportGroupBox.Text = StringTable.StringAt479();
 
-						hostBox.Text = StringTable.StringAt483();
+						userNameLabel.Text = StringTable.StringAt483();
 
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 						this.sanitizeNamesCheck.Visible = true;
-						this.dateFilterBox.Visible = true;
+						this.fileNamingComboBox.Visible = true;
 						this.sanitizeNamesCheck.Enabled = true;
 						if (this.sanitizeNamesCheck.Checked)
 						{
-							this.dateFilterBox.Enabled = true;
+							this.fileNamingComboBox.Enabled = true;
 						}
 						else
 						{
-							this.dateFilterBox.Enabled = false;
+							this.fileNamingComboBox.Enabled = false;
 						}
 						ImpersonateUsersCheckBox.Visible = true;
-						this.serverLabel.Visible = true;
-						serverLabel.Text = StringTable.by();
+						this.impersonationNoteLabel.Visible = true;
+						impersonationNoteLabel.Text = StringTable.by();
 						if (this.ImpersonateUsersCheckBox.Checked)
 						{
 							actionButton.Text = StringTable.aZ();
@@ -460,18 +460,18 @@ namespace WelneLix
 					{
 						hideDetailsCheckBox.Visible = true;
 						hideDetailsCheckBox.Checked = true;
-						hostBox.Text = StringTable.StringAt484();
+						userNameLabel.Text = StringTable.StringAt484();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 						this.sanitizeNamesCheck.Visible = true;
-						this.dateFilterBox.Visible = true;
+						this.fileNamingComboBox.Visible = true;
 						this.sanitizeNamesCheck.Enabled = true;
 						if (this.sanitizeNamesCheck.Checked)
 						{
-							this.dateFilterBox.Enabled = true;
+							this.fileNamingComboBox.Enabled = true;
 						}
 						else
 						{
-							this.dateFilterBox.Enabled = false;
+							this.fileNamingComboBox.Enabled = false;
 						}
 						if (hideDetailsCheckBox.Checked)
 						{
@@ -479,21 +479,21 @@ namespace WelneLix
 							this.statusLabel.Visible = false;
 							this.passwordBox.Visible = false;
 						}
-						accountHintLabel.Visible = true;
+						helpLinkLabel.Visible = true;
 					}
 					else if (conversionMode == 29)
 					{
-						hostBox.Text = StringTable.StringAt485();
+						userNameLabel.Text = StringTable.StringAt485();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 					}
 					else if (conversionMode == 30)
 					{
-						hostBox.Text = StringTable.StringAt486();
+						userNameLabel.Text = StringTable.StringAt486();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 					}
 					else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
 					{
-						hostBox.Text = StringTable.StringAt487();
+						userNameLabel.Text = StringTable.StringAt487();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
 					}
 					selectedFormat = StringTable.bA();
@@ -515,7 +515,7 @@ namespace WelneLix
 					this.outputPathLabel.Visible = false;
 					this.outputPathBox.Visible = false;
 					this.browseButton.Visible = false;
-					this.hostBox.Visible = true;
+					this.userNameLabel.Visible = true;
 					this.userNameBox.Visible = true;
 					if (conversionMode == 23 || conversionMode == 25)
 					{
@@ -540,27 +540,27 @@ namespace WelneLix
 					}
 					else if (conversionMode == 26 || conversionMode == 27)
 					{
-						this.policyCheckBox.Visible = true;
-						this.policyCheckBox.Text = StringTable.StringAt488();
-						this.policyOption.Visible = true;
-						this.policyDateLabel.Visible = false;
-						this.policyDateBox.Visible = false;
+						this.primaryValueLabel.Visible = true;
+						this.primaryValueLabel.Text = StringTable.StringAt488();
+						this.primaryValueBox.Visible = true;
+						this.secondaryValueLabel.Visible = false;
+						this.secondaryValueBox.Visible = false;
 						this.ImpersonateUsersCheckBox.Enabled = true;
 					}
 					else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
 					{
-						this.policyCheckBox.Visible = true;
-						this.policyCheckBox.Text = StringTable.StringAt489();
-						this.policyDateLabel.Visible = true;
-						this.policyOption.Visible = true;
-						this.policyDateBox.Visible = true;
+						this.primaryValueLabel.Visible = true;
+						this.primaryValueLabel.Text = StringTable.StringAt489();
+						this.secondaryValueLabel.Visible = true;
+						this.primaryValueBox.Visible = true;
+						this.secondaryValueBox.Visible = true;
 					}
 					else 
 					{
-						this.policyCheckBox.Visible = false;
-						this.policyDateLabel.Visible = false;
-						this.policyOption.Visible = false;
-						this.policyDateBox.Visible = false;
+						this.primaryValueLabel.Visible = false;
+						this.secondaryValueLabel.Visible = false;
+						this.primaryValueBox.Visible = false;
+						this.secondaryValueBox.Visible = false;
 					}
 				}
 				else
@@ -572,14 +572,14 @@ namespace WelneLix
 						this.outputPathLabel.Visible = true;
 						this.outputPathBox.Visible = true;
 						this.browseButton.Visible = true;
-						this.hostBox.Visible = false;
+						this.userNameLabel.Visible = false;
 						this.userNameBox.Visible = false;
 						this.statusLabel.Visible = false;
 						this.passwordBox.Visible = false;
-						this.policyCheckBox.Visible = false;
-						this.policyDateLabel.Visible = false;
-						this.policyOption.Visible = false;
-						this.policyDateBox.Visible = false;
+						this.primaryValueLabel.Visible = false;
+						this.secondaryValueLabel.Visible = false;
+						this.primaryValueBox.Visible = false;
+						this.secondaryValueBox.Visible = false;
 						this.folderComboBox.Enabled = false;
 						this.folderComboBox.Visible = false;
 						this.folderLabel.Visible = false;
@@ -601,14 +601,14 @@ namespace WelneLix
 						this.outputPathLabel.Visible = true;
 						this.outputPathBox.Visible = true;
 						this.browseButton.Visible = true;
-						this.hostBox.Visible = false;
+						this.userNameLabel.Visible = false;
 						this.userNameBox.Visible = false;
 						this.statusLabel.Visible = false;
 						this.passwordBox.Visible = false;
-						this.policyCheckBox.Visible = false;
-						this.policyDateLabel.Visible = false;
-						this.policyOption.Visible = false;
-						this.policyDateBox.Visible = false;
+						this.primaryValueLabel.Visible = false;
+						this.secondaryValueLabel.Visible = false;
+						this.primaryValueBox.Visible = false;
+						this.secondaryValueBox.Visible = false;
 						// Mode 18 needs a local sync folder under the user's AppData. canRun stays
 						// false until a folder is found, which blocks the run when none is found.
 						if (conversionMode == 18)
@@ -770,7 +770,7 @@ namespace WelneLix
 		/// </summary>
 		private void StoreSelectedIndex(object sender, EventArgs e)
 		{
-			this.selectedFolderIndex = folderComboBox.SelectedIndex;
+			this.iSelectedIndex = folderComboBox.SelectedIndex;
 		}
 
 		/// <summary>
@@ -783,7 +783,7 @@ namespace WelneLix
 		{
 			try
 			{
-				if (statusPanel.InvokeRequired == false)
+				if (sourceFolderOption.InvokeRequired == false)
 				{
 					this.progressBar.Visible = true;
 					this.progressLabel.Visible = true;
@@ -803,20 +803,20 @@ namespace WelneLix
 						{
 							this.progressLabel.Visible = true;
 							this.progressLabel.Text = StringTable.StringAt502();
-							this.getPolicyButton.Enabled = false;
-							this.accountMappingGrid.Rows.Clear();
+							this.validateButton.Enabled = false;
+							this.reportGrid.Rows.Clear();
 							MailboxAddresses.Clear();
-							this.accountMenu.Items.Clear();
+							this.gridContextMenu.Items.Clear();
 
 							// Only modes 25, 26 and 27 relabel the second grid column. The other
 							// modes keep whatever header the column already has.
 							if (conversionMode == 25)
 							{
-								accountMappingGrid.Columns[1].HeaderText = StringTable.StringAt503();
+								reportGrid.Columns[1].HeaderText = StringTable.StringAt503();
 							}
 							else if (conversionMode == 26 || conversionMode == 27)
 							{
-								accountMappingGrid.Columns[1].HeaderText = StringTable.StringAt462();
+								reportGrid.Columns[1].HeaderText = StringTable.StringAt462();
 							}
 						}
 						else if (progress == 1)
@@ -824,9 +824,9 @@ namespace WelneLix
 							// The select-accounts dialog path runs only in mode 25 with both the
 							// external-policy and impersonation boxes ticked. Every other mode
 							// falls through to the contact-based path below.
-							if (externalPolicyCheckBox.Checked && ImpersonateUsersCheckBox.Checked && conversionMode == 25)
+							if (chxAdvanceSetting.Checked && ImpersonateUsersCheckBox.Checked && conversionMode == 25)
 							{
-								SearchMails sc = new SearchMails(sourceContacts, conversionMode, destinationItems, calendarItems);
+								SearchMails sc = new SearchMails(sourceContacts, conversionMode, AEmail, AName);
 
 								try
 								{
@@ -847,16 +847,16 @@ namespace WelneLix
 								}
 								MailboxAddresses = sc.strAccountsSelected;
 								usePolicyMapping = true;
-								this.mainTabs.TabPages.Remove(accountMappingPage);
+								this.mainTabs.TabPages.Remove(reportTab);
 								// Removing the page before inserting it keeps a single copy at tab
 								// index 2, even if it was already shown. SelectedIndex = 2 below
 								// relies on that position.
-								this.mainTabs.TabPages.Insert(2, accountMappingPage);
+								this.mainTabs.TabPages.Insert(2, reportTab);
 								progressLabel.Visible = false;
 								progressLabel.Text = StringTable.aj();
 								this.progressBar.Visible = false;
 								this.mainTabs.SelectedIndex = 2;
-								this.getPolicyButton.Enabled = true;
+								this.validateButton.Enabled = true;
 								ToolStripMenuItem toolStripMenuItem1;
 								// One grid row per source folder, seeded with default texts. Row j
 								// matches FolderNames[j], and the matching loop further down
@@ -865,10 +865,10 @@ namespace WelneLix
 								{
 									try
 									{
-										this.accountMappingGrid.Rows.Add();
-										this.accountMappingGrid.Rows[j].Cells[0].Value = FolderNames[j];
-										this.accountMappingGrid.Rows[j].Cells[1].Value = StringTable.bF();
-										this.accountMappingGrid.Rows[j].Cells[2].Value = StringTable.StringAt464();
+										this.reportGrid.Rows.Add();
+										this.reportGrid.Rows[j].Cells[0].Value = FolderNames[j];
+										this.reportGrid.Rows[j].Cells[1].Value = StringTable.bF();
+										this.reportGrid.Rows[j].Cells[2].Value = StringTable.StringAt464();
 									}
 									catch
 									{
@@ -880,7 +880,7 @@ namespace WelneLix
 								{
 									try
 									{
-										toolStripMenuItem1 = (ToolStripMenuItem)accountMenu.Items.Add(MailboxAddresses[j1]);
+										toolStripMenuItem1 = (ToolStripMenuItem)gridContextMenu.Items.Add(MailboxAddresses[j1]);
 										toolStripMenuItem1.Click += ApplyMenuItemToRow;
 									}
 									catch
@@ -905,12 +905,12 @@ namespace WelneLix
 												string candidate_address = MailboxAddresses[l];
 												if (candidate_address.Contains(search_str))
 												{
-													this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+													this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 													break;
 												}
 												if (candidate_address.IndexOf(search_str, 0, StringComparison.OrdinalIgnoreCase) != -1)
 												{
-													this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+													this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 													break;
 												}
 												// Requiring the dot after index 3 keeps very short
@@ -922,12 +922,12 @@ namespace WelneLix
 													search_str = search_str.Substring(0, i_ofpattern);
 													if (candidate_address.Contains(search_str))
 													{
-														this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+														this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 														break;
 													}
 													else if (candidate_address.IndexOf(search_str, 0, StringComparison.OrdinalIgnoreCase) != -1)
 													{
-														this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+														this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 														break;
 													}
 												}
@@ -1023,21 +1023,21 @@ namespace WelneLix
 									}
 								}
 
-								this.mainTabs.TabPages.Remove(this.accountMappingPage);
-								this.mainTabs.TabPages.Insert(2, this.accountMappingPage);
+								this.mainTabs.TabPages.Remove(this.reportTab);
+								this.mainTabs.TabPages.Insert(2, this.reportTab);
 								progressLabel.Visible = false;
 								progressLabel.Text = StringTable.aj();
 								this.progressBar.Visible = false;
 								this.mainTabs.SelectedIndex = 2;
-								this.getPolicyButton.Enabled = true;
+								this.validateButton.Enabled = true;
 								for (int j = 0; j < FolderNames.Count; j++)
 								{
 									try
 									{
-										this.accountMappingGrid.Rows.Add();
-										this.accountMappingGrid.Rows[j].Cells[0].Value = FolderNames[j];
-										this.accountMappingGrid.Rows[j].Cells[1].Value = StringTable.bF();
-										this.accountMappingGrid.Rows[j].Cells[2].Value = StringTable.StringAt464();
+										this.reportGrid.Rows.Add();
+										this.reportGrid.Rows[j].Cells[0].Value = FolderNames[j];
+										this.reportGrid.Rows[j].Cells[1].Value = StringTable.bF();
+										this.reportGrid.Rows[j].Cells[2].Value = StringTable.StringAt464();
 									}
 									catch
 									{
@@ -1050,7 +1050,7 @@ namespace WelneLix
 								{
 									try
 									{
-										toolStripMenuItem1 = (ToolStripMenuItem)accountMenu.Items.Add(MailboxAddresses[j]);
+										toolStripMenuItem1 = (ToolStripMenuItem)gridContextMenu.Items.Add(MailboxAddresses[j]);
 										toolStripMenuItem1.Click += ApplyMenuItemToRow;
 									}
 									catch
@@ -1069,11 +1069,11 @@ namespace WelneLix
 												string candidate_address = MailboxAddresses[l];
 												if (candidate_address.Contains(search_str))
 												{
-													this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+													this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 												}
 												else if (candidate_address.IndexOf(search_str, 0, StringComparison.OrdinalIgnoreCase) != -1)
 												{
-													this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+													this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 												}
 												else
 												{
@@ -1088,11 +1088,11 @@ namespace WelneLix
 														search_str = search_str.Substring(0, i_ofpattern);
 														if (candidate_address.Contains(search_str))
 														{
-															this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+															this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 														}
 														else if (candidate_address.IndexOf(search_str, 0, StringComparison.OrdinalIgnoreCase) != -1)
 														{
-															this.accountMappingGrid.Rows[k].Cells[1].Value = candidate_address;
+															this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
 														}
 													}
 												}
@@ -1138,7 +1138,7 @@ namespace WelneLix
 		{
 			try
 			{
-				if (statusPanel.InvokeRequired == false)
+				if (sourceFolderOption.InvokeRequired == false)
 				{
 					Activate();
 				}
@@ -1159,15 +1159,15 @@ namespace WelneLix
 		{
 			try
 			{
-				if (statusPanel.InvokeRequired == false)
+				if (sourceFolderOption.InvokeRequired == false)
 				{
 					if (visible)
 					{
-						this.waitIndicator.Visible = true;
+						this.optionsProgressBar.Visible = true;
 					}
 					else
 					{
-						this.waitIndicator.Visible = false;
+						this.optionsProgressBar.Visible = false;
 					}
 				}
 				else
@@ -1188,7 +1188,7 @@ namespace WelneLix
 		{
 			try
 			{
-				if (statusPanel.InvokeRequired == false)
+				if (sourceFolderOption.InvokeRequired == false)
 				{
 					this.progressBar.Visible = true;
 					this.progressLabel.Visible = true;
@@ -1264,7 +1264,7 @@ namespace WelneLix
 		{
 			try
 			{
-				if (statusPanel.InvokeRequired == false)
+				if (sourceFolderOption.InvokeRequired == false)
 				{
 					if (progress == -1)
 					{
@@ -1470,7 +1470,7 @@ namespace WelneLix
 		{
 			try
 			{
-				if (statusPanel.InvokeRequired == false)
+				if (sourceFolderOption.InvokeRequired == false)
 				{
 					outputPathBox.Text = text;
 				}

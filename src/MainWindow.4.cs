@@ -18,9 +18,9 @@ namespace WelneLix
         {
             try
             {
-                // The check is made on the xf control, but the call is made through the form, so
+                // The check is made on the sourceFolderOption control, but the call is made through the form, so
                 // both must belong to the same UI thread for the marshalling to be correct.
-                if (xf.InvokeRequired)
+                if (sourceFolderOption.InvokeRequired)
                 {
                     ActionHandler handler = new ActionHandler(ResetControlState);
                     // Invoke blocks the calling thread until the UI thread has run the reset, so
@@ -40,14 +40,14 @@ namespace WelneLix
                     actionButton.Enabled = true;
 
                     progressBar.Visible = false;
-                    xr.Visible = false;
+                    progressLabel.Visible = false;
 
                     actionButton.Text = StringTable.EB();
                     cancelRequested = false;
 
                     formatComboBox.Enabled = true;
 
-                    rn = 0;
+                    processedFileCount = 0;
 
                     // In modes 25 to 27, when the impersonate option is checked, the action button
                     // gets a different caption. This overrides the default caption set just above,
@@ -105,10 +105,10 @@ namespace WelneLix
                         folderComboBox.Enabled = false;
                         folderComboBox.Visible = false;
                         folderLabel.Visible = false;
-                        xn.Visible = false;
+                        outputPathLabel.Visible = false;
                         outputPathBox.Visible = false;
                         browseButton.Visible = false;
-                        xi.Visible = true;
+                        userNameLabel.Visible = true;
                         userNameBox.Visible = true;
 
                         // Modes 23 and 25 never show the password row. In the other server modes
@@ -130,8 +130,8 @@ namespace WelneLix
 
                         userNameBox.Enabled = true;
                         passwordBox.Enabled = true;
-                        yo.Enabled = true;
-                        ym.Enabled = true;
+                        primaryValueBox.Enabled = true;
+                        secondaryValueBox.Enabled = true;
                     }
 
                     outputPathBox.Enabled = true;
@@ -142,10 +142,10 @@ namespace WelneLix
                     // again before another run.
                     outputPathBox.Text = StringTable.aj();
 
-                    // tf is set to true elsewhere only when the target folder had to be created
+                    // b_RootLocationChanged is set to true elsewhere only when the target folder had to be created
                     // under a prefixed name. Clearing it keeps a previous run's fallback from
                     // carrying into the next one.
-                    tf = false;
+                    b_RootLocationChanged = false;
                     exportedCount = 0;
                 }
             }
@@ -156,7 +156,7 @@ namespace WelneLix
 
         /// <summary>
         /// Context menu handler that writes the chosen item's text into column 1 of the grid row
-        /// whose index is stored in za.Tag. Any other sender is ignored.
+        /// whose index is stored in gridContextMenu.Tag. Any other sender is ignored.
         /// </summary>
         private void ApplyMenuItemToRow(object sender, System.EventArgs e)
         {
@@ -171,12 +171,12 @@ namespace WelneLix
             // copying its own caption.
             if (menuItem.Text == StringTable.StringAt536())
             {
-                // za.Tag must hold a boxed int row index when the menu opens. Any other value
+                // gridContextMenu.Tag must hold a boxed int row index when the menu opens. Any other value
                 // makes the cast throw, and nothing here catches it.
-                zg.Rows[(int)za.Tag].Cells[1].Value = StringTable.aj();
+                reportGrid.Rows[(int)gridContextMenu.Tag].Cells[1].Value = StringTable.aj();
             }
             else
-                zg.Rows[(int)za.Tag].Cells[1].Value = menuItem.Text;
+                reportGrid.Rows[(int)gridContextMenu.Tag].Cells[1].Value = menuItem.Text;
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace WelneLix
         {
             try
             {
-                if (xf.InvokeRequired)
+                if (sourceFolderOption.InvokeRequired)
                 {
                     ResetHandler invoker = new ResetHandler(this.StartProcessingThread);
                     this.Invoke(invoker);
@@ -228,7 +228,7 @@ namespace WelneLix
 
                 // The user name, password and server are all required. Fields that contain only
                 // whitespace count as empty.
-                if (string.IsNullOrEmpty(userNameBox.Text.Trim()) || string.IsNullOrEmpty(passwordBox.Text.Trim()) || string.IsNullOrEmpty(yo.Text.Trim()))
+                if (string.IsNullOrEmpty(userNameBox.Text.Trim()) || string.IsNullOrEmpty(passwordBox.Text.Trim()) || string.IsNullOrEmpty(primaryValueBox.Text.Trim()))
                 {
                     string strErrMsg = StringTable.StringAt537();
 
@@ -272,9 +272,9 @@ namespace WelneLix
                     {
                     }
 
-                    // The EWS URL is built by wrapping the server text from yo in two fixed table
+                    // The EWS URL is built by wrapping the server text from primaryValueBox in two fixed table
                     // strings. The text is used as entered, without trimming.
-                    string strMailboxServerName = StringTable.StringAt538() + yo.Text + StringTable.StringAt539();
+                    string strMailboxServerName = StringTable.StringAt538() + primaryValueBox.Text + StringTable.StringAt539();
 
                     // The user name may be given as domain, separator, user. Two separators are
                     // tried in order, and the first match splits the text. With no separator the
@@ -337,7 +337,7 @@ namespace WelneLix
                         return;
                     }
 
-                    uv = mailboxInfo;
+                    useInfo = mailboxInfo;
 
                     if (ImpersonateUsersCheckBox.Checked)
                     {
@@ -346,9 +346,9 @@ namespace WelneLix
                             // With impersonation, the mailbox list is loaded and reported, and the
                             // method returns without starting a thread. If GetMailboxes throws, it
                             // falls through to StartMailThread instead.
-                            sv = Client.GetMailboxes();
+                            sourceContacts = Client.GetMailboxes();
 
-                            sx = true;
+                            rbTruAdminMbxLst = true;
 
                             ReportProgress(1);
 
@@ -359,7 +359,7 @@ namespace WelneLix
                         }
                     }
                     else
-                        sx = false;
+                        rbTruAdminMbxLst = false;
 
                     #endregion
                 }
@@ -403,7 +403,7 @@ namespace WelneLix
         {
             try
             {
-                if (xf.InvokeRequired)
+                if (sourceFolderOption.InvokeRequired)
                 {
                     CompletionHandler invoker = new CompletionHandler(this.StartMailThread);
                     this.Invoke(invoker);
@@ -418,7 +418,7 @@ namespace WelneLix
                         browseButton.Enabled = false;
                         userNameBox.Enabled = false;
                         passwordBox.Enabled = false;
-                        yo.Enabled = false;
+                        primaryValueBox.Enabled = false;
                     }
                     workerThread.Start();
                 }
@@ -495,34 +495,34 @@ namespace WelneLix
                     bool blnLoggedIn;
 
                     // The fixed providers always use implicit SSL on port 993. The custom modes 31
-                    // to 34 take the host from yo and the port from ym.
+                    // to 34 take the host from primaryValueBox and the port from secondaryValueBox.
                     if (conversionMode == 22 || conversionMode == 28)
                     {
-                        tl = StringTable.StringAt552();
-                        ti = 993;
+                        strIMAP_Server = StringTable.StringAt552();
+                        iIMAP_Port = 993;
                     }
                     else if (conversionMode == 24)
                     {
-                        tl = StringTable.StringAt554();
-                        ti = 993;
+                        strIMAP_Server = StringTable.StringAt554();
+                        iIMAP_Port = 993;
                     }
                     else if (conversionMode == 29)
                     {
-                        tl = StringTable.StringAt555();
-                        ti = 993;
+                        strIMAP_Server = StringTable.StringAt555();
+                        iIMAP_Port = 993;
                     }
                     else if (conversionMode == 30)
                     {
-                        tl = StringTable.StringAt556();
-                        ti = 993;
+                        strIMAP_Server = StringTable.StringAt556();
+                        iIMAP_Port = 993;
                     }
                     else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
                     {
-                        if (yo.Text.Trim() == string.Empty || ym.Text.Trim() == string.Empty)
+                        if (primaryValueBox.Text.Trim() == string.Empty || secondaryValueBox.Text.Trim() == string.Empty)
                         {
                             string strErrMsg = string.Empty;
 
-                            if (yo.Text.Trim() == string.Empty)
+                            if (primaryValueBox.Text.Trim() == string.Empty)
                                 strErrMsg = StringTable.StringAt557();
                             else
                                 strErrMsg = StringTable.StringAt558();
@@ -534,27 +534,27 @@ namespace WelneLix
                             return;
                         }
 
-                        tl = yo.Text;
-                        // If the port is not a number, TryParse leaves ti at 0, and the connect
+                        strIMAP_Server = primaryValueBox.Text;
+                        // If the port is not a number, TryParse leaves iIMAP_Port at 0, and the connect
                         // attempt then fails.
-                        int.TryParse(ym.Text, out ti);
+                        int.TryParse(secondaryValueBox.Text, out iIMAP_Port);
                     }
 
-                    tj = userNameBox.Text;
-                    tk = passwordBox.Text;
-                    strLoginName = tj;
+                    strIMAP_UserName = userNameBox.Text;
+                    strIMAP_Password = passwordBox.Text;
+                    strLoginName = strIMAP_UserName;
 
                     imap.Ssl = true;
-                    imap.Port = ti;
+                    imap.Port = iIMAP_Port;
 
-                    blnConnected = imap.Connect(tl);
+                    blnConnected = imap.Connect(strIMAP_Server);
                     // This starts true so that a failed connect alone marks the attempt as failed,
                     // since the later check also looks at blnConnected.
                     blnLoggedIn = true;
 
                     if (blnConnected)
                     {
-                        blnLoggedIn = imap.Login(strLoginName, tk);
+                        blnLoggedIn = imap.Login(strLoginName, strIMAP_Password);
 
                         if (blnLoggedIn)
                         {
@@ -568,41 +568,41 @@ namespace WelneLix
                     {
                         if (conversionMode == 30)
                         {
-                            tl = StringTable.StringAt559();
-                            ti = 993;
-                            tj = userNameBox.Text;
-                            tk = passwordBox.Text;
-                            strLoginName = tj;
+                            strIMAP_Server = StringTable.StringAt559();
+                            iIMAP_Port = 993;
+                            strIMAP_UserName = userNameBox.Text;
+                            strIMAP_Password = passwordBox.Text;
+                            strLoginName = strIMAP_UserName;
 
                             imap.Ssl = true;
-                            imap.Port = ti;
+                            imap.Port = iIMAP_Port;
 
-                            blnConnected = imap.Connect(tl);
+                            blnConnected = imap.Connect(strIMAP_Server);
                             blnLoggedIn = true;
 
                             if (blnConnected)
                             {
-                                blnLoggedIn = imap.Login(strLoginName, tk);
+                                blnLoggedIn = imap.Login(strLoginName, strIMAP_Password);
                                 imap.Disconnect();
                             }
 
                             if (blnConnected == false || blnLoggedIn == false)
                             {
-                                tl = StringTable.StringAt560();
-                                ti = 993;
-                                tj = userNameBox.Text;
-                                tk = passwordBox.Text;
-                                strLoginName = tj;
+                                strIMAP_Server = StringTable.StringAt560();
+                                iIMAP_Port = 993;
+                                strIMAP_UserName = userNameBox.Text;
+                                strIMAP_Password = passwordBox.Text;
+                                strLoginName = strIMAP_UserName;
 
                                 imap.Ssl = true;
-                                imap.Port = ti;
+                                imap.Port = iIMAP_Port;
 
-                                blnConnected = imap.Connect(tl);
+                                blnConnected = imap.Connect(strIMAP_Server);
                                 blnLoggedIn = true;
 
                                 if (blnConnected)
                                 {
-                                    blnLoggedIn = imap.Login(strLoginName, tk);
+                                    blnLoggedIn = imap.Login(strLoginName, strIMAP_Password);
                                     imap.Disconnect();
                                 }
 
@@ -660,7 +660,7 @@ namespace WelneLix
                     }
                     else
                     {
-                        tj = strLoginName;
+                        strIMAP_UserName = strLoginName;
                     }
                 }
                 catch (System.Exception)
@@ -748,34 +748,34 @@ namespace WelneLix
                 if (conversionMode == 22 || conversionMode == 28)
                 {
                     strDomain = StringTable.StringAt551();
-                    tl = StringTable.StringAt552();
-                    ti = 993;
+                    strIMAP_Server = StringTable.StringAt552();
+                    iIMAP_Port = 993;
                 }
                 else if (conversionMode == 24)
                 {
                     strDomain = StringTable.StringAt553();
-                    tl = StringTable.StringAt554();
-                    ti = 993;
+                    strIMAP_Server = StringTable.StringAt554();
+                    iIMAP_Port = 993;
                 }
                 else if (conversionMode == 29)
                 {
                     strDomain = StringTable.aj();
-                    tl = StringTable.StringAt555();
-                    ti = 993;
+                    strIMAP_Server = StringTable.StringAt555();
+                    iIMAP_Port = 993;
                 }
                 else if (conversionMode == 30)
                 {
                     strDomain = StringTable.aj();
-                    tl = StringTable.StringAt556();
-                    ti = 993;
+                    strIMAP_Server = StringTable.StringAt556();
+                    iIMAP_Port = 993;
                 }
                 else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
                 {
-                    if (yo.Text.Trim() == string.Empty || ym.Text.Trim() == string.Empty)
+                    if (primaryValueBox.Text.Trim() == string.Empty || secondaryValueBox.Text.Trim() == string.Empty)
                     {
                         string strErrMsg = string.Empty;
 
-                        if (yo.Text.Trim() == string.Empty)
+                        if (primaryValueBox.Text.Trim() == string.Empty)
                             strErrMsg = StringTable.StringAt557();
                         else
                             strErrMsg = StringTable.StringAt558();
@@ -788,31 +788,31 @@ namespace WelneLix
                     }
 
                     strDomain = StringTable.aj();
-                    tl = yo.Text;
-                    int.TryParse(ym.Text, out ti);
+                    strIMAP_Server = primaryValueBox.Text;
+                    int.TryParse(secondaryValueBox.Text, out iIMAP_Port);
                 }
 
-                tj = userNameBox.Text;
-                tk = passwordBox.Text;
-                strLoginName = tj;
+                strIMAP_UserName = userNameBox.Text;
+                strIMAP_Password = passwordBox.Text;
+                strLoginName = strIMAP_UserName;
 
                 imap = new MailBee.ImapMail.Imap();
 
-                if (imap.Connect(tl, ti))
+                if (imap.Connect(strIMAP_Server, iIMAP_Port))
                 {
                     bool blnLoggedIn = false;
 
                     // Contains is case-sensitive, and only the login is lowercased. An uppercase
                     // suffix in the table would therefore never match, and the suffix would be
                     // appended again.
-                    if (tj.ToLower().Trim().Contains(strDomain))
+                    if (strIMAP_UserName.ToLower().Trim().Contains(strDomain))
                     {
-                        blnLoggedIn = imap.Login(strLoginName, tk);
+                        blnLoggedIn = imap.Login(strLoginName, strIMAP_Password);
                     }
                     else
                     {
-                        blnLoggedIn = imap.Login(strLoginName + strDomain, tk);
-                        // The suffixed login is kept so that tj, which the worker uses, matches
+                        blnLoggedIn = imap.Login(strLoginName + strDomain, strIMAP_Password);
+                        // The suffixed login is kept so that strIMAP_UserName, which the worker uses, matches
                         // the name that actually signed in.
                         strLoginName += strDomain;
                     }
@@ -847,17 +847,17 @@ namespace WelneLix
                                 {
                                     blnFailed = false;
                                     // When the prefixed name works, the new name is written back
-                                    // to the form and tf is set, so later steps use the same
+                                    // to the form and b_RootLocationChanged is set, so later steps use the same
                                     // folder. For example, a target "Mail" becomes the StringAt567
                                     // prefix followed by "Mail".
                                     SetFolderText(strFolderName);
-                                    tf = true;
+                                    b_RootLocationChanged = true;
                                 }
                             }
                         }
 
                         if (blnFailed == false)
-                            tj = strLoginName;
+                            strIMAP_UserName = strLoginName;
                     }
                     else
                     {
@@ -872,20 +872,20 @@ namespace WelneLix
                 blnFailed = true;
             }
 
-            // The retry logs in with tj. This is the suffixed name only if the first attempt
+            // The retry logs in with strIMAP_UserName. This is the suffixed name only if the first attempt
             // succeeded, so after a failed first login it is the raw entry. For modes other than
             // 29 and 30 it retries the same host.
             if (blnFailed)
             {
                 if (conversionMode == 29)
                 {
-                    tl = StringTable.StringAt568();
-                    ti = 993;
+                    strIMAP_Server = StringTable.StringAt568();
+                    iIMAP_Port = 993;
                 }
                 else if (conversionMode == 30)
                 {
-                    tl = StringTable.StringAt559();
-                    ti = 993;
+                    strIMAP_Server = StringTable.StringAt559();
+                    iIMAP_Port = 993;
                 }
 
                 blnFailed = false;
@@ -896,9 +896,9 @@ namespace WelneLix
 
                     imap = new MailBee.ImapMail.Imap();
 
-                    if (imap.Connect(tl, ti))
+                    if (imap.Connect(strIMAP_Server, iIMAP_Port))
                     {
-                        if (imap.Login(tj, tk))
+                        if (imap.Login(strIMAP_UserName, strIMAP_Password))
                         {
                             imap.SelectFolder(StringTable.StringAt566());
 
@@ -926,7 +926,7 @@ namespace WelneLix
                                     {
                                         blnFailed = false;
                                         SetFolderText(strFolderName);
-                                        tf = true;
+                                        b_RootLocationChanged = true;
                                     }
                                 }
                             }
@@ -949,8 +949,8 @@ namespace WelneLix
             // returns false.
             if (blnFailed && conversionMode == 30)
             {
-                tl = StringTable.StringAt560();
-                ti = 993;
+                strIMAP_Server = StringTable.StringAt560();
+                iIMAP_Port = 993;
 
                 blnFailed = false;
 
@@ -960,9 +960,9 @@ namespace WelneLix
 
                     imap = new MailBee.ImapMail.Imap();
 
-                    if (imap.Connect(tl, ti))
+                    if (imap.Connect(strIMAP_Server, iIMAP_Port))
                     {
-                        if (imap.Login(tj, tk))
+                        if (imap.Login(strIMAP_UserName, strIMAP_Password))
                         {
                             imap.SelectFolder(StringTable.StringAt566());
 
@@ -990,7 +990,7 @@ namespace WelneLix
                                     {
                                         blnFailed = false;
                                         SetFolderText(strFolderName);
-                                        tf = true;
+                                        b_RootLocationChanged = true;
                                     }
                                 }
                             }
@@ -1014,8 +1014,8 @@ namespace WelneLix
 
         /// <summary>
         /// For modes 22 and 28 with hide-details checked, it signs in through Google OAuth and
-        /// starts the export even if authorisation throws. Otherwise it tries MailBee first (so =
-        /// 1) and then Aspose IMAP (so = 0), and sets the target folder up the same way.
+        /// starts the export even if authorisation throws. Otherwise it tries MailBee first (i_TransferEngine =
+        /// 1) and then Aspose IMAP (i_TransferEngine = 0), and sets the target folder up the same way.
         /// </summary>
         public void GmailOption()
         {
@@ -1023,7 +1023,7 @@ namespace WelneLix
             {
                 try
                 {
-                    tm.Clear();
+                    gmailAccounts.Clear();
 
                     if (userNameBox.Text.Trim() == string.Empty)
                     {
@@ -1052,27 +1052,27 @@ namespace WelneLix
                         Directory.CreateDirectory(strInstallationPath + StringTable.StringAt570());
                     }
 
-                    sd = Stubs.GmailAuthorizer.CreateGmailService(sj, sg, sh, si, userNameBox.Text, strInstallationPath, vk, ref strAuthToken, ref se, strInstallationPath + StringTable.StringAt570());
+                    gmailService = Stubs.GmailAuthorizer.CreateGmailService(gmailApplicationName, gmailClientId, gmailClientSecret, gmailUnusedArgument1, userNameBox.Text, strInstallationPath, gmailUnusedArgument3, ref strAuthToken, ref gmailCredential, strInstallationPath + StringTable.StringAt570());
 
-                    // An empty token leaves tm empty and tj unchanged, but the export thread is
+                    // An empty token leaves gmailAccounts empty and strIMAP_UserName unchanged, but the export thread is
                     // still started.
                     if (strAuthToken.Length > 0)
                     {
-                        sf = strAuthToken;
+                        gmailAccessToken = strAuthToken;
 
                         string strUser = userNameBox.Text;
 
-                        // A name without '@' gets the StringAt551 suffix, so tm and tj always hold
+                        // A name without '@' gets the StringAt551 suffix, so gmailAccounts and strIMAP_UserName always hold
                         // a full address.
                         if (strUser.IndexOf('@') == -1)
                         {
-                            tm.Add(userNameBox.Text + StringTable.StringAt551());
-                            tj = userNameBox.Text + StringTable.StringAt551();
+                            gmailAccounts.Add(userNameBox.Text + StringTable.StringAt551());
+                            strIMAP_UserName = userNameBox.Text + StringTable.StringAt551();
                         }
                         else
                         {
-                            tm.Add(userNameBox.Text);
-                            tj = userNameBox.Text;
+                            gmailAccounts.Add(userNameBox.Text);
+                            strIMAP_UserName = userNameBox.Text;
                         }
                     }
                 }
@@ -1086,13 +1086,13 @@ namespace WelneLix
             {
                 if (TestImapConnection())
                 {
-                    so = 1;
+                    i_TransferEngine = 1;
                     StartExportThread();
                 }
                 else
                 {
                     Aspose.Email.Clients.Imap.ImapClient client = null;
-                    so = 0;
+                    i_TransferEngine = 0;
 
                     try
                     {
@@ -1132,34 +1132,34 @@ namespace WelneLix
                             if (conversionMode == 22 || conversionMode == 28)
                             {
                                 strDomain = StringTable.StringAt551();
-                                tl = StringTable.StringAt552();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt552();
+                                iIMAP_Port = 993;
                             }
                             else if (conversionMode == 24)
                             {
                                 strDomain = StringTable.StringAt553();
-                                tl = StringTable.StringAt554();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt554();
+                                iIMAP_Port = 993;
                             }
                             else if (conversionMode == 29)
                             {
                                 strDomain = StringTable.aj();
-                                tl = StringTable.StringAt555();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt555();
+                                iIMAP_Port = 993;
                             }
                             else if (conversionMode == 30)
                             {
                                 strDomain = StringTable.aj();
-                                tl = StringTable.StringAt556();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt556();
+                                iIMAP_Port = 993;
                             }
                             else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
                             {
-                                if (yo.Text.Trim() == string.Empty || ym.Text.Trim() == string.Empty)
+                                if (primaryValueBox.Text.Trim() == string.Empty || secondaryValueBox.Text.Trim() == string.Empty)
                                 {
                                     string strErrMsg = string.Empty;
 
-                                    if (yo.Text.Trim() == string.Empty)
+                                    if (primaryValueBox.Text.Trim() == string.Empty)
                                         strErrMsg = StringTable.StringAt557();
                                     else
                                         strErrMsg = StringTable.StringAt558();
@@ -1172,21 +1172,21 @@ namespace WelneLix
                                 }
 
                                 strDomain = StringTable.aj();
-                                tl = yo.Text;
-                                int.TryParse(ym.Text, out ti);
+                                strIMAP_Server = primaryValueBox.Text;
+                                int.TryParse(secondaryValueBox.Text, out iIMAP_Port);
                             }
 
-                            tj = userNameBox.Text;
-                            tk = passwordBox.Text;
-                            strLoginName = tj;
+                            strIMAP_UserName = userNameBox.Text;
+                            strIMAP_Password = passwordBox.Text;
+                            strLoginName = strIMAP_UserName;
 
-                            if (tj.ToLower().Trim().Contains(strDomain))
+                            if (strIMAP_UserName.ToLower().Trim().Contains(strDomain))
                             {
-                                client = new Aspose.Email.Clients.Imap.ImapClient(tl, ti, strLoginName, tk);
+                                client = new Aspose.Email.Clients.Imap.ImapClient(strIMAP_Server, iIMAP_Port, strLoginName, strIMAP_Password);
                             }
                             else
                             {
-                                client = new Aspose.Email.Clients.Imap.ImapClient(tl, ti, strLoginName + strDomain, tk);
+                                client = new Aspose.Email.Clients.Imap.ImapClient(strIMAP_Server, iIMAP_Port, strLoginName + strDomain, strIMAP_Password);
                                 strLoginName += strDomain;
                             }
 
@@ -1209,25 +1209,25 @@ namespace WelneLix
                                     strFolderName = StringTable.StringAt567() + strFolderName;
                                     client.CreateFolder(strFolderName);
                                     SetFolderText(strFolderName);
-                                    tf = true;
+                                    b_RootLocationChanged = true;
                                 }
                             }
 
                             client.Dispose();
 
-                            tj = strLoginName;
+                            strIMAP_UserName = strLoginName;
                         }
                         catch (System.Exception)
                         {
                             if (conversionMode == 29)
                             {
-                                tl = StringTable.StringAt568();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt568();
+                                iIMAP_Port = 993;
                             }
                             else if (conversionMode == 30)
                             {
-                                tl = StringTable.StringAt559();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt559();
+                                iIMAP_Port = 993;
                             }
 
                             try
@@ -1239,7 +1239,7 @@ namespace WelneLix
                                 // fallback.
                                 client.Dispose();
 
-                                client = new Aspose.Email.Clients.Imap.ImapClient(tl, ti, tj, tk);
+                                client = new Aspose.Email.Clients.Imap.ImapClient(strIMAP_Server, iIMAP_Port, strIMAP_UserName, strIMAP_Password);
                                 client.Timeout = 15000;
 
                                 client.GetFolderInfo(StringTable.StringAt571());
@@ -1255,7 +1255,7 @@ namespace WelneLix
                                         strFolderName = StringTable.StringAt567() + strFolderName;
                                         client.CreateFolder(strFolderName);
                                         SetFolderText(strFolderName);
-                                        tf = true;
+                                        b_RootLocationChanged = true;
                                     }
                                 }
 
@@ -1289,8 +1289,8 @@ namespace WelneLix
                                     return;
                                 }
 
-                                tl = StringTable.StringAt560();
-                                ti = 993;
+                                strIMAP_Server = StringTable.StringAt560();
+                                iIMAP_Port = 993;
 
                                 try
                                 {
@@ -1298,7 +1298,7 @@ namespace WelneLix
 
                                     client.Dispose();
 
-                                    client = new Aspose.Email.Clients.Imap.ImapClient(tl, ti, tj, tk);
+                                    client = new Aspose.Email.Clients.Imap.ImapClient(strIMAP_Server, iIMAP_Port, strIMAP_UserName, strIMAP_Password);
                                     client.Timeout = 15000;
 
                                     client.GetFolderInfo(StringTable.StringAt571());
@@ -1314,7 +1314,7 @@ namespace WelneLix
                                             strFolderName = StringTable.StringAt567() + strFolderName;
                                             client.CreateFolder(strFolderName);
                                             SetFolderText(strFolderName);
-                                            tf = true;
+                                            b_RootLocationChanged = true;
                                         }
                                     }
 
@@ -1368,7 +1368,7 @@ namespace WelneLix
         {
             try
             {
-                if (xf.InvokeRequired)
+                if (sourceFolderOption.InvokeRequired)
                 {
                     CancelHandler invoker = new CancelHandler(this.StartImportThread);
                     this.Invoke(invoker);
@@ -1383,8 +1383,8 @@ namespace WelneLix
                         browseButton.Enabled = false;
                         userNameBox.Enabled = false;
                         passwordBox.Enabled = false;
-                        yo.Enabled = false;
-                        ym.Enabled = false;
+                        primaryValueBox.Enabled = false;
+                        secondaryValueBox.Enabled = false;
                     }
                     workerThread.Start();
                 }
@@ -1396,14 +1396,14 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// Starts ConvertMailboxFiles after the Gmail or IMAP export setup. The worker reads tl,
-        /// ti, tj, tk and so, so these must be set before this call.
+        /// Starts ConvertMailboxFiles after the Gmail or IMAP export setup. The worker reads strIMAP_Server,
+        /// iIMAP_Port, strIMAP_UserName, strIMAP_Password and i_TransferEngine, so these must be set before this call.
         /// </summary>
         private void StartExportThread()
         {
             try
             {
-                if (xf.InvokeRequired)
+                if (sourceFolderOption.InvokeRequired)
                 {
                     StartHandler invoker = new StartHandler(this.StartExportThread);
                     this.Invoke(invoker);
@@ -1418,8 +1418,8 @@ namespace WelneLix
                         browseButton.Enabled = false;
                         userNameBox.Enabled = false;
                         passwordBox.Enabled = false;
-                        yo.Enabled = false;
-                        ym.Enabled = false;
+                        primaryValueBox.Enabled = false;
+                        secondaryValueBox.Enabled = false;
                     }
                     workerThread.Start();
                 }

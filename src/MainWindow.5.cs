@@ -58,7 +58,7 @@ namespace WelneLix
                 {
                     if (conversionMode == 23 || conversionMode == 25)
                     {
-                        this.Office365Option();
+                        this.ConnectTargetMailbox();
                     }
                     else if (conversionMode == 26 || conversionMode == 27)
                     {
@@ -84,11 +84,11 @@ namespace WelneLix
             // writes into a new folder.
             if (conversionMode != 0 && conversionMode != 15)
             {
-                if (fbDialog.ShowDialog() == DialogResult.OK)
+                if (folderDialog.ShowDialog() == DialogResult.OK)
                 {
                     string strDate = System.DateTime.Now.ToString(StringTable.OutputDateFormat());
 
-                    string strDestDirPath = fbDialog.SelectedPath;
+                    string strDestDirPath = folderDialog.SelectedPath;
                     // Example: "D:\Out" + separator + exportName + "_" + date stamp. The timestamp
                     // keeps repeated runs from colliding.
                     strDestDirPath = strDestDirPath + StringTable.PathSeparator() + exportName + StringTable.Underscore() + strDate;
@@ -186,7 +186,7 @@ namespace WelneLix
                     }
                 }
                 
-                cmboboxFolderName.SelectedIndex = 0;
+                fileNamingComboBox.SelectedIndex = 0;
                 iSelectedIndex = 0;
                 folderComboBox.SelectedIndex = 0;
                 formatComboBox.SelectedIndex = 0;
@@ -214,9 +214,9 @@ namespace WelneLix
                 CreatePstPerFileCheckBox.Enabled = true;
 
                 AppendSuffixCheckBox.Enabled = true;
-                cmboboxFilterType.Enabled = true;
+                suffixComboBox.Enabled = true;
 
-                textBoxFilterSubject.Enabled = false;
+                extraOptionCheck.Enabled = false;
 
                 if (is32BitOS == true && isFullVersion == false)
                 {
@@ -269,7 +269,7 @@ namespace WelneLix
             }
             
             // Kept outside the try so the filter type is reset even when a removal above throws.
-            cmboboxFilterType.SelectedIndex = 0;
+            suffixComboBox.SelectedIndex = 0;
 
             return true;
         }
@@ -1264,7 +1264,7 @@ namespace WelneLix
                         {
                             // The folder lookup is skipped in Office 365 modes with the second
                             // checkbox on. TargetFolder then keeps its previous value.
-                            if (!((conversionMode == 23 || conversionMode == 25) && checkBoxOpenPSTToThunderbird.Checked == true))
+                            if (!((conversionMode == 23 || conversionMode == 25) && chxAdvanceSetting.Checked == true))
                             {
                                 EWSClient = Client;
                                 string folderUri = mailboxInfo.RootUri;
@@ -1331,7 +1331,7 @@ namespace WelneLix
                                     try
                                     {
                                         // impersonate as this user
-                                        if (checkBoxOpenPSTToThunderbird.Checked == false)
+                                        if (chxAdvanceSetting.Checked == false)
                                         {
                                             try
                                             {
@@ -1420,7 +1420,7 @@ namespace WelneLix
                                     continue;
                                 }
 
-                                if (checkBoxOpenPSTToThunderbird.Checked == false)
+                                if (chxAdvanceSetting.Checked == false)
                                 {
                                     EWSClient = Client;
                                     string folderUri = mailboxInfo.RootUri;

@@ -790,10 +790,10 @@ namespace WelneLix
                     // to do it we need to replicate the same path than previous code block
 
                     string from1 = StringTable.StringAt744();
-                    for (int i = 0; i < eml.From.Count; i++)
+                    for (int i = 0; i < (eml.From == null ? 0 : 1); i++)
                     {
-                        string userName = eml.From[i].User;
-                        string userMail = eml.From[i].Address;
+                        string userName = eml.From.User;
+                        string userMail = eml.From.Address;
 
                         from1 += StringTable.StringAt737();
 

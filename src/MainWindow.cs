@@ -12,47 +12,45 @@ namespace WelneLix
 {
 	public partial class MainWindow : Form
 	{
-        private TabControl tbctlRight;
-
-        private void BtnNext_Click(object sender, EventArgs e)
+        private void OnNextClicked(object sender, EventArgs e)
         {
-            // Every check runs before vn++ at the bottom of this method. Returning early therefore
+            // Every check runs before currentStep++ at the bottom of this method. Returning early therefore
             // leaves the wizard on its current step.
-            if ((vn + 1) == 3 && xv.Text.Length == 0)
+            if ((currentStep + 1) == 3 && sourcePathBox.Text.Length == 0)
             {
-                tbctlRight.SelectedTab.Text = StringTable.msgFileSelection();
+                mainTabs.SelectedTab.Text = StringTable.msgFileSelection();
                 string strText = StringTable.errFileSelection();
                 MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
 
             }
             else
             {
 
-                if ((vn + 1) == 4)
+                if ((currentStep + 1) == 4)
                 {
-                    // sq is paused while the message box is open and resumed before returning. The
+                    // processingThread is paused while the message box is open and resumed before returning. The
                     // step does not advance while it is alive.
-                    if (sq != null && sq.IsAlive)
+                    if (processingThread != null && processingThread.IsAlive)
                     {
-                        sq.Suspend();
+                        processingThread.Suspend();
                         string strText = StringTable.errSearchRunning();
                         MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                        MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Error);
-                        sq.Resume();
+                        MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Error);
+                        processingThread.Resume();
                         return;
                     }
 
-                    we.Enabled = false;
+                    actionButton.Enabled = false;
                     List<TreeNode> ListSelectedNode = new List<TreeNode>();
-                    List<string> checkedPaths = TreeCheckedNodesPaths(xw.Nodes, ref ListSelectedNode);
-                    we.Enabled = true;
+                    List<string> checkedPaths = TreeCheckedNodesPaths(sourceTreeView.Nodes, ref ListSelectedNode);
+                    actionButton.Enabled = true;
 
                     if (checkedPaths.Count == 0)
                     {
                         string strText = StringTable.errNofolderSelected();
                         MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                        MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                        MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                         return;
                     }
 
@@ -60,16 +58,16 @@ namespace WelneLix
                     // do not carry over when this step is run again.
                     srcMboxFiles.Clear();
                     srchItemDB.Clear();
-                    su.Clear();
+                    FolderNames.Clear();
 
-                    strSourceDirectory = xv.Text;
+                    strSourceDirectory = sourcePathBox.Text;
                     ListSelectedPath = checkedPaths;
                     for (int i = 0; i < ListSelectedPath.Count; i++)
                     {
                         string fpath = ListSelectedPath[i];
                         bool foundResult = true;
                         bool pstFileFound = false;
-                        // Walks fpath up one backslash segment at a time until a match. With sn
+                        // Walks fpath up one backslash segment at a time until a match. With IncludeAllFiles
                         // true, the first test passes at once, so every checked path is kept
                         // unchanged. Otherwise, for D:\data\box\Inbox\Sent, the tests run on
                         // D:\data\box\Inbox\Sent, then D:\data\box\Inbox, then D:\data\box, and
@@ -77,7 +75,7 @@ namespace WelneLix
                         while (foundResult)
                         {
 
-                            if (System.IO.File.Exists(fpath) || sn)
+                            if (System.IO.File.Exists(fpath) || IncludeAllFiles)
                             {
                                 pstFileFound = true;
                                 break;
@@ -136,7 +134,7 @@ namespace WelneLix
                                     // Removes the source-folder prefix, then keeps the text before
                                     // the next backslash. For example, a remainder of
                                     // Team\Archive\a.pst gives Team. A file directly under the
-                                    // source folder has no backslash left and adds nothing to su.
+                                    // source folder has no backslash left and adds nothing to FolderNames.
                                     fpath = fpath.Replace(strSourceDirectory + StringTable.strSlash(), StringTable.strempty());
                                     string topFolder = string.Empty;
                                     int slashIndex = fpath.IndexOf('\\');
@@ -144,11 +142,11 @@ namespace WelneLix
                                     {
                                         topFolder = fpath.Substring(0, slashIndex);
                                         bAlreadyThere = false;
-                                        for (int k = 0; k < su.Count; k++)
+                                        for (int k = 0; k < FolderNames.Count; k++)
                                         {
-                                            // su keeps each top folder once, compared without
+                                            // FolderNames keeps each top folder once, compared without
                                             // regard to case.
-                                            if (string.Equals(topFolder, su[k], StringComparison.OrdinalIgnoreCase))
+                                            if (string.Equals(topFolder, FolderNames[k], StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bAlreadyThere = true;
                                                 break;
@@ -157,7 +155,7 @@ namespace WelneLix
 
                                         if (!bAlreadyThere && topFolder.Length > 0)
                                         {
-                                            su.Add(topFolder);
+                                            FolderNames.Add(topFolder);
                                         }
                                     }
                                 }
@@ -169,108 +167,108 @@ namespace WelneLix
                     }
 
                 }
-                else if ((vn + 1) >= 5)
+                else if ((currentStep + 1) >= 5)
                 {
                     try
                     {
                         // While the button shows the stop text, a click only asks for confirmation
-                        // and records the answer in vb. vc is paused during the question and
+                        // and records the answer in cancelRequested. workerThread is paused during the question and
                         // nothing new is started.
-                        if (we.Text == StringTable.btnStop())
+                        if (actionButton.Text == StringTable.btnStop())
                         {
-                            if (vc != null) vc.Suspend();
+                            if (workerThread != null) workerThread.Suspend();
                             string strText = StringTable.msgConfirmStop();
                             MessageBoxButtons msgButton = MessageBoxButtons.YesNo;
-                            DialogResult drResult = MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Question);
+                            DialogResult drResult = MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Question);
                             if (drResult == DialogResult.Yes)
-                                vb = true;
+                                cancelRequested = true;
                             else
-                                vb = false;
-                            if (vc != null) vc.Resume();
+                                cancelRequested = false;
+                            if (workerThread != null) workerThread.Resume();
                             return;
                         }
-                        ux = strSourceDirectory;
+                        inputFilePath = strSourceDirectory;
 
                         // The progress maximum is set before the empty check, so it becomes 0 when
                         // no file was collected.
-                        xs.Maximum = srcMboxFiles.Count;
+                        progressBar.Maximum = srcMboxFiles.Count;
                         if (srcMboxFiles.Count == 0)
                         {
                             string strText = StringTable.errNofileSelected();
                             MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                            MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                            MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                             return;
                         }
 
-                        // rj keeps the default name unless both zs and zx are checked, in which
-                        // case zw.Text is used instead.
-                        rj = StringTable.defMailboxName();
+                        // exportName keeps the default name unless both filterEnabledCheck and customNameCheck are checked, in which
+                        // case customNameBox.Text is used instead.
+                        exportName = StringTable.defMailboxName();
                         // The option checks run in a fixed order. Only the first empty field is
                         // reported, and nothing else in the step runs.
-                        if (zs.Checked)
+                        if (filterEnabledCheck.Checked)
                         {
-                            if (aao.Checked)
+                            if (fromFilterCheck.Checked)
                             {
-                                if (aam.Text.Length == 0)
+                                if (fromFilterBox.Text.Length == 0)
                                 {
                                     string strText = StringTable.errOptionPath1();
                                     MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                    MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                    MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                     return;
                                 }
                             }
-                            if (aag.Checked)
+                            if (senderFilterCheck.Checked)
                             {
-                                if (aai.Text.Length == 0)
+                                if (senderFilterBox.Text.Length == 0)
                                 {
                                     string strText = StringTable.errOptionPath2();
                                     MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                    MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                    MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                     return;
                                 }
                             }
-                            if (aap.Checked)
+                            if (ccFilterCheck.Checked)
                             {
-                                if (aak.Text.Length == 0)
+                                if (ccFilterBox.Text.Length == 0)
                                 {
                                     string strText = StringTable.errOptionPath3();
                                     MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                    MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                    MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                     return;
                                 }
                             }
-                            if (aae.Checked)
+                            if (passwordCheckBox.Checked)
                             {
-                                if (aad.Text.Length == 0)
+                                if (passwordTextBox.Text.Length == 0)
                                 {
                                     string strText = StringTable.errOptionPath4();
                                     MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                    MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                    MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                     return;
                                 }
                             }
-                            if (aaa.Checked)
+                            if (dateFilterCheck.Checked)
                             {
-                                if (zz.Text.Length == 0)
+                                if (dateFilterBox.Text.Length == 0)
                                 {
                                     string strText = StringTable.errOptionPath5();
                                     MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                    MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                    MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                     return;
                                 }
                             }
-                            if (zx.Checked)
+                            if (customNameCheck.Checked)
                             {
 
-                                if (zw.Text.Length == 0)
+                                if (customNameBox.Text.Length == 0)
                                 {
                                     string strText = StringTable.errMailboxName();
                                     MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                    MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                    MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                     return;
                                 }
 
-                                rj = zw.Text;
+                                exportName = customNameBox.Text;
                             }
                         }
 
@@ -278,7 +276,7 @@ namespace WelneLix
                         // from starting.
                         try
                         {
-                            string strPath_story = rl + StringTable.sampleLogFile();
+                            string strPath_story = OutputDirectory + StringTable.sampleLogFile();
 
                             // Two blank lines go before the header only when the log file already
                             // exists, which keeps sessions apart in one file.
@@ -295,43 +293,43 @@ namespace WelneLix
                             this.AppendLogEntry(StringTable.logSeparator());
 
 
-                            // Only uz values 0 to 34 write a type line; any other value writes
+                            // Only conversionMode values 0 to 34 write a type line; any other value writes
                             // none.
-                            if (uz == 0) this.AppendLogEntry(StringTable.msgExportType0());
-                            else if (uz == 1) this.AppendLogEntry(StringTable.msgExportType1());
-                            else if (uz == 2) this.AppendLogEntry(StringTable.msgExportType2());
-                            else if (uz == 3) this.AppendLogEntry(StringTable.msgExportType3());
-                            else if (uz == 4) this.AppendLogEntry(StringTable.msgExportType4());
-                            else if (uz == 5) this.AppendLogEntry(StringTable.msgExportType5());
-                            else if (uz == 6) this.AppendLogEntry(StringTable.msgExportType6());
-                            else if (uz == 7) this.AppendLogEntry(StringTable.msgExportType7());
-                            else if (uz == 8) this.AppendLogEntry(StringTable.msgExportType8());
-                            else if (uz == 9) this.AppendLogEntry(StringTable.msgExportType9());
-                            else if (uz == 10) this.AppendLogEntry(StringTable.msgExportType10());
-                            else if (uz == 11) this.AppendLogEntry(StringTable.msgExportType11());
-                            else if (uz == 12) this.AppendLogEntry(StringTable.msgExportType12());
-                            else if (uz == 13) this.AppendLogEntry(StringTable.msgExportType13());
-                            else if (uz == 14) this.AppendLogEntry(StringTable.msgExportType14());
-                            else if (uz == 15) this.AppendLogEntry(StringTable.msgExportType15());
-                            else if (uz == 16) this.AppendLogEntry(StringTable.msgExportType16());
-                            else if (uz == 17) this.AppendLogEntry(StringTable.msgExportType17());
-                            else if (uz == 18) this.AppendLogEntry(StringTable.msgExportType18());
-                            else if (uz == 19) this.AppendLogEntry(StringTable.msgExportType19());
-                            else if (uz == 20) this.AppendLogEntry(StringTable.msgExportType20());
-                            else if (uz == 21) this.AppendLogEntry(StringTable.msgExportType21());
-                            else if (uz == 22) this.AppendLogEntry(StringTable.msgExportType22());
-                            else if (uz == 23) this.AppendLogEntry(StringTable.msgExportType23());
-                            else if (uz == 24) this.AppendLogEntry(StringTable.msgExportType24());
-                            else if (uz == 25) this.AppendLogEntry(StringTable.msgExportType25());
-                            else if (uz == 26) this.AppendLogEntry(StringTable.msgExportType26());
-                            else if (uz == 27) this.AppendLogEntry(StringTable.msgExportType27());
-                            else if (uz == 28) this.AppendLogEntry(StringTable.msgExportType28());
-                            else if (uz == 29) this.AppendLogEntry(StringTable.msgExportType29());
-                            else if (uz == 30) this.AppendLogEntry(StringTable.msgExportType30());
-                            else if (uz == 31) this.AppendLogEntry(StringTable.msgExportType31());
-                            else if (uz == 32) this.AppendLogEntry(StringTable.msgExportType32());
-                            else if (uz == 33) this.AppendLogEntry(StringTable.msgExportType33());
-                            else if (uz == 34) this.AppendLogEntry(StringTable.msgExportType34());
+                            if (conversionMode == 0) this.AppendLogEntry(StringTable.msgExportType0());
+                            else if (conversionMode == 1) this.AppendLogEntry(StringTable.msgExportType1());
+                            else if (conversionMode == 2) this.AppendLogEntry(StringTable.msgExportType2());
+                            else if (conversionMode == 3) this.AppendLogEntry(StringTable.msgExportType3());
+                            else if (conversionMode == 4) this.AppendLogEntry(StringTable.msgExportType4());
+                            else if (conversionMode == 5) this.AppendLogEntry(StringTable.msgExportType5());
+                            else if (conversionMode == 6) this.AppendLogEntry(StringTable.msgExportType6());
+                            else if (conversionMode == 7) this.AppendLogEntry(StringTable.msgExportType7());
+                            else if (conversionMode == 8) this.AppendLogEntry(StringTable.msgExportType8());
+                            else if (conversionMode == 9) this.AppendLogEntry(StringTable.msgExportType9());
+                            else if (conversionMode == 10) this.AppendLogEntry(StringTable.msgExportType10());
+                            else if (conversionMode == 11) this.AppendLogEntry(StringTable.msgExportType11());
+                            else if (conversionMode == 12) this.AppendLogEntry(StringTable.msgExportType12());
+                            else if (conversionMode == 13) this.AppendLogEntry(StringTable.msgExportType13());
+                            else if (conversionMode == 14) this.AppendLogEntry(StringTable.msgExportType14());
+                            else if (conversionMode == 15) this.AppendLogEntry(StringTable.msgExportType15());
+                            else if (conversionMode == 16) this.AppendLogEntry(StringTable.msgExportType16());
+                            else if (conversionMode == 17) this.AppendLogEntry(StringTable.msgExportType17());
+                            else if (conversionMode == 18) this.AppendLogEntry(StringTable.msgExportType18());
+                            else if (conversionMode == 19) this.AppendLogEntry(StringTable.msgExportType19());
+                            else if (conversionMode == 20) this.AppendLogEntry(StringTable.msgExportType20());
+                            else if (conversionMode == 21) this.AppendLogEntry(StringTable.msgExportType21());
+                            else if (conversionMode == 22) this.AppendLogEntry(StringTable.msgExportType22());
+                            else if (conversionMode == 23) this.AppendLogEntry(StringTable.msgExportType23());
+                            else if (conversionMode == 24) this.AppendLogEntry(StringTable.msgExportType24());
+                            else if (conversionMode == 25) this.AppendLogEntry(StringTable.msgExportType25());
+                            else if (conversionMode == 26) this.AppendLogEntry(StringTable.msgExportType26());
+                            else if (conversionMode == 27) this.AppendLogEntry(StringTable.msgExportType27());
+                            else if (conversionMode == 28) this.AppendLogEntry(StringTable.msgExportType28());
+                            else if (conversionMode == 29) this.AppendLogEntry(StringTable.msgExportType29());
+                            else if (conversionMode == 30) this.AppendLogEntry(StringTable.msgExportType30());
+                            else if (conversionMode == 31) this.AppendLogEntry(StringTable.msgExportType31());
+                            else if (conversionMode == 32) this.AppendLogEntry(StringTable.msgExportType32());
+                            else if (conversionMode == 33) this.AppendLogEntry(StringTable.msgExportType33());
+                            else if (conversionMode == 34) this.AppendLogEntry(StringTable.msgExportType34());
 
                         }
                         catch
@@ -342,144 +340,144 @@ namespace WelneLix
 
                         string NowDate = System.DateTime.Now.ToString(StringTable.strDateTimeFormat());
 
-                        sl = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                        desktopOutputPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
                         // A time stamp is added only for the default name, so repeated default
                         // runs get separate desktop paths.
-                        if (rj != StringTable.defMailboxName())
-                            sl = sl + StringTable.strSlash() + rj;
+                        if (exportName != StringTable.defMailboxName())
+                            desktopOutputPath = desktopOutputPath + StringTable.strSlash() + exportName;
                         else
-                            sl = sl + StringTable.strSlash() + rj + StringTable.strExportSeparator() + NowDate;
+                            desktopOutputPath = desktopOutputPath + StringTable.strSlash() + exportName + StringTable.strExportSeparator() + NowDate;
 
-                        // Types 22 to 34 run on the background worker xe instead of a thread. Here
-                        // xq.Text is overwritten with the current time, so the folder-path check
+                        // Types 22 to 34 run on the background worker exchangeWorker instead of a thread. Here
+                        // outputPathBox.Text is overwritten with the current time, so the folder-path check
                         // below does not apply to them.
-                        if (uz == 22 ||
-                        uz == 23 ||
-                        uz == 24 ||
-                        uz == 25 ||
-                        uz == 26 ||
-                        uz == 27 ||
-                        uz == 28 ||
-                        uz == 29 ||
-                        uz == 30 ||
-                        uz == 31 ||
-                        uz == 32 ||
-                        uz == 33 || uz == 34)
+                        if (conversionMode == 22 ||
+                        conversionMode == 23 ||
+                        conversionMode == 24 ||
+                        conversionMode == 25 ||
+                        conversionMode == 26 ||
+                        conversionMode == 27 ||
+                        conversionMode == 28 ||
+                        conversionMode == 29 ||
+                        conversionMode == 30 ||
+                        conversionMode == 31 ||
+                        conversionMode == 32 ||
+                        conversionMode == 33 || conversionMode == 34)
                         {
                             string formatdt = System.DateTime.Now.ToString(StringTable.strDateTimeFormat());
-                            xq.Text = formatdt;
-                            we.Text = StringTable.btnStop();
-                            xj.Enabled = false;
-                            xl.Enabled = false;
+                            outputPathBox.Text = formatdt;
+                            actionButton.Text = StringTable.btnStop();
+                            userNameBox.Enabled = false;
+                            passwordBox.Enabled = false;
                             this.Client = null;
 
                             try
                             {
-                                xj.Text = xj.Text.Trim();
-                                xl.Text = xl.Text.Trim();
+                                userNameBox.Text = userNameBox.Text.Trim();
+                                passwordBox.Text = passwordBox.Text.Trim();
                             }
                             catch
                             {
                             }
 
-                            xe.RunWorkerAsync();
+                            exchangeWorker.RunWorkerAsync();
                         }
                         else
                         {
-                            // Every other type needs a non-blank xq.Text. A va that matches
+                            // Every other type needs a non-blank outputPathBox.Text. A selectedFormat that matches
                             // neither mode starts nothing.
-                            if (xq.Text.Trim() != string.Empty)
+                            if (outputPathBox.Text.Trim() != string.Empty)
                             {
-                                if (va == StringTable.strExportModeStandard())
+                                if (selectedFormat == StringTable.strExportModeStandard())
                                 {
                                     DirectoryInfo di;
                                     // Type 18 is excluded because it builds its own output folder
-                                    // under uj further down.
-                                    if (!Directory.Exists(xq.Text) && uz != 18)
+                                    // under defaultOutputRoot further down.
+                                    if (!Directory.Exists(outputPathBox.Text) && conversionMode != 18)
                                     {
-                                        di = Directory.CreateDirectory(xq.Text);
+                                        di = Directory.CreateDirectory(outputPathBox.Text);
                                     }
 
-                                    if (uz == 2 || uz == 3)
+                                    if (conversionMode == 2 || conversionMode == 3)
                                     {
-                                        vc = new Thread(ExportFormat2);
+                                        workerThread = new Thread(ExportFormat2);
                                     }
-                                    else if (uz == 1)
+                                    else if (conversionMode == 1)
                                     {
-                                        vc = new Thread(ExportFormat1);
+                                        workerThread = new Thread(ExportFormat1);
                                     }
-                                    else if (uz == 4)
+                                    else if (conversionMode == 4)
                                     {
-                                        vc = new Thread(ExportFormat20);
+                                        workerThread = new Thread(ExportFormat20);
                                     }
-                                    else if (uz == 5)
+                                    else if (conversionMode == 5)
                                     {
-                                        vc = new Thread(ExportToSubfolders);
+                                        workerThread = new Thread(ExportToSubfolders);
                                     }
-                                    else if (uz == 6 || uz == 7)
+                                    else if (conversionMode == 6 || conversionMode == 7)
                                     {
-                                        vc = new Thread(ExportFlat);
+                                        workerThread = new Thread(ExportFlat);
                                     }
-                                    else if (uz == 8)
+                                    else if (conversionMode == 8)
                                     {
-                                        vc = new Thread(ExportFormat6);
+                                        workerThread = new Thread(ExportFormat6);
                                     }
-                                    else if (uz == 9)
+                                    else if (conversionMode == 9)
                                     {
-                                        vc = new Thread(ExportFormat7);
+                                        workerThread = new Thread(ExportFormat7);
                                     }
-                                    else if (uz == 10)
+                                    else if (conversionMode == 10)
                                     {
-                                        vc = new Thread(ExportFormat8);
+                                        workerThread = new Thread(ExportFormat8);
                                     }
 
                                     // This second chain covers types 11 to 21. Its values do not
-                                    // overlap the first chain, so at most one assignment to vc is
+                                    // overlap the first chain, so at most one assignment to workerThread is
                                     // made.
-                                    if (uz == 11)
+                                    if (conversionMode == 11)
                                     {
-                                        vc = new Thread(ExportFormat2);
+                                        workerThread = new Thread(ExportFormat2);
                                     }
-                                    else if (uz == 12)
+                                    else if (conversionMode == 12)
                                     {
-                                        vc = new Thread(ExportFormat18);
+                                        workerThread = new Thread(ExportFormat18);
                                     }
-                                    else if (uz == 13)
+                                    else if (conversionMode == 13)
                                     {
-                                        vc = new Thread(ExportFormat19);
+                                        workerThread = new Thread(ExportFormat19);
                                     }
-                                    else if (uz == 14)
+                                    else if (conversionMode == 14)
                                     {
-                                        vc = new Thread(ExportFormat5);
+                                        workerThread = new Thread(ExportFormat5);
                                     }
-                                    else if (uz == 16)
+                                    else if (conversionMode == 16)
                                     {
                                         string formatdt = System.DateTime.Now.ToString(StringTable.strDateFormat());
-                                        // uk is built from xq.Text before the suffix is added on
-                                        // the next line. Swapping the two lines would change uk.
-                                        uk = xq.Text;
-                                        uk = uk + StringTable.strSlash() + formatdt + StringTable.strAttachmentFolder();
-                                        xq.Text = xq.Text + StringTable.strAttachmentSuffix();
-                                        di = Directory.CreateDirectory(xq.Text);
-                                        vc = new Thread(ExportToTarGz);
+                                        // tarGzPath is built from outputPathBox.Text before the suffix is added on
+                                        // the next line. Swapping the two lines would change tarGzPath.
+                                        tarGzPath = outputPathBox.Text;
+                                        tarGzPath = tarGzPath + StringTable.strSlash() + formatdt + StringTable.strAttachmentFolder();
+                                        outputPathBox.Text = outputPathBox.Text + StringTable.strAttachmentSuffix();
+                                        di = Directory.CreateDirectory(outputPathBox.Text);
+                                        workerThread = new Thread(ExportToTarGz);
                                     }
-                                    else if (uz == 17)
+                                    else if (conversionMode == 17)
                                     {
-                                        vc = new Thread(ExportFormat16);
+                                        workerThread = new Thread(ExportFormat16);
                                     }
-                                    else if (uz == 18 || uz == 19)
+                                    else if (conversionMode == 18 || conversionMode == 19)
                                     {
-                                        xg.Enabled = false;
-                                        xg.Visible = false;
-                                        xh.Visible = false;
-                                        // A failure to create uj is ignored; the later file and
+                                        folderComboBox.Enabled = false;
+                                        folderComboBox.Visible = false;
+                                        folderLabel.Visible = false;
+                                        // A failure to create defaultOutputRoot is ignored; the later file and
                                         // folder creation then reports through the outer catch.
-                                        if (!Directory.Exists(uj))
+                                        if (!Directory.Exists(defaultOutputRoot))
                                         {
                                             try
                                             {
-                                                Directory.CreateDirectory(uj);
+                                                Directory.CreateDirectory(defaultOutputRoot);
                                             }
                                             catch
                                             {
@@ -490,62 +488,62 @@ namespace WelneLix
                                         // the msgEXPORT ending.
                                         String nowDt = System.DateTime.Now.ToString(StringTable.strDateTimeFormat());
 
-                                        if (rj != StringTable.defMailboxName())
-                                            uh = uj + StringTable.strSlash() + rj;
+                                        if (exportName != StringTable.defMailboxName())
+                                            currentMboxPath = defaultOutputRoot + StringTable.strSlash() + exportName;
                                         else
-                                            uh = uj + StringTable.strSlash() + rj + StringTable.strExportSeparator() + nowDt;
+                                            currentMboxPath = defaultOutputRoot + StringTable.strSlash() + exportName + StringTable.strExportSeparator() + nowDt;
 
-                                        System.IO.File.Create(uh);
+                                        System.IO.File.Create(currentMboxPath);
 
-                                        // uh first names a file and is then reused as the export
-                                        // folder path. That path also becomes the new xq.Text.
-                                        if (rj != StringTable.defMailboxName()) uh = uj + StringTable.strSlash() + rj + StringTable.msgEXPORT(); else uh = uj + StringTable.strSlash() + rj + StringTable.strExportSeparator() + nowDt + StringTable.msgEXPORT();
-                                        System.IO.Directory.CreateDirectory(uh);
-                                        xq.Text = uh;
+                                        // currentMboxPath first names a file and is then reused as the export
+                                        // folder path. That path also becomes the new outputPathBox.Text.
+                                        if (exportName != StringTable.defMailboxName()) currentMboxPath = defaultOutputRoot + StringTable.strSlash() + exportName + StringTable.msgEXPORT(); else currentMboxPath = defaultOutputRoot + StringTable.strSlash() + exportName + StringTable.strExportSeparator() + nowDt + StringTable.msgEXPORT();
+                                        System.IO.Directory.CreateDirectory(currentMboxPath);
+                                        outputPathBox.Text = currentMboxPath;
 
 
-                                        vc = new Thread(ExportToMboxWriter);
+                                        workerThread = new Thread(ExportToMboxWriter);
                                     }
-                                    else if (uz == 20)
+                                    else if (conversionMode == 20)
                                     {
-                                        vc = new Thread(ExportToZip);
+                                        workerThread = new Thread(ExportToZip);
                                     }
-                                    else if (uz == 21)
+                                    else if (conversionMode == 21)
                                     {
-                                        vc = new Thread(ExportAndMove);
+                                        workerThread = new Thread(ExportAndMove);
                                     }
 
-                                    if (vc != null)
+                                    if (workerThread != null)
                                     {
-                                        we.Text = StringTable.btnStop();
-                                        xm.Enabled = false;
-                                        xg.Enabled = false;
-                                        xp.Enabled = false;
-                                        zp.Enabled = false;
+                                        actionButton.Text = StringTable.btnStop();
+                                        browseButton.Enabled = false;
+                                        folderComboBox.Enabled = false;
+                                        formatComboBox.Enabled = false;
+                                        encodingComboBox.Enabled = false;
                                     }
-                                    vc.Start();
+                                    workerThread.Start();
                                 }
-                                else if (va == StringTable.strExportModeAlternate())
+                                else if (selectedFormat == StringTable.strExportModeAlternate())
                                 {
-                                    if (uz == 0)
-                                        vc = new Thread(ConvertToPst);
-                                    else if (uz == 15)
-                                        vc = new Thread(ConvertNotesDatabases);
+                                    if (conversionMode == 0)
+                                        workerThread = new Thread(ConvertToPst);
+                                    else if (conversionMode == 15)
+                                        workerThread = new Thread(ConvertNotesDatabases);
 
-                                    if (vc != null)
+                                    if (workerThread != null)
                                     {
-                                        we.Text = StringTable.btnStop();
-                                        xg.Enabled = false;
-                                        xp.Enabled = false;
+                                        actionButton.Text = StringTable.btnStop();
+                                        folderComboBox.Enabled = false;
+                                        formatComboBox.Enabled = false;
                                     }
-                                    vc.Start();
+                                    workerThread.Start();
                                 }
                             }
                             else
                             {
                                 string strText = StringTable.errFolderPath();
                                 MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                                MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                                MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
                                 ResetControlState();
                             }
                         }
@@ -558,59 +556,59 @@ namespace WelneLix
 
                     return;
                 }
-                vn++;
-                this.ConvertStart(vn);
-                // On reaching step 3, sn is set and both trees and su are cleared before ye starts
-                // filling them again. Because sn is now true, the walk-up loop above accepts every
+                currentStep++;
+                this.ConvertStart(currentStep);
+                // On reaching step 3, IncludeAllFiles is set and both trees and FolderNames are cleared before scanWorker starts
+                // filling them again. Because IncludeAllFiles is now true, the walk-up loop above accepts every
                 // checked path as it stands.
-                if ((vn) == 3)
+                if ((currentStep) == 3)
                 {
-                    sn = true;
-                    vh = false;
-                    if (vf != null) vf.Nodes.Clear();
-                    if (xw != null) xw.Nodes.Clear();
-                    su.Clear();
-                    zk.Visible = true;
-                    zl.Visible = true;
-                    ye.RunWorkerAsync();
+                    IncludeAllFiles = true;
+                    isOffline = false;
+                    if (rootNode != null) rootNode.Nodes.Clear();
+                    if (sourceTreeView != null) sourceTreeView.Nodes.Clear();
+                    FolderNames.Clear();
+                    optionsGroup.Visible = true;
+                    optionsButton.Visible = true;
+                    scanWorker.RunWorkerAsync();
                 }
 
             }
         }
 
         /// <summary>
-        /// Going back is offered only while vc is null. Once a thread has been assigned, even a
+        /// Going back is offered only while workerThread is null. Once a thread has been assigned, even a
         /// finished one, this warns instead.
         /// </summary>
-        private void cmdS3Browse_Click(object sender, System.EventArgs e)
+        private void OnBackClicked(object sender, System.EventArgs e)
         {
-            if (vc != null)
+            if (workerThread != null)
             {
-                if (vc != null)
+                if (workerThread != null)
                 {
-                    if (vc.IsAlive)
-                        vc.Suspend();
+                    if (workerThread.IsAlive)
+                        workerThread.Suspend();
                 }
                 string strText = StringTable.errMBPath();
                 MessageBoxButtons msgButton = MessageBoxButtons.OK;
-                MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Warning);
+                MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Warning);
 
-                if (vc != null)
+                if (workerThread != null)
                 {
-                    if (vc.IsAlive)
-                        vc.Resume();
+                    if (workerThread.IsAlive)
+                        workerThread.Resume();
                 }
             }
             else
             {
                 string strText = StringTable.msgConfirmCancel();
                 MessageBoxButtons msgButton = MessageBoxButtons.YesNo;
-                DialogResult drResult = MessageBox.Show(strText, vm, msgButton, MessageBoxIcon.Question);
+                DialogResult drResult = MessageBox.Show(strText, MessageBoxTitle, msgButton, MessageBoxIcon.Question);
                 if (drResult == DialogResult.Yes)
                 {
                     // The step goes back one only after the user confirms.
-                    vn--;
-                    this.ConvertStart(vn);
+                    currentStep--;
+                    this.ConvertStart(currentStep);
                 }
             }
         }
@@ -621,13 +619,13 @@ namespace WelneLix
         /// </summary>
         void CreateDesktopRootNodeLocal()
         {
-            vf = new TreeNode(System.Environment.MachineName, 0, 0);
-            TreeNode prepathNode = new TreeNode(xv.Text, 2, 2);
-            prepathNode.Tag = xv.Text;
-            prepathNode.Text = xv.Text;
+            rootNode = new TreeNode(System.Environment.MachineName, 0, 0);
+            TreeNode prepathNode = new TreeNode(sourcePathBox.Text, 2, 2);
+            prepathNode.Tag = sourcePathBox.Text;
+            prepathNode.Text = sourcePathBox.Text;
 
             prepathNode.Nodes.Add(StringTable.strLoading());
-            vf.Nodes.Add(prepathNode);
+            rootNode.Nodes.Add(prepathNode);
             // Invoke runs AddAndExpandRootNode on the form's UI thread, so this method can be
             // called from a worker thread.
             this.Invoke(new MethodInvoker(AddAndExpandRootNode));
@@ -661,9 +659,9 @@ namespace WelneLix
                             // Replace removes every occurrence of the machine-name prefix, not
                             // only the leading one.
                             string strPath = node.FullPath.Replace(destpath, StringTable.strempty());
-                            // The suffix is added only when sn is set, tx is not, and the path
+                            // The suffix is added only when IncludeAllFiles is set, ignoreFolderFilter is not, and the path
                             // contains StringTable.pst_extension().
-                            if (sn && strPath.IndexOf(StringTable.pst_extension(), 0, StringComparison.OrdinalIgnoreCase) != -1 && !tx)
+                            if (IncludeAllFiles && strPath.IndexOf(StringTable.pst_extension(), 0, StringComparison.OrdinalIgnoreCase) != -1 && !ignoreFolderFilter)
                             {
                                 paths.Add(strPath + StringTable.pst_suffix());
                             }
@@ -679,7 +677,7 @@ namespace WelneLix
             }
             return paths;
         }
-        private void TreeView1_Click(object sender, System.EventArgs e)
+        private void OnHelpClicked(object sender, System.EventArgs e)
         {
             // The help target is handed to the shell, which opens it with its default handler.
             System.Diagnostics.ProcessStartInfo sinfo = new System.Diagnostics.ProcessStartInfo(StringTable.strHelpLink());
@@ -690,31 +688,31 @@ namespace WelneLix
         /// Builds a fresh, empty temp folder whose name carries the current time. An existing
         /// folder with the same name is deleted with its contents first.
         /// </summary>
-        private void GetLocalTempPath(object sender, EventArgs e)
+        private void OnFormLoad(object sender, EventArgs e)
         {
-            rh = Path.GetTempPath();
+            tempDirectory = Path.GetTempPath();
             try
             {
                 string nowDt = DateTime.Now.ToString(StringTable.strDateTimeFormat());
-                rh = rh + StringTable.PSTConvertorTempMount() + StringTable.strExportSeparator() + nowDt;
+                tempDirectory = tempDirectory + StringTable.PSTConvertorTempMount() + StringTable.strExportSeparator() + nowDt;
 
                 try
                 {
-                    if (!Directory.Exists(rh))
-                        Directory.CreateDirectory(rh);
+                    if (!Directory.Exists(tempDirectory))
+                        Directory.CreateDirectory(tempDirectory);
                     else
                     {
                         // The delete is recursive, so anything already in that folder is lost.
-                        Directory.Delete(rh, true);
-                        Directory.CreateDirectory(rh);
+                        Directory.Delete(tempDirectory, true);
+                        Directory.CreateDirectory(tempDirectory);
                     }
                 }
                 catch
                 {
                 }
 
-                // The trailing separator lets callers append file names to rh directly.
-                rh += StringTable.strSlash();
+                // The trailing separator lets callers append file names to tempDirectory directly.
+                tempDirectory += StringTable.strSlash();
             }
             catch
             {
@@ -728,10 +726,10 @@ namespace WelneLix
 
         protected override void Dispose(bool disposing)
         {
-            // aau is released only on an explicit dispose, not from a finalizer.
-            if (disposing && aau != null)
+            // components is released only on an explicit dispose, not from a finalizer.
+            if (disposing && components != null)
             {
-                aau.Dispose();
+                components.Dispose();
             }
             base.Dispose(disposing);
         }

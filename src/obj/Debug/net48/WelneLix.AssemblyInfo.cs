@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("WelneLix")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+8a7baeddb5df2013b33a3a23edf0ce53ebaccee7")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+0832822fb888666c309cf65c3041b7f3291b267a")]
 [assembly: System.Reflection.AssemblyProductAttribute("WelneLix")]
 [assembly: System.Reflection.AssemblyTitleAttribute("WelneLix")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

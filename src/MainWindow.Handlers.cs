@@ -1,0 +1,120 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Windows.Forms;
+
+namespace WelneLix
+{
+    public partial class MainWindow : Form
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+            ConvertStart(currentStep);
+        }
+
+        /// <summary>
+        /// Shows the wizard page of the given step: 1 welcome text, 2 source choice, 3 scanned
+        /// tree, 4 options. Back is offered from step 2 on.
+        /// </summary>
+        private void ConvertStart(int step)
+        {
+            infoTextBox.Visible = step == 1;
+            sourcePanel.Visible = step >= 2;
+
+            sourceHintLabel.Visible = step == 2;
+            browseFolderButton.Visible = step == 2;
+            orLabel.Visible = step == 2;
+            browseFilesButton.Visible = step == 2;
+            sourcePathBox.Visible = step == 2;
+
+            sourceTreeView.Visible = step == 3;
+            optionsPanel.Visible = step >= 4;
+
+            backButton.Enabled = step > 1;
+        }
+
+        /// <summary>
+        /// Starts from an empty source tree.
+        /// </summary>
+        private void InitializeSourceTree()
+        {
+            sourceTreeView.Nodes.Clear();
+        }
+
+        /// <summary>
+        /// Scan worker: the source folder becomes the root's child and the store files below it
+        /// are added to the tree.
+        /// </summary>
+        private void OnScanWork(object sender, DoWorkEventArgs e)
+        {
+            CreateDesktopRootNodeLocal();
+            ScanDirectoryForMboxFiles(strSourceDirectory, rootNode.Nodes[0]);
+            ResetControlState();
+        }
+
+        /// <summary>
+        /// Picking single files takes their folder as the source and keeps the files.
+        /// </summary>
+        private void OnBrowseFilesClick(object sender, EventArgs e)
+        {
+            if (filesDialog.ShowDialog() == DialogResult.OK)
+            {
+                sourcePaths.Clear();
+                sourcePaths.AddRange(filesDialog.FileNames);
+                sourcePathBox.Text = Path.GetDirectoryName(filesDialog.FileName);
+                ignoreFolderFilter = true;
+                strSourceDirectory = sourcePathBox.Text;
+            }
+        }
+
+        /// <summary>
+        /// The Stop button of the scan group stops the running scan.
+        /// </summary>
+        private void OnOptionsButtonClick(object sender, EventArgs e)
+        {
+            isOffline = true;
+        }
+
+        /// <summary>
+        /// The split option (AppendSuffixCheckBox with its size list) belongs to the PST per file
+        /// row and is shown with it.
+        /// </summary>
+        private void OnCreatePstPerFileChanged(object sender, EventArgs e)
+        {
+            AppendSuffixCheckBox.Visible = CreatePstPerFileCheckBox.Checked;
+            suffixComboBox.Visible = CreatePstPerFileCheckBox.Checked;
+        }
+
+        /// <summary>
+        /// The size list is only used while splitting is ticked.
+        /// </summary>
+        private void OnAppendSuffixChanged(object sender, EventArgs e)
+        {
+            suffixComboBox.Enabled = AppendSuffixCheckBox.Checked;
+        }
+
+        /// <summary>
+        /// Keeps the split size (0: 2 GB, 1: 5 GB, 2: 10 GB) for CheckPstSize.
+        /// </summary>
+        private void OnSuffixTypeChanged(object sender, EventArgs e)
+        {
+            PstSizeLimitIndex = suffixComboBox.SelectedIndex;
+        }
+
+        /// <summary>
+        /// The folder-name preset list is only used while the names are translated.
+        /// </summary>
+        private void OnSanitizeNamesChanged(object sender, EventArgs e)
+        {
+            if (sanitizeNamesCheck.Checked)
+            {
+                fileNamingComboBox.Enabled = true;
+            }
+            else
+            {
+                fileNamingComboBox.Enabled = false;
+            }
+        }
+    }
+}

@@ -11,6 +11,19 @@ namespace WelneLix
         {
             InitializeComponent();
             ConvertStart(currentStep);
+            Shown += (sender, e) => RestackChildren(this);
+        }
+
+        /// <summary>
+        /// Mono stacks the native windows of a container in the order they were created; bringing each child to the
+        /// front from the bottom of the z-order up gives them the stacking their order in Controls says.
+        /// </summary>
+        private static void RestackChildren(Control parent)
+        {
+            for (int i = parent.Controls.Count - 1; i >= 0; i--)
+                parent.Controls[parent.Controls.Count - 1].BringToFront();
+            foreach (Control child in parent.Controls)
+                RestackChildren(child);
         }
 
         /// <summary>

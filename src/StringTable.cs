@@ -1077,7 +1077,7 @@ namespace App.Strings
         public static string StringAt707() => "OPFContactEmailAddressAddress=";
         public static string StringAt708() => "OPFContactEmailAddressType=";
         public static string StringAt709() => "\"0\"/>";
-        public static string StringAt71() => "";
+        public static string StringAt71() => "Welcome. This wizard converts the folders of a desktop mail client's store into the format or mail service you choose.\n\n1. Pick the folder that holds the store, or the store files.\n2. Tick the folders to convert.\n3. Choose the format and where the output goes, then convert.\n\nPress Next to begin.";
         public static string StringAt710() => "<OPFContactCopyFirstName";
         public static string StringAt711() => "</OPFContactCopyFirstName>";
         public static string StringAt712() => "<OPFContactCopyHomeFax";

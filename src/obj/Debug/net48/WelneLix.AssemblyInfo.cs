@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("WelneLix")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+0832822fb888666c309cf65c3041b7f3291b267a")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+58fbc2b2b481c6adf50a5d5d047e2e97e5477388")]
 [assembly: System.Reflection.AssemblyProductAttribute("WelneLix")]
 [assembly: System.Reflection.AssemblyTitleAttribute("WelneLix")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

@@ -153,9 +153,9 @@ namespace WelneLix
                             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                         }
                         IPublicClientApplication pca;
-                        // Mode 25 gets an OAuth token interactively through a public client. The
-                        // client is kept in authClient so it outlives this method.
-                        if (conversionMode == 25)
+                        // Modes 23 and 25 (no password box) get an OAuth token interactively through
+                        // a public client. The client is kept in authClient so it outlives this method.
+                        if (conversionMode == 23 || conversionMode == 25)
                         {
                             pca = PublicClientApplicationBuilder.Create(publicClientId).WithRedirectUri(StringTable.GetString1593()).WithAuthority(AzureCloudInstance.AzurePublic, StringTable.StringAt531(), true)
                                 .Build();
@@ -188,7 +188,7 @@ namespace WelneLix
                         {
                             try
                             {
-                                if (conversionMode == 25)
+                                if (conversionMode == 23 || conversionMode == 25)
                                 {
                                     Client = EWSClient.GetEWSClient(list[num2], oauthCredential);
                                 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -46,6 +48,57 @@ namespace WelneLix.Tests
                 }
             }
             throw new MissingMethodException(type.Name, name);
+        }
+
+        /// <summary>
+        /// Runs the action, then handles this thread's messages until that many message boxes have opened (on any
+        /// thread); each is closed, and their texts come back in order. Mono's message box is a form that keeps its
+        /// text in the field msgbox_text.
+        /// </summary>
+        public static List<string> ClosingMessageBoxes(int count, Action action)
+        {
+            var texts = new List<string>();
+            var closed = new HashSet<Form>();
+            System.Threading.TimerCallback close = _ =>
+            {
+                try
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        FieldInfo text = box.GetType().GetField("msgbox_text", All);
+                        if (text == null || !box.IsHandleCreated || !box.Visible || closed.Contains(box))
+                            continue;
+                        box.BeginInvoke((Action)box.Close);
+                        lock (texts)
+                        {
+                            closed.Add(box);
+                            texts.Add((string)text.GetValue(box));
+                        }
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The list of open forms changed meanwhile: the next tick looks again.
+                }
+            };
+            using (new System.Threading.Timer(close, null, 100, 100))
+            {
+                action();
+                Pump(() => { lock (texts) return texts.Count >= count; });
+            }
+            lock (texts)
+                return texts.ToList();
+        }
+
+        /// <summary>Handles this thread's window messages until the condition holds or 30 seconds pass.</summary>
+        public static void Pump(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
         }
 
         /// <summary>

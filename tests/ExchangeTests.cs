@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using App.Strings;
+using Aspose.Email.Clients.Exchange;
+using Microsoft.Identity.Client;
+using Xunit;
+
+namespace WelneLix.Tests
+{
+    /// <summary>
+    /// Exchange (modes 26, 27) and Office 365 (mode 23) against the EWS stand-in, whose servers live in a temporary
+    /// WELNELIX_EWS_ROOT: alice may impersonate, bob may not.
+    /// </summary>
+    public class ExchangeTests : IDisposable
+    {
+        private const string Alice = "alice@contoso.test";
+        private const string Bob = "bob@contoso.test";
+        private readonly string root = Path.Combine(Path.GetTempPath(), "welnelix-ews-" + Guid.NewGuid().ToString("N"));
+
+        public ExchangeTests()
+        {
+            foreach (string server in new[] { "exchange.test", new Uri(StringTable.ag()).Host })
+            {
+                Directory.CreateDirectory(Path.Combine(root, server));
+                File.WriteAllText(Path.Combine(root, server, "accounts"), Alice + "\tsecret\timpersonation\n" + Bob + "\tpassword\n");
+            }
+            Environment.SetEnvironmentVariable("WELNELIX_EWS_ROOT", root);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("WELNELIX_EWS_ROOT", null);
+            Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", null);
+            Directory.Delete(root, true);
+        }
+
+        private string Mailbox(string address, params string[] folders) =>
+            Path.Combine(new[] { root, new Uri(StringTable.ag()).Host, address }.Concat(folders).ToArray());
+
+        // The window as mode 23's sign-in leaves it (ConnectTargetMailbox): the user's token client and the endpoint.
+        private static void SignIn(MainWindow window, string user)
+        {
+            Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", user);
+            IPublicClientApplication app = PublicClientApplicationBuilder.Create(string.Empty).Build();
+            app.AcquireTokenInteractive(new[] { StringTable.StringAt808() }).ExecuteAsync().Wait();
+            Support.Set(window, "authClient", app);
+            Support.Set(window, "serviceUrl", StringTable.ag());
+            Support.Get<TextBox>(window, "userNameBox").Text = user;
+            Support.Get<CheckBox>(window, "sanitizeNamesCheck").Checked = false;
+            Support.Set(window, "CurrentTargetName", "Import");
+        }
+
+        private static ExchangeFolderInfo Resolve(MainWindow window, int itemType, string mailboxUser, string sourceFolder, bool isContact = false)
+        {
+            object[] args = { itemType, mailboxUser, null, sourceFolder, string.Empty, false, isContact, false, false, false, false };
+            Support.Call(window, "ConnectAndResolveFolder", args);
+            return (ExchangeFolderInfo)args[2];
+        }
+
+        [Fact]
+        public void SignInFailuresGiveTheProgramsOwnMessages()
+        {
+            Support.WithWindow(window =>
+            {
+                ComboBox format = Support.Get<ComboBox>(window, "formatComboBox");
+                TextBox user = Support.Get<TextBox>(window, "userNameBox");
+                TextBox password = Support.Get<TextBox>(window, "passwordBox");
+
+                format.SelectedIndex = 26;
+                Support.Get<TextBox>(window, "primaryValueBox").Text = "exchange.test";
+                password.Text = "secret";
+                Assert.Equal(new[] { StringTable.StringAt537() }, Support.ClosingMessageBoxes(1, () => Support.Call(window, "ExchangeServerOption")));
+                user.Text = "CONTOSO\\alice";
+                password.Text = "wrong";
+                Assert.Equal(new[] { StringTable.StringAt541() }, Support.ClosingMessageBoxes(1, () => Support.Call(window, "ExchangeServerOption")));
+                Assert.Null(Support.Get<object>(window, "Client"));
+
+                format.SelectedIndex = 23;
+                user.Text = " ";
+                Assert.Equal(new[] { StringTable.GetString1590() }, Support.ClosingMessageBoxes(1, () => Support.Call(window, "ConnectTargetMailbox")));
+                // Nobody signs in (WELNELIX_SIGNIN_USER is unset), so no endpoint takes the request.
+                user.Text = Alice;
+                Assert.Equal(new[] { StringTable.GetString1599() }, Support.ClosingMessageBoxes(1, () => Support.Call(window, "ConnectTargetMailbox")));
+                Assert.Null(Support.Get<object>(window, "Client"));
+            });
+        }
+
+        [Fact]
+        public void Office365SignsInTheUserAndOpensTheirMailbox()
+        {
+            Support.WithWindow(window =>
+            {
+                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
+                Support.Get<TextBox>(window, "userNameBox").Text = Alice;
+                Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", Alice);
+                // No file is ticked: the run signs in, opens the mailbox and ends with its own message. The log goes to
+                // a folder that isn't there, so that no log is opened at the end.
+                Support.Set(window, "OutputDirectory", Path.Combine(root, "no-log"));
+                var messages = Support.ClosingMessageBoxes(1, () => Support.Call(window, "ConnectTargetMailbox"));
+
+                Assert.StartsWith(StringTable.StringAt581(), messages[0]);
+                Assert.Equal(StringTable.ag(), Support.Get<string>(window, "serviceUrl"));
+                Assert.NotNull(Support.Get<IPublicClientApplication>(window, "authClient"));
+                Assert.EndsWith("/Inbox", Support.Get<ExchangeMailboxInfo>(window, "mailboxInfo").InboxUri);
+                Assert.True(Directory.Exists(Mailbox(Alice, "Inbox")));
+            });
+        }
+
+        [Fact]
+        public void ConnectAndResolveFolderBuildsTheSourcePathUnderTheTargetAndReusesExistingFolders()
+        {
+            Support.WithWindow(window =>
+            {
+                SignIn(window, Alice);
+                Directory.CreateDirectory(Mailbox(Alice, "import", "PROJECTS"));
+
+                ExchangeFolderInfo folder = Resolve(window, 24, string.Empty, "Projects\\2024");
+                Assert.Equal(folder.Uri, Resolve(window, 24, string.Empty, "Projects\\2024").Uri);
+                Assert.Equal(new[] { Mailbox(Alice, "import", "PROJECTS", "2024") },
+                    Directory.GetDirectories(Mailbox(Alice), "2024", SearchOption.AllDirectories));
+
+                // Contact folders are only looked up under the default one, never made.
+                Assert.Null(Resolve(window, 24, string.Empty, "Friends", isContact: true));
+                Assert.Empty(Directory.GetDirectories(Mailbox(Alice, "Contacts")));
+            });
+        }
+
+        [Fact]
+        public void ConnectAndResolveFolderMergesIntoTheDefaultFoldersAndMapsLocalisedNames()
+        {
+            Support.WithWindow(window =>
+            {
+                SignIn(window, Alice);
+                Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
+                Func<string, string, ExchangeFolderInfo> merge = (name, path) =>
+                {
+                    Support.Set(window, "currentFolderName", name);
+                    return Resolve(window, 24, string.Empty, path);
+                };
+
+                Assert.EndsWith("/Inbox", merge("Inbox", "Inbox").Uri);
+                merge("Sub", "Inbox\\Sub");
+                merge("Birthdays", "Calendar\\Birthdays");
+                merge("2019", "Archive\\2019");
+                Assert.True(Directory.Exists(Mailbox(Alice, "Inbox", "Sub")));
+                Assert.True(Directory.Exists(Mailbox(Alice, "Calendar", "Birthdays")));
+                Assert.True(Directory.Exists(Mailbox(Alice, "Archive", "2019")));
+                Assert.False(Directory.Exists(Mailbox(Alice, "Import")));
+
+                // "Map folder names from" a language: that language's inbox merges into the inbox.
+                Support.Get<CheckBox>(window, "sanitizeNamesCheck").Checked = true;
+                Support.Get<ComboBox>(window, "fileNamingComboBox").SelectedIndex = 1;
+                Assert.EndsWith("/Inbox", merge(StringTable.StringAt617(), StringTable.StringAt617()).Uri);
+            });
+        }
+
+        [Fact]
+        public void ConnectAndResolveFolderImpersonatesOnlyForOffice365ItemsAndOnlyWithTheRight()
+        {
+            Support.WithWindow(window =>
+            {
+                SignIn(window, Alice);
+                Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
+                Resolve(window, 11, Bob, "Projects");
+                Resolve(window, 24, Bob, "Reports");
+                Assert.True(Directory.Exists(Mailbox(Bob, "Import", "Projects")));
+                Assert.True(Directory.Exists(Mailbox(Alice, "Import", "Reports")));
+                Assert.False(Directory.Exists(Mailbox(Alice, "Import", "Projects")));
+
+                // Bob may not impersonate: his folders stay in his own mailbox.
+                SignIn(window, Bob);
+                Resolve(window, 11, Alice, "Plans");
+                Assert.True(Directory.Exists(Mailbox(Bob, "Import", "Plans")));
+                Assert.False(Directory.Exists(Mailbox(Alice, "Import", "Plans")));
+            });
+        }
+    }
+}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -46,6 +48,37 @@ namespace WelneLix.Tests
                 }
             }
             throw new MissingMethodException(type.Name, name);
+        }
+
+        /// <summary>
+        /// Runs action on this (the UI) thread and closes each message box it opens, as a user would click OK;
+        /// returns the boxes' texts in the order they came.
+        /// </summary>
+        public static List<string> ClosingMessageBoxes(Action action)
+        {
+            List<string> texts = new List<string>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                {
+                    if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        texts.Add(Get<string>(form, "msgbox_text"));
+                        form.Close();
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return texts;
         }
 
         /// <summary>

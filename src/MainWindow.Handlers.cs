@@ -91,12 +91,13 @@ namespace WelneLix
 
         /// <summary>
         /// The split option (AppendSuffixCheckBox with its size list) belongs to the PST per file
-        /// row and is shown with it.
+        /// row and is shown with it; hidden, it is off, since ConvertToPst reads it unshown too.
         /// </summary>
         private void OnCreatePstPerFileChanged(object sender, EventArgs e)
         {
             AppendSuffixCheckBox.Visible = CreatePstPerFileCheckBox.Checked;
             suffixComboBox.Visible = CreatePstPerFileCheckBox.Checked;
+            if (!CreatePstPerFileCheckBox.Checked) AppendSuffixCheckBox.Checked = false;
         }
 
         /// <summary>

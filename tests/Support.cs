@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -46,6 +48,29 @@ namespace WelneLix.Tests
                 }
             }
             throw new MissingMethodException(type.Name, name);
+        }
+
+        /// <summary>
+        /// Runs body on the window's thread and closes every message box it opens, as a user
+        /// would press OK; returns their texts in order.
+        /// </summary>
+        public static List<string> AnsweringMessageBoxes(Action body)
+        {
+            var texts = new List<string>();
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        texts.Add((string)box.GetType().GetField("msgbox_text", All).GetValue(box));
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                body();
+            }
+            return texts;
         }
 
         /// <summary>

@@ -130,6 +130,12 @@ namespace Aspose.Email.Mapi
             MimeConversion.WriteMsg(source, stream);
         }
 
+        /// <summary>Writes the message's MIME text (for the PST stand-in).</summary>
+        internal void SaveAsEml(Stream stream)
+        {
+            MimeConversion.WriteEml(source, stream);
+        }
+
         public void Dispose() { }
     }
 }

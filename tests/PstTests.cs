@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Windows.Forms;
+using App.Strings;
+using Aspose.Email.Storage.Pst;
+using Xunit;
+
+namespace WelneLix.Tests
+{
+    public class PstTests
+    {
+        /// <summary>A written store's entries (folders end in '/'), each with its text.</summary>
+        internal static Dictionary<string, string> ReadStore(string path)
+        {
+            using (var zip = new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read))
+                return zip.Entries.ToDictionary(e => e.FullName, e => new StreamReader(e.Open()).ReadToEnd());
+        }
+
+        private static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "welnelix-pst-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        [Fact]
+        public void PstPerSourceFileOpensOneStorePerFolderNameBesideTheChosenPath()
+        {
+            string dir = NewFolder();
+            try
+            {
+                File.WriteAllText(dir + "/Out_Home.pst", "taken");
+                Support.WithWindow(window =>
+                {
+                    Support.Set(window, "IncludeAllFiles", true);
+                    Support.Get<CheckBox>(window, "CreatePstPerFileCheckBox").Checked = true;
+                    Support.Get<TextBox>(window, "outputPathBox").Text = dir + "/Out.pst";
+                    Support.Get<SaveFileDialog>(window, "SaveDialog").FileName = "Out";
+                    Support.Get<List<string>>(window, "FolderNames").AddRange(new[] { "Team", "Home" });
+                    foreach (string file in new[] { @"C:\src\Team\a.db", @"C:\src\Team\b.db", @"C:\src\Home\c.db", @"C:\src\Other\d.db" })
+                    {
+                        Support.Get<List<string>>(window, "srcMboxFiles").Add(file);
+                        Support.Get<List<TreeNode>>(window, "srchItemDB").Add(new TreeNode(file));
+                    }
+
+                    List<string> texts = Support.AnsweringMessageBoxes(() => Support.Call(window, "ConvertToPst"));
+
+                    Assert.Contains(StringTable.StringAt581() + StringTable.StringAt582() + dir + "/Out_*.pst", texts);
+                });
+                // Files of one name share a store, a taken name gets a counter, an unmatched file none.
+                Assert.Equal(new[] { "Out_Home.pst", "Out_Home_0.pst", "Out_Team.pst" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+                Assert.Equal("Out_Team", ReadStore(dir + "/Out_Team.pst")[".store"]);
+                Assert.Equal("Out_Home_0", ReadStore(dir + "/Out_Home_0.pst")[".store"]);
+                Assert.Equal("taken", File.ReadAllText(dir + "/Out_Home.pst"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void PstAtAPathThatCannotBeWrittenGivesTheErrorInsteadOfSuccess()
+        {
+            string dir = NewFolder();
+            try
+            {
+                Support.WithWindow(window =>
+                {
+                    Support.Get<TextBox>(window, "outputPathBox").Text = dir + "/missing/Out.pst";
+
+                    List<string> texts = Support.AnsweringMessageBoxes(() => Support.Call(window, "ConvertToPst"));
+
+                    Assert.Single(texts);
+                    Assert.Contains("missing", texts[0]);
+                });
+                Assert.Empty(Directory.GetFileSystemEntries(dir));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void CheckPstSizeContinuesInTheNextFileOnlyPastTheChosenLimit()
+        {
+            string dir = NewFolder();
+            try
+            {
+                Support.WithWindow(window =>
+                {
+                    // A sparse file stands for a store that has grown just past 2 GB.
+                    using (var big = File.Create(dir + "/big.pst"))
+                        big.SetLength(2147483648L + 1);
+                    PersonalStorage first = PersonalStorage.Create(dir + "/Out.pst", FileFormatVersion.Unicode);
+                    FolderInfo inbox = first.RootFolder.AddSubFolder("Inbox");
+                    Support.Set(window, "CurrentPst", first);
+                    Support.Set(window, "CurrentPstPath", dir + "/Out.pst");
+                    Support.Set(window, "CurrentPstFilePath", dir + "/big.pst");
+                    Support.Set(window, "PstDisplayName", "Out");
+                    Support.Set(window, "CurrentSourcePath", @"C:\src\store.db");
+
+                    Support.Set(window, "PstSizeLimitIndex", 1);
+                    object[] args = { inbox, "", @"Account\Inbox" };
+                    Support.Call(window, "CheckPstSize", args);
+                    Assert.Same(inbox, args[0]);
+                    Assert.False(File.Exists(dir + "/Out_1.pst"));
+
+                    Support.Set(window, "PstSizeLimitIndex", 0);
+                    Support.Call(window, "CheckPstSize", args);
+                    Assert.Equal(dir + "/Out_1.pst", Support.Get<string>(window, "CurrentPstFilePath"));
+                    var message = new Aspose.Email.MailMessage { Subject = "After the split" };
+                    ((FolderInfo)args[0]).AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(message));
+                    Support.Get<PersonalStorage>(window, "CurrentPst").Dispose();
+                });
+                Dictionary<string, string> split = ReadStore(dir + "/Out_1.pst");
+                Assert.Equal(new[] { ".store", "store.db/", "store.db/Account/", "store.db/Account/Inbox/", "store.db/Account/Inbox/000001.eml" }, split.Keys.OrderBy(n => n, StringComparer.Ordinal));
+                Assert.Equal("Out_1", split[".store"]);
+                Assert.Contains("Subject: After the split", split["store.db/Account/Inbox/000001.eml"]);
+                Assert.Equal(new[] { ".store", "Inbox/" }, ReadStore(dir + "/Out.pst").Keys.OrderBy(n => n, StringComparer.Ordinal));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}

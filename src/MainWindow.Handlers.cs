@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace WelneLix
@@ -57,12 +59,27 @@ namespace WelneLix
 
         /// <summary>
         /// Scan worker: the source folder becomes the root's child and the store files below it
-        /// are added to the tree.
+        /// are added to the tree. The loading placeholder goes once the scan is over; when single
+        /// files were picked, only their stores stay.
         /// </summary>
         private void OnScanWork(object sender, DoWorkEventArgs e)
         {
             CreateDesktopRootNodeLocal();
-            ScanDirectoryForMboxFiles(strSourceDirectory, rootNode.Nodes[0]);
+            TreeNode sourceNode = rootNode.Nodes[0];
+            TreeNode placeholder = sourceNode.Nodes[0];
+            ScanDirectoryForMboxFiles(strSourceDirectory, sourceNode);
+            sourceTreeView.Invoke(new MethodInvoker(() =>
+            {
+                placeholder.Remove();
+                if (ignoreFolderFilter)
+                {
+                    HashSet<string> picked = new HashSet<string>(sourcePaths.Select(Path.GetFileNameWithoutExtension), StringComparer.OrdinalIgnoreCase);
+                    foreach (TreeNode node in sourceNode.Nodes.Cast<TreeNode>().Where(n => !picked.Contains(n.Text)).ToList())
+                    {
+                        node.Remove();
+                    }
+                }
+            }));
             ResetControlState();
         }
 

@@ -14,76 +14,10 @@ namespace WelneLix
             throw new NotImplementedException();
         }
 
-        private void ConnectDB(string databasePath, ref StreamWriter log, string password, bool readOnly, string displayPath, int accountId, int containerId, bool loadMessages)
-        {
-            throw new NotImplementedException();
-        }
-
-        private OleDbConnection ConnectMBox(string databasePath)
-        {
-            throw new NotImplementedException();
-        }
-
-        private void DisplayChildTreeView(TreeNode node, int parentContainerId, int accountId)
-        {
-            throw new NotImplementedException();
-        }
-
-        private static string GetTableColumnFromOtherItems(OleDbConnection conn, string table, string[] candidates)
-        {
-            throw new NotImplementedException();
-        }
-
-        private static string GetTableColumnFromOtherItems(OleDbConnection conn, string[] tables, Dictionary<string, string[]> columns)
-        {
-            throw new NotImplementedException();
-        }
-
-        private static string GetTableColumnFromOtherItems(OleDbConnection conn, string[] tables, Dictionary<string, string[]> columns, string[] candidateTables)
-        {
-            throw new NotImplementedException();
-        }
-
-        private static bool A(OleDbConnection conn, string folderName, string[] tables, Dictionary<string, string[]> columnMap)
-        {
-            throw new NotImplementedException();
-        }
-
-        private static bool IsRegistryKeyPresent(string keyPath)
-        {
-            throw new NotImplementedException();
-        }
-
         private void ForceExport()
         {
             throw new NotImplementedException();
         }
-    }
-
-    public sealed class DatabasePathMatcher
-    {
-        public string DatabasePath { get; set; }
-
-        public bool MatchesDatabasePath(MainWindow.StoreDBContainersTable container)
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public sealed class ContainerHelpers
-    {
-        public static readonly ContainerHelpers Instance = new ContainerHelpers();
-
-        public int GetAccountId(MainWindow.StoreDBContainersTable container)
-        {
-            throw new NotImplementedException();
-        }
-    }
-
-    public static class Startup
-    {
-        public static bool boolP1;
-        public static string doubleSeperator = string.Empty;
     }
 
     public static class EmbeddedData

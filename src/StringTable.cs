@@ -385,7 +385,7 @@ namespace App.Strings
         public static string GetString1460() => "_settings.cfg";
         public static string GetString1461() => "False";
         public static string GetString1462() => "Settings were exported successfully.";
-        public static string GetString1463() => "szLabel";
+        public static string GetString1463() => "Label";
         public static string GetString1464() => "Inbox";
         public static string GetString1465() => "Sent Items";
         public static string GetString1466() => "\\._";
@@ -826,7 +826,7 @@ namespace App.Strings
         public static string StringAt456() => "treeContextMenu";
         public static string StringAt457() => "PST Files (*.pst)|*.pst";
         public static string StringAt458() => "openDialog";
-        public static string StringAt459() => "Mail Store Files (*.dat)|*.dat|All Files (*.*)|*.*";
+        public static string StringAt459() => "Mail Store Files (*.db)|*.db|All Files (*.*)|*.*";
         public static string StringAt460() => "Source Folder";
         public static string StringAt461() => "statusColumn";
         public static string StringAt462() => "Destination Mailbox";

@@ -51,54 +51,42 @@ namespace WelneLix.Tests
         }
 
         /// <summary>
-        /// Runs the action, then handles this thread's messages until that many message boxes have opened (on any
-        /// thread); each is closed, and their texts come back in order. Mono's message box is a form that keeps its
-        /// text in the field msgbox_text.
+        /// Runs action on this (the UI) thread and closes each message box that opens, on this thread or another, as a
+        /// user would click OK; then handles this thread's messages until count boxes have come (30 seconds at most).
+        /// Returns the boxes' texts in the order they came.
         /// </summary>
-        public static List<string> ClosingMessageBoxes(int count, Action action)
+        public static List<string> ClosingMessageBoxes(Action action, int count = 0)
         {
-            var texts = new List<string>();
-            var closed = new HashSet<Form>();
-            System.Threading.TimerCallback close = _ =>
+            List<string> texts = new List<string>();
+            HashSet<Form> closed = new HashSet<Form>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
             {
-                try
+                foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
+                    if (form.GetType().Name == "MessageBoxForm" && form.IsHandleCreated && closed.Add(form))
                     {
-                        FieldInfo text = box.GetType().GetField("msgbox_text", All);
-                        if (text == null || !box.IsHandleCreated || !box.Visible || closed.Contains(box))
-                            continue;
-                        box.BeginInvoke((Action)box.Close);
-                        lock (texts)
-                        {
-                            closed.Add(box);
-                            texts.Add((string)text.GetValue(box));
-                        }
+                        texts.Add(Get<string>(form, "msgbox_text"));
+                        form.BeginInvoke((Action)form.Close);
                     }
                 }
-                catch (InvalidOperationException)
-                {
-                    // The list of open forms changed meanwhile: the next tick looks again.
-                }
             };
-            using (new System.Threading.Timer(close, null, 100, 100))
+            timer.Start();
+            try
             {
                 action();
-                Pump(() => { lock (texts) return texts.Count >= count; });
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while (texts.Count < count && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
             }
-            lock (texts)
-                return texts.ToList();
-        }
-
-        /// <summary>Handles this thread's window messages until the condition holds or 30 seconds pass.</summary>
-        public static void Pump(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < end)
+            finally
             {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
+                timer.Dispose();
             }
+            return texts;
         }
 
         /// <summary>

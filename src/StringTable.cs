@@ -524,7 +524,7 @@ namespace App.Strings
         public static string OptionsTabTitle() => "Options";
         public static string OutputDateFormat() => "yyyy-MM-dd HH-mm-ss";
         public static string PSTConvertorTempMount() => "MailConverterTemp";
-        public static string PathSeparator() => "/";
+        public static string PathSeparator() => "\\";
         public static string Period() => ".";
         public static string PlaceholderAddressText() => "Select target mailbox";
         public static string ReplacementText1() => "-";

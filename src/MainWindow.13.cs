@@ -187,10 +187,9 @@ namespace WelneLix
 						{
 							System.DateTime x2 = new System.DateTime(to.Year, to.Month, to.Day);
 							result1 = System.DateTime.Compare(msgDate, x2);
-							// The upper bound is exclusive. With from = 1 March and to = 3 March,
-							// messages on 1 and 2 March match, but one on 3 March does not.
-							// Picking the same day for both bounds matches nothing.
-							if (result1 < 0)
+							// The upper bound is inclusive too: with from = 1 March and to = 3 March,
+							// messages on 1, 2 and 3 March match.
+							if (result1 <= 0)
 							{
 								criteriaSuccess++;
 							}

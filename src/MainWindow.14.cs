@@ -1112,7 +1112,7 @@ namespace WelneLix
             {
                 if (sourceFolderOption.Checked == true)
                 {
-                    int lastSlashIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+                    int lastSlashIndex = this.strSourceDirectory.ToString().LastIndexOfAny(new char[] { '\\', '/' });
                     if (lastSlashIndex != -1)
                     {
                         // The parent of the source folder. For example, "C:\Mail\Store" gives

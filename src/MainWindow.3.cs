@@ -262,6 +262,7 @@ namespace WelneLix
 			this.hideDetailsCheckBox.Visible = false;
 			this.hideDetailsCheckBox.Checked = false;
 			this.browseButton.Enabled = true;
+			this.sourceFolderOption.Visible = false;
 			this.sourceFolderOption.Checked = false;
 
 			this.MergeIntoSingleFolderCheckBox.Visible = false;
@@ -729,12 +730,12 @@ namespace WelneLix
 								this.folderLabel.Visible = true;
 							}
 							// With the source-folder option, the output goes next to the source:
-							// the path is cut at its last backslash. If the path has no backslash,
-							// the whole path is used. Browsing is disabled so the choice stays
-							// fixed.
+							// the path is cut at its last separator. If the path has none, the
+							// whole path is used. Browsing is disabled so the choice stays fixed.
+							this.sourceFolderOption.Visible = true;
 							if (this.sourceFolderOption.Checked)
 							{
-								int valueofpath = this.strSourceDirectory.ToString().LastIndexOf('\\');
+								int valueofpath = this.strSourceDirectory.ToString().LastIndexOfAny(new char[] { '\\', '/' });
 								if (valueofpath != -1)
 								{
 									this.outputPathBox.Text = this.strSourceDirectory.Substring(0, valueofpath);

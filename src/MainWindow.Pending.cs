@@ -53,11 +53,6 @@ namespace WelneLix
         {
             throw new NotImplementedException();
         }
-
-        private void ForceExport()
-        {
-            throw new NotImplementedException();
-        }
     }
 
     public sealed class DatabasePathMatcher

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -46,6 +48,57 @@ namespace WelneLix.Tests
                 }
             }
             throw new MissingMethodException(type.Name, name);
+        }
+
+        /// <summary>
+        /// Runs action (on this, the window's thread) while a timer answers the modal boxes and dialogs it opens:
+        /// the n-th one is handed to the n-th answer, any beyond them is closed. Returns the texts of the message
+        /// boxes, in the order they were shown.
+        /// </summary>
+        public static List<string> Answering(Action action, params Action<Form>[] answers)
+        {
+            List<string> texts = new List<string>();
+            List<Form> open = new List<Form>();
+            int count = 0;
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    open.RemoveAll(form => !form.Visible);
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!form.Modal || !form.Visible || open.Contains(form))
+                            continue;
+                        open.Add(form);
+                        FieldInfo text = form.GetType().GetField("msgbox_text", All);
+                        if (text != null)
+                            texts.Add((string)text.GetValue(form));
+                        if (count < answers.Length)
+                            answers[count++](form);
+                        else
+                            form.Close();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return texts;
+        }
+
+        /// <summary>An answer that presses the box's button for result.</summary>
+        public static Action<Form> Press(DialogResult result)
+        {
+            return form => form.DialogResult = result;
+        }
+
+        /// <summary>An answer that types path into the file dialog (Mono's own) and presses its Open or Save button.</summary>
+        public static Action<Form> Choose(FileDialog dialog, string path)
+        {
+            return form =>
+            {
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", All).GetValue(dialog)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", All).GetValue(dialog)).PerformClick();
+            };
         }
 
         /// <summary>

@@ -1,0 +1,219 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using App.Strings;
+using Aspose.Email;
+using Aspose.Email.Mapi;
+using Xunit;
+
+namespace WelneLix.Tests
+{
+    /// <summary>
+    /// The window around the conversion: saved settings, output choices, folder-name presets, closing, and the
+    /// filter rules.
+    /// </summary>
+    public class WindowOptionsTests
+    {
+        private static readonly string[] FilterChecks = { "senderFilterCheck", "ccFilterCheck", "fromFilterCheck", "passwordCheckBox", "dateFilterCheck", "customNameCheck" };
+        private static readonly string[] FilterBoxes = { "senderFilterBox", "ccFilterBox", "fromFilterBox", "passwordTextBox", "dateFilterBox", "customNameBox" };
+
+        private static string TempPath(string name)
+        {
+            return Path.Combine(Path.GetTempPath(), "welnelix-" + Guid.NewGuid().ToString("N") + name);
+        }
+
+        private static void Click(MainWindow window, string tab, string button)
+        {
+            Support.Get<TabControl>(window, "mainTabs").SelectedTab = Support.Get<TabPage>(window, tab);
+            Application.DoEvents();
+            Support.Get<Button>(window, button).PerformClick();
+        }
+
+        [Fact]
+        public void SettingsExportedAndLoadedBackRestoreEveryControl()
+        {
+            string file = TempPath("_settings.cfg");
+            DateTime from = new DateTime(2023, 2, 1, 9, 30, 0), to = new DateTime(2023, 3, 15, 18, 0, 0);
+            Support.WithWindow(window =>
+            {
+                Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = true;
+                Support.Get<CheckBox>(window, "dateFilterCheck2").Checked = true;
+                Support.Get<DateTimePicker>(window, "fromDatePicker").Value = from;
+                Support.Get<DateTimePicker>(window, "toDatePicker").Value = to;
+                for (int i = 0; i < FilterChecks.Length; i++)
+                {
+                    Support.Get<CheckBox>(window, FilterChecks[i]).Checked = i != 1;
+                    Support.Get<TextBox>(window, FilterBoxes[i]).Text = "value " + i;
+                }
+
+                var shown = Support.Answering(() => Click(window, "filterTab", "exportSettingsButton"),
+                    Support.Choose(Support.Get<SaveFileDialog>(window, "saveDialog"), file), Support.Press(DialogResult.OK));
+                Assert.Equal(new[] { StringTable.GetString1462() }, shown);
+                Assert.True(File.Exists(file));
+
+                Support.Get<CheckBox>(window, "dateFilterCheck2").Checked = false;
+                Support.Get<DateTimePicker>(window, "fromDatePicker").Value = new DateTime(2020, 1, 1);
+                Support.Get<DateTimePicker>(window, "toDatePicker").Value = new DateTime(2020, 1, 2);
+                for (int i = 0; i < FilterChecks.Length; i++)
+                {
+                    Support.Get<CheckBox>(window, FilterChecks[i]).Checked = i == 1;
+                    Support.Get<TextBox>(window, FilterBoxes[i]).Text = "other";
+                }
+
+                shown = Support.Answering(() => Click(window, "filterTab", "loadSettingsButton"),
+                    Support.Choose(Support.Get<OpenFileDialog>(window, "settingsOpenDialog"), file), Support.Press(DialogResult.OK));
+                Assert.Equal(new[] { StringTable.GetString1459() }, shown);
+                Assert.True(Support.Get<CheckBox>(window, "dateFilterCheck2").Checked);
+                Assert.Equal(from, Support.Get<DateTimePicker>(window, "fromDatePicker").Value);
+                Assert.Equal(to, Support.Get<DateTimePicker>(window, "toDatePicker").Value);
+                for (int i = 0; i < FilterChecks.Length; i++)
+                {
+                    Assert.Equal(i != 1, Support.Get<CheckBox>(window, FilterChecks[i]).Checked);
+                    Assert.Equal(i == 1 ? "other" : "value " + i, Support.Get<TextBox>(window, FilterBoxes[i]).Text);
+                }
+            });
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void LoadingAFileThatIsNotASettingsFileGivesTheCodesMessage()
+        {
+            string file = TempPath(".cfg");
+            File.WriteAllText(file, "just some notes\r\nTrue\r\nnot settings\r\n");
+            Support.WithWindow(window =>
+            {
+                Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = true;
+                var shown = Support.Answering(() => Click(window, "filterTab", "loadSettingsButton"),
+                    Support.Choose(Support.Get<OpenFileDialog>(window, "settingsOpenDialog"), file), Support.Press(DialogResult.OK));
+                Assert.Equal(new[] { StringTable.GetString1457() }, shown);
+                Assert.False(Support.Get<CheckBox>(window, "dateFilterCheck2").Checked);
+            });
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void ClosingIsRefusedDuringAConversionAndAskedOtherwise()
+        {
+            Support.WithWindow(window =>
+            {
+                var shown = Support.Answering(window.Close, Support.Press(DialogResult.No));
+                Assert.Equal(new[] { StringTable.GetCachedString1093() }, shown);
+                Assert.True(window.Visible);
+
+                bool running = true;
+                Thread conversion = new Thread(() => { while (running) Thread.Sleep(10); });
+                conversion.Start();
+                Support.Set(window, "workerThread", conversion);
+                shown = Support.Answering(window.Close, Support.Press(DialogResult.OK));
+                Assert.Equal(new[] { StringTable.GetCachedString1092() }, shown);
+                Assert.True(window.Visible);
+                Assert.Equal(0, (int)(conversion.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)));
+                running = false;
+                conversion.Join();
+                Support.Set(window, "workerThread", null);
+            });
+        }
+
+        [Fact]
+        public void BrowseAndNextToTheSourcePutTheOutputWhereTheySay()
+        {
+            string parent = TempPath(string.Empty);
+            Directory.CreateDirectory(parent);
+            Support.WithWindow(window =>
+            {
+                Support.Call(window, "ConvertStart", 4);
+                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 1;
+                FolderBrowserDialog folderDialog = Support.Get<FolderBrowserDialog>(window, "folderDialog");
+                folderDialog.SelectedPath = parent;
+                Support.Answering(() => Support.Get<Button>(window, "browseButton").PerformClick(),
+                    Support.Press(DialogResult.OK));
+                string chosen = Support.Get<TextBox>(window, "outputPathBox").Text;
+                Assert.Equal(parent, Path.GetDirectoryName(chosen));
+                Assert.StartsWith(StringTable.defMailboxName() + "_", Path.GetFileName(chosen));
+                Assert.True(Directory.Exists(chosen));
+
+                Support.Set(window, "strSourceDirectory", Path.Combine(parent, "Store"));
+                CheckBox nextToSource = Support.Get<CheckBox>(window, "sourceFolderOption");
+                Assert.True(nextToSource.Visible);
+                nextToSource.Checked = true;
+                Assert.Equal(parent, Support.Get<TextBox>(window, "outputPathBox").Text);
+                Assert.False(Support.Get<Button>(window, "browseButton").Enabled);
+            });
+            Directory.Delete(parent, true);
+        }
+
+        [Fact]
+        public void FolderNamePresetsFollowTheLanguagePicked()
+        {
+            Support.WithWindow(window =>
+            {
+                ComboBox presets = Support.Get<ComboBox>(window, "fileNamingComboBox");
+                presets.SelectedIndex = presets.Items.IndexOf("German");
+                object[] labels = { "deleted items", "inbox", "outbox", "drafts", "sent items", "calendar", "contacts" };
+                Support.Call(window, "LoadPresetLabels", labels);
+                Assert.Equal(new object[] { "Gelöschte Elemente", "Posteingang", "Postausgang", "Entwürfe", "sent items", "Kalender", "Kontakte" }, labels);
+            });
+        }
+
+        private static MapiMessage Message(string subject, string to, DateTime date)
+        {
+            MailMessage mail = new MailMessage { Subject = subject, Date = date };
+            mail.To.Add(new MailAddress("someone@example.com", to));
+            return MapiMessage.FromMailMessage(mail);
+        }
+
+        private static bool Matches(MainWindow window, MapiMessage message, string content, DateTime delivery)
+        {
+            return (bool)Support.Call(window, "MessageMatchesFilters", message, content, delivery);
+        }
+
+        [Fact]
+        public void EachTickedFilterMustMatch()
+        {
+            Support.WithWindow(window =>
+            {
+                DateTime day = new DateTime(2023, 3, 2, 12, 0, 0);
+                MapiMessage message = Message("Quarterly Report", "Anna Berg", day);
+                Assert.True(Matches(window, message, "From: Carl Dahl", day));
+
+                string[] checks = { "fromFilterCheck", "senderFilterCheck", "ccFilterCheck" };
+                string[] boxes = { "fromFilterBox", "senderFilterBox", "ccFilterBox" };
+                string[] hits = { "report", "CARL", "berg" };
+                for (int i = 0; i < checks.Length; i++)
+                {
+                    Support.Get<CheckBox>(window, checks[i]).Checked = true;
+                    Support.Get<TextBox>(window, boxes[i]).Text = "nowhere";
+                    Assert.False(Matches(window, message, "From: Carl Dahl", day));
+                    Support.Get<TextBox>(window, boxes[i]).Text = hits[i];
+                    Assert.True(Matches(window, message, "From: Carl Dahl", day));
+                }
+
+                Support.Get<TextBox>(window, "ccFilterBox").Text = "nowhere";
+                Assert.False(Matches(window, message, "From: Carl Dahl", day));
+            });
+        }
+
+        [Fact]
+        public void DateRangeTakesBothBoundDays()
+        {
+            Support.WithWindow(window =>
+            {
+                Support.Get<CheckBox>(window, "dateFilterCheck2").Checked = true;
+                Support.Get<DateTimePicker>(window, "fromDatePicker").Value = new DateTime(2023, 3, 1, 18, 0, 0);
+                Support.Get<DateTimePicker>(window, "toDatePicker").Value = new DateTime(2023, 3, 3, 6, 0, 0);
+                MapiMessage message = Message("Hello", "Anna Berg", new DateTime(2023, 3, 2, 8, 0, 0));
+
+                Assert.False(Matches(window, message, string.Empty, new DateTime(2023, 2, 28, 23, 59, 0)));
+                Assert.True(Matches(window, message, string.Empty, new DateTime(2023, 3, 1, 0, 1, 0)));
+                Assert.True(Matches(window, message, string.Empty, new DateTime(2023, 3, 3, 23, 59, 0)));
+                Assert.False(Matches(window, message, string.Empty, new DateTime(2023, 3, 4, 0, 1, 0)));
+                // No delivery time given: the message's own date decides.
+                Assert.True(Matches(window, message, string.Empty, DateTime.MinValue));
+
+                Support.Get<DateTimePicker>(window, "toDatePicker").Value = new DateTime(2023, 3, 1, 6, 0, 0);
+                Assert.True(Matches(window, message, string.Empty, new DateTime(2023, 3, 1, 12, 0, 0)));
+            });
+        }
+    }
+}

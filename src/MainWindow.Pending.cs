@@ -14,10 +14,6 @@ namespace WelneLix
             throw new NotImplementedException();
         }
 
-        private void ForceExport()
-        {
-            throw new NotImplementedException();
-        }
     }
 
     public static class EmbeddedData

@@ -21,7 +21,7 @@ namespace WelneLix.Tests
             Support.Set(window, "srchItemDB", new List<TreeNode> { new TreeNode("Main.store") });
             Support.Set(window, "OutputDirectory", root);
             Support.Get<TextBox>(window, "outputPathBox").Text = Path.Combine(root, "Notes.nsf");
-            return Support.ClosingMessageBoxes(() => Support.Call(window, "ConvertNotesDatabases"));
+            return Support.Answering(() => Support.Call(window, "ConvertNotesDatabases"));
         }
 
         [Fact]

@@ -52,6 +52,8 @@ namespace WelneLix.Tests
             Support.Set(window, "CurrentTargetName", "Import");
         }
 
+        private static readonly Action<Form> OK = Support.Press(DialogResult.OK);
+
         private static ExchangeFolderInfo Resolve(MainWindow window, int itemType, string mailboxUser, string sourceFolder, bool isContact = false)
         {
             object[] args = { itemType, mailboxUser, null, sourceFolder, string.Empty, false, isContact, false, false, false, false };
@@ -71,18 +73,18 @@ namespace WelneLix.Tests
                 format.SelectedIndex = 26;
                 Support.Get<TextBox>(window, "primaryValueBox").Text = "exchange.test";
                 password.Text = "secret";
-                Assert.Equal(new[] { StringTable.StringAt537() }, Support.ClosingMessageBoxes(() => Support.Call(window, "ExchangeServerOption"), 1));
+                Assert.Equal(new[] { StringTable.StringAt537() }, Support.Answering(() => Support.Call(window, "ExchangeServerOption"), OK));
                 user.Text = "CONTOSO\\alice";
                 password.Text = "wrong";
-                Assert.Equal(new[] { StringTable.StringAt541() }, Support.ClosingMessageBoxes(() => Support.Call(window, "ExchangeServerOption"), 1));
+                Assert.Equal(new[] { StringTable.StringAt541() }, Support.Answering(() => Support.Call(window, "ExchangeServerOption"), OK));
                 Assert.Null(Support.Get<object>(window, "Client"));
 
                 format.SelectedIndex = 23;
                 user.Text = " ";
-                Assert.Equal(new[] { StringTable.GetString1590() }, Support.ClosingMessageBoxes(() => Support.Call(window, "ConnectTargetMailbox"), 1));
+                Assert.Equal(new[] { StringTable.GetString1590() }, Support.Answering(() => Support.Call(window, "ConnectTargetMailbox"), OK));
                 // Nobody signs in (WELNELIX_SIGNIN_USER is unset), so no endpoint takes the request.
                 user.Text = Alice;
-                Assert.Equal(new[] { StringTable.GetString1599() }, Support.ClosingMessageBoxes(() => Support.Call(window, "ConnectTargetMailbox"), 1));
+                Assert.Equal(new[] { StringTable.GetString1599() }, Support.Answering(() => Support.Call(window, "ConnectTargetMailbox"), OK));
                 Assert.Null(Support.Get<object>(window, "Client"));
             });
         }
@@ -98,7 +100,7 @@ namespace WelneLix.Tests
                 // No file is ticked: the run signs in, opens the mailbox and ends with its own message. The log goes to
                 // a folder that isn't there, so that no log is opened at the end.
                 Support.Set(window, "OutputDirectory", Path.Combine(root, "no-log"));
-                var messages = Support.ClosingMessageBoxes(() => Support.Call(window, "ConnectTargetMailbox"), 1);
+                var messages = Support.Answering(() => Support.Call(window, "ConnectTargetMailbox"), OK);
 
                 Assert.StartsWith(StringTable.StringAt581(), messages[0]);
                 Assert.Equal(StringTable.ag(), Support.Get<string>(window, "serviceUrl"));

@@ -44,7 +44,7 @@ namespace WelneLix.Tests
                         Support.Get<List<TreeNode>>(window, "srchItemDB").Add(new TreeNode(file));
                     }
 
-                    List<string> texts = Support.ClosingMessageBoxes(() => Support.Call(window, "ConvertToPst"));
+                    List<string> texts = Support.Answering(() => Support.Call(window, "ConvertToPst"));
 
                     Assert.Contains(StringTable.StringAt581() + StringTable.StringAt582() + dir + "/Out_*.pst", texts);
                 });
@@ -70,7 +70,7 @@ namespace WelneLix.Tests
                 {
                     Support.Get<TextBox>(window, "outputPathBox").Text = dir + "/missing/Out.pst";
 
-                    List<string> texts = Support.ClosingMessageBoxes(() => Support.Call(window, "ConvertToPst"));
+                    List<string> texts = Support.Answering(() => Support.Call(window, "ConvertToPst"));
 
                     Assert.Single(texts);
                     Assert.Contains("missing", texts[0]);

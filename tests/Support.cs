@@ -51,42 +51,57 @@ namespace WelneLix.Tests
         }
 
         /// <summary>
-        /// Runs action on this (the UI) thread and closes each message box that opens, on this thread or another, as a
-        /// user would click OK; then handles this thread's messages until count boxes have come (30 seconds at most).
-        /// Returns the boxes' texts in the order they came.
+        /// Runs action (on this, the window's thread) while a timer answers the modal boxes and dialogs it opens:
+        /// the n-th one is handed to the n-th answer, any beyond them is closed. Boxes that come after action has
+        /// returned (from a worker thread or an awaited call) are waited for until every answer is used (30 seconds at
+        /// most). Returns the texts of the message boxes, in the order they were shown.
         /// </summary>
-        public static List<string> ClosingMessageBoxes(Action action, int count = 0)
+        public static List<string> Answering(Action action, params Action<Form>[] answers)
         {
             List<string> texts = new List<string>();
-            HashSet<Form> closed = new HashSet<Form>();
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
+            List<Form> open = new List<Form>();
+            int count = 0;
+            using (Timer timer = new Timer { Interval = 100 })
             {
-                foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                timer.Tick += (sender, e) =>
                 {
-                    if (form.GetType().Name == "MessageBoxForm" && form.IsHandleCreated && closed.Add(form))
+                    open.RemoveAll(form => !form.Visible);
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        texts.Add(Get<string>(form, "msgbox_text"));
-                        form.BeginInvoke((Action)form.Close);
+                        if (!form.Modal || !form.Visible || open.Contains(form))
+                            continue;
+                        open.Add(form);
+                        FieldInfo text = form.GetType().GetField("msgbox_text", All);
+                        if (text != null)
+                            texts.Add((string)text.GetValue(form));
+                        if (count < answers.Length)
+                            answers[count++](form);
+                        else
+                            form.Close();
                     }
-                }
-            };
-            timer.Start();
-            try
-            {
+                };
+                timer.Start();
                 action();
-                DateTime end = DateTime.Now.AddSeconds(30);
-                while (texts.Count < count && DateTime.Now < end)
-                {
+                for (DateTime end = DateTime.Now.AddSeconds(30); count < answers.Length && DateTime.Now < end; System.Threading.Thread.Sleep(20))
                     Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-            }
-            finally
-            {
-                timer.Dispose();
             }
             return texts;
+        }
+
+        /// <summary>An answer that presses the box's button for result.</summary>
+        public static Action<Form> Press(DialogResult result)
+        {
+            return form => form.DialogResult = result;
+        }
+
+        /// <summary>An answer that types path into the file dialog (Mono's own) and presses its Open or Save button.</summary>
+        public static Action<Form> Choose(FileDialog dialog, string path)
+        {
+            return form =>
+            {
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", All).GetValue(dialog)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", All).GetValue(dialog)).PerformClick();
+            };
         }
 
         /// <summary>

@@ -782,7 +782,7 @@ namespace WelneLix
 
                 // The Graph client is built from resultTarget's current token. If the refresh at
                 // 661 has not finished yet, that token may be the old one.
-                MainWindow.Constants.graphClientTarget = new Microsoft.Graph.GraphServiceClient(new AccessTokenCredential(MainWindow.Constants.resultTarget.AccessToken));
+                MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(MainWindow.Constants.resultTarget.AccessToken));
                 return true;
             }
             catch

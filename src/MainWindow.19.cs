@@ -540,7 +540,7 @@ namespace WelneLix
                                 RefreshTargetAccessToken(resourceId);
                                 Constants.clientTarget.ResourceId = resourceId;
                                 Constants.clientTarget.ListFolders();
-                                Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                 graphClientTarget = Constants.graphClientTarget;
                             }
 
@@ -666,7 +666,7 @@ namespace WelneLix
                                             RefreshTargetAccessToken(resourceId);
                                             Constants.clientTarget.ResourceId = resourceId;
                                             Constants.clientTarget.ListFolders();
-                                            Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                                            Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                             graphClientTarget = Constants.graphClientTarget;
                                         }
 
@@ -783,7 +783,7 @@ namespace WelneLix
                                                     RefreshTargetAccessToken(resourceId);
                                                     Constants.clientTarget.ResourceId = resourceId;
                                                     Constants.clientTarget.ListFolders();
-                                                    Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                                                    Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                     graphClientTarget = Constants.graphClientTarget;
                                                 }
 

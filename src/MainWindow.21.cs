@@ -374,7 +374,7 @@ namespace WelneLix
                                     .WithClientSecret(graphAccessTarget.ClientSecret)
                                     .Build();
                                 AuthenticationResult result2 = await client2.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
-                                Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(result2.AccessToken));
+                                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(result2.AccessToken));
                                 // Users are read in pages of 100 through .Result, which blocks
                                 // until each page arrives. Paging follows OdataNextLink until it
                                 // is absent or a page request fails.
@@ -442,7 +442,7 @@ namespace WelneLix
                         {
                             Constants.clientTarget.ResourceId = StringTable.aj();
                             FolderInfoCollection folderInfoCollection = Constants.clientTarget.ListFolders();
-                            Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                            Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                             folderInfoCollection = null;
                         }
                         catch
@@ -493,7 +493,7 @@ namespace WelneLix
                     .WithClientSecret(graphAccessTarget.ClientSecret)
                     .Build();
                 AuthenticationResult result = await client.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
-                Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(result.AccessToken));
+                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(result.AccessToken));
                 Constants.iAsyncThreadRet = 1;
                 return 0;
             }

@@ -529,7 +529,7 @@ namespace WelneLix
                                 RefreshTargetAccessToken(resourceDestination);
                                 Constants.clientTarget.ResourceId = resourceDestination;
                                 var x_result = Constants.clientTarget.ListFolders();
-                                Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                 graphClient = Constants.graphClientTarget;
                             }
 
@@ -656,7 +656,7 @@ namespace WelneLix
                                                 RefreshTargetAccessToken(resourceDestination);
                                                 Constants.clientTarget.ResourceId = resourceDestination;
                                                 var x_result = Constants.clientTarget.ListFolders();
-                                                Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                                                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                 // The replaced client is kept for the rest of this
                                                 // method's uploads as well as for later items.
                                                 graphClient = Constants.graphClientTarget;
@@ -778,7 +778,7 @@ namespace WelneLix
                                                         RefreshTargetAccessToken(resourceDestination);
                                                         Constants.clientTarget.ResourceId = resourceDestination;
                                                         var x_result = Constants.clientTarget.ListFolders();
-                                                        Constants.graphClientTarget = new GraphServiceClient(new AccessTokenCredential(Constants.resultTarget.AccessToken));
+                                                        Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                         graphClient = Constants.graphClientTarget;
                                                     }
 

@@ -1277,7 +1277,7 @@ namespace App.Strings
         public static string bA() => "Folder";
         public static string bC() => ".sbd";
         public static string bE() => "Do you want to cancel the account selection?";
-        public static string bF() => "";
+        public static string bF() => "Select target mailbox";
         public static string bH() => "Calibri";
         public static string bK() => "btnBrowse";
         public static string bc() => "File";

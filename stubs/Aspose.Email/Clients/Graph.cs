@@ -1,8 +1,13 @@
-// Replacement for Aspose.Email's Clients.Graph (GraphClient, IGraphClient, FolderInfoCollection)
-// with the members this program calls. COMPILE-LEVEL ONLY for now: GetClient throws
-// NotSupportedException until it is written over Microsoft.Graph.
+// Replacement for Aspose.Email's Clients.Graph (GraphClient, IGraphClient, FolderInfoCollection) with the members this
+// program calls, over the real Microsoft.Graph package: each request takes its token from the program's token provider,
+// and the service's address follows setting WELNELIX_GRAPH_URL (StandIn.GraphEndpoint).
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Azure.Core;
+using Microsoft.Graph;
+using Microsoft.Graph.Models;
 
 namespace Aspose.Email.Clients.Graph
 {
@@ -18,10 +23,62 @@ namespace Aspose.Email.Clients.Graph
 
     public static class GraphClient
     {
-        /// <summary>A client that takes its tokens from the provider. Not implemented yet.</summary>
+        /// <summary>A client that takes its tokens from the provider.</summary>
         public static IGraphClient GetClient(ITokenProvider tokenProvider, string tenantId)
         {
-            throw new NotSupportedException("The Graph client is not implemented yet in the Aspose.Email replacement.");
+            return new ProviderGraphClient(tokenProvider);
+        }
+
+        private sealed class ProviderGraphClient : IGraphClient
+        {
+            private readonly GraphServiceClient service;
+
+            public ProviderGraphClient(ITokenProvider tokenProvider)
+            {
+                service = StandIn.GraphEndpoint.Client(new ProviderCredential(tokenProvider));
+            }
+
+            public string ResourceId { get; set; }
+
+            public FolderInfoCollection ListFolders()
+            {
+                MailFolderCollectionResponse page = string.IsNullOrEmpty(ResourceId)
+                    ? service.Me.MailFolders.GetAsync().GetAwaiter().GetResult()
+                    : service.Users[ResourceId].MailFolders.GetAsync().GetAwaiter().GetResult();
+                var folders = new FolderInfoCollection();
+                var iterator = PageIterator<MailFolder, MailFolderCollectionResponse>.CreatePageIterator(service, page, folder =>
+                {
+                    folders.Add(new GraphFolderInfo { ItemId = folder.Id, DisplayName = folder.DisplayName });
+                    return true;
+                });
+                iterator.IterateAsync().GetAwaiter().GetResult();
+                return folders;
+            }
+
+            public void Dispose()
+            {
+                service.Dispose();
+            }
+        }
+
+        private sealed class ProviderCredential : TokenCredential
+        {
+            private readonly ITokenProvider provider;
+
+            public ProviderCredential(ITokenProvider provider)
+            {
+                this.provider = provider;
+            }
+
+            public override AccessToken GetToken(TokenRequestContext requestContext, CancellationToken cancellationToken)
+            {
+                return new AccessToken(provider.GetAccessToken().Token, DateTimeOffset.MinValue);
+            }
+
+            public override ValueTask<AccessToken> GetTokenAsync(TokenRequestContext requestContext, CancellationToken cancellationToken)
+            {
+                return new ValueTask<AccessToken>(GetToken(requestContext, cancellationToken));
+            }
         }
     }
 

@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Aspose.Email.Mapi;
+using Microsoft.Graph;
+using Microsoft.Graph.Models;
+using Xunit;
+using Application = System.Windows.Forms.Application;
+using Message = Microsoft.Graph.Models.Message;
+
+namespace WelneLix.Tests
+{
+    public class Office365Tests
+    {
+        private const string Users = @"[
+  {""displayName"": ""Administrator"", ""mail"": ""admin@example.com""},
+  {""displayName"": ""Alice Smith"", ""mail"": ""alice.smith@example.com""},
+  {""displayName"": ""Bob Jones"", ""mail"": ""bob.jones@example.com""},
+  {""displayName"": ""Carol White"", ""mail"": ""carol.white@example.com""},
+  {""displayName"": ""Meeting Room"", ""mail"": null, ""userPrincipalName"": ""room1@example.com""}
+]";
+
+        /// <summary>
+        /// Runs the UI until the condition holds; the handler sees every open form other than the main window on each
+        /// tick, also while a modal dialog runs its own loop.
+        /// </summary>
+        private static void RunUntil(Func<bool> done, Action<Form> onDialog, int seconds = 60)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !(f is MainWindow)).ToList())
+                    onDialog(form);
+            };
+            timer.Start();
+            try
+            {
+                DateTime end = DateTime.Now.AddSeconds(seconds);
+                while (!done())
+                {
+                    Assert.True(DateTime.Now < end, "timed out");
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Mode25ImpersonationListsUsersMapsFoldersAndValidates()
+        {
+            using (new GraphServer(Users))
+            {
+                Support.WithWindow(window =>
+                {
+                    // The window's workers hand their UI work over through the source page's check box, whose handle
+                    // exists once that page has been shown.
+                    Assert.NotEqual(IntPtr.Zero, Support.Get<CheckBox>(window, "sourceFolderOption").Handle);
+                    Support.Set(window, "conversionMode", 25);
+                    Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
+                    Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
+                    Support.Get<TextBox>(window, "userNameBox").Text = "admin@example.com";
+                    Support.Get<List<string>>(window, "FolderNames").AddRange(new[] { "alice.smith", "BOB", "carol.archive", "zed" });
+                    DataGridView grid = Support.Get<DataGridView>(window, "reportGrid");
+
+                    // The account picker lists the tenant's users that have a mailbox; continuing with none ticked
+                    // gives the picker's own warning, then all are ticked and taken.
+                    List<string> shown = null;
+                    string warning = null;
+                    Support.Get<BackgroundWorker>(window, "exchangeWorker").RunWorkerAsync();
+                    RunUntil(() => grid.Rows.Count == 4, form =>
+                    {
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            warning = Support.Get<string>(form, "msgbox_text");
+                            form.BeginInvoke(new Action(form.Close));
+                        }
+                        else if (form is SearchMails picker && shown == null)
+                        {
+                            shown = Support.Get<ListView>(picker, "listMail").Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text).ToList();
+                            picker.BeginInvoke(new Action(Support.Get<Button>(picker, "btnBrowse").PerformClick));
+                        }
+                        else if (form is SearchMails chosen && warning != null && !chosen.IsDisposed)
+                        {
+                            Support.Get<CheckBox>(chosen, "chkBoxMigrateAll").Checked = true;
+                            Support.Get<Button>(chosen, "btnBrowse").PerformClick();
+                        }
+                    });
+                    Assert.Equal(new[] { "Administrator|admin@example.com", "Alice Smith|alice.smith@example.com", "Bob Jones|bob.jones@example.com", "Carol White|carol.white@example.com" }, shown);
+                    Assert.Equal(App.Strings.StringTable.GetString1499(), warning);
+
+                    // Folder names are matched to addresses: as they are, ignoring case, or cut at a dot.
+                    Assert.Equal(new object[] { "alice.smith@example.com", "bob.jones@example.com", "carol.white@example.com", "Select target mailbox" },
+                        grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value).ToArray());
+
+                    // The column menu puts the picked address into the clicked row.
+                    Support.Call(window, "OnResultCellClick", grid, new DataGridViewCellEventArgs(2, 3));
+                    ContextMenuStrip menu = Support.Get<ContextMenuStrip>(window, "gridContextMenu");
+                    menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "bob.jones@example.com").PerformClick();
+                    Assert.Equal("bob.jones@example.com", grid.Rows[3].Cells[1].Value);
+
+                    // Validate takes each row's mailbox and runs the conversion worker to its end.
+                    string finished = null;
+                    Support.Get<Button>(window, "validateButton").PerformClick();
+                    Thread worker = Support.Get<Thread>(window, "workerThread");
+                    RunUntil(() => !worker.IsAlive, form =>
+                    {
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            finished = finished ?? Support.Get<string>(form, "msgbox_text");
+                            form.BeginInvoke(new Action(form.Close));
+                        }
+                    });
+                    Assert.Equal(new[] { "alice.smith@example.com", "bob.jones@example.com", "carol.white@example.com", "bob.jones@example.com" }, Support.Get<List<string>>(window, "MailboxAddresses"));
+                    Assert.StartsWith(App.Strings.StringTable.StringAt581(), finished);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Opens the window with "impersonate users" ticked and the program's Graph client signed in as the application,
+        /// as the mode 25 admin sign-in leaves them, and hands the test the window and a reader of the stand-in.
+        /// </summary>
+        private static void WithAdminGraph(Action<MainWindow, GraphServiceClient> test)
+        {
+            using (var server = new GraphServer(Users))
+            {
+                Support.WithWindow(window =>
+                {
+                    Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
+                    MainWindow.Constants.graphClientTarget = server.Reader();
+                    test(window, server.Reader());
+                });
+            }
+        }
+
+        /// <summary>Runs one of the window's async Graph builders off the UI thread, as the conversion worker does.</summary>
+        private static T Run<T>(Func<Task<T>> builder) => Task.Run(builder).GetAwaiter().GetResult();
+
+        private static Aspose.Email.MailMessage Message(string mime) => Aspose.Email.MailMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(mime.Replace("\n", "\r\n"))));
+
+        [Fact]
+        public void GraphMessageBuildersUploadBodiesRecipientsAttachmentsAndInlineImages()
+        {
+            WithAdminGraph((window, reader) =>
+            {
+                string log = Path.GetTempFileName();
+                var html = Message(@"From: Dave Brown <dave@partner.example>
+To: Alice Smith <alice.smith@example.com>, bob.jones@example.com
+Cc: Carol White <carol.white@example.com>
+Bcc: admin@example.com
+Reply-To: replies@partner.example
+Subject: Quarterly report
+Date: Tue, 05 Mar 2024 07:04:09 +0000
+MIME-Version: 1.0
+Content-Type: multipart/mixed; boundary=""outer""
+
+--outer
+Content-Type: multipart/related; boundary=""rel""
+
+--rel
+Content-Type: text/html; charset=utf-8
+
+<html><body><p>See the chart</p><img src=""cid:chart@report""></body></html>
+--rel
+Content-Type: image/png; name=""chart.png""
+Content-Disposition: inline; filename=""chart.png""
+Content-ID: <chart@report>
+Content-Transfer-Encoding: base64
+
+iVBORw0KGgo=
+--rel--
+--outer
+Content-Type: application/pdf; name=""report.pdf""
+Content-Disposition: attachment; filename=""report.pdf""
+Content-Transfer-Encoding: base64
+
+JVBERi0xLjQ=
+--outer--
+");
+                Message created = Run(() => window.transform_to_o365mail_admin(html, MainWindow.Constants.graphClientTarget, "inbox", true, "alice.smith@example.com", "", log));
+                Assert.NotNull(created);
+
+                Message stored = reader.Users["alice.smith@example.com"].MailFolders["inbox"].Messages[created.Id].GetAsync().Result;
+                Assert.Equal("Quarterly report", stored.Subject);
+                Assert.Equal(BodyType.Html, stored.Body.ContentType);
+                Assert.Contains("cid:chart@report", stored.Body.Content);
+                Assert.True(stored.IsRead);
+                Assert.Equal(new[] { "alice.smith@example.com", "bob.jones@example.com" }, stored.ToRecipients.Select(r => r.EmailAddress.Address));
+                Assert.Equal("Alice Smith", stored.ToRecipients[0].EmailAddress.Name);
+                Assert.Equal("carol.white@example.com", stored.CcRecipients.Single().EmailAddress.Address);
+                Assert.Equal("admin@example.com", stored.BccRecipients.Single().EmailAddress.Address);
+                Assert.Equal("replies@partner.example", stored.ReplyTo.Single().EmailAddress.Address);
+                Assert.Equal("Dave Brown", stored.From.EmailAddress.Name);
+                Assert.Equal(html.Date.ToString("yyyy-MM-dd'T'HH:mm:ss"), stored.SingleValueExtendedProperties.Single(p => p.Id == "SystemTime 0x0E06").Value);
+
+                List<Microsoft.Graph.Models.Attachment> attachments = reader.Users["alice.smith@example.com"].Messages[created.Id].Attachments.GetAsync().Result.Value;
+                var report = (FileAttachment)attachments.Single(a => a.Name == "report.pdf");
+                Assert.False(report.IsInline);
+                Assert.Equal(Convert.FromBase64String("JVBERi0xLjQ="), report.ContentBytes);
+                var chart = (FileAttachment)attachments.Single(a => a.Name == "chart.png");
+                Assert.True(chart.IsInline);
+                Assert.Equal("chart@report", chart.ContentId.Trim('<', '>'));
+                Assert.Equal(Convert.FromBase64String("iVBORw0KGgo="), chart.ContentBytes);
+
+                // The other builder: a plain-text body stays text, and an attached message gets its .eml name.
+                var plain = Message(@"From: bob.jones@example.com
+To: carol.white@example.com
+Subject: Notes
+Date: Wed, 06 Mar 2024 10:00:00 +0000
+MIME-Version: 1.0
+Content-Type: multipart/mixed; boundary=""b""
+
+--b
+Content-Type: text/plain; charset=utf-8
+
+Plain notes
+--b
+Content-Type: message/rfc822; name=""forwarded""
+Content-Disposition: attachment; filename=""forwarded""
+
+From: x@example.com
+Subject: inner
+
+inner body
+--b--
+");
+                Message uploaded = Run(() => (Task<Message>)Support.Call(window, "UploadIMAPMessageAsync", "carol.white@example.com", plain, "inbox", MainWindow.Constants.graphClientTarget, false, "", log));
+                Message plainStored = reader.Users["carol.white@example.com"].Messages[uploaded.Id].GetAsync().Result;
+                Assert.Equal(BodyType.Text, plainStored.Body.ContentType);
+                Assert.Equal("Plain notes", plainStored.Body.Content.Trim());
+                Assert.False(plainStored.IsRead);
+                Assert.Equal("forwarded.eml", reader.Users["carol.white@example.com"].Messages[uploaded.Id].Attachments.GetAsync().Result.Value.Single().Name);
+            });
+        }
+
+        [Fact]
+        public void ContactBuilderCreatesTheContactWithItsFields()
+        {
+            WithAdminGraph((window, reader) =>
+            {
+                var item = new MapiContact();
+                item.NameInfo.GivenName = "Erin";
+                item.NameInfo.Surname = "Miller";
+                item.NameInfo.DisplayName = "Erin Miller";
+                item.NameInfo.FileUnder = "Miller, Erin";
+                item.ElectronicAddresses.Email1 = new MapiElectronicAddress("Erin", "erin@partner.example", "Erin");
+                item.ElectronicAddresses.Email2 = new MapiElectronicAddress("Erin home", "erin@home.example", "Erin home") { AddressType = "" };
+                item.Telephones.BusinessTelephoneNumber = "+1 555 0100";
+                item.Telephones.Business2TelephoneNumber = "+1 555 0101";
+                item.Telephones.HomeTelephoneNumber = "";
+                item.Telephones.MobileTelephoneNumber = "+1 555 0199";
+                item.PhysicalAddresses.WorkAddress.Street = "1 Main St";
+                item.PhysicalAddresses.WorkAddress.City = "Springfield";
+                item.PhysicalAddresses.WorkAddress.Country = "US";
+                item.ProfessionalInfo.CompanyName = "Partner Inc";
+                item.ProfessionalInfo.Title = "Buyer";
+                item.PersonalInfo.Children = new[] { "Sam", "Kim" };
+                item.PersonalInfo.InstantMessagingAddress = "erin@im.example";
+                item.Categories = new[] { "Customers" };
+
+                Contact created = Run(() => (Task<Contact>)Support.Call(window, "CreateTargetContactAsync", item, null, true, "", false, "bob.jones@example.com"));
+                Contact stored = reader.Users["bob.jones@example.com"].Contacts[created.Id].GetAsync().Result;
+                Assert.Equal("Erin", stored.GivenName);
+                Assert.Equal("Miller", stored.Surname);
+                Assert.Equal("Erin Miller", stored.DisplayName);
+                Assert.Equal("Miller, Erin", stored.FileAs);
+                // An address without its address type keeps only its name.
+                Assert.Equal(new[] { "erin@partner.example", "" }, stored.EmailAddresses.Select(a => a.Address));
+                Assert.Equal(new[] { "Erin", "Erin home" }, stored.EmailAddresses.Select(a => a.Name));
+                Assert.Equal(new[] { "+1 555 0100", "+1 555 0101" }, stored.BusinessPhones);
+                Assert.Empty(stored.HomePhones);
+                Assert.Equal("+1 555 0199", stored.MobilePhone);
+                Assert.Equal("Springfield", stored.BusinessAddress.City);
+                Assert.Equal("US", stored.BusinessAddress.CountryOrRegion);
+                Assert.Equal("Partner Inc", stored.CompanyName);
+                Assert.Equal("Buyer", stored.Title);
+                Assert.Equal(new[] { "Sam", "Kim" }, stored.Children);
+                Assert.Equal(new[] { "erin@im.example" }, stored.ImAddresses);
+                Assert.Equal(new[] { "Customers" }, stored.Categories);
+            });
+        }
+
+        [Fact]
+        public void CalendarBuildersPostTheEventWithItsRecurrenceOrganizerAndAttachments()
+        {
+            WithAdminGraph((window, reader) =>
+            {
+                string log = Path.GetTempFileName();
+                Support.Set(window, "defaultOrganizerAddress", "alice.smith@example.com");
+                var start = new DateTime(2024, 3, 4, 9, 0, 0);
+                var appointment = new MapiCalendar("Room 1", "Team sync", "<p>Agenda</p>", start, start.AddHours(1))
+                {
+                    Recurrence = new MapiCalendarEventRecurrence
+                    {
+                        RecurrencePattern = new MapiCalendarRecurrencePattern
+                        {
+                            PatternType = MapiCalendarRecurrencePatternType.Week,
+                            Period = 2,
+                            WeekDays = MapiCalendarDayOfWeek.Monday | MapiCalendarDayOfWeek.Wednesday,
+                            EndType = MapiCalendarRecurrenceEndType.EndAfterNOccurrences,
+                            OccurrenceCount = 10
+                        }
+                    }
+                };
+                appointment.Attachments.Add("minutes.txt", Encoding.UTF8.GetBytes("minutes"));
+
+                Event graphEvent = window.ConvertMapiCalendarToGraphEvent(appointment);
+                string calendarId = reader.Users["alice.smith@example.com"].Calendar.GetAsync().Result.Id;
+                Event posted = Run(() => (Task<Event>)Support.Call(window, "CalCrePost", graphEvent, "", "alice.smith@example.com", calendarId, log));
+                Assert.NotNull(posted);
+                Assert.NotNull(Run(() => (Task<Microsoft.Graph.Models.Attachment>)Support.Call(window, "CalAttach", appointment, "", posted.Id, "alice.smith@example.com", calendarId, log)));
+
+                Event stored = reader.Users["alice.smith@example.com"].Calendars[calendarId].Events[posted.Id].GetAsync().Result;
+                Assert.Equal("Team sync", stored.Subject);
+                Assert.Equal("2024-03-04T09:00:00", stored.Start.DateTime);
+                Assert.Equal("2024-03-04T10:00:00", stored.End.DateTime);
+                Assert.Equal(BodyType.Html, stored.Body.ContentType);
+                Assert.Equal("alice.smith@example.com", stored.Organizer.EmailAddress.Address);
+                Assert.Equal(RecurrencePatternType.Weekly, stored.Recurrence.Pattern.Type);
+                Assert.Equal(2, stored.Recurrence.Pattern.Interval);
+                Assert.Equal(new DayOfWeekObject?[] { DayOfWeekObject.Monday, DayOfWeekObject.Wednesday }, stored.Recurrence.Pattern.DaysOfWeek);
+                Assert.Equal(RecurrenceRangeType.Numbered, stored.Recurrence.Range.Type);
+                Assert.Equal(10, stored.Recurrence.Range.NumberOfOccurrences);
+                Assert.Equal("2024-03-04", stored.Recurrence.Range.StartDate.ToString());
+                var minutes = (FileAttachment)reader.Users["alice.smith@example.com"].Events[posted.Id].Attachments.GetAsync().Result.Value.Single();
+                Assert.Equal("minutes.txt", minutes.Name);
+                Assert.Equal(Encoding.UTF8.GetBytes("minutes"), minutes.ContentBytes);
+
+                // The last Friday of every month until a date; an appointment without a pattern has no recurrence.
+                appointment.Recurrence.RecurrencePattern = new MapiCalendarRecurrencePattern
+                {
+                    PatternType = MapiCalendarRecurrencePatternType.MonthNth,
+                    WeekDays = MapiCalendarDayOfWeek.Friday,
+                    Position = -1,
+                    EndType = MapiCalendarRecurrenceEndType.EndAfterDate,
+                    EndDate = new DateTime(2024, 12, 31)
+                };
+                PatternedRecurrence monthly = window.ConvertMapiCalendarToGraphEvent(appointment).Recurrence;
+                Assert.Equal(RecurrencePatternType.RelativeMonthly, monthly.Pattern.Type);
+                Assert.Equal(WeekIndex.Last, monthly.Pattern.Index);
+                Assert.Equal(new DayOfWeekObject?[] { DayOfWeekObject.Friday }, monthly.Pattern.DaysOfWeek);
+                Assert.Equal(RecurrenceRangeType.EndDate, monthly.Range.Type);
+                Assert.Equal("2024-12-31", monthly.Range.EndDate.ToString());
+                appointment.Recurrence = null;
+                Event single = window.ConvertMapiCalendarToGraphEvent(appointment);
+                Assert.Null(single.Recurrence);
+                Assert.Equal("Team sync", single.Subject);
+            });
+        }
+    }
+}

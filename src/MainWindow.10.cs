@@ -705,7 +705,7 @@ namespace WelneLix
             try
             {
                 MainWindow.Constants.iAsyncThreadRet = 0;
-                var t3 = Task.Run(() => Tab1ELogin1AdminTarget());
+                var t3 = Task.Run(() => AcquireAdminTargetTokenAsync());
                 int z1 = 0;
                 while (MainWindow.Constants.iAsyncThreadRet == 0)
                 {
@@ -714,8 +714,7 @@ namespace WelneLix
                     z1++;
                     System.Threading.Thread.Sleep(100);
                 }
-                // The task returns 1 on success and -1 on failure, never 0. So this test is true
-                // only if the return value is 0.
+                // The admin sign-in returns 0 on success and 1 on failure.
                 if (t3.Result == 0)
                 {
                     return true;

@@ -520,7 +520,7 @@ namespace App.Strings
         public static string LoginButtonText() => "Login";
         public static string MailboxSeparator() => ".";
         public static string NextButtonText() => "Next";
-        public static string NoMatchText() => "";
+        public static string NoMatchText() => "Select target mailbox";
         public static string OptionsTabTitle() => "Options";
         public static string OutputDateFormat() => "yyyy-MM-dd HH-mm-ss";
         public static string PSTConvertorTempMount() => "MailConverterTemp";

@@ -244,7 +244,7 @@ inner body
         }
 
         [Fact]
-        public void ContactBuilderCreatesTheContactWithItsFields()
+        public void ContactFolderAndContactBuildersCreateTheContactWithItsFields()
         {
             WithAdminGraph((window, reader) =>
             {
@@ -268,8 +268,15 @@ inner body
                 item.PersonalInfo.InstantMessagingAddress = "erin@im.example";
                 item.Categories = new[] { "Customers" };
 
-                Contact created = Run(() => (Task<Contact>)Support.Call(window, "CreateTargetContactAsync", item, null, true, "", false, "bob.jones@example.com"));
-                Contact stored = reader.Users["bob.jones@example.com"].Contacts[created.Id].GetAsync().Result;
+                // The contact folder is made once; looking it up ignores case, and a sign-in that has lapsed in
+                // between is renewed with the admin sign-in.
+                string log = Path.GetTempFileName();
+                string folderId = Task.Run(() => window.CreateContactFolder("Friends", log, "bob.jones@example.com", "")).Result;
+                MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
+                Assert.Equal(folderId, Task.Run(() => window.FindContactFolderOut("friends", App.Strings.StringTable.RootDir(), log, "bob.jones@example.com", "")).Result.Id);
+
+                Contact created = Run(() => (Task<Contact>)Support.Call(window, "CreateTargetContactAsync", item, folderId, false, "", false, "bob.jones@example.com"));
+                Contact stored = reader.Users["bob.jones@example.com"].ContactFolders[folderId].Contacts[created.Id].GetAsync().Result;
                 Assert.Equal("Erin", stored.GivenName);
                 Assert.Equal("Miller", stored.Surname);
                 Assert.Equal("Erin Miller", stored.DisplayName);

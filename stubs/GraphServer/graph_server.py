@@ -216,10 +216,10 @@ class Handler(BaseHTTPRequestHandler):
             if name == "calendar" and current is None:
                 current, i = box.items[box.calendar], i + 1
                 continue
-            kind = self.collection_kind(box, current, name)
+            kind = self.collection_kind(current, name)
             if i + 1 == len(rest):
                 return self.collection(box, current, name, kind, method, body, query)
-            current = self.find(box, current, name, kind, rest[i + 1])
+            current = self.find(box, current, kind, rest[i + 1])
             i += 2
         if method == "GET":
             return 200, self.select(box.view(current), query)
@@ -233,7 +233,7 @@ class Handler(BaseHTTPRequestHandler):
         raise GraphError(405, "Request_BadRequest", "Method not allowed.")
 
     @staticmethod
-    def collection_kind(box, current, name):
+    def collection_kind(current, name):
         if name == "childFolders" and current is not None and current["kind"] in CHILD_FOLDERS:
             return CHILD_FOLDERS[current["kind"]]
         allowed = {None: ("mailFolders", "messages", "contactFolders", "contacts", "calendars", "events"),
@@ -251,7 +251,8 @@ class Handler(BaseHTTPRequestHandler):
         return {"mailFolders": box.well_known["msgfolderroot"], "contactFolders": box.contacts_root,
                 "contacts": box.contacts_root, "events": box.calendar}.get(name)
 
-    def find(self, box, current, name, kind, key):
+    @staticmethod
+    def find(box, current, kind, key):
         if kind == "mailFolder" and current is None and key.lower() in box.well_known:
             return box.items[box.well_known[key.lower()]]
         item = box.items.get(key)

@@ -2021,7 +2021,9 @@ namespace WelneLix
             // chxAdvanceSetting
             //
             this.chxAdvanceSetting.AutoSize = true;
+            this.chxAdvanceSetting.Location = new Point(420, 124);
             this.chxAdvanceSetting.Name = "chxAdvanceSetting";
+            this.chxAdvanceSetting.Text = "Advanced settings (Microsoft Graph)";
             this.chxAdvanceSetting.UseVisualStyleBackColor = true;
             this.chxAdvanceSetting.Visible = false;
             //

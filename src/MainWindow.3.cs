@@ -254,6 +254,7 @@ namespace WelneLix
 			this.secondaryValueBox.Visible = false;
 			this.impersonationNoteLabel.Visible = false;
 			this.ImpersonateUsersCheckBox.Visible = false;
+			this.chxAdvanceSetting.Visible = false;
 
 			this.outputPathBox.Text = StringTable.aj();
 			this.statusLabel.Text = StringTable.ca();
@@ -372,6 +373,7 @@ namespace WelneLix
 					{
 						userNameLabel.Text = StringTable.CZ();
 						this.MergeIntoSingleFolderCheckBox.Visible = true;
+						this.chxAdvanceSetting.Visible = true;
 					}
 					else if (conversionMode == 24)
 					{
@@ -396,6 +398,7 @@ namespace WelneLix
 							this.fileNamingComboBox.Enabled = false;
 						}
 						ImpersonateUsersCheckBox.Visible = true;
+						this.chxAdvanceSetting.Visible = true;
 						this.impersonationNoteLabel.Visible = true;
 						impersonationNoteLabel.Text = StringTable.StringAt481();
 						if (this.ImpersonateUsersCheckBox.Checked)

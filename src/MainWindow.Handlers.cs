@@ -12,6 +12,9 @@ namespace WelneLix
             InitializeComponent();
             ConvertStart(currentStep);
             Shown += (sender, e) => RestackChildren(this);
+            // Mono answers InvokeRequired from a control's own handle only, and the workers hand their UI work over
+            // through sourceFolderOption, which is hidden on most pages: its handle is made with the window.
+            Shown += (sender, e) => sourceFolderOption.Handle.ToString();
         }
 
         /// <summary>

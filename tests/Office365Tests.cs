@@ -62,9 +62,6 @@ namespace WelneLix.Tests
             {
                 Support.WithWindow(window =>
                 {
-                    // The window's workers hand their UI work over through the source page's check box, whose handle
-                    // exists once that page has been shown.
-                    Assert.NotEqual(IntPtr.Zero, Support.Get<CheckBox>(window, "sourceFolderOption").Handle);
                     Support.Set(window, "conversionMode", 25);
                     Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
                     Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;

@@ -73,6 +73,7 @@ namespace WelneLix.Tests
                     // gives the picker's own warning, then all are ticked and taken.
                     List<string> shown = null;
                     string warning = null;
+                    bool onWindowThread = false;
                     Support.Get<BackgroundWorker>(window, "exchangeWorker").RunWorkerAsync();
                     RunUntil(() => grid.Rows.Count == 4, form =>
                     {
@@ -84,6 +85,7 @@ namespace WelneLix.Tests
                         else if (form is SearchMails picker && shown == null)
                         {
                             shown = Support.Get<ListView>(picker, "listMail").Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text).ToList();
+                            onWindowThread = !picker.InvokeRequired;
                             picker.BeginInvoke(new Action(Support.Get<Button>(picker, "btnBrowse").PerformClick));
                         }
                         else if (form is SearchMails chosen && warning != null && !chosen.IsDisposed)
@@ -94,6 +96,7 @@ namespace WelneLix.Tests
                     });
                     Assert.Equal(new[] { "Administrator|admin@example.com", "Alice Smith|alice.smith@example.com", "Bob Jones|bob.jones@example.com", "Carol White|carol.white@example.com" }, shown);
                     Assert.Equal(App.Strings.StringTable.GetString1499(), warning);
+                    Assert.True(onWindowThread);
 
                     // Folder names are matched to addresses: as they are, ignoring case, or cut at a dot.
                     Assert.Equal(new object[] { "alice.smith@example.com", "bob.jones@example.com", "carol.white@example.com", "Select target mailbox" },

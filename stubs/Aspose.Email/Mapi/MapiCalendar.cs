@@ -1,6 +1,6 @@
 // Replacement for Aspose.Email's MapiCalendar (an appointment), its recurrence and
 // Calendar.AppointmentSaveFormat, with the members this program calls. Save writes an iCalendar
-// (.ics, RFC 5545) file by hand, as Ical.Net cannot be restored for net48.
+// (.ics, RFC 5545) file by hand, as Ical.Net cannot be restored for net48, and FromIcs reads one.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -87,6 +87,82 @@ namespace Aspose.Email.Mapi
             stream.Write(bytes, 0, bytes.Length);
         }
 
+        /// <summary>
+        /// Reads the first event (VEVENT) of an iCalendar text: summary, location, description,
+        /// start and end (a plain date makes an all-day item), organizer, attendees (optional ones
+        /// as MAPI_CC), categories, the first reminder and the repetition rule.
+        /// </summary>
+        public static MapiCalendar FromIcs(Stream stream)
+        {
+            var calendar = new MapiCalendar();
+            bool inEvent = false, inAlarm = false, found = false;
+            foreach (ContentLine line in ContentLine.Read(stream))
+            {
+                if (line.Name == "BEGIN" || line.Name == "END")
+                {
+                    bool begin = line.Name == "BEGIN";
+                    string component = line.Value.Trim().ToUpperInvariant();
+                    if (component == "VEVENT")
+                    {
+                        if (!begin && inEvent) break;
+                        inEvent = begin;
+                        found |= begin;
+                    }
+                    else if (component == "VALARM") inAlarm = begin && inEvent;
+                    continue;
+                }
+                if (!inEvent) continue;
+                bool allDay;
+                if (inAlarm)
+                {
+                    // A trigger before the start, such as -PT15M or -P1D, sets the reminder.
+                    if (line.Name == "TRIGGER" && !calendar.ReminderSet)
+                    {
+                        try
+                        {
+                            TimeSpan before = System.Xml.XmlConvert.ToTimeSpan(line.Value.Trim().TrimStart('-', '+'));
+                            calendar.ReminderSet = true;
+                            calendar.ReminderDelta = (int)before.TotalMinutes;
+                        }
+                        catch (FormatException) { }
+                    }
+                    continue;
+                }
+                switch (line.Name)
+                {
+                    case "SUMMARY": calendar.Subject = line.Value; break;
+                    case "LOCATION": calendar.Location = line.Value; break;
+                    case "DESCRIPTION": calendar.Body = line.Value; break;
+                    case "UID": calendar.Uid = line.Value; break;
+                    case "CATEGORIES": calendar.Categories = line.Value.Split(',').Select(c => c.Trim()).Where(c => c.Length > 0).ToArray(); break;
+                    case "DTSTART":
+                        calendar.StartDate = ContentLine.ParseDate(line.Value, out allDay);
+                        calendar.IsAllDay = allDay;
+                        if (calendar.EndDate < calendar.StartDate) calendar.EndDate = allDay ? calendar.StartDate.AddDays(1) : calendar.StartDate;
+                        break;
+                    case "DTEND": calendar.EndDate = ContentLine.ParseDate(line.Value, out allDay); break;
+                    case "ORGANIZER":
+                        calendar.Organizer = new MapiElectronicAddress(line.Parameter("CN") ?? MailTo(line.Value), MailTo(line.Value), line.Parameter("CN") ?? MailTo(line.Value));
+                        break;
+                    case "ATTENDEE":
+                        bool optional = string.Equals(line.Parameter("ROLE"), "OPT-PARTICIPANT", StringComparison.OrdinalIgnoreCase);
+                        calendar.Attendees.Add(MailTo(line.Value), line.Parameter("CN") ?? string.Empty, optional ? MapiRecipientType.MAPI_CC : MapiRecipientType.MAPI_TO);
+                        break;
+                    case "RRULE":
+                        calendar.Recurrence = RuleReader.Read(line.Value, calendar.StartDate);
+                        break;
+                }
+            }
+            if (!found) throw new InvalidDataException("The text holds no calendar event.");
+            return calendar;
+        }
+
+        private static string MailTo(string value)
+        {
+            value = value.Trim();
+            return value.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase) ? value.Substring(7) : value;
+        }
+
         public void Dispose() { }
     }
 
@@ -152,6 +228,56 @@ namespace Aspose.Email.Mapi
         public int OccurrenceCount { get; set; }
     }
 
+    /// <summary>Reads an RRULE value into a recurrence pattern, as IcsWriter writes one.</summary>
+    internal static class RuleReader
+    {
+        public static MapiCalendarEventRecurrence Read(string rule, DateTime start)
+        {
+            var parts = rule.Split(';').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2)
+                .ToDictionary(p => p[0].Trim().ToUpperInvariant(), p => p[1].Trim().ToUpperInvariant());
+            string freq, value;
+            if (!parts.TryGetValue("FREQ", out freq)) return null;
+            var pattern = new MapiCalendarRecurrencePattern();
+            bool nth = parts.ContainsKey("BYSETPOS") || (parts.TryGetValue("BYDAY", out value) && value.Any(char.IsDigit));
+            switch (freq)
+            {
+                case "DAILY": pattern.PatternType = MapiCalendarRecurrencePatternType.Day; break;
+                case "WEEKLY": pattern.PatternType = MapiCalendarRecurrencePatternType.Week; break;
+                case "MONTHLY": pattern.PatternType = nth ? MapiCalendarRecurrencePatternType.MonthNth : MapiCalendarRecurrencePatternType.Month; break;
+                case "YEARLY": pattern.PatternType = nth ? MapiCalendarRecurrencePatternType.YearNth : MapiCalendarRecurrencePatternType.Year; break;
+                default: return null;
+            }
+            int number;
+            if (parts.TryGetValue("INTERVAL", out value) && int.TryParse(value, out number)) pattern.Period = number;
+            if (parts.TryGetValue("BYMONTHDAY", out value) && int.TryParse(value, out number)) pattern.DayOfMonth = number;
+            if (parts.TryGetValue("BYMONTH", out value) && int.TryParse(value, out number)) pattern.Month = number;
+            if (parts.TryGetValue("BYSETPOS", out value) && int.TryParse(value, out number)) pattern.Position = number;
+            if (parts.TryGetValue("BYDAY", out value))
+            {
+                string[] names = { "SU", "MO", "TU", "WE", "TH", "FR", "SA" };
+                foreach (string day in value.Split(','))
+                {
+                    string digits = new string(day.Where(c => char.IsDigit(c) || c == '-').ToArray());
+                    if (digits.Length > 0 && int.TryParse(digits, out number)) pattern.Position = number;
+                    int index = Array.IndexOf(names, new string(day.Where(char.IsLetter).ToArray()));
+                    if (index >= 0) pattern.WeekDays |= (MapiCalendarDayOfWeek)(1 << index);
+                }
+            }
+            if (parts.TryGetValue("COUNT", out value) && int.TryParse(value, out number))
+            {
+                pattern.EndType = MapiCalendarRecurrenceEndType.EndAfterNOccurrences;
+                pattern.OccurrenceCount = number;
+            }
+            else if (parts.TryGetValue("UNTIL", out value))
+            {
+                bool allDay;
+                pattern.EndType = MapiCalendarRecurrenceEndType.EndAfterDate;
+                pattern.EndDate = ContentLine.ParseDate(value, out allDay);
+            }
+            return new MapiCalendarEventRecurrence { RecurrencePattern = pattern };
+        }
+    }
+
     /// <summary>Writes one appointment as an iCalendar document.</summary>
     internal static class IcsWriter
     {
@@ -164,7 +290,7 @@ namespace Aspose.Email.Mapi
                 "VERSION:2.0",
                 "METHOD:PUBLISH",
                 "BEGIN:VEVENT",
-                "UID:" + Text(c.Uid),
+                "UID:" + ContentLine.Escape(c.Uid),
                 "DTSTAMP:" + Utc(DateTime.UtcNow)
             };
             if (c.IsAllDay)
@@ -178,9 +304,9 @@ namespace Aspose.Email.Mapi
                 lines.Add("DTSTART:" + Utc(c.StartDate));
                 lines.Add("DTEND:" + Utc(c.EndDate < c.StartDate ? c.StartDate : c.EndDate));
             }
-            lines.Add("SUMMARY:" + Text(c.Subject));
-            if (!string.IsNullOrEmpty(c.Location)) lines.Add("LOCATION:" + Text(c.Location));
-            if (!string.IsNullOrEmpty(c.Body)) lines.Add("DESCRIPTION:" + Text(c.Body));
+            lines.Add("SUMMARY:" + ContentLine.Escape(c.Subject));
+            if (!string.IsNullOrEmpty(c.Location)) lines.Add("LOCATION:" + ContentLine.Escape(c.Location));
+            if (!string.IsNullOrEmpty(c.Body)) lines.Add("DESCRIPTION:" + ContentLine.Escape(c.Body));
             if (c.Organizer != null && !string.IsNullOrEmpty(c.Organizer.EmailAddress))
                 lines.Add("ORGANIZER" + Cn(c.Organizer.DisplayName) + ":mailto:" + c.Organizer.EmailAddress);
             foreach (var a in c.Attendees)
@@ -190,7 +316,7 @@ namespace Aspose.Email.Mapi
                 lines.Add("ATTENDEE" + Cn(a.DisplayName) + ";ROLE=" + role + ":mailto:" + a.EmailAddress);
             }
             if (c.Categories != null && c.Categories.Length > 0)
-                lines.Add("CATEGORIES:" + string.Join(",", c.Categories.Where(x => !string.IsNullOrEmpty(x)).Select(Text)));
+                lines.Add("CATEGORIES:" + string.Join(",", c.Categories.Where(x => !string.IsNullOrEmpty(x)).Select(ContentLine.Escape)));
             string rule = c.Recurrence?.RecurrencePattern == null ? null : RRule(c.Recurrence.RecurrencePattern, c.StartDate);
             if (rule != null) lines.Add("RRULE:" + rule);
             foreach (var att in c.Attachments)
@@ -207,12 +333,12 @@ namespace Aspose.Email.Mapi
                 if (!string.IsNullOrEmpty(c.ReminderFileParameter))
                 {
                     lines.Add("ACTION:AUDIO");
-                    lines.Add("ATTACH:" + Text(c.ReminderFileParameter));
+                    lines.Add("ATTACH:" + ContentLine.Escape(c.ReminderFileParameter));
                 }
                 else
                 {
                     lines.Add("ACTION:DISPLAY");
-                    lines.Add("DESCRIPTION:" + Text(string.IsNullOrEmpty(c.Subject) ? "Reminder" : c.Subject));
+                    lines.Add("DESCRIPTION:" + ContentLine.Escape(string.IsNullOrEmpty(c.Subject) ? "Reminder" : c.Subject));
                 }
                 lines.Add("END:VALARM");
             }
@@ -220,7 +346,7 @@ namespace Aspose.Email.Mapi
             lines.Add("END:VCALENDAR");
 
             var sb = new StringBuilder();
-            foreach (var line in lines) Fold(sb, line);
+            foreach (var line in lines) ContentLine.Fold(sb, line);
             return sb.ToString();
         }
 
@@ -293,32 +419,6 @@ namespace Aspose.Email.Mapi
         {
             value = (value ?? string.Empty).Replace("\"", "'").Replace("\r", " ").Replace("\n", " ");
             return value.IndexOfAny(new[] { ':', ';', ',' }) >= 0 ? "\"" + value + "\"" : value;
-        }
-
-        // A TEXT value: backslash, semicolon and comma escaped, line breaks as \n.
-        private static string Text(string value)
-        {
-            if (string.IsNullOrEmpty(value)) return string.Empty;
-            return value.Replace("\\", "\\\\").Replace(";", "\\;").Replace(",", "\\,")
-                        .Replace("\r\n", "\\n").Replace("\n", "\\n").Replace("\r", "\\n");
-        }
-
-        // Content lines are folded at 75 octets (UTF-8), never inside a character.
-        private static void Fold(StringBuilder sb, string line)
-        {
-            int octets = 0;
-            foreach (char ch in line)
-            {
-                int size = char.IsHighSurrogate(ch) ? 4 : char.IsLowSurrogate(ch) ? 0 : Encoding.UTF8.GetByteCount(new[] { ch });
-                if (octets + size > 75)
-                {
-                    sb.Append("\r\n ");
-                    octets = 1;
-                }
-                sb.Append(ch);
-                octets += size;
-            }
-            sb.Append("\r\n");
         }
     }
 }

@@ -1,8 +1,12 @@
 // Replacement for Aspose.Email's MapiContact (with its name, address, telephone, professional and
-// personal property sets) and MapiElectronicAddress, with the members this program reads. Plain
-// data holders: the conversion fills them from the store and the exporters read them.
+// personal property sets), MapiElectronicAddress and ContactSaveFormat, with the members this program
+// reads. FromVCard reads a vCard (2.1, 3.0 or 4.0) and Save writes one (3.0); the exporters read the
+// property sets.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace Aspose.Email.Mapi
 {
@@ -59,7 +63,127 @@ namespace Aspose.Email.Mapi
 
         public BodyContentType BodyType => string.IsNullOrEmpty(BodyHtml) ? BodyContentType.PlainText : BodyContentType.Html;
 
+        /// <summary>
+        /// Reads the first card of a vCard text: names, up to three e-mail addresses, telephone and
+        /// fax numbers by their types, work, home and other addresses, company, title, web page and
+        /// notes.
+        /// </summary>
+        public static MapiContact FromVCard(Stream stream)
+        {
+            var contact = new MapiContact();
+            var emails = new List<string>();
+            bool inCard = false, found = false;
+            foreach (ContentLine line in ContentLine.Read(stream))
+            {
+                if (line.Name == "BEGIN" && line.Value.Trim().Equals("VCARD", StringComparison.OrdinalIgnoreCase)) { inCard = found = true; continue; }
+                if (line.Name == "END" && inCard) break;
+                if (!inCard) continue;
+                HashSet<string> types = line.Types;
+                string[] p = line.Parts;
+                string Part(int i) => i < p.Length && p[i].Length > 0 ? p[i] : null;
+                switch (line.Name)
+                {
+                    case "FN": contact.NameInfo.DisplayName = line.Value; break;
+                    case "N":
+                        contact.NameInfo.Surname = Part(0);
+                        contact.NameInfo.GivenName = Part(1);
+                        contact.NameInfo.MiddleName = Part(2);
+                        contact.NameInfo.DisplayNamePrefix = Part(3);
+                        contact.NameInfo.Generation = Part(4);
+                        break;
+                    case "NICKNAME": contact.NameInfo.Nickname = line.Value; break;
+                    case "EMAIL": emails.Add(line.Value.Trim()); break;
+                    case "ORG":
+                        contact.ProfessionalInfo.CompanyName = Part(0);
+                        contact.ProfessionalInfo.DepartmentName = Part(1);
+                        break;
+                    case "TITLE": contact.ProfessionalInfo.Title = line.Value; break;
+                    case "ROLE": contact.ProfessionalInfo.Profession = line.Value; break;
+                    case "URL": contact.PersonalInfo.BusinessHomePage = line.Value; break;
+                    case "NOTE": contact.Body = contact.PersonalInfo.Notes = line.Value; break;
+                    case "CATEGORIES": contact.Categories = line.Value.Split(',').Select(c => c.Trim()).Where(c => c.Length > 0).ToArray(); break;
+                    case "ADR":
+                        MapiContactPhysicalAddress address = types.Contains("WORK") ? contact.PhysicalAddresses.WorkAddress :
+                            types.Contains("HOME") ? contact.PhysicalAddresses.HomeAddress : contact.PhysicalAddresses.OtherAddress;
+                        address.Street = string.Join("\r\n", new[] { Part(1), Part(2) }.Where(x => x != null));
+                        address.City = Part(3);
+                        address.StateOrProvince = Part(4);
+                        address.PostalCode = Part(5);
+                        address.Country = Part(6);
+                        break;
+                    case "TEL":
+                        string number = line.Value.Trim();
+                        MapiContactTelephonePropertySet t = contact.Telephones;
+                        if (types.Contains("FAX"))
+                        {
+                            var fax = new MapiElectronicAddress { FaxNumber = number, AddressType = "FAX" };
+                            if (types.Contains("HOME")) contact.ElectronicAddresses.HomeFax = fax; else contact.ElectronicAddresses.BusinessFax = fax;
+                        }
+                        else if (types.Contains("CELL")) t.MobileTelephoneNumber = number;
+                        else if (types.Contains("PAGER")) t.PagerTelephoneNumber = number;
+                        else if (types.Contains("HOME")) { if (t.HomeTelephoneNumber == null) t.HomeTelephoneNumber = number; else t.Home2TelephoneNumber = number; }
+                        else if (types.Contains("WORK")) { if (t.BusinessTelephoneNumber == null) t.BusinessTelephoneNumber = number; else t.Business2TelephoneNumber = number; }
+                        else t.OtherTelephoneNumber = number;
+                        break;
+                }
+            }
+            if (!found) throw new InvalidDataException("The text holds no vCard.");
+            MapiContactNamePropertySet name = contact.NameInfo;
+            if (string.IsNullOrEmpty(name.DisplayName))
+                name.DisplayName = string.Join(" ", new[] { name.GivenName, name.MiddleName, name.Surname }.Where(x => !string.IsNullOrEmpty(x)));
+            contact.Subject = name.DisplayName;
+            name.FileUnder = string.IsNullOrEmpty(name.Surname) ? name.DisplayName : name.Surname + (string.IsNullOrEmpty(name.GivenName) ? string.Empty : ", " + name.GivenName);
+            MapiElectronicAddress[] slots = emails.Take(3).Select(e => new MapiElectronicAddress(name.DisplayName + " (" + e + ")", e, e)).ToArray();
+            contact.ElectronicAddresses.Email1 = slots.ElementAtOrDefault(0);
+            contact.ElectronicAddresses.Email2 = slots.ElementAtOrDefault(1);
+            contact.ElectronicAddresses.Email3 = slots.ElementAtOrDefault(2);
+            return contact;
+        }
+
+        /// <summary>Writes the contact as a vCard 3.0 file, replacing it.</summary>
+        public void Save(string fileName, ContactSaveFormat format)
+        {
+            MapiContactNamePropertySet n = NameInfo;
+            var lines = new List<string> { "BEGIN:VCARD", "VERSION:3.0", "FN:" + ContentLine.Escape(n.DisplayName) };
+            lines.Add("N:" + string.Join(";", new[] { n.Surname, n.GivenName, n.MiddleName, n.DisplayNamePrefix, n.Generation }.Select(ContentLine.Escape)));
+            if (!string.IsNullOrEmpty(n.Nickname)) lines.Add("NICKNAME:" + ContentLine.Escape(n.Nickname));
+            if (!string.IsNullOrEmpty(ProfessionalInfo.CompanyName) || !string.IsNullOrEmpty(ProfessionalInfo.DepartmentName))
+                lines.Add("ORG:" + ContentLine.Escape(ProfessionalInfo.CompanyName) + ";" + ContentLine.Escape(ProfessionalInfo.DepartmentName));
+            if (!string.IsNullOrEmpty(ProfessionalInfo.Title)) lines.Add("TITLE:" + ContentLine.Escape(ProfessionalInfo.Title));
+            foreach (MapiElectronicAddress e in new[] { ElectronicAddresses.Email1, ElectronicAddresses.Email2, ElectronicAddresses.Email3 })
+                if (!string.IsNullOrEmpty(e?.EmailAddress)) lines.Add("EMAIL;TYPE=INTERNET:" + e.EmailAddress);
+            void Tel(string type, string number)
+            {
+                if (!string.IsNullOrEmpty(number)) lines.Add("TEL;TYPE=" + type + ":" + number);
+            }
+            Tel("WORK,VOICE", Telephones.BusinessTelephoneNumber);
+            Tel("WORK,VOICE", Telephones.Business2TelephoneNumber);
+            Tel("HOME,VOICE", Telephones.HomeTelephoneNumber);
+            Tel("HOME,VOICE", Telephones.Home2TelephoneNumber);
+            Tel("CELL", Telephones.MobileTelephoneNumber);
+            Tel("PAGER", Telephones.PagerTelephoneNumber);
+            Tel("VOICE", Telephones.OtherTelephoneNumber);
+            Tel("WORK,FAX", ElectronicAddresses.BusinessFax?.FaxNumber);
+            Tel("HOME,FAX", ElectronicAddresses.HomeFax?.FaxNumber);
+            foreach (var a in new[] { ("WORK", PhysicalAddresses.WorkAddress), ("HOME", PhysicalAddresses.HomeAddress), ("POSTAL", PhysicalAddresses.OtherAddress) })
+                if (!string.IsNullOrEmpty(a.Item2.Address))
+                    lines.Add("ADR;TYPE=" + a.Item1 + ":;;" + string.Join(";", new[] { a.Item2.Street, a.Item2.City, a.Item2.StateOrProvince, a.Item2.PostalCode, a.Item2.Country }.Select(ContentLine.Escape)));
+            if (!string.IsNullOrEmpty(PersonalInfo.BusinessHomePage)) lines.Add("URL:" + PersonalInfo.BusinessHomePage);
+            if (Categories != null && Categories.Length > 0) lines.Add("CATEGORIES:" + string.Join(",", Categories.Select(ContentLine.Escape)));
+            if (!string.IsNullOrEmpty(Body)) lines.Add("NOTE:" + ContentLine.Escape(Body));
+            lines.Add("END:VCARD");
+            var sb = new StringBuilder();
+            foreach (string line in lines) ContentLine.Fold(sb, line);
+            File.WriteAllText(fileName, sb.ToString(), new UTF8Encoding(false));
+        }
+
         public void Dispose() { }
+    }
+
+    /// <summary>The formats MapiContact.Save writes.</summary>
+    public enum ContactSaveFormat
+    {
+        VCard
     }
 
     public class MapiContactNamePropertySet

@@ -127,11 +127,12 @@ namespace WelneLix
             const string text = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
             const string style = "urn:oasis:names:tc:opendocument:xmlns:style:1.0";
             const string manifest = "urn:oasis:names:tc:opendocument:xmlns:manifest:1.0";
+            XmlWriterSettings closing = new XmlWriterSettings { CloseOutput = true };
             using (ZipArchive zip = new ZipArchive(new FileStream(path, FileMode.Create), ZipArchiveMode.Create))
             {
                 using (StreamWriter mimetype = new StreamWriter(zip.CreateEntry("mimetype", CompressionLevel.NoCompression).Open(), new UTF8Encoding(false)))
                     mimetype.Write("application/vnd.oasis.opendocument.text");
-                using (XmlWriter xml = XmlWriter.Create(zip.CreateEntry("META-INF/manifest.xml").Open()))
+                using (XmlWriter xml = XmlWriter.Create(zip.CreateEntry("META-INF/manifest.xml").Open(), closing))
                 {
                     xml.WriteStartElement("manifest", "manifest", manifest);
                     xml.WriteAttributeString("manifest", "version", manifest, "1.2");
@@ -144,7 +145,7 @@ namespace WelneLix
                     }
                     xml.WriteEndElement();
                 }
-                using (XmlWriter xml = XmlWriter.Create(zip.CreateEntry("content.xml").Open()))
+                using (XmlWriter xml = XmlWriter.Create(zip.CreateEntry("content.xml").Open(), closing))
                 {
                     xml.WriteStartElement("office", "document-content", office);
                     xml.WriteAttributeString("xmlns", "text", null, text);

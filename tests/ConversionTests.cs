@@ -4,8 +4,11 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Text;
 using System.Windows.Forms;
 using App.Strings;
+using Microsoft.Data.Sqlite;
+using MimeKit;
 using Xunit;
 
 namespace WelneLix.Tests
@@ -19,10 +22,17 @@ namespace WelneLix.Tests
         /// </summary>
         internal static List<string> Convert(string root, int mode, Action<MainWindow> options = null)
         {
+            return Convert(root, mode, out string _, options);
+        }
+
+        /// <summary>The same; desktop is where SaveAttachments puts the attachments of this run.</summary>
+        internal static List<string> Convert(string root, int mode, out string desktop, Action<MainWindow> options = null)
+        {
             string source = Path.Combine(root, "source");
-            Directory.CreateDirectory(source);
-            StandIn.SampleStore.Write(Path.Combine(source, "sample.db"));
+            if (!File.Exists(Path.Combine(source, "sample.db")))
+                StandIn.SampleStore.Write(Path.Combine(source, "sample.db"));
             List<string> texts = null;
+            string attachments = null;
             Support.WithWindow(window =>
             {
                 Support.Set(window, "currentStep", 2);
@@ -48,28 +58,76 @@ namespace WelneLix.Tests
                         Thread.Sleep(10);
                     }
                 });
+                attachments = Support.Get<string>(window, "desktopOutputPath");
             });
+            desktop = attachments;
             return texts;
         }
 
         private static string NewRoot() => Path.Combine(Path.GetTempPath(), "welnelix-conv-" + Guid.NewGuid().ToString("N"));
 
-        [Fact]
-        public void EmlWritesEachTickedFolderAsFilesInTheTree()
+        private static void Delete(params string[] folders)
+        {
+            foreach (string folder in folders)
+                if (folder != null && Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+        }
+
+        private const string Inbox = "out/sample/alice@example.com/Inbox/";
+
+        [Theory]
+        [InlineData(1, ".msg")]
+        [InlineData(2, ".eml")]
+        [InlineData(3, ".emlx")]
+        [InlineData(17, "")]
+        public void MessageFilesKeepTheFolderTreeAndTheWholeMessage(int mode, string extension)
         {
             string root = NewRoot();
             try
             {
-                List<string> texts = Convert(root, 2);
-                string out_ = Path.Combine(root, "out");
-                foreach (string f in Directory.GetFiles(out_, "*", SearchOption.AllDirectories))
-                    Console.WriteLine(f);
-                Console.WriteLine(string.Join("|", texts));
+                List<string> texts = Convert(root, mode);
+
+                Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);
+                string folder = Path.Combine(root, Inbox + (mode == 17 ? "cur/" : ""));
+                string file = folder + "Meeting agenda_4.3.2024" + extension;
+                Assert.Equal(new[] { file, folder + "Welcome to the team_1.3.2024" + extension }, Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal));
+                Assert.True(File.Exists(Path.Combine(root, "out/sample/alice@example.com/Inbox/Projects/2024" + (mode == 17 ? "/cur" : "") + "/Budget 2024_15.1.2024" + extension)));
+                Assert.Empty(Directory.GetFiles(Path.Combine(root, "out/sample/alice@example.com/Drafts"), "*", SearchOption.AllDirectories));
+                Assert.Contains(@"sample\alice@example.com\Drafts: 0 of 0 items converted", File.ReadAllText(Path.Combine(root, "ConversionLog.txt")));
+                Assert.True(File.Exists(Path.Combine(root, "out/sample/alice@example.com/Contacts" + (mode == 17 ? "/cur" : "") + "/Carol Smith.vcf")));
+
+                byte[] bytes = File.ReadAllBytes(file);
+                if (mode == 1)
+                {
+                    // An Outlook message is a compound file; its texts are kept as UTF-16.
+                    Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, bytes.Take(4));
+                    string unicode = Encoding.Unicode.GetString(bytes) + Encoding.Unicode.GetString(bytes, 1, bytes.Length - 1);
+                    foreach (string part in new[] { "Meeting agenda", "carol@example.com", "the agenda is attached.", "agenda.txt" })
+                        Assert.Contains(part, unicode);
+                    Assert.Contains("1. Budget", Encoding.ASCII.GetString(bytes));
+                    return;
+                }
+                int skip = 0;
+                if (mode == 3)
+                {
+                    // An Apple Mail message: the MIME text's length, the text, then the property list.
+                    string head = Encoding.ASCII.GetString(bytes, 0, 12).Split('\n')[0];
+                    skip = head.Length + 1;
+                    Assert.Contains("<key>date-received</key>", Encoding.UTF8.GetString(bytes, skip + int.Parse(head), bytes.Length - skip - int.Parse(head)));
+                }
+                MimeMessage message = MimeMessage.Load(new MemoryStream(bytes, skip, bytes.Length - skip));
+                Assert.Equal("Meeting agenda", message.Subject);
+                Assert.Equal("carol@example.com", message.From.Mailboxes.Single().Address);
+                Assert.Equal(new DateTimeOffset(2024, 3, 4, 14, 30, 0, TimeSpan.Zero), message.Date);
+                Assert.Contains("the agenda is attached.", message.TextBody);
+                MimePart attachment = message.Attachments.OfType<MimePart>().Single();
+                Assert.Equal("agenda.txt", attachment.FileName);
+                using (StreamReader reader = new StreamReader(attachment.Content.Open()))
+                    Assert.StartsWith("1. Budget", reader.ReadToEnd());
             }
             finally
             {
-                if (Directory.Exists(root))
-                    Directory.Delete(root, true);
+                Delete(root);
             }
         }
     }

@@ -41,7 +41,7 @@ namespace WelneLix
             switch (itemType)
             {
                 case 5:
-                    WritePdf(fields, lines, path);
+                    WritePdf(mail.Subject, fields, lines, path);
                     break;
                 case 6:
                     WriteOdt(fields, lines, path);
@@ -55,9 +55,10 @@ namespace WelneLix
             }
         }
 
-        private static void WritePdf(List<KeyValuePair<string, string>> fields, string[] lines, string path)
+        private static void WritePdf(string subject, List<KeyValuePair<string, string>> fields, string[] lines, string path)
         {
             Document document = new Document();
+            document.Info.Title = subject;
             Section section = document.AddSection();
             foreach (KeyValuePair<string, string> field in fields)
             {

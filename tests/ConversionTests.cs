@@ -130,5 +130,70 @@ namespace WelneLix.Tests
                 Delete(root);
             }
         }
+    
+        /// <summary>The text a document file shows.</summary>
+        private static string DocumentText(string file)
+        {
+            switch (Path.GetExtension(file))
+            {
+                case ".mhtml":
+                    return MimeMessage.Load(file).HtmlBody;
+                case ".odt":
+                case ".docx":
+                    using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(file))
+                    using (Stream content = zip.GetEntry(file.EndsWith(".odt") ? "content.xml" : "word/document.xml").Open())
+                        return string.Join("\n", System.Xml.Linq.XDocument.Load(content).Descendants().Where(e => e.Name.LocalName == "p").Select(e => e.Value));
+                default:
+                    return File.ReadAllText(file);
+            }
+        }
+
+        [Theory]
+        [InlineData(4, ".txt")]
+        [InlineData(6, ".html")]
+        [InlineData(7, ".mhtml")]
+        [InlineData(8, ".odt")]
+        [InlineData(9, ".rtf")]
+        [InlineData(10, ".docx")]
+        [InlineData(14, ".pdf")]
+        public void DocumentsShowTheMessageAndItsAttachmentIsSavedBeside(int mode, string extension)
+        {
+            string root = NewRoot();
+            string desktop = null;
+            try
+            {
+                Convert(root, mode, out desktop);
+
+                string file = Path.Combine(root, Inbox + "Meeting agenda_4.3.2024" + extension);
+                string attachment = desktop.Replace('\\', '/') + "/sample/alice@example.com/Inbox/Meeting agenda_4.3.2024/agenda.txt";
+                Assert.StartsWith("1. Budget", File.ReadAllText(attachment));
+                string newsletter = Path.Combine(root, "out/sample/bob@example.org/Inbox/Newsletter March_2.3.2024" + extension);
+                if (mode == 14)
+                {
+                    using (PdfSharpCore.Pdf.PdfDocument pdf = PdfSharpCore.Pdf.IO.PdfReader.Open(file, PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly))
+                    {
+                        Assert.Equal("Meeting agenda", pdf.Info.Title);
+                        Assert.True(pdf.PageCount >= 1);
+                    }
+                    Assert.True(File.Exists(newsletter));
+                    return;
+                }
+                string text = DocumentText(file);
+                if (mode == 9)
+                    text = text.Replace("{\\b ", "").Replace("} ", " ").Replace("\\par", "");
+                foreach (string part in new[] { "Meeting agenda", "Carol Smith", "carol@example.com", "Monday, March 4, 2024 2:30 PM", "is attached.", "agenda.txt" })
+                    Assert.Contains(part, text);
+
+                // A message with only a HTML body: the HTML formats keep its markup, the others show its text.
+                string news = DocumentText(newsletter);
+                Assert.Contains(mode == 6 || mode == 7 ? "<p>Spring is here.</p>" : "Spring is here.", news);
+                if (mode != 6 && mode != 7)
+                    Assert.DoesNotContain("<", news.Replace("<news@example.net>", "").Replace("<bob@example.org>", "").Replace("<?xml", ""));
+            }
+            finally
+            {
+                Delete(root, desktop);
+            }
+        }
     }
 }

@@ -195,5 +195,76 @@ namespace WelneLix.Tests
                 Delete(root, desktop);
             }
         }
+    
+        /// <summary>The records of a CSV text, each as its fields (quoted fields may hold commas and line breaks).</summary>
+        private static List<List<string>> CsvRecords(string text)
+        {
+            List<List<string>> records = new List<List<string>>();
+            List<string> record = new List<string>();
+            StringBuilder field = new StringBuilder();
+            bool quoted = false;
+            foreach (char c in text)
+            {
+                if (c == '"')
+                    quoted = !quoted;
+                else if (c == ',' && !quoted)
+                {
+                    record.Add(field.ToString());
+                    field.Clear();
+                }
+                else if (c == '\n' && !quoted)
+                {
+                    records.Add(record);
+                    record = new List<string>();
+                }
+                else if (c != '\r' || quoted)
+                    field.Append(c);
+            }
+            return records;
+        }
+
+        [Fact]
+        public void FolderFilesHoldTheirFoldersItems()
+        {
+            string root = NewRoot();
+            string desktop = null;
+            try
+            {
+                // MBOX: a file per folder beside the folder of its subfolders, read back as ScanMboxFile reads one.
+                Convert(root + "/mbox", 5);
+                List<string> subjects = new List<string>();
+                using (FileStream stream = File.OpenRead(root + "/mbox/out/sample/alice@example.com/Inbox.mbox"))
+                {
+                    var reader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(stream, new Aspose.Email.Storage.Mbox.MboxLoadOptions());
+                    for (Aspose.Email.MailMessage m = reader.ReadNextMessage(); m != null; m = reader.ReadNextMessage())
+                        subjects.Add(m.Subject + "|" + m.Attachments.Count);
+                }
+                Assert.Equal(new[] { "Welcome to the team|0", "Meeting agenda|1" }, subjects);
+                Assert.True(File.Exists(root + "/mbox/out/sample/alice@example.com/Inbox/Projects/2024.mbox"));
+                Assert.Equal(0, new FileInfo(root + "/mbox/out/sample/alice@example.com/Drafts.mbox").Length);
+
+                // CSV in the encoding picked: one row per item, 8 columns for a message, 12 for an appointment, 78 for a contact.
+                Convert(root + "/csv", 12, window => Support.Get<ComboBox>(window, "encodingComboBox").SelectedIndex = 1);
+                byte[] inbox = File.ReadAllBytes(root + "/csv/out/sample/alice@example.com/Inbox.csv");
+                Assert.Equal(new byte[] { 0xFF, 0xFE }, inbox.Take(2));
+                List<List<string>> rows = CsvRecords(Encoding.Unicode.GetString(inbox, 2, inbox.Length - 2));
+                Assert.Equal(new[] { 8, 8 }, rows.Select(r => r.Count));
+                Assert.Equal(new[] { "Meeting agenda", "carol@example.com", "Alice Jones", "", "agenda.txt;" }, new[] { rows[1][1], rows[1][3], rows[1][4], rows[1][5], rows[1][6] });
+                Assert.StartsWith("1. Budget", File.ReadAllText(rows[1][7].Replace('\\', '/') + "/agenda.txt"));
+                Assert.Equal(new[] { 12 }, CsvRecords(File.ReadAllText(root + "/csv/out/sample/alice@example.com/Calendar.csv", Encoding.Unicode)).Select(r => r.Count));
+                List<List<string>> contacts = CsvRecords(File.ReadAllText(root + "/csv/out/sample/alice@example.com/Contacts.csv", Encoding.Unicode));
+                Assert.Equal(new[] { 78, 78 }, contacts.Select(r => r.Count));
+                Assert.Equal(new[] { "Jürgen", "Müller" }, new[] { contacts[1][1], contacts[1][3] });
+
+                // vCard: a file per contact; messages and appointments have no vCard form.
+                Convert(root + "/vcf", 13, out desktop);
+                Assert.Equal(new[] { "Carol Smith.vcf", "Jürgen Müller.vcf" }, Directory.GetFiles(root + "/vcf/out", "*", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+                Assert.Contains("EMAIL;TYPE=INTERNET:juergen.mueller@example.de", File.ReadAllText(root + "/vcf/out/sample/alice@example.com/Contacts/Jürgen Müller.vcf"));
+            }
+            finally
+            {
+                Delete(root, desktop);
+            }
+        }
     }
 }

@@ -266,5 +266,107 @@ namespace WelneLix.Tests
                 Delete(root, desktop);
             }
         }
+    
+        [Fact]
+        public void NamesFollowThePickedPatternAndNeverReplaceAnotherMessage()
+        {
+            string root = NewRoot();
+            try
+            {
+                // A second copy of the first message in the Inbox: same subject and date.
+                StandIn.SampleStore.Write(root + "/source/sample.db");
+                using (SqliteConnection conn = new SqliteConnection("Data Source=" + root + "/source/sample.db;Pooling=False"))
+                {
+                    conn.Open();
+                    new SqliteCommand("INSERT INTO Messages SELECT 100, ContainerID, Subject, Received FROM Messages WHERE MessageID = 1", conn).ExecuteNonQuery();
+                    new SqliteCommand("INSERT INTO Bodies SELECT 100, Body FROM Bodies WHERE MessageID = 1", conn).ExecuteNonQuery();
+                }
+                string inbox = root + "/" + Inbox;
+                string sent = root + "/out/sample/alice@example.com/Sent Items/";
+                string[] Names(string folder) => Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+
+                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 0);
+                string[] names = Names(inbox);
+                Assert.Equal(3, names.Length);
+                Assert.Equal(new[] { "Meeting agenda_4.3.2024.eml", "Welcome to the team_1.3.2024.eml" }, names.Take(2));
+                Assert.Matches("^Welcome to the team_1\\.3\\.2024_[A-Z]{4}\\.eml$", names[2]);
+                Assert.Equal(new[] { "Re_ Welcome to the team_1.3.2024.eml" }, Names(sent));
+
+                Directory.Delete(root + "/out", true);
+                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 8);
+                Assert.Contains("2024.3.1_Carol Smith _carol@example.com__Welcome to the team.eml", Names(inbox));
+                Assert.Contains("2024.3.4_Carol Smith _carol@example.com__Meeting agenda.eml", Names(inbox));
+
+                // The running number restarts in each folder; a second run into the same output adds letters.
+                Directory.Delete(root + "/out", true);
+                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 9);
+                Assert.Equal(new[] { "1.eml", "2.eml", "3.eml" }, Names(inbox));
+                Assert.Equal(new[] { "1.eml" }, Names(sent));
+                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 9);
+                Assert.Equal(6, Names(inbox).Length);
+                Assert.Matches("^1_[A-Z]{4}\\.eml$", Names(sent)[1]);
+            }
+            finally
+            {
+                Delete(root);
+            }
+        }
+
+        [Fact]
+        public void FiltersApplyOnlyWhileTheFilterTabIsOn()
+        {
+            string root = NewRoot();
+            try
+            {
+                void SenderFilter(MainWindow window, bool on)
+                {
+                    Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = on;
+                    Support.Get<CheckBox>(window, "senderFilterCheck").Checked = true;
+                    Support.Get<TextBox>(window, "senderFilterBox").Text = "CAROL";
+                }
+                Convert(root, 2, window => SenderFilter(window, true));
+                Assert.Equal(new[] { "Meeting agenda_4.3.2024.eml", "Welcome to the team_1.3.2024.eml" }, Directory.GetFiles(root + "/" + Inbox).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Empty(Directory.GetFiles(root + "/out/sample/bob@example.org/Inbox"));
+                Assert.Empty(Directory.GetFiles(root + "/out/sample/alice@example.com/Sent Items"));
+                // Contacts have no sender: the filter is for messages.
+                Assert.Equal(2, Directory.GetFiles(root + "/out/sample/alice@example.com/Contacts").Length);
+
+                Directory.Delete(root + "/out", true);
+                Convert(root, 2, window => SenderFilter(window, false));
+                Assert.Single(Directory.GetFiles(root + "/out/sample/bob@example.org/Inbox"));
+            }
+            finally
+            {
+                Delete(root);
+            }
+        }
+
+        [Fact]
+        public void OutputThatCannotBeWrittenIsReportedAndLogged()
+        {
+            string root = NewRoot();
+            try
+            {
+                // The store's folder in the output is taken by a file.
+                Directory.CreateDirectory(root + "/out");
+                File.WriteAllText(root + "/out/sample", "taken");
+
+                List<string> texts = Convert(root, 2);
+
+                Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);
+                Assert.Equal(StringTable.StringAt586(), texts[1]);
+                Assert.Contains(@"sample\alice@example.com\Inbox: ", File.ReadAllText(root + "/ConversionLog.txt"));
+                Assert.Equal(new[] { root + "/out/sample" }, Directory.GetFileSystemEntries(root + "/out"));
+
+                // An output path under a file cannot be made at all.
+                texts = Convert(root, 2, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/out/sample/out");
+                Assert.Single(texts);
+                Assert.Contains("IOException", texts[0]);
+            }
+            finally
+            {
+                Delete(root);
+            }
+        }
     }
 }

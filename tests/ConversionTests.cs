@@ -368,5 +368,29 @@ namespace WelneLix.Tests
                 Delete(root);
             }
         }
+    
+        [Fact]
+        public void RecipientsKeepTheirKindInTheRowsAndTheCcFilter()
+        {
+            string text = "From: Carol Smith <carol@example.com>\r\nTo: Alice Jones <alice@example.com>, bob@example.org\r\n" +
+                "Cc: Dave Brown <dave@example.com>, undisclosed-recipients:;\r\nBcc: eve@example.net\r\nSubject: Plan\r\n" +
+                "Date: Mon, 04 Mar 2024 14:30:00 +0000\r\n\r\nBody\r\n";
+            Aspose.Email.MailMessage mail = Aspose.Email.MailMessage.Load(new MemoryStream(Encoding.ASCII.GetBytes(text)));
+            Aspose.Email.Mapi.MapiMessage message = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mail);
+            using (MainWindow window = new MainWindow())
+            {
+                List<string> row = CsvRecords((string)Support.Call(window, "BuildMessageRow", message, mail, Path.GetTempPath()) + "\n")[0];
+                Assert.Equal(new[] { "Alice Jones; bob@example.org", "Dave Brown; undisclosed-recipients" }, new[] { row[4], row[5] });
+
+                // The cc box searches the To names.
+                Support.Get<CheckBox>(window, "ccFilterCheck").Checked = true;
+                Support.Get<TextBox>(window, "ccFilterBox").Text = "bob@";
+                Assert.True((bool)Support.Call(window, "MessageMatchesFilters", message, "carol@example.com", message.DeliveryTime));
+                Support.Get<TextBox>(window, "ccFilterBox").Text = "dave";
+                Assert.False((bool)Support.Call(window, "MessageMatchesFilters", message, "carol@example.com", message.DeliveryTime));
+            }
+            Assert.Equal(new[] { "alice@example.com:MAPI_TO", "bob@example.org:MAPI_TO", "dave@example.com:MAPI_CC", ":MAPI_CC", "eve@example.net:MAPI_BCC" },
+                message.Recipients.Select(r => r.EmailAddress + ":" + r.RecipientType));
+        }
     }
 }

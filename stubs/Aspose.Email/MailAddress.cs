@@ -9,8 +9,6 @@ namespace Aspose.Email
     /// <summary>One mailbox: an address and an optional display name.</summary>
     public class MailAddress
     {
-        public MailAddress(string address) : this(address, null) { }
-
         public MailAddress(string address, string displayName)
         {
             Address = address ?? string.Empty;
@@ -28,16 +26,6 @@ namespace Aspose.Email
             {
                 int at = Address.LastIndexOf('@');
                 return at < 0 ? Address : Address.Substring(0, at);
-            }
-        }
-
-        /// <summary>The domain part of the address (after the '@').</summary>
-        public string Host
-        {
-            get
-            {
-                int at = Address.LastIndexOf('@');
-                return at < 0 ? string.Empty : Address.Substring(at + 1);
             }
         }
 

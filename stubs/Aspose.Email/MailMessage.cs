@@ -1,5 +1,5 @@
 // Replacement for Aspose.Email's MailMessage (and its header list) with the members this program
-// calls, over MimeKit: Load parses MIME text, Save writes .eml, .msg (MsgKit), .mhtml or .html.
+// calls, over MimeKit: Load parses MIME text, Save writes .eml, .mhtml or .html.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -77,13 +77,6 @@ namespace Aspose.Email
             return MimeConversion.FromMime(mime);
         }
 
-        /// <summary>Reads a message from a file of MIME text.</summary>
-        public static MailMessage Load(string fileName)
-        {
-            using (var fs = File.OpenRead(fileName))
-                return Load(fs);
-        }
-
         /// <summary>Writes the message in the format the options name.</summary>
         public void Save(string fileName, SaveOptions options)
         {
@@ -96,9 +89,6 @@ namespace Aspose.Email
         {
             switch ((options ?? SaveOptions.DefaultEml).Format)
             {
-                case SaveFormat.Msg:
-                    MimeConversion.WriteMsg(this, stream);
-                    break;
                 case SaveFormat.Mhtml:
                     MimeConversion.WriteMhtml(this, stream);
                     break;

@@ -1,12 +1,11 @@
 // Replacement for Aspose.Email's SaveOptions (the formats MailMessage.Save writes) with the
-// members this program calls, over MimeKit and MsgKit.
+// members this program calls, over MimeKit.
 namespace Aspose.Email
 {
     /// <summary>The file formats a MailMessage can be saved in.</summary>
     public enum SaveFormat
     {
         Eml,
-        Msg,
         Mhtml,
         Html
     }
@@ -21,12 +20,6 @@ namespace Aspose.Email
         /// <summary>MIME text (.eml).</summary>
         public static EmlSaveOptions DefaultEml => new EmlSaveOptions();
 
-        /// <summary>Outlook message (.msg, Unicode), written by MsgKit.</summary>
-        public static MsgSaveOptions DefaultMsgUnicode => new MsgSaveOptions();
-
-        /// <summary>Outlook message (.msg); MsgKit writes the Unicode form.</summary>
-        public static MsgSaveOptions DefaultMsg => new MsgSaveOptions();
-
         /// <summary>Web archive (.mht/.mhtml): a header block and the body with its inline resources.</summary>
         public static MhtSaveOptions DefaultMhtml => new MhtSaveOptions();
 
@@ -35,8 +28,6 @@ namespace Aspose.Email
     }
 
     public class EmlSaveOptions : SaveOptions { public EmlSaveOptions() : base(SaveFormat.Eml) { } }
-
-    public class MsgSaveOptions : SaveOptions { public MsgSaveOptions() : base(SaveFormat.Msg) { } }
 
     public class MhtSaveOptions : SaveOptions { public MhtSaveOptions() : base(SaveFormat.Mhtml) { } }
 

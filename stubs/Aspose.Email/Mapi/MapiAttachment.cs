@@ -94,10 +94,6 @@ namespace Aspose.Email.Mapi
             File.WriteAllBytes(fileName, BinaryData);
         }
 
-        public void Save(Stream stream)
-        {
-            stream.Write(BinaryData, 0, BinaryData.Length);
-        }
 
         // An 8.3 name: up to 8 characters of the name (letters and digits) and 3 of the extension.
         private static string ShortName(string name)
@@ -116,10 +112,5 @@ namespace Aspose.Email.Mapi
 
     public class MapiAttachmentCollection : List<MapiAttachment>
     {
-        /// <summary>Attaches a file's content under the given name.</summary>
-        public void Add(string name, byte[] data)
-        {
-            Add(MapiAttachment.FromContent(name, null, null, data));
-        }
     }
 }

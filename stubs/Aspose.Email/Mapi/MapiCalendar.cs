@@ -24,15 +24,6 @@ namespace Aspose.Email.Mapi
     {
         public MapiCalendar() { }
 
-        public MapiCalendar(string location, string subject, string body, DateTime startDate, DateTime endDate)
-        {
-            Location = location;
-            Subject = subject;
-            Body = body;
-            StartDate = startDate;
-            EndDate = endDate;
-        }
-
         public string Subject { get; set; } = string.Empty;
 
         public string Location { get; set; } = string.Empty;

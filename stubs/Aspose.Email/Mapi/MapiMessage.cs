@@ -121,13 +121,7 @@ namespace Aspose.Email.Mapi
         public void Save(string fileName)
         {
             using (var fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
-                Save(fs);
-        }
-
-        /// <summary>Writes the message as an Outlook .msg file (MsgKit).</summary>
-        public void Save(Stream stream)
-        {
-            MimeConversion.WriteMsg(source, stream);
+                MimeConversion.WriteMsg(source, fs);
         }
 
         /// <summary>Writes the message's MIME text (for the PST stand-in).</summary>

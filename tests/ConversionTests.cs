@@ -392,5 +392,28 @@ namespace WelneLix.Tests
             Assert.Equal(new[] { "alice@example.com:MAPI_TO", "bob@example.org:MAPI_TO", "dave@example.com:MAPI_CC", ":MAPI_CC", "eve@example.net:MAPI_BCC" },
                 message.Recipients.Select(r => r.EmailAddress + ":" + r.RecipientType));
         }
+    
+        [Fact]
+        public void PstGetsTheTickedFoldersMessagesInTheirTree()
+        {
+            string root = NewRoot();
+            try
+            {
+                List<string> texts = Convert(root, 0, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/Out.pst");
+
+                Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + root + "/Out.pst", texts[0]);
+                Dictionary<string, string> store = PstTests.ReadStore(root + "/Out.pst");
+                Assert.Equal(new[] { "sample/alice@example.com/Inbox/000001.eml", "sample/alice@example.com/Inbox/000002.eml" },
+                    store.Keys.Where(k => k.StartsWith("sample/alice@example.com/Inbox/0")).OrderBy(k => k, StringComparer.Ordinal));
+                Assert.Contains("Subject: Meeting agenda", store["sample/alice@example.com/Inbox/000002.eml"]);
+                Assert.Contains("sample/alice@example.com/Drafts/", store.Keys);
+                Assert.Contains("sample/bob@example.org/Archive/Old/", store.Keys);
+                Assert.Equal(7, store.Keys.Count(k => k.EndsWith(".eml")));
+            }
+            finally
+            {
+                Delete(root);
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -59,6 +60,8 @@ namespace WelneLix
         {
             Document document = new Document();
             document.Info.Title = subject;
+            // A family the system has (PdfSharpCore reads the system's font files); else it takes any face.
+            document.Styles[StyleNames.Normal].Font.Name = Environment.OSVersion.Platform == PlatformID.Win32NT ? "Arial" : "DejaVu Sans";
             Section section = document.AddSection();
             foreach (KeyValuePair<string, string> field in fields)
             {

@@ -305,21 +305,11 @@ inner body
                 string log = Path.GetTempFileName();
                 Support.Set(window, "defaultOrganizerAddress", "alice.smith@example.com");
                 var start = new DateTime(2024, 3, 4, 9, 0, 0);
-                var appointment = new MapiCalendar("Room 1", "Team sync", "<p>Agenda</p>", start, start.AddHours(1))
-                {
-                    Recurrence = new MapiCalendarEventRecurrence
-                    {
-                        RecurrencePattern = new MapiCalendarRecurrencePattern
-                        {
-                            PatternType = MapiCalendarRecurrencePatternType.Week,
-                            Period = 2,
-                            WeekDays = MapiCalendarDayOfWeek.Monday | MapiCalendarDayOfWeek.Wednesday,
-                            EndType = MapiCalendarRecurrenceEndType.EndAfterNOccurrences,
-                            OccurrenceCount = 10
-                        }
-                    }
-                };
-                appointment.Attachments.Add("minutes.txt", Encoding.UTF8.GetBytes("minutes"));
+                string ics = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nSUMMARY:Team sync\r\nLOCATION:Room 1\r\nDESCRIPTION:<p>Agenda</p>\r\n" +
+                    "DTSTART:20240304T090000\r\nDTEND:20240304T100000\r\nRRULE:FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;COUNT=10\r\n" +
+                    "ATTACH;FMTTYPE=text/plain;ENCODING=BASE64;VALUE=BINARY;X-FILENAME=minutes.txt:" + Convert.ToBase64String(Encoding.UTF8.GetBytes("minutes")) + "\r\n" +
+                    "END:VEVENT\r\nEND:VCALENDAR\r\n";
+                var appointment = MapiCalendar.FromIcs(new MemoryStream(Encoding.UTF8.GetBytes(ics)));
 
                 Event graphEvent = window.ConvertMapiCalendarToGraphEvent(appointment);
                 string calendarId = reader.Users["alice.smith@example.com"].Calendar.GetAsync().Result.Id;

@@ -223,7 +223,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
 
         public Contact[] GetMailboxes()
         {
-            return accounts.Values.Select(a => new Contact(a.Address.Split('@')[0], new MailAddress(a.Address))).ToArray();
+            return accounts.Values.Select(a => new Contact(a.Address.Split('@')[0], new MailAddress(a.Address, null))).ToArray();
         }
 
         public void ImpersonateUser(ItemChoice itemChoice, string id)

@@ -304,7 +304,6 @@ inner body
             {
                 string log = Path.GetTempFileName();
                 Support.Set(window, "defaultOrganizerAddress", "alice.smith@example.com");
-                var start = new DateTime(2024, 3, 4, 9, 0, 0);
                 string ics = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nSUMMARY:Team sync\r\nLOCATION:Room 1\r\nDESCRIPTION:<p>Agenda</p>\r\n" +
                     "DTSTART:20240304T090000\r\nDTEND:20240304T100000\r\nRRULE:FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;COUNT=10\r\n" +
                     "ATTACH;FMTTYPE=text/plain;ENCODING=BASE64;VALUE=BINARY;X-FILENAME=minutes.txt:" + Convert.ToBase64String(Encoding.UTF8.GetBytes("minutes")) + "\r\n" +

@@ -35,15 +35,7 @@ namespace WelneLix.Tests
             string attachments = null;
             Support.WithWindow(window =>
             {
-                Support.Set(window, "currentStep", 2);
-                Support.Get<TextBox>(window, "sourcePathBox").Text = source;
-                Support.Set(window, "strSourceDirectory", source);
-                Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
-                BackgroundWorker scan = Support.Get<BackgroundWorker>(window, "scanWorker");
-                while (scan.IsBusy)
-                    Application.DoEvents();
-                Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
-
+                Scan(window, source);
                 Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = mode;
                 Support.Get<TextBox>(window, "outputPathBox").Text = Path.Combine(root, "out");
                 Support.Set(window, "OutputDirectory", root);
@@ -62,6 +54,19 @@ namespace WelneLix.Tests
             });
             desktop = attachments;
             return texts;
+        }
+
+        /// <summary>Steps 2 and 3 as a user takes them: the source folder scanned into the tree, then Next with all of it ticked.</summary>
+        internal static void Scan(MainWindow window, string source)
+        {
+            Support.Set(window, "currentStep", 2);
+            Support.Get<TextBox>(window, "sourcePathBox").Text = source;
+            Support.Set(window, "strSourceDirectory", source);
+            Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
+            BackgroundWorker scan = Support.Get<BackgroundWorker>(window, "scanWorker");
+            while (scan.IsBusy)
+                Application.DoEvents();
+            Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
         }
 
         private static string NewRoot() => Path.Combine(Path.GetTempPath(), "welnelix-conv-" + Guid.NewGuid().ToString("N"));

@@ -58,15 +58,20 @@ namespace WelneLix.Tests
         [Fact]
         public void Mode25ImpersonationListsUsersMapsFoldersAndValidates()
         {
-            using (new GraphServer(Users))
+            // The source holds a store in a folder per mailbox owner.
+            string root = Path.Combine(Path.GetTempPath(), "welnelix-o365-" + Guid.NewGuid().ToString("N"));
+            foreach (string owner in new[] { "alice.smith", "BOB", "carol.archive", "zed" })
+                StandIn.SampleStore.Write(Path.Combine(root, "source", owner, "sample.db"));
+            using (var server = new GraphServer(Users))
             {
                 Support.WithWindow(window =>
                 {
-                    Support.Set(window, "conversionMode", 25);
+                    ConversionTests.Scan(window, Path.Combine(root, "source"));
+                    Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 25;
                     Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
                     Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
                     Support.Get<TextBox>(window, "userNameBox").Text = "admin@example.com";
-                    Support.Get<List<string>>(window, "FolderNames").AddRange(new[] { "alice.smith", "BOB", "carol.archive", "zed" });
+                    Support.Set(window, "OutputDirectory", root);
                     DataGridView grid = Support.Get<DataGridView>(window, "reportGrid");
 
                     // The account picker lists the tenant's users that have a mailbox; continuing with none ticked
@@ -74,7 +79,7 @@ namespace WelneLix.Tests
                     List<string> shown = null;
                     string warning = null;
                     bool onWindowThread = false;
-                    Support.Get<BackgroundWorker>(window, "exchangeWorker").RunWorkerAsync();
+                    Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
                     RunUntil(() => grid.Rows.Count == 4, form =>
                     {
                         if (form.GetType().Name == "MessageBoxForm")
@@ -98,15 +103,17 @@ namespace WelneLix.Tests
                     Assert.Equal(App.Strings.StringTable.GetString1499(), warning);
                     Assert.True(onWindowThread);
 
-                    // Folder names are matched to addresses: as they are, ignoring case, or cut at a dot.
-                    Assert.Equal(new object[] { "alice.smith@example.com", "bob.jones@example.com", "carol.white@example.com", "Select target mailbox" },
-                        grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value).ToArray());
+                    // Folder names (in the order the scan found them) are matched to addresses: as they are, ignoring
+                    // case, or cut at a dot.
+                    string[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).OrderBy(r => r, StringComparer.Ordinal).ToArray();
+                    Assert.Equal(new[] { "BOB|bob.jones@example.com", "alice.smith|alice.smith@example.com", "carol.archive|carol.white@example.com", "zed|Select target mailbox" }, Rows());
 
                     // The column menu puts the picked address into the clicked row.
-                    Support.Call(window, "OnResultCellClick", grid, new DataGridViewCellEventArgs(2, 3));
+                    int zed = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "zed").Index;
+                    Support.Call(window, "OnResultCellClick", grid, new DataGridViewCellEventArgs(2, zed));
                     ContextMenuStrip menu = Support.Get<ContextMenuStrip>(window, "gridContextMenu");
                     menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "bob.jones@example.com").PerformClick();
-                    Assert.Equal("bob.jones@example.com", grid.Rows[3].Cells[1].Value);
+                    Assert.Equal("bob.jones@example.com", grid.Rows[zed].Cells[1].Value);
 
                     // Validate takes each row's mailbox and runs the conversion worker to its end.
                     string finished = null;
@@ -120,10 +127,67 @@ namespace WelneLix.Tests
                             form.BeginInvoke(new Action(form.Close));
                         }
                     });
-                    Assert.Equal(new[] { "alice.smith@example.com", "bob.jones@example.com", "carol.white@example.com", "bob.jones@example.com" }, Support.Get<List<string>>(window, "MailboxAddresses"));
+                    Assert.Equal(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value), Support.Get<List<string>>(window, "MailboxAddresses"));
                     Assert.StartsWith(App.Strings.StringTable.StringAt581(), finished);
+
+                    // Each folder's messages, contacts and appointments are in its owner's mailbox, under the run's folder.
+                    GraphServiceClient reader = server.Reader();
+                    string run = Support.Get<string>(window, "CurrentTargetName");
+                    string Folder(string user, params string[] path) => path.Aggregate("msgfolderroot", (id, name) =>
+                        reader.Users[user].MailFolders[id].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id);
+                    string alice = "alice.smith@example.com";
+                    string inbox = Folder(alice, run, "alice.smith", "sample", "alice@example.com", "Inbox");
+                    Assert.Equal(new[] { "Meeting agenda", "Welcome to the team" }, reader.Users[alice].MailFolders[inbox].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n));
+                    string contacts = reader.Users[alice].ContactFolders.GetAsync().Result.Value.Single(f => f.DisplayName == run + "/alice.smith/sample/alice@example.com/Contacts").Id;
+                    Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, reader.Users[alice].ContactFolders[contacts].Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n));
+                    string calendar = reader.Users[alice].Calendars.GetAsync().Result.Value.Single(c => c.Name == run + "/alice.smith/sample/alice@example.com/Calendar").Id;
+                    Assert.Equal("Project meeting", reader.Users[alice].Calendars[calendar].Events.GetAsync().Result.Value.Single().Subject);
+                    string old = Folder("bob.jones@example.com", run, "zed", "sample", "bob@example.org", "Archive", "Old");
+                    Assert.Equal("Old notes", reader.Users["bob.jones@example.com"].MailFolders[old].Messages.GetAsync().Result.Value.Single().Subject);
                 });
             }
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void SignedInUserUploadMergesIntoTheMailboxsDefaultFolders()
+        {
+            // Mode 23 with advanced settings, as its sign-in leaves the program: the Graph client holds the user's token.
+            string root = Path.Combine(Path.GetTempPath(), "welnelix-o365-" + Guid.NewGuid().ToString("N"));
+            StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
+            using (var server = new GraphServer(Users))
+            {
+                Support.WithWindow(window =>
+                {
+                    ConversionTests.Scan(window, Path.Combine(root, "source"));
+                    Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
+                    Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
+                    Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
+                    Support.Get<TextBox>(window, "userNameBox").Text = "carol.white@example.com";
+                    Support.Set(window, "OutputDirectory", root);
+                    MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token(StandIn.SignIn.TokenFor("carol.white@example.com")));
+                    List<string> texts = Support.Answering(() =>
+                    {
+                        Support.Call(window, "StartProcessingThread");
+                        Thread worker = Support.Get<Thread>(window, "workerThread");
+                        while (worker.IsAlive)
+                            Application.DoEvents();
+                    });
+                    Assert.StartsWith(App.Strings.StringTable.StringAt581(), texts.Single());
+
+                    // Standard folders of both accounts (and their subfolders) land in the mailbox's own; others under its top.
+                    var mailbox = server.Reader().Users["carol.white@example.com"];
+                    string[] Subjects(string folder) => mailbox.MailFolders[folder].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+                    string Child(string folder, string name) => mailbox.MailFolders[folder].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id;
+                    Assert.Equal(new[] { "Meeting agenda", "Newsletter March", "Welcome to the team" }, Subjects("inbox"));
+                    Assert.Equal(new[] { "Budget 2024" }, Subjects(Child(Child("inbox", "Projects"), "2024")));
+                    Assert.Equal(new[] { "Re: Welcome to the team" }, Subjects("sentitems"));
+                    Assert.Equal(new[] { "Old notes" }, Subjects(Child(Child(Child("msgfolderroot", "bob@example.org"), "Archive"), "Old")));
+                    Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, mailbox.Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n, StringComparer.Ordinal));
+                    Assert.Equal("Project meeting", mailbox.Calendar.Events.GetAsync().Result.Value.Single().Subject);
+                });
+            }
+            Directory.Delete(root, true);
         }
 
         /// <summary>

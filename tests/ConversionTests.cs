@@ -51,6 +51,9 @@ namespace WelneLix.Tests
                 texts = Support.Answering(() =>
                 {
                     Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
+                    // The online modes sign in on exchangeWorker first, and that starts the conversion's thread.
+                    for (DateTime end = DateTime.Now.AddSeconds(30); mode >= 22 && Support.Get<Thread>(window, "workerThread") == null && DateTime.Now < end; Thread.Sleep(10))
+                        Application.DoEvents();
                     Thread worker = Support.Get<Thread>(window, "workerThread");
                     while (worker != null && worker.IsAlive)
                     {

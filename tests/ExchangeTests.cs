@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -89,25 +90,45 @@ namespace WelneLix.Tests
             });
         }
 
-        [Fact]
-        public void Office365SignsInTheUserAndOpensTheirMailbox()
-        {
-            Support.WithWindow(window =>
-            {
-                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
-                Support.Get<TextBox>(window, "userNameBox").Text = Alice;
-                Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", Alice);
-                // No file is ticked: the run signs in, opens the mailbox and ends with its own message. The log goes to
-                // a folder that isn't there, so that no log is opened at the end.
-                Support.Set(window, "OutputDirectory", Path.Combine(root, "no-log"));
-                var messages = Support.Answering(() => Support.Call(window, "ConnectTargetMailbox"), OK);
+        // The subjects of the messages, the names of the contacts and the titles of the calendar items in a mailbox folder.
+        private static string[] Items(string folder) =>
+            Directory.GetFiles(folder).Select(file => file.EndsWith(".eml") ? MimeKit.MimeMessage.Load(file).Subject
+                : File.ReadAllLines(file).Single(l => l.StartsWith("FN:") || l.StartsWith("SUMMARY:"))).OrderBy(t => t, StringComparer.Ordinal).ToArray();
 
-                Assert.StartsWith(StringTable.StringAt581(), messages[0]);
-                Assert.Equal(StringTable.ag(), Support.Get<string>(window, "serviceUrl"));
-                Assert.NotNull(Support.Get<IPublicClientApplication>(window, "authClient"));
-                Assert.EndsWith("/Inbox", Support.Get<ExchangeMailboxInfo>(window, "mailboxInfo").InboxUri);
-                Assert.True(Directory.Exists(Mailbox(Alice, "Inbox")));
+        [Fact]
+        public void ExchangeUploadsEveryTickedFolderWithItsItems()
+        {
+            List<string> texts = ConversionTests.Convert(Path.Combine(root, "run"), 26, window =>
+            {
+                Support.Get<TextBox>(window, "primaryValueBox").Text = "exchange.test";
+                Support.Get<TextBox>(window, "userNameBox").Text = "alice";
+                Support.Get<TextBox>(window, "passwordBox").Text = "secret";
             });
+
+            Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt614(), texts[0]);
+            // Under the run's folder (named by its time), the tree of the store.
+            string store = Directory.GetDirectories(Path.Combine(root, "exchange.test", Alice), "sample", SearchOption.AllDirectories).Single();
+            Assert.Equal(new[] { "Meeting agenda", "Welcome to the team" }, Items(Path.Combine(store, "alice@example.com", "Inbox")));
+            Assert.Equal(new[] { "Budget 2024" }, Items(Path.Combine(store, "alice@example.com", "Inbox", "Projects", "2024")));
+            Assert.Equal(new[] { "FN:Carol Smith", "FN:Jürgen Müller" }, Items(Path.Combine(store, "alice@example.com", "Contacts")));
+            Assert.Equal(new[] { "SUMMARY:Project meeting" }, Items(Path.Combine(store, "alice@example.com", "Calendar")));
+            Assert.Equal(new[] { "Old notes" }, Items(Path.Combine(store, "bob@example.org", "Archive", "Old")));
+        }
+
+        [Fact]
+        public void Office365SignsInTheUserAndUploadsIntoTheirMailbox()
+        {
+            Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", Bob);
+            List<string> texts = ConversionTests.Convert(Path.Combine(root, "run"), 23, window => Support.Get<TextBox>(window, "userNameBox").Text = Bob);
+
+            Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt611(), texts[0]);
+            string store = Directory.GetDirectories(Mailbox(Bob), "sample", SearchOption.AllDirectories).Single();
+            Assert.Equal(new[] { "Meeting agenda", "Welcome to the team" }, Items(Path.Combine(store, "alice@example.com", "Inbox")));
+            Assert.Equal(new[] { "Old notes" }, Items(Path.Combine(store, "bob@example.org", "Archive", "Old")));
+            // Contact and calendar folders are only looked up in the target: their items go to the mailbox's own.
+            Assert.Equal(new[] { "FN:Carol Smith", "FN:Jürgen Müller" }, Items(Mailbox(Bob, "Contacts")));
+            Assert.Equal(new[] { "SUMMARY:Project meeting" }, Items(Mailbox(Bob, "Calendar")));
+            Assert.False(Directory.Exists(Mailbox(Alice)));
         }
 
         [Fact]

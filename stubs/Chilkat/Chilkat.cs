@@ -1,5 +1,6 @@
 // Replacement for the Chilkat components this program calls (Zip, Tar, Imap), with only the members it uses.
-// Zip is written over System.IO.Compression, Tar over SharpZipLib, Imap over MailKit. No licence key is asked for:
+// Zip is written over System.IO.Compression, Tar over SharpZipLib, Imap over MailKit (see StandIn.ImapEndpoint for the
+// host it reaches; as in Chilkat, a failed operation returns false). No licence key is asked for:
 // UnlockComponent accepts whatever it is given.
 using System;
 using System.IO;
@@ -147,10 +148,13 @@ namespace Chilkat
 
         public bool UnlockComponent(string unlockCode) => true;
 
+        /// <summary>Connects (ending a connection still open) with implicit TLS when Ssl is set.</summary>
         public bool Connect(string hostname)
         {
             try
             {
+                if (client.IsConnected)
+                    client.Disconnect(true);
                 var endpoint = StandIn.ImapEndpoint.Resolve(hostname, Port, Ssl);
                 StandIn.ImapEndpoint.Connect(client, endpoint);
                 return true;
@@ -179,6 +183,28 @@ namespace Chilkat
             try
             {
                 StandIn.ImapEndpoint.CreateFolderPath(client, mailbox);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Uploads a message given as MIME text into the mailbox with the flags given; the server files it under the
+        /// message's Date header (now when it has none).
+        /// </summary>
+        public bool AppendMimeWithFlags(string mailbox, string mimeText, bool seen, bool flagged, bool answered, bool draft)
+        {
+            try
+            {
+                IMailFolder folder = StandIn.ImapEndpoint.Find(client, mailbox);
+                if (folder == null)
+                    return false;
+                MimeMessage message = MimeMessage.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(mimeText)));
+                var flags = (seen ? MessageFlags.Seen : 0) | (flagged ? MessageFlags.Flagged : 0) | (answered ? MessageFlags.Answered : 0) | (draft ? MessageFlags.Draft : 0);
+                folder.Append(message, flags, message.Headers.Contains(HeaderId.Date) ? message.Date : DateTimeOffset.Now);
                 return true;
             }
             catch

@@ -1,7 +1,10 @@
-// Replacement for the MailBee.NET parts this program calls: the IMAP client with its session log (over MailKit)
-// and the MIME attachment (over MimeKit). No licence key is asked for: Global.LicenseKey is only kept.
+// Replacement for the MailBee.NET parts this program calls: the IMAP client with its session log (over MailKit, see
+// StandIn.ImapEndpoint for the host it reaches), the MIME message it uploads and the MIME attachment (over MimeKit).
+// As in MailBee.NET, whose ThrowExceptions is on by default, a failed server operation throws. No licence key is asked
+// for: Global.LicenseKey is only kept.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -64,48 +67,24 @@ namespace MailBee.ImapMail
             client = new MailKit.Net.Imap.ImapClient(Log);
         }
 
-        internal MailKit.Net.Imap.ImapClient Client => client;
-
+        /// <summary>Connects with implicit TLS when the port is 993, as MailBee does, else without TLS.</summary>
         public bool Connect(string serverName, int port)
         {
-            try
-            {
-                StandIn.ImapEndpoint.Connect(client, StandIn.ImapEndpoint.Resolve(serverName, port, port == 993));
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            StandIn.ImapEndpoint.Connect(client, StandIn.ImapEndpoint.Resolve(serverName, port, port == 993));
+            return true;
         }
 
         public bool Login(string accountName, string password)
         {
-            try
-            {
-                client.Authenticate(accountName, password);
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            client.Authenticate(accountName, password);
+            return true;
         }
 
         public bool SelectFolder(string folderName)
         {
-            try
-            {
-                IMailFolder folder = StandIn.ImapEndpoint.Find(client, folderName);
-                if (folder == null)
-                    return false;
-                folder.Open(FolderAccess.ReadWrite);
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            IMailFolder folder = StandIn.ImapEndpoint.Find(client, folderName) ?? throw new FolderNotFoundException(folderName);
+            folder.Open(FolderAccess.ReadWrite);
+            return true;
         }
 
         /// <summary>
@@ -115,10 +94,7 @@ namespace MailBee.ImapMail
         public FolderCollection DownloadFolders(bool subscribedOnly, string parentFolderName, string folderName)
         {
             var result = new FolderCollection();
-            var root = client.GetFolder(client.PersonalNamespaces[0]);
-            char sep = root.DirectorySeparator == '\0' ? '/' : root.DirectorySeparator;
-            string wanted = (string.IsNullOrEmpty(parentFolderName) ? folderName : parentFolderName + sep + folderName) ?? string.Empty;
-            wanted = wanted.Replace('\\', sep).Replace('/', sep).Trim(sep);
+            string wanted = StandIn.ImapEndpoint.Normalize(client, (string.IsNullOrEmpty(parentFolderName) ? folderName : parentFolderName + "/" + folderName) ?? string.Empty);
             foreach (IMailFolder f in client.GetFolders(client.PersonalNamespaces[0], subscribedOnly))
             {
                 if (string.Equals(f.FullName, wanted, StringComparison.OrdinalIgnoreCase))
@@ -129,29 +105,31 @@ namespace MailBee.ImapMail
 
         public bool CreateFolder(string folderName)
         {
-            try
-            {
-                StandIn.ImapEndpoint.CreateFolderPath(client, folderName);
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            StandIn.ImapEndpoint.CreateFolderPath(client, folderName);
+            return true;
+        }
+
+        /// <summary>
+        /// Uploads the message into the folder. flags: IMAP system flags separated by spaces (e.g. @"\Seen"), or null;
+        /// dateTimeString: the date the server files it under, as IMAP writes it ("17-Jul-1996 02:44:25 -0700"), or
+        /// null for now.
+        /// </summary>
+        public bool UploadMessage(MailBee.Mime.MailMessage msg, string folderName, string flags, string dateTimeString)
+        {
+            IMailFolder folder = StandIn.ImapEndpoint.Find(client, folderName) ?? throw new FolderNotFoundException(folderName);
+            var messageFlags = MessageFlags.None;
+            foreach (string flag in (flags ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                messageFlags |= (MessageFlags)Enum.Parse(typeof(MessageFlags), flag.TrimStart('\\'), true);
+            DateTimeOffset date = dateTimeString == null ? DateTimeOffset.Now : DateTimeOffset.ParseExact(dateTimeString.Trim(), "d-MMM-yyyy HH:mm:ss zzz", CultureInfo.InvariantCulture);
+            folder.Append(msg.Mime, messageFlags, date);
+            return true;
         }
 
         public bool Disconnect()
         {
-            try
-            {
-                if (client.IsConnected)
-                    client.Disconnect(true);
-                return true;
-            }
-            catch
-            {
-                return false;
-            }
+            if (client.IsConnected)
+                client.Disconnect(true);
+            return true;
         }
 
         public void Dispose() => client.Dispose();
@@ -160,6 +138,26 @@ namespace MailBee.ImapMail
 
 namespace MailBee.Mime
 {
+    /// <summary>A MIME message.</summary>
+    public class MailMessage
+    {
+        internal MimeKit.MimeMessage Mime { get; private set; }
+
+        /// <summary>Reads the message from its raw MIME bytes; false when they are not a message.</summary>
+        public bool LoadMessage(byte[] rawData)
+        {
+            try
+            {
+                Mime = MimeKit.MimeMessage.Load(new MemoryStream(rawData));
+                return true;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+        }
+    }
+
     public class Attachment : IDisposable
     {
         private readonly MemoryStream content;

@@ -474,6 +474,8 @@ namespace WelneLix
                 }
 
                 int iPSTFileCount = 0;
+                // The one database that the entries named after the source root share.
+                Domino.NotesDatabase sess_db_root = null;
                 while (iPSTFileCount < (int)this.srcMboxFiles.Count)
                 {
                     try
@@ -525,9 +527,11 @@ namespace WelneLix
                                     String strDataBase_ODS_FileName = StringTable.StringAt576() + strItemDbName + StringTable.StringAt577();
 
                                     sess_dbitem = ncSessNcls.GetDatabase(StringTable.EmptyText(), strDataBase_ODS_FileName, true);
-                                    // A new database is made from the template at the output path.
+                                    // A new database is made from the template at the output path for
+                                    // the first entry; the later ones are written into that one.
                                     // The ACL entry is then granted reader access on it.
-                                    sess_db_doc = sess_dbitem.CreateFromTemplate(StringTable.EmptyText(), strSource_ODS_Database, true, 0);
+                                    sess_db_doc = sess_db_root ?? sess_dbitem.CreateFromTemplate(StringTable.EmptyText(), strSource_ODS_Database, true, 0);
+                                    sess_db_root = sess_db_doc;
 
                                     sess_db_doc.GrantAccess(StringTable.StringAt578(), Domino.ACLLEVEL.ACLLEVEL_READER);
                                 }

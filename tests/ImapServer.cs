@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 
@@ -34,6 +35,11 @@ namespace WelneLix.Tests
         /// <summary>The full names of a user's folders, as dovecot lists them.</summary>
         public string[] Folders(string user) =>
             Run("doveadm", $"-c \"{Folder}/dovecot.conf\" mailbox list -u {user}").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+        /// <summary>Each of a user's messages, as doveadm lists them: its folder, subject, flags and received date.</summary>
+        public string[][] Messages(string user) =>
+            Run("doveadm", $"-c \"{Folder}/dovecot.conf\" -f tab fetch -u {user} \"mailbox hdr.subject.utf8 flags date.received\" all")
+                .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(line => line.Split('\t')).ToArray();
 
         public void Dispose()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -98,6 +99,88 @@ namespace WelneLix.Tests
             Assert.Contains("Login22/Store.db", server.Folders("alice"));
         }
 
+        // The sample store's folders and messages (subject after its folder), as uploaded under the run's folder.
+        private static readonly string[] SampleFolders =
+        {
+            "sample", "sample/alice@example.com", "sample/alice@example.com/Calendar", "sample/alice@example.com/Contacts",
+            "sample/alice@example.com/Drafts", "sample/alice@example.com/Inbox", "sample/alice@example.com/Inbox/Projects",
+            "sample/alice@example.com/Inbox/Projects/2024", "sample/alice@example.com/Sent Items", "sample/bob@example.org",
+            "sample/bob@example.org/Archive", "sample/bob@example.org/Archive/Old", "sample/bob@example.org/Inbox"
+        };
+
+        private static readonly string[] SampleMessages =
+        {
+            "sample/alice@example.com/Inbox/Meeting agenda", "sample/alice@example.com/Inbox/Projects/2024/Budget 2024",
+            "sample/alice@example.com/Inbox/Projects/Grüße aus München – Projektplan", "sample/alice@example.com/Inbox/Welcome to the team",
+            "sample/alice@example.com/Sent Items/Re: Welcome to the team", "sample/bob@example.org/Archive/Old/Old notes",
+            "sample/bob@example.org/Inbox/Newsletter March"
+        };
+
+        /// <summary>
+        /// Runs mode as a user does (ConversionTests.Convert: the sample store scanned and ticked, options, Next) and
+        /// checks that the run's folder on the server holds every folder of the store and every message, read and filed
+        /// under its own date. Returns the run's folder, which the completion message names after its mode's text.
+        /// </summary>
+        private string Upload(int mode, string completion, Action<MainWindow> options)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "welnelix-upload-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                IList<StandIn.SampleStore.Item> items = StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
+                List<string> texts = ConversionTests.Convert(root, mode, options);
+                Assert.StartsWith(StringTable.StringAt581() + completion, texts.Single());
+                string run = texts[0].Substring((StringTable.StringAt581() + completion).Length);
+
+                Assert.Equal(SampleFolders, server.Folders("alice").Where(f => f.StartsWith(run + "/")).Select(f => f.Substring(run.Length + 1)).OrderBy(f => f, StringComparer.Ordinal));
+                string[][] messages = server.Messages("alice").Where(m => m[0].StartsWith(run + "/")).ToArray();
+                Assert.Equal(SampleMessages, messages.Select(m => m[0].Substring(run.Length + 1) + "/" + m[1]).OrderBy(m => m, StringComparer.Ordinal));
+                foreach (string[] message in messages)
+                {
+                    Assert.Contains(@"\Seen", message[2]);
+                    Assert.Equal(items.Single(i => i.Subject == message[1]).Received.Value.ToString("yyyy-MM-dd HH:mm:ss"), message[3]);
+                }
+                return run;
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        private static void Account(MainWindow window, string user, string password, string host = "", string port = "")
+        {
+            Support.Get<TextBox>(window, "userNameBox").Text = user;
+            Support.Get<TextBox>(window, "passwordBox").Text = password;
+            Support.Get<TextBox>(window, "primaryValueBox").Text = host;
+            Support.Get<TextBox>(window, "secondaryValueBox").Text = port;
+        }
+
+        [Fact]
+        public void UploadPutsEveryTickedFolderAndMessageIntoTheAccount()
+        {
+            // Mode 31 with the server typed: the connection check (MailBee's client, which takes TLS on port 993 only)
+            // passes on the plain port, and that client uploads.
+            Upload(31, StringTable.StringAt600(), window => Account(window, "alice", "alice-pass", "localhost", server.PlainPort.ToString()));
+        }
+
+        [Fact]
+        public void TheOtherClientsUploadTheSame()
+        {
+            // Mode 24 with details ticked: Chilkat's client, to the fixed host that the setting sends here.
+            Upload(24, StringTable.StringAt597(), window =>
+            {
+                Account(window, "alice", "alice-pass");
+                Support.Get<CheckBox>(window, "detailsCheckBox").Checked = true;
+            });
+            // Mode 22 without Google sign-in or details: the check refuses "alice@gmail.com", so Aspose's client signs
+            // in as typed and uploads.
+            Upload(22, StringTable.StringAt595(), window =>
+            {
+                Support.Get<CheckBox>(window, "hideDetailsCheckBox").Checked = false;
+                Account(window, "alice", "alice-pass");
+            });
+        }
+
         private static List<string> Run(int mode, string user, string password, string host = "", string port = "", bool details = true, string folder = "Run", bool merge = false)
         {
             List<string> texts = null;
@@ -108,8 +191,7 @@ namespace WelneLix.Tests
         /// <summary>
         /// Sets the options step of an IMAP mode as the user and the Next button leave it (account typed, one store file
         /// ticked, the target folder name where Next writes its time stamp), then runs the conversion as exchangeWorker
-        /// does and waits for the upload thread it may start. Every message box is closed as a user would; their texts
-        /// are returned.
+        /// does and waits for the upload thread it may start. Every message box is closed; their texts are returned.
         /// </summary>
         private static List<string> Run(MainWindow window, int mode, string user, string password, string host = "", string port = "", bool details = true, string folder = "Run", bool merge = false)
         {
@@ -125,19 +207,8 @@ namespace WelneLix.Tests
             Support.Get<List<string>>(window, "srcMboxFiles").Add("/store/Store.db");
             Support.Get<List<TreeNode>>(window, "srchItemDB").Add(null);
 
-            var texts = new List<string>();
-            var closed = new HashSet<Form>();
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            return Support.Answering(() =>
             {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && closed.Add(f)).ToList())
-                    {
-                        texts.Add(Support.Get<string>(box, "msgbox_text"));
-                        box.BeginInvoke(new Action(box.Close));
-                    }
-                };
-                timer.Start();
                 Support.Call(window, "RunConversion", null, null);
                 Thread upload = Support.Get<Thread>(window, "workerThread");
                 DateTime end = DateTime.Now.AddSeconds(60);
@@ -147,8 +218,7 @@ namespace WelneLix.Tests
                     Application.DoEvents();
                     Thread.Sleep(20);
                 }
-            }
-            return texts;
+            });
         }
     }
 }

@@ -52,9 +52,10 @@ namespace WelneLix.Tests
 
         /// <summary>
         /// Runs action (on this, the window's thread) while a timer answers the modal boxes and dialogs it opens:
-        /// the n-th one is handed to the n-th answer, any beyond them is closed. Boxes that come after action has
-        /// returned (from a worker thread or an awaited call) are waited for until every answer is used (30 seconds at
-        /// most). Returns the texts of the message boxes, in the order they were shown.
+        /// the n-th one is handed to the n-th answer, any beyond them is closed; one opened on a worker thread is
+        /// answered on its own thread. Boxes that come after action has returned (from a worker thread or an awaited
+        /// call) are waited for until every answer is used (30 seconds at most). Returns the texts of the message
+        /// boxes, in the order they were shown.
         /// </summary>
         public static List<string> Answering(Action action, params Action<Form>[] answers)
         {
@@ -74,10 +75,11 @@ namespace WelneLix.Tests
                         FieldInfo text = form.GetType().GetField("msgbox_text", All);
                         if (text != null)
                             texts.Add((string)text.GetValue(form));
-                        if (count < answers.Length)
-                            answers[count++](form);
+                        Action<Form> answer = count < answers.Length ? answers[count++] : f => f.Close();
+                        if (form.InvokeRequired)
+                            form.BeginInvoke(answer, form);
                         else
-                            form.Close();
+                            answer(form);
                     }
                 };
                 timer.Start();

@@ -12,6 +12,7 @@ namespace Aspose.Email.Clients.Imap
     public class ImapClient : IDisposable
     {
         private readonly MailKit.Net.Imap.ImapClient client = new MailKit.Net.Imap.ImapClient();
+        private readonly bool useOAuth;
         private IMailFolder selected;
 
         public ImapClient(string host, int port, string username, string password)
@@ -20,6 +21,12 @@ namespace Aspose.Email.Clients.Imap
             Port = port;
             Username = username;
             Password = password;
+        }
+
+        /// <summary>With useOAuth, authInfo is an access token, sent with SASL XOAUTH2 in place of a password.</summary>
+        public ImapClient(string host, int port, string username, string authInfo, bool useOAuth) : this(host, port, username, authInfo)
+        {
+            this.useOAuth = useOAuth;
         }
 
         public string Host { get; }
@@ -85,7 +92,10 @@ namespace Aspose.Email.Clients.Imap
                     target.StartTls = true;
                     ImapEndpoint.Connect(client, target);
                 }
-                client.Authenticate(Username, Password);
+                if (useOAuth)
+                    client.Authenticate(new MailKit.Security.SaslMechanismOAuth2(Username, Password));
+                else
+                    client.Authenticate(Username, Password);
             }
             return client;
         }

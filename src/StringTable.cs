@@ -910,7 +910,7 @@ namespace App.Strings
         public static string StringAt540() => "/";
         public static string StringAt541() => "Could not connect to the Exchange server. Please check the server name, user name and password.";
         public static string StringAt542() => "An error occurred while connecting to the server. Please check your details and try again.";
-        public static string StringAt543() => "Please enter your Gmail address and password.";
+        public static string StringAt543() => "Please enter your Gmail address, and the password unless you sign in with Google.";
         public static string StringAt544() => "Please enter your Office 365 email address and password.";
         public static string StringAt545() => "Please enter your Gmail business address and password.";
         public static string StringAt546() => "Please enter your Exchange Online email address and password.";

@@ -181,6 +181,55 @@ namespace WelneLix.Tests
             });
         }
 
+        [Fact]
+        public void GoogleSignInUploadsTheTickedFoldersAsLabels()
+        {
+            // Mode 22 as it opens (sign in with Google ticked): the address typed, signed in by the stand-in, whose token
+            // the server takes for alice's mail; the token is kept in the program's token folder.
+            string install = Path.Combine(Path.GetTempPath(), "welnelix-install-" + Guid.NewGuid().ToString("N"));
+            MainWindow signedIn = null;
+            string run = Upload(22, StringTable.StringAt595(), window =>
+            {
+                signedIn = window;
+                Support.Set(window, "strInstallationPath", install);
+                Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
+            });
+            Assert.Single(Directory.GetFiles(install + "/GmailToken"));
+            // The account's labels, as the program reads them, include the uploaded folders.
+            var service = Support.Get<Google.Apis.Gmail.v1.GmailService>(signedIn, "gmailService");
+            foreach (string folder in SampleFolders)
+                Assert.True((bool)Support.Call(signedIn, "TryFindLabelId", service, "alice@gmail.com", run + "/" + folder, null), folder);
+            Directory.Delete(install, true);
+        }
+
+        [Fact]
+        public void GoogleSignInWithoutAnAddressOrAKeptTokenGivesTheProgramsOwnPath()
+        {
+            Support.WithWindow(window =>
+            {
+                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 22;
+                Assert.Equal(new[] { StringTable.StringAt543() }, Support.Answering(() => Support.Call(window, "GmailOption")));
+                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 28;
+                Assert.Equal(new[] { StringTable.StringAt569() }, Support.Answering(() => Support.Call(window, "GmailOption")));
+            });
+
+            // The token folder can't be made (a file has its name): the sign-in fails, and the upload still starts, each
+            // folder refused by the server and logged, as the program goes on without a token.
+            string root = Path.Combine(Path.GetTempPath(), "welnelix-nosignin-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "GmailToken"), "");
+            List<string> texts = ConversionTests.Convert(root, 22, window =>
+            {
+                Support.Set(window, "strInstallationPath", root);
+                Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
+            });
+            Assert.Equal(2, texts.Count);
+            Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt595(), texts[0]);
+            Assert.Equal(StringTable.StringAt586(), texts[1]);
+            Assert.DoesNotContain(server.Folders("alice"), f => f.StartsWith(texts[0].Substring((StringTable.StringAt581() + StringTable.StringAt595()).Length)));
+            Directory.Delete(root, true);
+        }
+
         private static List<string> Run(int mode, string user, string password, string host = "", string port = "", bool details = true, string folder = "Run", bool merge = false)
         {
             List<string> texts = null;

@@ -1,6 +1,6 @@
 // Replacement for Google.Apis.Gmail.v1 and Google.Apis.PeopleService.v1 with the members this program calls. The Gmail
 // server can't be had: a user's labels are the folders of the IMAP server that the Gmail host name reaches (see
-// StandIn.ImapEndpoint), signed in with the user's token.
+// StandIn.ImapEndpoint), signed in with the user's token over SASL XOAUTH2, as Gmail's IMAP takes it.
 using System.Collections.Generic;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Gmail.v1.Data;
@@ -70,7 +70,7 @@ namespace Google.Apis.Gmail.v1
                         using (var client = new MailKit.Net.Imap.ImapClient())
                         {
                             StandIn.ImapEndpoint.Connect(client, StandIn.ImapEndpoint.Resolve(ImapHost, ImapPort, true));
-                            client.Authenticate(user, service.Credential.Token.AccessToken);
+                            client.Authenticate(new MailKit.Security.SaslMechanismOAuth2(user, service.Credential.Token.AccessToken));
                             foreach (IMailFolder folder in client.GetFolders(client.PersonalNamespaces[0]))
                                 response.Labels.Add(new Label { Id = folder.FullName, Name = folder.FullName });
                             client.Disconnect(true);

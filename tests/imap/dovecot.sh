@@ -33,6 +33,13 @@ start)
     sed -e "s|@DIR@|$dir|g" -e "s|@USER@|$user|g" -e "s|@GROUP@|$(id -gn "$user")|g" -e "s|@UID@|$(id -u "$user")|g" \
         -e "s|@SSL_PORT@|$ssl_port|g" -e "s|@PLAIN_PORT@|$plain_port|g" "$here/dovecot.conf" > "$dir/dovecot.conf"
     grep -v '^#' "$here/users" > "$dir/users"
+    # Each user's Gmail address (user@gmail.com) with the token StandIn.SignIn.TokenFor gives it: "standin.", the
+    # address in Base64, ".", the HMAC-SHA256 of the address keyed with WELNELIX_SIGNIN_KEY (or its default), in hex.
+    for name in $(cut -d: -f1 "$dir/users"); do
+        address=$name@gmail.com
+        mac=$(printf %s "$address" | openssl dgst -sha256 -hmac "${WELNELIX_SIGNIN_KEY:-welnelix-stand-in}" -r | cut -d' ' -f1)
+        echo "$address:{PLAIN}standin.$(printf %s "$address" | base64 -w0).$mac::::::user=$name"
+    done > "$dir/tokens"
     : > "$dir/dovecot.log"
     chown -R "$user" "$dir"
     "${run[@]}" dovecot -c "$dir/dovecot.conf" < /dev/null >> "$dir/dovecot.log" 2>&1

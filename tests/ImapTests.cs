@@ -213,8 +213,8 @@ namespace WelneLix.Tests
                 Assert.Equal(new[] { StringTable.StringAt569() }, Support.Answering(() => Support.Call(window, "GmailOption")));
             });
 
-            // The token folder can't be made (a file has its name): the sign-in fails, and the upload still starts, each
-            // folder refused by the server and logged, as the program goes on without a token.
+            // The token folder can't be made (a file has its name): the sign-in fails, and the upload still starts without
+            // a token; the server refuses each folder, and the summary points to the log.
             string root = Path.Combine(Path.GetTempPath(), "welnelix-nosignin-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
             File.WriteAllText(Path.Combine(root, "GmailToken"), "");

@@ -116,19 +116,15 @@ namespace WelneLix.Tests
                     Assert.Equal("bob.jones@example.com", grid.Rows[zed].Cells[1].Value);
 
                     // Validate takes each row's mailbox and runs the conversion worker to its end.
-                    string finished = null;
-                    Support.Get<Button>(window, "validateButton").PerformClick();
-                    Thread worker = Support.Get<Thread>(window, "workerThread");
-                    RunUntil(() => !worker.IsAlive, form =>
+                    List<string> finished = Support.Answering(() =>
                     {
-                        if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            finished = finished ?? Support.Get<string>(form, "msgbox_text");
-                            form.BeginInvoke(new Action(form.Close));
-                        }
+                        Support.Get<Button>(window, "validateButton").PerformClick();
+                        Thread worker = Support.Get<Thread>(window, "workerThread");
+                        while (worker.IsAlive)
+                            Application.DoEvents();
                     });
                     Assert.Equal(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value), Support.Get<List<string>>(window, "MailboxAddresses"));
-                    Assert.StartsWith(App.Strings.StringTable.StringAt581(), finished);
+                    Assert.StartsWith(App.Strings.StringTable.StringAt581(), finished[0]);
 
                     // Each folder's messages, contacts and appointments are in its owner's mailbox, under the run's folder.
                     GraphServiceClient reader = server.Reader();

@@ -253,7 +253,7 @@ namespace WelneLix
                             fileName = srcMboxFiles[i].ToString().Substring(LastSlash + 1);
                         }
 
-                        string downloadsDest = outputPathBox.Text;
+                        string downloadsDest = dest;
                         RelativeFolderPath = string.Empty;
 
                         if (IncludeAllFiles || fileName.IndexOf(StringTable.StringAt574(), 0, StringComparison.OrdinalIgnoreCase) == 0)

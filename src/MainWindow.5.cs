@@ -119,6 +119,7 @@ namespace WelneLix
                     if (conversionMode == 18 || conversionMode == 19)
                     {
                         defaultOutputRoot = outputPathBox.Text;
+                        selectedFormat = StringTable.FolderFormat();
                     }
                 }
             }

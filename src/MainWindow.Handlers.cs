@@ -141,14 +141,7 @@ namespace WelneLix
         /// </summary>
         private void OnSanitizeNamesChanged(object sender, EventArgs e)
         {
-            if (sanitizeNamesCheck.Checked)
-            {
-                fileNamingComboBox.Enabled = true;
-            }
-            else
-            {
-                fileNamingComboBox.Enabled = false;
-            }
+            fileNamingComboBox.Enabled = sanitizeNamesCheck.Checked;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Replacement for Aspose.Email's MailAddress and MailAddressCollection with the members this
 // program calls, over MimeKit (address parsing).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 

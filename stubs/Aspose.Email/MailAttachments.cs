@@ -1,6 +1,5 @@
 // Replacement for Aspose.Email's Attachment, LinkedResource and AlternateView (and their
 // collections) with the members this program calls, over MimeKit (the parts of a MIME message).
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Mime;

@@ -4,13 +4,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Aspose.Email.Mapi;
 
 namespace Aspose.Email
 {
     /// <summary>An e-mail message: addresses, subject, date, bodies, headers and parts.</summary>
-    public class MailMessage : IDisposable
+    public class MailMessage
     {
         private string textBody;
 
@@ -100,27 +99,12 @@ namespace Aspose.Email
                     break;
             }
         }
-
-        public void Dispose() { }
     }
 
-    /// <summary>The message's headers as name/value pairs, in order; names compare case-insensitively.</summary>
+    /// <summary>The message's headers as name/value pairs, in order.</summary>
     public class HeaderCollection : IEnumerable<KeyValuePair<string, string>>
     {
         private readonly List<KeyValuePair<string, string>> items = new List<KeyValuePair<string, string>>();
-
-        public int Count => items.Count;
-
-        /// <summary>The first value of the named header, or null.</summary>
-        public string this[string name]
-        {
-            get
-            {
-                foreach (var kv in items)
-                    if (string.Equals(kv.Key, name, StringComparison.OrdinalIgnoreCase)) return kv.Value;
-                return null;
-            }
-        }
 
         public void Add(string name, string value)
         {

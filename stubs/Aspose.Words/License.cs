@@ -1,4 +1,4 @@
-// Replacement for Aspose.Words: the program only sets its licence. No key is asked for; the stream is read and left.
+// Replacement for Aspose.Words: the program only sets its licence. No key is asked for; the stream is left unread.
 using System.IO;
 
 namespace Aspose.Words

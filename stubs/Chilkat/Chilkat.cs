@@ -10,7 +10,6 @@ using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using MailKit;
 using MailKit.Net.Imap;
-using MailKit.Security;
 using MimeKit;
 
 namespace Chilkat
@@ -139,7 +138,7 @@ namespace Chilkat
         }
     }
 
-    public class Imap : IDisposable
+    public class Imap
     {
         private readonly ImapClient client = new ImapClient();
 
@@ -226,7 +225,5 @@ namespace Chilkat
                 return false;
             }
         }
-
-        public void Dispose() => client.Dispose();
     }
 }

@@ -25,19 +25,11 @@ namespace Domino
 {
     public enum ACLLEVEL
     {
-        ACLLEVEL_NOACCESS = 0,
-        ACLLEVEL_DEPOSITOR = 1,
         ACLLEVEL_READER = 2,
-        ACLLEVEL_AUTHOR = 3,
-        ACLLEVEL_EDITOR = 4,
-        ACLLEVEL_DESIGNER = 5,
-        ACLLEVEL_MANAGER = 6,
     }
 
     public enum EMBED_TYPE
     {
-        EMBED_OBJECTLINK = 1452,
-        EMBED_OBJECT = 1453,
         EMBED_ATTACHMENT = 1454,
     }
 

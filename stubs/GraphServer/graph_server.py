@@ -19,7 +19,6 @@ import os
 import sys
 import threading
 import uuid
-from datetime import datetime, timezone
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, unquote, urlencode, urlsplit
 
@@ -57,10 +56,6 @@ def user_of(token):
     return name if hmac.compare_digest(signature, parts[1]) else None
 
 
-def now():
-    return datetime.now(timezone.utc).strftime("%Y-%m-%dT%H:%M:%SZ")
-
-
 class Mailbox:
     """One user's mail, contacts and calendars: every item with its kind and the id of the item it sits in."""
 
@@ -73,35 +68,16 @@ class Mailbox:
         for name, display in WELL_KNOWN_MAIL[1:]:
             self.well_known[name] = self.add("mailFolder", root, {"displayName": display})
         self.contacts_root = self.add("contactFolder", None, {"displayName": "Contacts"})
-        self.calendar = self.add("calendar", None, {"name": "Calendar", "isDefaultCalendar": True})
+        self.calendar = self.add("calendar", None, {"name": "Calendar"})
 
     def add(self, kind, parent, data):
         data = dict(data)
         data["id"] = self.tenant.new_id(kind)
-        stamp = now()
-        data.setdefault("createdDateTime", stamp)
-        data["lastModifiedDateTime"] = stamp
-        if kind in ("mailFolder", "contactFolder", "message", "contact"):
-            data["parentFolderId"] = parent
         self.items[data["id"]] = {"kind": kind, "parent": parent, "data": data}
         return data["id"]
 
     def children(self, kind, parent):
         return [i for i in self.items.values() if i["kind"] == kind and (parent is None or i["parent"] == parent)]
-
-    def view(self, item):
-        """An item as Graph shows it, with the counts and flags that come from its contents."""
-        data = dict(item["data"])
-        if item["kind"] == "mailFolder":
-            data["childFolderCount"] = len(self.children("mailFolder", data["id"]))
-            messages = self.children("message", data["id"])
-            data["totalItemCount"] = len(messages)
-            data["unreadItemCount"] = len([m for m in messages if not m["data"].get("isRead")])
-        elif item["kind"] in ("message", "event"):
-            data["hasAttachments"] = any(not a["data"].get("isInline") for a in self.children("attachment", data["id"]))
-        elif item["kind"] == "attachment" and "contentBytes" in data:
-            data["size"] = len(base64.b64decode(data["contentBytes"] or ""))
-        return data
 
 
 class Tenant:
@@ -153,9 +129,6 @@ class Handler(BaseHTTPRequestHandler):
     def do_PATCH(self):
         self.handle_request("PATCH")
 
-    def do_DELETE(self):
-        self.handle_request("DELETE")
-
     def handle_request(self, method):
         length = int(self.headers.get("Content-Length") or 0)
         raw = self.rfile.read(length) if length else b""
@@ -167,10 +140,9 @@ class Handler(BaseHTTPRequestHandler):
             status, result = e.status, {"error": {"code": e.code, "message": e.message}}
         except ValueError as e:
             status, result = 400, {"error": {"code": "BadRequest", "message": "Unable to read JSON request payload: %s" % e}}
-        payload = json.dumps(result).encode("utf-8") if result is not None else b""
+        payload = json.dumps(result).encode("utf-8")
         self.send_response(status)
-        if result is not None:
-            self.send_header("Content-Type", "application/json; odata.metadata=minimal")
+        self.send_header("Content-Type", "application/json; odata.metadata=minimal")
         self.send_header("Content-Length", str(len(payload)))
         self.end_headers()
         self.wfile.write(payload)
@@ -188,12 +160,12 @@ class Handler(BaseHTTPRequestHandler):
             raise GraphError(401, "InvalidAuthenticationToken", "Access token validation failure. Invalid audience.")
         if segments == ["users"] and method == "GET":
             return 200, self.page([dict(u) for u in self.tenant.users], query, "users")
-        if segments and segments[0] == "me":
+        if len(segments) >= 2 and segments[0] == "me":
             if caller == APPLICATION:
                 raise GraphError(400, "BadRequest", "/me request is only valid with delegated authentication flow.")
             user = self.tenant.find_user(caller) or self.tenant.add_user({"displayName": caller, "mail": caller})
             rest = segments[1:]
-        elif len(segments) >= 2 and segments[0] == "users":
+        elif len(segments) >= 3 and segments[0] == "users":
             user = self.tenant.find_user(segments[1])
             if user is None:
                 raise GraphError(404, "Request_ResourceNotFound", "Resource '%s' does not exist or one of its queried reference-property objects are not present." % segments[1])
@@ -202,10 +174,6 @@ class Handler(BaseHTTPRequestHandler):
             rest = segments[2:]
         else:
             raise GraphError(400, "BadRequest", "Resource not found for the segment '%s'." % "/".join(segments))
-        if not rest:
-            if method != "GET":
-                raise GraphError(405, "Request_BadRequest", "Method not allowed.")
-            return 200, dict(user)
         return self.mailbox_request(self.tenant.mailbox(user), method, rest, body, query)
 
     def mailbox_request(self, box, method, rest, body, query):
@@ -222,14 +190,10 @@ class Handler(BaseHTTPRequestHandler):
             current = self.find(box, current, kind, rest[i + 1])
             i += 2
         if method == "GET":
-            return 200, self.select(box.view(current), query)
+            return 200, self.select(dict(current["data"]), query)
         if method == "PATCH":
             current["data"].update({k: v for k, v in body.items() if k != "id"})
-            current["data"]["lastModifiedDateTime"] = now()
-            return 200, box.view(current)
-        if method == "DELETE":
-            self.remove(box, current["data"]["id"])
-            return 204, None
+            return 200, dict(current["data"])
         raise GraphError(405, "Request_BadRequest", "Method not allowed.")
 
     @staticmethod
@@ -263,7 +227,7 @@ class Handler(BaseHTTPRequestHandler):
     def collection(self, box, current, name, kind, method, body, query):
         parent = self.container(box, current, name)
         if method == "GET":
-            return 200, self.page([self.select(box.view(i), query) for i in box.children(kind, parent)], query, name)
+            return 200, self.page([self.select(dict(i["data"]), query) for i in box.children(kind, parent)], query, name)
         if method != "POST":
             raise GraphError(405, "Request_BadRequest", "Method not allowed.")
         if kind in ("mailFolder", "contactFolder", "calendar"):
@@ -275,20 +239,13 @@ class Handler(BaseHTTPRequestHandler):
                 raise GraphError(409, "ErrorFolderExists", "A folder with the specified name already exists.")
         if kind == "calendar":
             parent = None
-        if kind == "message" and parent is None:
-            parent = box.well_known["drafts"]
         if parent is None and kind in ("message", "event", "attachment"):
             raise GraphError(400, "BadRequest", "The item must be created in a folder.")
         attachments = body.pop("attachments", None) or []
         item_id = box.add(kind, parent, body)
         for attachment in attachments:
             box.add("attachment", item_id, attachment)
-        return 201, box.view(box.items[item_id])
-
-    def remove(self, box, item_id):
-        for child in [i for i in box.items.values() if i["parent"] == item_id]:
-            self.remove(box, child["data"]["id"])
-        del box.items[item_id]
+        return 201, dict(box.items[item_id]["data"])
 
     @staticmethod
     def select(data, query):

@@ -1,5 +1,5 @@
 // Replacement for the MailBee.NET parts this program calls: the IMAP client with its session log (over MailKit, see
-// StandIn.ImapEndpoint for the host it reaches), the MIME message it uploads and the MIME attachment (over MimeKit).
+// StandIn.ImapEndpoint for the host it reaches), the MIME message it uploads (over MimeKit) and the MIME attachment.
 // As in MailBee.NET, whose ThrowExceptions is on by default, a failed server operation throws. No licence key is asked
 // for: Global.LicenseKey is only kept.
 using System;
@@ -47,16 +47,11 @@ namespace MailBee.ImapMail
         public void Dispose() { }
     }
 
-    public class Folder
-    {
-        public string Name { get; internal set; }
-    }
-
-    public class FolderCollection : List<Folder>
+    public class FolderCollection : List<IMailFolder>
     {
     }
 
-    public class Imap : IDisposable
+    public class Imap
     {
         private readonly MailKit.Net.Imap.ImapClient client;
 
@@ -98,7 +93,7 @@ namespace MailBee.ImapMail
             foreach (IMailFolder f in client.GetFolders(client.PersonalNamespaces[0], subscribedOnly))
             {
                 if (string.Equals(f.FullName, wanted, StringComparison.OrdinalIgnoreCase))
-                    result.Add(new Folder { Name = f.FullName });
+                    result.Add(f);
             }
             return result;
         }
@@ -131,8 +126,6 @@ namespace MailBee.ImapMail
                 client.Disconnect(true);
             return true;
         }
-
-        public void Dispose() => client.Dispose();
     }
 }
 
@@ -158,14 +151,10 @@ namespace MailBee.Mime
         }
     }
 
+    /// <summary>A MIME attachment: the program measures its content and disposes of it.</summary>
     public class Attachment : IDisposable
     {
-        private readonly MemoryStream content;
-
-        public Attachment(byte[] data)
-        {
-            content = new MemoryStream(data, false);
-        }
+        private readonly MemoryStream content = new MemoryStream();
 
         public Stream GetStream() => content;
 

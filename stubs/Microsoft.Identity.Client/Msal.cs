@@ -11,7 +11,6 @@ namespace Microsoft.Identity.Client
 {
     public enum AzureCloudInstance
     {
-        None,
         AzurePublic,
     }
 
@@ -22,12 +21,9 @@ namespace Microsoft.Identity.Client
 
     public class MsalServiceException : Exception
     {
-        public MsalServiceException(string errorCode, string errorMessage) : base(errorMessage)
+        public MsalServiceException(string errorMessage) : base(errorMessage)
         {
-            ErrorCode = errorCode;
         }
-
-        public string ErrorCode { get; }
     }
 
     public class AuthenticationResult
@@ -36,12 +32,10 @@ namespace Microsoft.Identity.Client
         {
             AccessToken = StandIn.SignIn.TokenFor(user);
             Account = new Account(user);
-            ExpiresOn = DateTimeOffset.UtcNow.AddHours(1);
         }
 
         public string AccessToken { get; }
         public IAccount Account { get; }
-        public DateTimeOffset ExpiresOn { get; }
     }
 
     internal sealed class Account : IAccount
@@ -89,7 +83,7 @@ namespace Microsoft.Identity.Client
         public TokenRequest AcquireTokenSilent(IEnumerable<string> scopes, IAccount account) => new TokenRequest(() =>
         {
             if (account == null || !accounts.Any(a => a.Username == account.Username))
-                throw new MsalServiceException("user_null", "No account is signed in: an interactive sign-in is needed.");
+                throw new MsalServiceException("No account is signed in: an interactive sign-in is needed.");
             return new AuthenticationResult(account.Username);
         });
 
@@ -97,7 +91,7 @@ namespace Microsoft.Identity.Client
         {
             string user = Environment.GetEnvironmentVariable("WELNELIX_SIGNIN_USER");
             if (string.IsNullOrWhiteSpace(user))
-                throw new MsalServiceException("authentication_canceled", "The sign-in was cancelled.");
+                throw new MsalServiceException("The sign-in was cancelled.");
             var result = new AuthenticationResult(user);
             accounts.Clear();
             accounts.Add(result.Account);

@@ -100,24 +100,12 @@ namespace System.Data.OleDb
         }
     }
 
-    public sealed class OleDbParameter
-    {
-        public string ParameterName { get; set; }
-
-        public object Value { get; set; }
-    }
-
-    /// <summary>Parameters in the order of the command's "?" placeholders; their names are not used.</summary>
+    /// <summary>Parameter values in the order of the command's "?" placeholders; their names are not used.</summary>
     public sealed class OleDbParameterCollection
     {
-        internal readonly List<OleDbParameter> Items = new List<OleDbParameter>();
+        internal readonly List<object> Values = new List<object>();
 
-        public OleDbParameter AddWithValue(string parameterName, object value)
-        {
-            OleDbParameter parameter = new OleDbParameter { ParameterName = parameterName, Value = value };
-            Items.Add(parameter);
-            return parameter;
-        }
+        public void AddWithValue(string parameterName, object value) => Values.Add(value);
     }
 
     public sealed class OleDbCommand : IDisposable
@@ -179,8 +167,8 @@ namespace System.Data.OleDb
 
             SqliteCommand command = Connection.Inner.CreateCommand();
             command.CommandText = sql.ToString();
-            for (int i = 0; i < Parameters.Items.Count; i++)
-                command.Parameters.AddWithValue("@p" + (i + 1), Parameters.Items[i].Value ?? DBNull.Value);
+            for (int i = 0; i < Parameters.Values.Count; i++)
+                command.Parameters.AddWithValue("@p" + (i + 1), Parameters.Values[i] ?? DBNull.Value);
             return command;
         }
     }

@@ -46,8 +46,6 @@ namespace Aspose.Email.Clients.Exchange
     public class ExchangeFolderInfo
     {
         public string Uri { get; set; }
-
-        public string DisplayName { get; set; }
     }
 }
 
@@ -235,9 +233,11 @@ namespace Aspose.Email.Clients.Exchange.WebService
             actingAs = user.Address;
         }
 
+        /// <summary>The folder of that URI; throws when it does not exist.</summary>
         public ExchangeFolderInfo GetFolderInfo(string folderUri)
         {
-            return new ExchangeFolderInfo { Uri = folderUri, DisplayName = Unescape(Path.GetFileName(FolderPath(folderUri))) };
+            FolderPath(folderUri);
+            return new ExchangeFolderInfo { Uri = folderUri };
         }
 
         public bool FolderExists(string parentFolderUri, string folderName, out ExchangeFolderInfo folderInfo)
@@ -255,7 +255,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
                     return false;
                 uri += "/" + Path.GetFileName(path);
             }
-            folderInfo = new ExchangeFolderInfo { Uri = uri, DisplayName = levels.Last() };
+            folderInfo = new ExchangeFolderInfo { Uri = uri };
             return true;
         }
 
@@ -274,7 +274,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
                 path = existing ?? Directory.CreateDirectory(Path.Combine(path, Escape(levels[i]))).FullName;
                 uri += "/" + Path.GetFileName(path);
             }
-            return new ExchangeFolderInfo { Uri = uri, DisplayName = levels.Last() };
+            return new ExchangeFolderInfo { Uri = uri };
         }
 
         public ExchangeFolderInfo CreateFolder(string parentFolderUri, string folderName, ExchangeFolderType folderType)
@@ -289,7 +289,11 @@ namespace Aspose.Email.Clients.Exchange.WebService
 
         public string CreateContact(string folderUri, MapiContact contact)
         {
-            return Store(folderUri, ".vcf", stream => WriteVCard(contact, stream));
+            return Store(folderUri, ".vcf", stream =>
+            {
+                byte[] bytes = new UTF8Encoding(false).GetBytes(contact.ToVCard());
+                stream.Write(bytes, 0, bytes.Length);
+            });
         }
 
         public string CreateAppointment(MapiCalendar appointment, string folderUri, bool suppressInvitations)
@@ -346,38 +350,5 @@ namespace Aspose.Email.Clients.Exchange.WebService
         private static string Escape(string name) => name.Replace("%", "%25").Replace("/", "%2F").Replace("\\", "%5C");
 
         private static string Unescape(string name) => Uri.UnescapeDataString(name);
-
-        // A vCard 3.0 (RFC 2426) of the contact's names, addresses, telephones, work and notes.
-        private static void WriteVCard(MapiContact contact, Stream stream)
-        {
-            Func<string, string> text = v => (v ?? string.Empty).Replace("\\", "\\\\").Replace(";", "\\;").Replace(",", "\\,").Replace("\r\n", "\\n").Replace("\n", "\\n");
-            var lines = new List<string> { "BEGIN:VCARD", "VERSION:3.0" };
-            Action<string, string> add = (name, value) => { if (!string.IsNullOrEmpty(value)) lines.Add(name + ":" + text(value)); };
-            var n = contact.NameInfo ?? new MapiContactNamePropertySet();
-            lines.Add("N:" + string.Join(";", new[] { n.Surname, n.GivenName, n.MiddleName, n.DisplayNamePrefix, n.Generation }.Select(text)));
-            lines.Add("FN:" + text(n.DisplayName ?? string.Join(" ", new[] { n.GivenName, n.Surname }.Where(s => !string.IsNullOrEmpty(s)))));
-            add("NICKNAME", n.Nickname);
-            var e = contact.ElectronicAddresses;
-            foreach (MapiElectronicAddress address in new[] { e?.Email1, e?.Email2, e?.Email3 })
-                add("EMAIL;TYPE=INTERNET", address?.EmailAddress);
-            var t = contact.Telephones;
-            add("TEL;TYPE=WORK,VOICE", t?.BusinessTelephoneNumber);
-            add("TEL;TYPE=HOME,VOICE", t?.HomeTelephoneNumber);
-            add("TEL;TYPE=CELL", t?.MobileTelephoneNumber);
-            var p = contact.ProfessionalInfo;
-            if (!string.IsNullOrEmpty(p?.CompanyName) || !string.IsNullOrEmpty(p?.DepartmentName))
-                lines.Add("ORG:" + text(p.CompanyName) + ";" + text(p.DepartmentName));
-            add("TITLE", p?.Title);
-            var a = contact.PhysicalAddresses;
-            foreach (var (type, postal) in new[] { ("WORK", a?.WorkAddress), ("HOME", a?.HomeAddress) })
-                if (!string.IsNullOrEmpty(postal?.Address))
-                    lines.Add("ADR;TYPE=" + type + ":;;" + string.Join(";", new[] { postal.Street, postal.City, postal.StateOrProvince, postal.PostalCode, postal.Country }.Select(text)));
-            add("NOTE", contact.Body);
-            if (contact.Categories != null && contact.Categories.Length > 0)
-                lines.Add("CATEGORIES:" + string.Join(",", contact.Categories.Select(text)));
-            lines.Add("END:VCARD");
-            byte[] bytes = new UTF8Encoding(false).GetBytes(string.Join("\r\n", lines) + "\r\n");
-            stream.Write(bytes, 0, bytes.Length);
-        }
     }
 }

@@ -1,6 +1,7 @@
 // Replacement for Aspose.Email's Clients.Graph (GraphClient, IGraphClient, FolderInfoCollection) with the members this
 // program calls, over the real Microsoft.Graph package: each request takes its token from the program's token provider,
-// and the service's address follows setting WELNELIX_GRAPH_URL (StandIn.GraphEndpoint).
+// and the service's address follows setting WELNELIX_GRAPH_URL (StandIn.GraphEndpoint). The folders listed
+// are Microsoft.Graph's own MailFolder objects.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -12,7 +13,7 @@ using Microsoft.Graph.Models;
 namespace Aspose.Email.Clients.Graph
 {
     /// <summary>A Microsoft Graph mail client for one mailbox.</summary>
-    public interface IGraphClient : IDisposable
+    public interface IGraphClient
     {
         /// <summary>The mailbox (user id or address) the client works on; empty for the signed-in user.</summary>
         string ResourceId { get; set; }
@@ -48,16 +49,11 @@ namespace Aspose.Email.Clients.Graph
                 var folders = new FolderInfoCollection();
                 var iterator = PageIterator<MailFolder, MailFolderCollectionResponse>.CreatePageIterator(service, page, folder =>
                 {
-                    folders.Add(new GraphFolderInfo { ItemId = folder.Id, DisplayName = folder.DisplayName });
+                    folders.Add(folder);
                     return true;
                 });
                 iterator.IterateAsync().GetAwaiter().GetResult();
                 return folders;
-            }
-
-            public void Dispose()
-            {
-                service.Dispose();
             }
         }
 
@@ -82,12 +78,5 @@ namespace Aspose.Email.Clients.Graph
         }
     }
 
-    public class GraphFolderInfo
-    {
-        public string ItemId { get; set; }
-
-        public string DisplayName { get; set; }
-    }
-
-    public class FolderInfoCollection : List<GraphFolderInfo> { }
+    public class FolderInfoCollection : List<MailFolder> { }
 }

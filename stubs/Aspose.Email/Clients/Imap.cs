@@ -1,4 +1,4 @@
-// Replacement for Aspose.Email's Clients.Imap (ImapClient, ImapFolderInfo, ImapMessageFlags) with the members this
+// Replacement for Aspose.Email's Clients.Imap (ImapClient, ImapMessageFlags) with the members this
 // program calls, over MailKit (see StandIn.ImapEndpoint for the host it reaches). As in Aspose.Email, the client
 // connects and signs in on its first server operation: implicit TLS on port 993, otherwise STARTTLS when the server
 // offers it; a failed connection or sign-in throws from that operation.
@@ -40,8 +40,8 @@ namespace Aspose.Email.Clients.Imap
         /// <summary>Milliseconds a server operation may take.</summary>
         public int Timeout { get; set; } = 100000;
 
-        /// <summary>The folder's information; throws when the folder does not exist.</summary>
-        public ImapFolderInfo GetFolderInfo(string folderName) => new ImapFolderInfo { Name = Folder(folderName).FullName };
+        /// <summary>Throws when the folder does not exist (the program reads nothing of the folder's information).</summary>
+        public void GetFolderInfo(string folderName) => Folder(folderName);
 
         public bool ExistFolder(string folderName) => ImapEndpoint.Find(Session(), folderName) != null;
 
@@ -99,11 +99,6 @@ namespace Aspose.Email.Clients.Imap
             }
             return client;
         }
-    }
-
-    public class ImapFolderInfo
-    {
-        public string Name { get; set; }
     }
 
     /// <summary>Message flags.</summary>

@@ -1,6 +1,5 @@
 // Replacement for Aspose.Email's Clients.OAuthToken, ITokenProvider and OAuthNetworkCredential
 // with the members this program calls: small holders of an access token.
-using System;
 using System.Net;
 
 namespace Aspose.Email.Clients
@@ -17,11 +16,9 @@ namespace Aspose.Email.Clients
     }
 
     /// <summary>Something that hands out access tokens (the program's Graph token providers).</summary>
-    public interface ITokenProvider : IDisposable
+    public interface ITokenProvider
     {
         OAuthToken GetAccessToken();
-
-        OAuthToken GetAccessToken(bool ignoreExistingToken);
     }
 
     /// <summary>Credentials that carry an OAuth access token instead of a password.</summary>

@@ -1,6 +1,5 @@
 // Replacement for Aspose.Email's MapiAttachment, its collection, MapiProperty(Collection) and the
 // MapiPropertyTag values this program calls, over MimeKit (MIME types of attachments).
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -17,16 +16,13 @@ namespace Aspose.Email.Mapi
         public const long PR_ATTACH_CONTENT_ID_W = 0x3712001F;
     }
 
-    /// <summary>One MAPI property: its tag and value.</summary>
+    /// <summary>The value of one MAPI property.</summary>
     public class MapiProperty
     {
-        public MapiProperty(long tag, object value)
+        public MapiProperty(object value)
         {
-            Tag = tag;
             Value = value;
         }
-
-        public long Tag { get; }
 
         public object Value { get; }
 
@@ -40,7 +36,7 @@ namespace Aspose.Email.Mapi
     /// <summary>Properties by tag.</summary>
     public class MapiPropertyCollection : Dictionary<long, MapiProperty>
     {
-        internal void Set(long tag, object value) => this[tag] = new MapiProperty(tag, value);
+        internal void Set(long tag, object value) => this[tag] = new MapiProperty(value);
     }
 
     /// <summary>A file attached to a MAPI item.</summary>
@@ -93,7 +89,6 @@ namespace Aspose.Email.Mapi
         {
             File.WriteAllBytes(fileName, BinaryData);
         }
-
 
         // An 8.3 name: up to 8 characters of the name (letters and digits) and 3 of the extension.
         private static string ShortName(string name)

@@ -20,7 +20,7 @@ namespace Aspose.Email.Calendar
 namespace Aspose.Email.Mapi
 {
     /// <summary>An appointment.</summary>
-    public class MapiCalendar : IDisposable
+    public class MapiCalendar
     {
         public MapiCalendar() { }
 
@@ -157,8 +157,6 @@ namespace Aspose.Email.Mapi
             value = value.Trim();
             return value.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase) ? value.Substring(7) : value;
         }
-
-        public void Dispose() { }
     }
 
     public class MapiCalendarEventRecurrence
@@ -249,12 +247,11 @@ namespace Aspose.Email.Mapi
             if (parts.TryGetValue("BYSETPOS", out value) && int.TryParse(value, out number)) pattern.Position = number;
             if (parts.TryGetValue("BYDAY", out value))
             {
-                string[] names = { "SU", "MO", "TU", "WE", "TH", "FR", "SA" };
                 foreach (string day in value.Split(','))
                 {
                     string digits = new string(day.Where(c => char.IsDigit(c) || c == '-').ToArray());
                     if (digits.Length > 0 && int.TryParse(digits, out number)) pattern.Position = number;
-                    int index = Array.IndexOf(names, new string(day.Where(char.IsLetter).ToArray()));
+                    int index = Array.IndexOf(IcsWriter.DayNames, new string(day.Where(char.IsLetter).ToArray()));
                     if (index >= 0) pattern.WeekDays |= (MapiCalendarDayOfWeek)(1 << index);
                 }
             }
@@ -276,6 +273,9 @@ namespace Aspose.Email.Mapi
     /// <summary>Writes one appointment as an iCalendar document.</summary>
     internal static class IcsWriter
     {
+        /// <summary>The weekdays as RRULE names them, Sunday first (bit 0 of MapiCalendarDayOfWeek).</summary>
+        internal static readonly string[] DayNames = { "SU", "MO", "TU", "WE", "TH", "FR", "SA" };
+
         public static string Write(MapiCalendar c)
         {
             var lines = new List<string>
@@ -394,10 +394,9 @@ namespace Aspose.Email.Mapi
 
         private static string Days(MapiCalendarDayOfWeek days)
         {
-            string[] names = { "SU", "MO", "TU", "WE", "TH", "FR", "SA" };
             var list = new List<string>();
             for (int i = 0; i < 7; i++)
-                if (((int)days & (1 << i)) != 0) list.Add(names[i]);
+                if (((int)days & (1 << i)) != 0) list.Add(DayNames[i]);
             return string.Join(",", list);
         }
 

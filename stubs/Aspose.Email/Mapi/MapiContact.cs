@@ -15,11 +15,11 @@ namespace Aspose.Email.Mapi
     {
         public MapiElectronicAddress() { }
 
+        /// <summary>The original display name is not kept: nothing reads it.</summary>
         public MapiElectronicAddress(string displayName, string emailAddress, string originalDisplayName)
         {
             DisplayName = displayName;
             EmailAddress = emailAddress;
-            OriginalDisplayName = originalDisplayName;
         }
 
         public string DisplayName { get; set; }
@@ -29,13 +29,11 @@ namespace Aspose.Email.Mapi
         /// <summary>The transport, "SMTP" for Internet mail.</summary>
         public string AddressType { get; set; } = "SMTP";
 
-        public string OriginalDisplayName { get; set; }
-
         public string FaxNumber { get; set; }
     }
 
     /// <summary>A person's contact card.</summary>
-    public class MapiContact : IDisposable
+    public class MapiContact
     {
         public MapiContact() { }
 
@@ -52,8 +50,6 @@ namespace Aspose.Email.Mapi
         public MapiContactPersonalInfoPropertySet PersonalInfo { get; set; } = new MapiContactPersonalInfoPropertySet();
 
         public string[] Categories { get; set; }
-
-        public string Subject { get; set; }
 
         /// <summary>The notes as plain text.</summary>
         public string Body { get; set; } = string.Empty;
@@ -131,7 +127,6 @@ namespace Aspose.Email.Mapi
             MapiContactNamePropertySet name = contact.NameInfo;
             if (string.IsNullOrEmpty(name.DisplayName))
                 name.DisplayName = string.Join(" ", new[] { name.GivenName, name.MiddleName, name.Surname }.Where(x => !string.IsNullOrEmpty(x)));
-            contact.Subject = name.DisplayName;
             name.FileUnder = string.IsNullOrEmpty(name.Surname) ? name.DisplayName : name.Surname + (string.IsNullOrEmpty(name.GivenName) ? string.Empty : ", " + name.GivenName);
             MapiElectronicAddress[] slots = emails.Take(3).Select(e => new MapiElectronicAddress(name.DisplayName + " (" + e + ")", e, e)).ToArray();
             contact.ElectronicAddresses.Email1 = slots.ElementAtOrDefault(0);
@@ -142,6 +137,12 @@ namespace Aspose.Email.Mapi
 
         /// <summary>Writes the contact as a vCard 3.0 file, replacing it.</summary>
         public void Save(string fileName, ContactSaveFormat format)
+        {
+            File.WriteAllText(fileName, ToVCard(), new UTF8Encoding(false));
+        }
+
+        /// <summary>The contact as a vCard 3.0 text (also what the EWS stand-in keeps of a contact).</summary>
+        internal string ToVCard()
         {
             MapiContactNamePropertySet n = NameInfo;
             var lines = new List<string> { "BEGIN:VCARD", "VERSION:3.0", "FN:" + ContentLine.Escape(n.DisplayName) };
@@ -174,10 +175,8 @@ namespace Aspose.Email.Mapi
             lines.Add("END:VCARD");
             var sb = new StringBuilder();
             foreach (string line in lines) ContentLine.Fold(sb, line);
-            File.WriteAllText(fileName, sb.ToString(), new UTF8Encoding(false));
+            return sb.ToString();
         }
-
-        public void Dispose() { }
     }
 
     /// <summary>The formats MapiContact.Save writes.</summary>
@@ -275,11 +274,10 @@ namespace Aspose.Email.Mapi
         public string Assistant { get; set; }
     }
 
+    /// <summary>A card's gender; no card read here gives one, so it stays Unspecified.</summary>
     public enum MapiContactGender
     {
-        Unspecified,
-        Female,
-        Male
+        Unspecified
     }
 
     public class MapiContactPersonalInfoPropertySet

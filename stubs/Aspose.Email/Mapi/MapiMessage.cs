@@ -18,7 +18,6 @@ namespace Aspose.Email.Mapi
 
     public enum MapiRecipientType
     {
-        MAPI_ORIG = 0,
         MAPI_TO = 1,
         MAPI_CC = 2,
         MAPI_BCC = 3
@@ -53,7 +52,7 @@ namespace Aspose.Email.Mapi
     /// The MAPI (Outlook) view of a message: sender, display lists of recipients, delivery time,
     /// bodies, recipients and attachments (the linked resources included, as Outlook keeps them).
     /// </summary>
-    public class MapiMessage : IDisposable
+    public class MapiMessage
     {
         private MailMessage source;
 
@@ -129,7 +128,5 @@ namespace Aspose.Email.Mapi
         {
             MimeConversion.WriteEml(source, stream);
         }
-
-        public void Dispose() { }
     }
 }

@@ -7,8 +7,6 @@ namespace Aspose.Email.PersonalInfo
     /// <summary>A mailbox entry: its display name and its addresses.</summary>
     public class Contact
     {
-        public Contact() { }
-
         public Contact(string displayName, params MailAddress[] addresses)
         {
             DisplayName = displayName;

@@ -128,7 +128,8 @@ namespace Aspose.Email.Storage.Mbox
             return true;
         }
 
-        private static bool StartsWithFrom(byte[] line, int offset)
+        /// <summary>True when the bytes at offset begin with "From " (also used by the writer to quote such lines).</summary>
+        internal static bool StartsWithFrom(byte[] line, int offset)
         {
             const string from = "From ";
             if (line.Length - offset < from.Length) return false;
@@ -192,7 +193,7 @@ namespace Aspose.Email.Storage.Mbox
                 int length = (end < 0 ? mime.Length : end + 1) - start;
                 int quotes = 0;
                 while (quotes < length && mime[start + quotes] == '>') quotes++;
-                if (IsFrom(mime, start + quotes, length - quotes)) stream.WriteByte((byte)'>');
+                if (MboxrdStorageReader.StartsWithFrom(mime, start + quotes)) stream.WriteByte((byte)'>');
                 stream.Write(mime, start, length);
                 start += length;
             }
@@ -207,14 +208,5 @@ namespace Aspose.Email.Storage.Mbox
         }
 
         private void Write(byte[] data) => stream.Write(data, 0, data.Length);
-
-        private static bool IsFrom(byte[] data, int offset, int length)
-        {
-            const string from = "From ";
-            if (length < from.Length) return false;
-            for (int i = 0; i < from.Length; i++)
-                if (data[offset + i] != from[i]) return false;
-            return true;
-        }
     }
 }

@@ -7,7 +7,7 @@
 //   .store                the store's display name (UTF-8), written when the store is closed
 // A folder name's '%' and '/' are written as %25 and %2F. Messages go into the file as they are
 // added (the file grows with them, so its size is real); the folder list is kept in memory while
-// the store is open. Both format versions write the same container.
+// the store is open.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +19,6 @@ namespace Aspose.Email.Storage.Pst
 {
     public enum FileFormatVersion
     {
-        Ansi,
         Unicode
     }
 

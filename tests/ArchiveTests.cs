@@ -14,11 +14,9 @@ using Xunit;
 
 namespace WelneLix.Tests
 {
-    /// <summary>The archives and bundles of modes 16, 18 to 21 and the parts they are built from.</summary>
+    /// <summary>The archives and bundles of modes 16 and 18 to 21.</summary>
     public class ArchiveTests
     {
-        private static string NewRoot() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "welnelix-archive-" + Guid.NewGuid().ToString("N"))).FullName;
-
         /// <summary>A zip file's entries (folders end in '/'), each with its bytes.</summary>
         private static Dictionary<string, byte[]> ReadZip(string path)
         {
@@ -31,71 +29,6 @@ namespace WelneLix.Tests
                         return bytes.ToArray();
                     }
                 });
-        }
-
-        [Fact]
-        public void Crc32GivesTheCheckValueOfZipEntries()
-        {
-            Assert.Equal(0xCBF43926u, Crc32Calculator.Compute(Encoding.ASCII.GetBytes("123456789")));
-            Assert.Equal(0u, Crc32Calculator.Compute(new byte[0]));
-        }
-
-        [Fact]
-        public void ArchiveHoldsEveryFolderAndFileBelowItsFolderButNotItself()
-        {
-            string root = NewRoot();
-            try
-            {
-                Directory.CreateDirectory(root + "/Local/Empty");
-                Directory.CreateDirectory(root + "/Local/Müller/Inbox");
-                File.WriteAllText(root + "/Local/Müller/Inbox/message.xml", "<email>Grüße</email>");
-                byte[] large = Enumerable.Range(0, 70000).Select(i => (byte)i).ToArray();
-                File.WriteAllBytes(root + "/Local/Contacts.xml", large);
-
-                using (MainWindow window = new MainWindow())
-                    Support.Call(window, "CreateZipArchive", root, root + @"\Archive.olm");
-
-                Dictionary<string, byte[]> entries = ReadZip(root + "/Archive.olm");
-                Assert.Equal(new[] { "Local/", "Local/Contacts.xml", "Local/Empty/", "Local/Müller/", "Local/Müller/Inbox/", "Local/Müller/Inbox/message.xml" },
-                    entries.Keys.OrderBy(k => k, StringComparer.Ordinal));
-                Assert.Equal(large, entries["Local/Contacts.xml"]);
-                Assert.Equal("<email>Grüße</email>", Encoding.UTF8.GetString(entries["Local/Müller/Inbox/message.xml"]));
-            }
-            finally
-            {
-                Directory.Delete(root, true);
-            }
-        }
-
-        [Fact]
-        public void CompanionsLieBesideTheirFileOrFolderAndEachVCardsIsUnique()
-        {
-            string root = NewRoot();
-            try
-            {
-                Directory.CreateDirectory(root + "/Resources");
-                OpimExporter.WriteOPIM(root + @"\ReadMe.txt", OPIMType.Text);
-                OpimExporter.WriteOPIM(root + @"\Resources\", OPIMType.Directory);
-                OpimExporter.WriteOPIM(root + @"\Resources\Carol.vcf", OPIMType.VCard);
-                OpimExporter.WriteOPIM(root + @"\Resources\Dave.vcf", OPIMType.VCard);
-
-                Assert.Equal(new[] { "._ReadMe.txt", "._Resources", "Resources" }, Directory.GetFileSystemEntries(root).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
-                Assert.Equal(EmbeddedData.q(), File.ReadAllBytes(root + "/._ReadMe.txt"));
-                Assert.Equal(EmbeddedData.F(), File.ReadAllBytes(root + "/._Resources"));
-
-                // A companion is an AppleDouble file; a vCard's differs from its template only in the 4-byte tag at 88.
-                byte[] carol = File.ReadAllBytes(root + "/Resources/._Carol.vcf"), dave = File.ReadAllBytes(root + "/Resources/._Dave.vcf");
-                byte[] template = EmbeddedData.R();
-                Assert.Equal(new byte[] { 0, 5, 0x16, 7 }, template.Take(4));
-                Assert.Equal("vCrd", Encoding.ASCII.GetString(template, 50, 4));
-                Assert.Equal(template.Length, carol.Length);
-                Assert.Equal(template.Take(88).Concat(template.Skip(92)), carol.Take(88).Concat(carol.Skip(92)));
-                Assert.NotEqual(carol.Skip(88).Take(4), dave.Skip(88).Take(4));
-            }
-            finally
-            {
-                Directory.Delete(root, true);
-            }
         }
 
         /// <summary>The subjects of the messages of an mbox file, as MimeKit reads them.</summary>
@@ -117,10 +50,9 @@ namespace WelneLix.Tests
         [Fact]
         public void TarGzHoldsEveryTickedFolderAndMessage()
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
-                ConversionTests.Convert(root, 16);
+                Support.Convert(root, 16);
 
                 Assert.False(Directory.Exists(root + "/out/Mails"));
                 string archive = Directory.GetFiles(root + "/out").Single();
@@ -138,20 +70,15 @@ namespace WelneLix.Tests
                 List<MimeMessage> messages = entries.Where(e => e.Key.EndsWith(".eml")).Select(e => MimeMessage.Load(new MemoryStream(e.Value))).ToList();
                 Assert.Equal(Subjects.OrderBy(s => s), messages.Select(m => m.Subject).OrderBy(s => s));
                 Assert.Equal("agenda.txt", MimeMessage.Load(new MemoryStream(entries["Mails/sample/alice@example.com/Inbox/Meeting agenda_4.3.2024.eml"])).Attachments.Single().ContentDisposition.FileName);
-            }
-            finally
-            {
-                Directory.Delete(root, true);
-            }
+            });
         }
 
         [Fact]
         public void ZippedBundleHoldsItsFilesEachWithACompanionAndTheFoldersAsMbox()
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
-                ConversionTests.Convert(root, 20);
+                Support.Convert(root, 20);
 
                 Assert.False(Directory.Exists(root + "/out"));
                 Dictionary<string, byte[]> entries = ReadZip(root + "/out.zip");
@@ -160,6 +87,13 @@ namespace WelneLix.Tests
                 Assert.Equal(EmbeddedData.l(), entries["Contents/PkgInfo"]);
                 Assert.Equal(EmbeddedData.F(), entries["Contents/._Resources"]);
                 Assert.Equal(EmbeddedData.L(), entries["Contents/Resources/sample/alice@example.com/._Inbox.mbox"]);
+                // A vCard's companion differs from its template only in the 4-byte tag at 88, which no other one shares.
+                byte[] template = EmbeddedData.R();
+                byte[] carol = entries["Contents/Resources/sample/alice@example.com/Contacts/._Carol Smith.vcf"];
+                byte[] juergen = entries["Contents/Resources/sample/alice@example.com/Contacts/._Jürgen Müller.vcf"];
+                Assert.Equal(template.Take(88).Concat(template.Skip(92)), carol.Take(88).Concat(carol.Skip(92)));
+                Assert.Equal(template.Length, juergen.Length);
+                Assert.NotEqual(carol.Skip(88).Take(4), juergen.Skip(88).Take(4));
                 // Every written file and folder has its companion beside it, and there is no other.
                 HashSet<string> written = new HashSet<string>(entries.Keys.Where(k => !Path.GetFileName(k).StartsWith("._")));
                 foreach (string file in written.ToList())
@@ -171,25 +105,28 @@ namespace WelneLix.Tests
                 List<string> subjects = entries.Where(e => e.Key.EndsWith(".mbox") && !e.Key.Contains("/._")).SelectMany(e => MboxSubjects(new MemoryStream(e.Value))).ToList();
                 Assert.Equal(Subjects.OrderBy(s => s), subjects.OrderBy(s => s));
                 Assert.Equal(new[] { "Welcome to the team", "Meeting agenda" }, MboxSubjects(new MemoryStream(entries["Contents/Resources/sample/alice@example.com/Inbox.mbox"])));
-            }
-            finally
-            {
-                Directory.Delete(root, true);
-            }
+            });
         }
 
         [Fact]
         public void OlmArchiveHoldsAMessageFilePerMessageWithItsAttachmentsAndTheContacts()
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
-                ConversionTests.Convert(root, 21, window => Support.Set(window, "strInstallationPath", Path.GetDirectoryName(typeof(MainWindow).Assembly.Location)));
+                Support.Convert(root, 21, window => Support.Set(window, "strInstallationPath", Path.GetDirectoryName(typeof(MainWindow).Assembly.Location)));
 
                 string archive = Directory.GetFiles(root + "/out").Single();
                 Assert.StartsWith("Archive_", Path.GetFileName(archive));
                 Assert.EndsWith(".olm", archive);
                 Dictionary<string, byte[]> entries = ReadZip(archive);
+                // Each entry's check value is that of its content.
+                using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(archive))
+                    foreach (ICSharpCode.SharpZipLib.Zip.ZipEntry entry in zip)
+                    {
+                        var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
+                        crc.Update(entries[entry.Name]);
+                        Assert.Equal(crc.Value, entry.Crc);
+                    }
                 List<XDocument> messages = entries.Where(e => e.Key.EndsWith(".xml") && !e.Key.EndsWith("Contacts.xml")).Select(e => XDocument.Parse(Encoding.UTF8.GetString(e.Value))).ToList();
                 Assert.Equal(Subjects.OrderBy(s => s), messages.Select(m => m.Descendants("OPFMessageCopySubject").Single().Value).OrderBy(s => s));
                 XDocument agenda = XDocument.Parse(Encoding.UTF8.GetString(entries["Local/sample/alice@example.com/Inbox/Meeting agenda_4.3.2024.xml"]));
@@ -199,11 +136,7 @@ namespace WelneLix.Tests
                 XDocument contacts = XDocument.Parse(Encoding.UTF8.GetString(entries["Local/Contacts.xml"]));
                 Assert.Equal("2", (string)contacts.Root.Attribute("count"));
                 Assert.Equal(new[] { "Carol", "Jürgen" }, contacts.Root.Elements("contact").Select(c => c.Element("OPFContactCopyFirstName").Value));
-            }
-            finally
-            {
-                Directory.Delete(root, true);
-            }
+            });
         }
 
         /// <summary>The subjects of every mbox file below folder: in a mail client's profile every file is one.</summary>
@@ -219,17 +152,24 @@ namespace WelneLix.Tests
         [Fact]
         public void WithNoProfileFoundTheMailClientsMboxFilesGoWhereTheUserBrowses()
         {
-            string root = NewRoot();
             string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root + "/config");
-            Directory.CreateDirectory(root + "/chosen");
-            try
+            Support.InFolder(root =>
             {
-                List<string> texts = Support.Answering(() => ConversionTests.Convert(root, 18, window =>
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root + "/config");
+                Directory.CreateDirectory(root + "/chosen");
+                List<string> texts;
+                try
                 {
-                    Support.Get<FolderBrowserDialog>(window, "folderDialog").SelectedPath = root + "/chosen";
-                    Support.Get<Button>(window, "browseButton").PerformClick();
-                }), Support.Press(DialogResult.OK), Support.Press(DialogResult.OK));
+                    texts = Support.Convert(root, 18, window =>
+                    {
+                        Support.Get<FolderBrowserDialog>(window, "folderDialog").SelectedPath = root + "/chosen";
+                        Support.Get<Button>(window, "browseButton").PerformClick();
+                    }, Support.Press(DialogResult.OK), Support.Press(DialogResult.OK));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                }
 
                 Assert.Equal(StringTable.StringAt493(), texts[0]);
                 // The browsed folder gets a stamped mbox file and its .sbd folder, which then takes the run's own.
@@ -239,35 +179,31 @@ namespace WelneLix.Tests
                 Assert.Equal(new[] { "Welcome to the team", "Meeting agenda" }, MboxSubjects(new MemoryStream(File.ReadAllBytes(run + "/sample.sbd/alice@example.com.sbd/Inbox"))));
                 Assert.True(Directory.Exists(run + "/sample.sbd/alice@example.com.sbd/Inbox.sbd/Projects.sbd"));
                 Assert.Equal(Subjects.OrderBy(s => s), ProfileSubjects(run).OrderBy(s => s));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-                Directory.Delete(root, true);
-            }
+            });
         }
 
         [Fact]
         public void MboxFilesGoIntoTheMailClientsProfileFound()
         {
-            string root = NewRoot();
             string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", root + "/data");
-            string local = Directory.CreateDirectory(root + "/data/Thunderbird/Profiles/default/Mail/Local Folders").FullName;
-            try
+            Support.InFolder(root =>
             {
-                ConversionTests.Convert(root, 19);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", root + "/data");
+                string local = Directory.CreateDirectory(root + "/data/Thunderbird/Profiles/default/Mail/Local Folders").FullName;
+                try
+                {
+                    Support.Convert(root, 19);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+                }
 
                 string run = Directory.GetDirectories(local).Single();
                 Assert.Equal(new[] { Path.GetFileName(run).Replace(".sbd", string.Empty), Path.GetFileName(run) }, Directory.GetFileSystemEntries(local).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
                 Assert.Equal(Subjects.OrderBy(s => s), ProfileSubjects(run).OrderBy(s => s));
                 Assert.Equal(new[] { "Budget 2024" }, MboxSubjects(new MemoryStream(File.ReadAllBytes(run + "/sample.sbd/alice@example.com.sbd/Inbox.sbd/Projects.sbd/2024"))));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-                Directory.Delete(root, true);
-            }
+            });
         }
     }
 }

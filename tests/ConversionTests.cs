@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Text;
 using System.Windows.Forms;
 using App.Strings;
@@ -15,72 +13,6 @@ namespace WelneLix.Tests
 {
     public class ConversionTests
     {
-        /// <summary>
-        /// As a user does it: the sample store's folder scanned into the tree (step 3), then on step 4
-        /// the format, the output folder and Next; waits for the conversion, closing its message boxes.
-        /// Returns the boxes' texts; the output is under root/out.
-        /// </summary>
-        internal static List<string> Convert(string root, int mode, Action<MainWindow> options = null)
-        {
-            return Convert(root, mode, out string _, options);
-        }
-
-        /// <summary>The same; desktop is where SaveAttachments puts the attachments of this run.</summary>
-        internal static List<string> Convert(string root, int mode, out string desktop, Action<MainWindow> options = null)
-        {
-            string source = Path.Combine(root, "source");
-            if (!File.Exists(Path.Combine(source, "sample.db")))
-                StandIn.SampleStore.Write(Path.Combine(source, "sample.db"));
-            List<string> texts = null;
-            string attachments = null;
-            Support.WithWindow(window =>
-            {
-                Scan(window, source);
-                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = mode;
-                Support.Get<TextBox>(window, "outputPathBox").Text = Path.Combine(root, "out");
-                Support.Set(window, "OutputDirectory", root);
-                options?.Invoke(window);
-                texts = Support.Answering(() =>
-                {
-                    Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
-                    // The online modes sign in on exchangeWorker first, and that starts the conversion's thread.
-                    for (DateTime end = DateTime.Now.AddSeconds(30); mode >= 22 && Support.Get<Thread>(window, "workerThread") == null && DateTime.Now < end; Thread.Sleep(10))
-                        Application.DoEvents();
-                    Thread worker = Support.Get<Thread>(window, "workerThread");
-                    while (worker != null && worker.IsAlive)
-                    {
-                        Application.DoEvents();
-                        Thread.Sleep(10);
-                    }
-                });
-                attachments = Support.Get<string>(window, "desktopOutputPath");
-            });
-            desktop = attachments;
-            return texts;
-        }
-
-        /// <summary>Steps 2 and 3 as a user takes them: the source folder scanned into the tree, then Next with all of it ticked.</summary>
-        internal static void Scan(MainWindow window, string source)
-        {
-            Support.Set(window, "currentStep", 2);
-            Support.Get<TextBox>(window, "sourcePathBox").Text = source;
-            Support.Set(window, "strSourceDirectory", source);
-            Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
-            BackgroundWorker scan = Support.Get<BackgroundWorker>(window, "scanWorker");
-            while (scan.IsBusy)
-                Application.DoEvents();
-            Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
-        }
-
-        private static string NewRoot() => Path.Combine(Path.GetTempPath(), "welnelix-conv-" + Guid.NewGuid().ToString("N"));
-
-        private static void Delete(params string[] folders)
-        {
-            foreach (string folder in folders)
-                if (folder != null && Directory.Exists(folder))
-                    Directory.Delete(folder, true);
-        }
-
         private const string Inbox = "out/sample/alice@example.com/Inbox/";
 
         [Theory]
@@ -90,10 +22,9 @@ namespace WelneLix.Tests
         [InlineData(17, "")]
         public void MessageFilesKeepTheFolderTreeAndTheWholeMessage(int mode, string extension)
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
-                List<string> texts = Convert(root, mode);
+                List<string> texts = Support.Convert(root, mode);
 
                 Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);
                 string folder = Path.Combine(root, Inbox + (mode == 17 ? "cur/" : ""));
@@ -132,13 +63,9 @@ namespace WelneLix.Tests
                 Assert.Equal("agenda.txt", attachment.FileName);
                 using (StreamReader reader = new StreamReader(attachment.Content.Open()))
                     Assert.StartsWith("1. Budget", reader.ReadToEnd());
-            }
-            finally
-            {
-                Delete(root);
-            }
+            });
         }
-    
+
         /// <summary>The text a document file shows.</summary>
         private static string DocumentText(string file)
         {
@@ -166,14 +93,13 @@ namespace WelneLix.Tests
         [InlineData(14, ".pdf")]
         public void DocumentsShowTheMessageAndItsAttachmentIsSavedBeside(int mode, string extension)
         {
-            string root = NewRoot();
-            string desktop = null;
-            try
+            Support.InFolder(root =>
             {
-                Convert(root, mode, out desktop);
+                Support.Convert(root, mode);
+                string desktop = Directory.GetDirectories(root + "/desktop").Single();
 
                 string file = Path.Combine(root, Inbox + "Meeting agenda_4.3.2024" + extension);
-                string attachment = desktop.Replace('\\', '/') + "/sample/alice@example.com/Inbox/Meeting agenda_4.3.2024/agenda.txt";
+                string attachment = desktop + "/sample/alice@example.com/Inbox/Meeting agenda_4.3.2024/agenda.txt";
                 Assert.StartsWith("1. Budget", File.ReadAllText(attachment));
                 string newsletter = Path.Combine(root, "out/sample/bob@example.org/Inbox/Newsletter March_2.3.2024" + extension);
                 if (mode == 14)
@@ -197,13 +123,9 @@ namespace WelneLix.Tests
                 Assert.Contains(mode == 6 || mode == 7 ? "<p>Spring is here.</p>" : "Spring is here.", news);
                 if (mode != 6 && mode != 7)
                     Assert.DoesNotContain("<", news.Replace("<news@example.net>", "").Replace("<bob@example.org>", "").Replace("<?xml", ""));
-            }
-            finally
-            {
-                Delete(root, desktop);
-            }
+            });
         }
-    
+
         /// <summary>The records of a CSV text, each as its fields (quoted fields may hold commas and line breaks).</summary>
         private static List<List<string>> CsvRecords(string text)
         {
@@ -234,12 +156,10 @@ namespace WelneLix.Tests
         [Fact]
         public void FolderFilesHoldTheirFoldersItems()
         {
-            string root = NewRoot();
-            string desktop = null;
-            try
+            Support.InFolder(root =>
             {
                 // MBOX: a file per folder beside the folder of its subfolders, read back as ScanMboxFile reads one.
-                Convert(root + "/mbox", 5);
+                Support.Convert(root + "/mbox", 5);
                 List<string> subjects = new List<string>();
                 using (FileStream stream = File.OpenRead(root + "/mbox/out/sample/alice@example.com/Inbox.mbox"))
                 {
@@ -252,7 +172,7 @@ namespace WelneLix.Tests
                 Assert.Equal(0, new FileInfo(root + "/mbox/out/sample/alice@example.com/Drafts.mbox").Length);
 
                 // CSV in the encoding picked: one row per item, 8 columns for a message, 12 for an appointment, 78 for a contact.
-                Convert(root + "/csv", 12, window => Support.Get<ComboBox>(window, "encodingComboBox").SelectedIndex = 1);
+                Support.Convert(root + "/csv", 12, window => Support.Get<ComboBox>(window, "encodingComboBox").SelectedIndex = 1);
                 byte[] inbox = File.ReadAllBytes(root + "/csv/out/sample/alice@example.com/Inbox.csv");
                 Assert.Equal(new byte[] { 0xFF, 0xFE }, inbox.Take(2));
                 List<List<string>> rows = CsvRecords(Encoding.Unicode.GetString(inbox, 2, inbox.Length - 2));
@@ -265,21 +185,16 @@ namespace WelneLix.Tests
                 Assert.Equal(new[] { "Jürgen", "Müller" }, new[] { contacts[1][1], contacts[1][3] });
 
                 // vCard: a file per contact; messages and appointments have no vCard form.
-                Convert(root + "/vcf", 13, out desktop);
+                Support.Convert(root + "/vcf", 13);
                 Assert.Equal(new[] { "Carol Smith.vcf", "Jürgen Müller.vcf" }, Directory.GetFiles(root + "/vcf/out", "*", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
                 Assert.Contains("EMAIL;TYPE=INTERNET:juergen.mueller@example.de", File.ReadAllText(root + "/vcf/out/sample/alice@example.com/Contacts/Jürgen Müller.vcf"));
-            }
-            finally
-            {
-                Delete(root, desktop);
-            }
+            });
         }
-    
+
         [Fact]
         public void NamesFollowThePickedPatternAndNeverReplaceAnotherMessage()
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
                 // A second copy of the first message in the Inbox: same subject and date.
                 StandIn.SampleStore.Write(root + "/source/sample.db");
@@ -293,7 +208,7 @@ namespace WelneLix.Tests
                 string sent = root + "/out/sample/alice@example.com/Sent Items/";
                 string[] Names(string folder) => Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
 
-                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 0);
+                Support.Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 0);
                 string[] names = Names(inbox);
                 Assert.Equal(3, names.Length);
                 Assert.Equal(new[] { "Meeting agenda_4.3.2024.eml", "Welcome to the team_1.3.2024.eml" }, names.Take(2));
@@ -301,30 +216,25 @@ namespace WelneLix.Tests
                 Assert.Equal(new[] { "Re_ Welcome to the team_1.3.2024.eml" }, Names(sent));
 
                 Directory.Delete(root + "/out", true);
-                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 8);
+                Support.Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 8);
                 Assert.Contains("2024.3.1_Carol Smith _carol@example.com__Welcome to the team.eml", Names(inbox));
                 Assert.Contains("2024.3.4_Carol Smith _carol@example.com__Meeting agenda.eml", Names(inbox));
 
                 // The running number restarts in each folder; a second run into the same output adds letters.
                 Directory.Delete(root + "/out", true);
-                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 9);
+                Support.Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 9);
                 Assert.Equal(new[] { "1.eml", "2.eml", "3.eml" }, Names(inbox));
                 Assert.Equal(new[] { "1.eml" }, Names(sent));
-                Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 9);
+                Support.Convert(root, 2, window => Support.Get<ComboBox>(window, "folderComboBox").SelectedIndex = 9);
                 Assert.Equal(6, Names(inbox).Length);
                 Assert.Matches("^1_[A-Z]{4}\\.eml$", Names(sent)[1]);
-            }
-            finally
-            {
-                Delete(root);
-            }
+            });
         }
 
         [Fact]
         public void FiltersApplyOnlyWhileTheFilterTabIsOn()
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
                 void SenderFilter(MainWindow window, bool on)
                 {
@@ -332,7 +242,7 @@ namespace WelneLix.Tests
                     Support.Get<CheckBox>(window, "senderFilterCheck").Checked = true;
                     Support.Get<TextBox>(window, "senderFilterBox").Text = "CAROL";
                 }
-                Convert(root, 2, window => SenderFilter(window, true));
+                Support.Convert(root, 2, window => SenderFilter(window, true));
                 Assert.Equal(new[] { "Meeting agenda_4.3.2024.eml", "Welcome to the team_1.3.2024.eml" }, Directory.GetFiles(root + "/" + Inbox).Select(Path.GetFileName).OrderBy(n => n));
                 Assert.Empty(Directory.GetFiles(root + "/out/sample/bob@example.org/Inbox"));
                 Assert.Empty(Directory.GetFiles(root + "/out/sample/alice@example.com/Sent Items"));
@@ -340,26 +250,21 @@ namespace WelneLix.Tests
                 Assert.Equal(2, Directory.GetFiles(root + "/out/sample/alice@example.com/Contacts").Length);
 
                 Directory.Delete(root + "/out", true);
-                Convert(root, 2, window => SenderFilter(window, false));
+                Support.Convert(root, 2, window => SenderFilter(window, false));
                 Assert.Single(Directory.GetFiles(root + "/out/sample/bob@example.org/Inbox"));
-            }
-            finally
-            {
-                Delete(root);
-            }
+            });
         }
 
         [Fact]
         public void OutputThatCannotBeWrittenIsReportedAndLogged()
         {
-            string root = NewRoot();
-            try
+            Support.InFolder(root =>
             {
                 // The store's folder in the output is taken by a file.
                 Directory.CreateDirectory(root + "/out");
                 File.WriteAllText(root + "/out/sample", "taken");
 
-                List<string> texts = Convert(root, 2);
+                List<string> texts = Support.Convert(root, 2);
 
                 Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);
                 Assert.Equal(StringTable.StringAt586(), texts[1]);
@@ -367,61 +272,10 @@ namespace WelneLix.Tests
                 Assert.Equal(new[] { root + "/out/sample" }, Directory.GetFileSystemEntries(root + "/out"));
 
                 // An output path under a file cannot be made at all.
-                texts = Convert(root, 2, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/out/sample/out");
+                texts = Support.Convert(root, 2, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/out/sample/out");
                 Assert.Single(texts);
                 Assert.Contains("IOException", texts[0]);
-            }
-            finally
-            {
-                Delete(root);
-            }
-        }
-    
-        [Fact]
-        public void RecipientsKeepTheirKindInTheRowsAndTheCcFilter()
-        {
-            string text = "From: Carol Smith <carol@example.com>\r\nTo: Alice Jones <alice@example.com>, bob@example.org\r\n" +
-                "Cc: Dave Brown <dave@example.com>, undisclosed-recipients:;\r\nBcc: eve@example.net\r\nSubject: Plan\r\n" +
-                "Date: Mon, 04 Mar 2024 14:30:00 +0000\r\n\r\nBody\r\n";
-            Aspose.Email.MailMessage mail = Aspose.Email.MailMessage.Load(new MemoryStream(Encoding.ASCII.GetBytes(text)));
-            Aspose.Email.Mapi.MapiMessage message = Aspose.Email.Mapi.MapiMessage.FromMailMessage(mail);
-            using (MainWindow window = new MainWindow())
-            {
-                List<string> row = CsvRecords((string)Support.Call(window, "BuildMessageRow", message, mail, Path.GetTempPath()) + "\n")[0];
-                Assert.Equal(new[] { "Alice Jones; bob@example.org", "Dave Brown; undisclosed-recipients" }, new[] { row[4], row[5] });
-
-                // The cc box searches the To names.
-                Support.Get<CheckBox>(window, "ccFilterCheck").Checked = true;
-                Support.Get<TextBox>(window, "ccFilterBox").Text = "bob@";
-                Assert.True((bool)Support.Call(window, "MessageMatchesFilters", message, "carol@example.com", message.DeliveryTime));
-                Support.Get<TextBox>(window, "ccFilterBox").Text = "dave";
-                Assert.False((bool)Support.Call(window, "MessageMatchesFilters", message, "carol@example.com", message.DeliveryTime));
-            }
-            Assert.Equal(new[] { "alice@example.com:MAPI_TO", "bob@example.org:MAPI_TO", "dave@example.com:MAPI_CC", ":MAPI_CC", "eve@example.net:MAPI_BCC" },
-                message.Recipients.Select(r => r.EmailAddress + ":" + r.RecipientType));
-        }
-    
-        [Fact]
-        public void PstGetsTheTickedFoldersMessagesInTheirTree()
-        {
-            string root = NewRoot();
-            try
-            {
-                List<string> texts = Convert(root, 0, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/Out.pst");
-
-                Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + root + "/Out.pst", texts[0]);
-                Dictionary<string, string> store = PstTests.ReadStore(root + "/Out.pst");
-                Assert.Equal(new[] { "sample/alice@example.com/Inbox/000001.eml", "sample/alice@example.com/Inbox/000002.eml" },
-                    store.Keys.Where(k => k.StartsWith("sample/alice@example.com/Inbox/0")).OrderBy(k => k, StringComparer.Ordinal));
-                Assert.Contains("Subject: Meeting agenda", store["sample/alice@example.com/Inbox/000002.eml"]);
-                Assert.Contains("sample/alice@example.com/Drafts/", store.Keys);
-                Assert.Contains("sample/bob@example.org/Archive/Old/", store.Keys);
-                Assert.Equal(7, store.Keys.Count(k => k.EndsWith(".eml")));
-            }
-            finally
-            {
-                Delete(root);
-            }
+            });
         }
     }
 }

@@ -98,7 +98,7 @@ namespace WelneLix.Tests
         [Fact]
         public void ExchangeUploadsEveryTickedFolderWithItsItems()
         {
-            List<string> texts = ConversionTests.Convert(Path.Combine(root, "run"), 26, window =>
+            List<string> texts = Support.Convert(Path.Combine(root, "run"), 26, window =>
             {
                 Support.Get<TextBox>(window, "primaryValueBox").Text = "exchange.test";
                 Support.Get<TextBox>(window, "userNameBox").Text = "alice";
@@ -119,7 +119,7 @@ namespace WelneLix.Tests
         public void Office365SignsInTheUserAndUploadsIntoTheirMailbox()
         {
             Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", Bob);
-            List<string> texts = ConversionTests.Convert(Path.Combine(root, "run"), 23, window => Support.Get<TextBox>(window, "userNameBox").Text = Bob);
+            List<string> texts = Support.Convert(Path.Combine(root, "run"), 23, window => Support.Get<TextBox>(window, "userNameBox").Text = Bob);
 
             Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt611(), texts[0]);
             string store = Directory.GetDirectories(Mailbox(Bob), "sample", SearchOption.AllDirectories).Single();
@@ -172,10 +172,11 @@ namespace WelneLix.Tests
                 Assert.True(Directory.Exists(Mailbox(Alice, "Archive", "2019")));
                 Assert.False(Directory.Exists(Mailbox(Alice, "Import")));
 
-                // "Map folder names from" a language: that language's inbox merges into the inbox.
+                // "Map folder names from" a language picked by its name: that language's inbox merges into the inbox.
                 Support.Get<CheckBox>(window, "sanitizeNamesCheck").Checked = true;
-                Support.Get<ComboBox>(window, "fileNamingComboBox").SelectedIndex = 1;
-                Assert.EndsWith("/Inbox", merge(StringTable.StringAt617(), StringTable.StringAt617()).Uri);
+                ComboBox presets = Support.Get<ComboBox>(window, "fileNamingComboBox");
+                presets.SelectedIndex = presets.Items.IndexOf("French");
+                Assert.EndsWith("/Inbox", merge("Boîte de réception", "Boîte de réception").Uri);
             });
         }
 

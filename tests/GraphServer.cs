@@ -29,11 +29,8 @@ namespace WelneLix.Tests
                 RedirectStandardOutput = true,
             };
             process = Process.Start(start);
-            Url = process.StandardOutput.ReadLine();
-            Environment.SetEnvironmentVariable("WELNELIX_GRAPH_URL", Url);
+            Environment.SetEnvironmentVariable("WELNELIX_GRAPH_URL", process.StandardOutput.ReadLine());
         }
-
-        public string Url { get; }
 
         /// <summary>A Graph client with the application's token, to read back what the program wrote.</summary>
         public GraphServiceClient Reader() => StandIn.GraphEndpoint.Client(new Token(StandIn.SignIn.TokenFor(StandIn.SignIn.ApplicationUser)));

@@ -12,9 +12,9 @@ using Xunit;
 namespace WelneLix.Tests
 {
     /// <summary>
-    /// The IMAP upload modes up to the upload itself, against the local dovecot: the checks of the typed account, the
-    /// hosts tried in turn, and the folders made for a store file. Users (imap/users): alice, whose folders nest with
-    /// "/" as at the webmail providers, and carol, whose server takes folders only under "INBOX.".
+    /// The IMAP and Gmail upload modes against the local dovecot: the checks of the typed account, the hosts tried in
+    /// turn, the folders made for a store file, and the uploads by each client. Users (imap/users): alice, whose folders
+    /// nest with "/" as at the webmail providers, and carol, whose server takes folders only under "INBOX.".
     /// </summary>
     public class ImapTests : IClassFixture<ImapServer>
     {
@@ -26,16 +26,16 @@ namespace WelneLix.Tests
         }
 
         [Fact]
-        public void EmptyFieldsAndWrongPasswordsGiveTheProgramsMessages()
+        public void EmptyFieldsAWrongPasswordAndNoServerGiveTheProgramsMessages()
         {
             string port = server.SslPort.ToString();
             Assert.Equal(new[] { StringTable.StringAt548() }, Run(31, "alice", "", "localhost", port));
             Assert.Equal(new[] { StringTable.StringAt557() }, Run(31, "alice", "alice-pass", "", port));
             Assert.Equal(new[] { StringTable.StringAt558() }, Run(31, "alice", "alice-pass", "localhost", ""));
-            Assert.Equal(new[] { StringTable.StringAt544() }, Run(24, "", "alice-pass"));
             Assert.Equal(new[] { StringTable.StringAt565() }, Run(31, "alice", "wrong", "localhost", port));
             // Without details, mode 30 tries its three hosts with the MailBee client, then with the Aspose one.
-            Assert.Equal(new[] { StringTable.StringAt565() }, Run(30, "alice", "wrong", details: false));
+            Unreachable(() => Assert.Equal(new[] { StringTable.StringAt565() }, Run(30, "alice", "alice-pass", details: false)),
+                StringTable.StringAt556(), StringTable.StringAt559(), StringTable.StringAt560());
             Assert.DoesNotContain(server.Folders("alice"), name => name.StartsWith("Run"));
         }
 
@@ -61,34 +61,20 @@ namespace WelneLix.Tests
         [Fact]
         public void TheNextHostOrTheTypedLoginIsTriedWhenTheFirstFails()
         {
-            string redirect = Environment.GetEnvironmentVariable(ImapServer.Redirect);
-            var closed = new TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            string nowhere = "127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
-            try
+            Unreachable(() => Support.WithWindow(window =>
             {
-                Environment.SetEnvironmentVariable(ImapServer.Redirect, StringTable.StringAt556() + "=" + nowhere + ";" + redirect);
-                Support.WithWindow(window =>
-                {
-                    Assert.DoesNotContain(StringTable.StringAt565(), Run(window, 30, "alice", "alice-pass", folder: "Hosts30"));
-                    Assert.Equal(StringTable.StringAt559(), Support.Get<string>(window, "strIMAP_Server"));
-                });
-                Assert.Contains("Hosts30/Store.db", server.Folders("alice"));
+                Assert.DoesNotContain(StringTable.StringAt565(), Run(window, 30, "alice", "alice-pass", folder: "Hosts30"));
+                Assert.Equal(StringTable.StringAt559(), Support.Get<string>(window, "strIMAP_Server"));
+            }), StringTable.StringAt556());
+            Assert.Contains("Hosts30/Store.db", server.Folders("alice"));
 
-                Environment.SetEnvironmentVariable(ImapServer.Redirect, StringTable.StringAt555() + "=" + nowhere + ";" + redirect);
-                Support.WithWindow(window =>
-                {
-                    Run(window, 29, "alice", "alice-pass", details: false, folder: "Hosts29");
-                    Assert.Equal(StringTable.StringAt568(), Support.Get<string>(window, "strIMAP_Server"));
-                    Assert.Equal(1, Support.Get<int>(window, "i_TransferEngine"));
-                });
-                Assert.Contains("Hosts29", server.Folders("alice"));
-            }
-            finally
+            Unreachable(() => Support.WithWindow(window =>
             {
-                Environment.SetEnvironmentVariable(ImapServer.Redirect, redirect);
-            }
+                Run(window, 29, "alice", "alice-pass", details: false, folder: "Hosts29");
+                Assert.Equal(StringTable.StringAt568(), Support.Get<string>(window, "strIMAP_Server"));
+                Assert.Equal(1, Support.Get<int>(window, "i_TransferEngine"));
+            }), StringTable.StringAt555());
+            Assert.Contains("Hosts29", server.Folders("alice"));
 
             // Mode 22 signs in as "alice@gmail.com" first, then as typed.
             Support.WithWindow(window =>
@@ -97,6 +83,25 @@ namespace WelneLix.Tests
                 Assert.Equal("alice", Support.Get<string>(window, "strIMAP_UserName"));
             });
             Assert.Contains("Login22/Store.db", server.Folders("alice"));
+        }
+
+        /// <summary>Runs action with the named fixed hosts sent to a closed port of this machine.</summary>
+        private static void Unreachable(Action action, params string[] hosts)
+        {
+            string redirect = Environment.GetEnvironmentVariable(ImapServer.Redirect);
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            string nowhere = "127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            try
+            {
+                Environment.SetEnvironmentVariable(ImapServer.Redirect, string.Concat(hosts.Select(host => host + "=" + nowhere + ";")) + redirect);
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(ImapServer.Redirect, redirect);
+            }
         }
 
         // The sample store's folders and messages (subject after its folder), as uploaded under the run's folder.
@@ -117,19 +122,19 @@ namespace WelneLix.Tests
         };
 
         /// <summary>
-        /// Runs mode as a user does (ConversionTests.Convert: the sample store scanned and ticked, options, Next) and
+        /// Runs mode as a user does (Support.Convert: the sample store scanned and ticked, options, Next) and
         /// checks that the run's folder on the server holds every folder of the store and every message, read and filed
         /// under its own date. Returns the run's folder, which the completion message names after its mode's text.
         /// </summary>
         private string Upload(int mode, string completion, Action<MainWindow> options)
         {
-            string root = Path.Combine(Path.GetTempPath(), "welnelix-upload-" + Guid.NewGuid().ToString("N"));
-            try
+            string run = null;
+            Support.InFolder(root =>
             {
                 IList<StandIn.SampleStore.Item> items = StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
-                List<string> texts = ConversionTests.Convert(root, mode, options);
+                List<string> texts = Support.Convert(root, mode, options);
                 Assert.StartsWith(StringTable.StringAt581() + completion, texts.Single());
-                string run = texts[0].Substring((StringTable.StringAt581() + completion).Length);
+                run = texts[0].Substring((StringTable.StringAt581() + completion).Length);
 
                 Assert.Equal(SampleFolders, server.Folders("alice").Where(f => f.StartsWith(run + "/")).Select(f => f.Substring(run.Length + 1)).OrderBy(f => f, StringComparer.Ordinal));
                 string[][] messages = server.Messages("alice").Where(m => m[0].StartsWith(run + "/")).ToArray();
@@ -139,12 +144,8 @@ namespace WelneLix.Tests
                     Assert.Contains(@"\Seen", message[2]);
                     Assert.Equal(items.Single(i => i.Subject == message[1]).Received.Value.ToString("yyyy-MM-dd HH:mm:ss"), message[3]);
                 }
-                return run;
-            }
-            finally
-            {
-                Directory.Delete(root, true);
-            }
+            });
+            return run;
         }
 
         private static void Account(MainWindow window, string user, string password, string host = "", string port = "")
@@ -186,20 +187,21 @@ namespace WelneLix.Tests
         {
             // Mode 22 as it opens (sign in with Google ticked): the address typed, signed in by the stand-in, whose token
             // the server takes for alice's mail; the token is kept in the program's token folder.
-            string install = Path.Combine(Path.GetTempPath(), "welnelix-install-" + Guid.NewGuid().ToString("N"));
-            MainWindow signedIn = null;
-            string run = Upload(22, StringTable.StringAt595(), window =>
+            Support.InFolder(install =>
             {
-                signedIn = window;
-                Support.Set(window, "strInstallationPath", install);
-                Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
+                MainWindow signedIn = null;
+                string run = Upload(22, StringTable.StringAt595(), window =>
+                {
+                    signedIn = window;
+                    Support.Set(window, "strInstallationPath", install);
+                    Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
+                });
+                Assert.Single(Directory.GetFiles(install + "/GmailToken"));
+                // The account's labels, as the program reads them, include the uploaded folders.
+                var service = Support.Get<Google.Apis.Gmail.v1.GmailService>(signedIn, "gmailService");
+                foreach (string folder in SampleFolders)
+                    Assert.True((bool)Support.Call(signedIn, "TryFindLabelId", service, "alice@gmail.com", run + "/" + folder, null), folder);
             });
-            Assert.Single(Directory.GetFiles(install + "/GmailToken"));
-            // The account's labels, as the program reads them, include the uploaded folders.
-            var service = Support.Get<Google.Apis.Gmail.v1.GmailService>(signedIn, "gmailService");
-            foreach (string folder in SampleFolders)
-                Assert.True((bool)Support.Call(signedIn, "TryFindLabelId", service, "alice@gmail.com", run + "/" + folder, null), folder);
-            Directory.Delete(install, true);
         }
 
         [Fact]
@@ -215,19 +217,19 @@ namespace WelneLix.Tests
 
             // The token folder can't be made (a file has its name): the sign-in fails, and the upload still starts without
             // a token; the server refuses each folder, and the summary points to the log.
-            string root = Path.Combine(Path.GetTempPath(), "welnelix-nosignin-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(root);
-            File.WriteAllText(Path.Combine(root, "GmailToken"), "");
-            List<string> texts = ConversionTests.Convert(root, 22, window =>
+            Support.InFolder(root =>
             {
-                Support.Set(window, "strInstallationPath", root);
-                Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
+                File.WriteAllText(Path.Combine(root, "GmailToken"), "");
+                List<string> texts = Support.Convert(root, 22, window =>
+                {
+                    Support.Set(window, "strInstallationPath", root);
+                    Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
+                });
+                Assert.Equal(2, texts.Count);
+                Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt595(), texts[0]);
+                Assert.Equal(StringTable.StringAt586(), texts[1]);
+                Assert.DoesNotContain(server.Folders("alice"), f => f.StartsWith(texts[0].Substring((StringTable.StringAt581() + StringTable.StringAt595()).Length)));
             });
-            Assert.Equal(2, texts.Count);
-            Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt595(), texts[0]);
-            Assert.Equal(StringTable.StringAt586(), texts[1]);
-            Assert.DoesNotContain(server.Folders("alice"), f => f.StartsWith(texts[0].Substring((StringTable.StringAt581() + StringTable.StringAt595()).Length)));
-            Directory.Delete(root, true);
         }
 
         private static List<string> Run(int mode, string user, string password, string host = "", string port = "", bool details = true, string folder = "Run", bool merge = false)
@@ -248,10 +250,7 @@ namespace WelneLix.Tests
             Support.Get<CheckBox>(window, "hideDetailsCheckBox").Checked = false;
             Support.Get<CheckBox>(window, "detailsCheckBox").Checked = details;
             Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = merge;
-            Support.Get<TextBox>(window, "userNameBox").Text = user;
-            Support.Get<TextBox>(window, "passwordBox").Text = password;
-            Support.Get<TextBox>(window, "primaryValueBox").Text = host;
-            Support.Get<TextBox>(window, "secondaryValueBox").Text = port;
+            Account(window, user, password, host, port);
             Support.Get<TextBox>(window, "outputPathBox").Text = folder;
             Support.Get<List<string>>(window, "srcMboxFiles").Add("/store/Store.db");
             Support.Get<List<TreeNode>>(window, "srchItemDB").Add(null);
@@ -260,13 +259,7 @@ namespace WelneLix.Tests
             {
                 Support.Call(window, "RunConversion", null, null);
                 Thread upload = Support.Get<Thread>(window, "workerThread");
-                DateTime end = DateTime.Now.AddSeconds(60);
-                while (upload != null && upload.IsAlive)
-                {
-                    Assert.True(DateTime.Now < end, "the upload thread did not end");
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
+                Support.Until(() => upload?.IsAlive != true);
             });
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -11,7 +10,6 @@ using Aspose.Email.Mapi;
 using Microsoft.Graph;
 using Microsoft.Graph.Models;
 using Xunit;
-using Application = System.Windows.Forms.Application;
 using Message = Microsoft.Graph.Models.Message;
 
 namespace WelneLix.Tests
@@ -26,180 +24,150 @@ namespace WelneLix.Tests
   {""displayName"": ""Meeting Room"", ""mail"": null, ""userPrincipalName"": ""room1@example.com""}
 ]";
 
-        /// <summary>
-        /// Runs the UI until the condition holds; the handler sees every open form other than the main window on each
-        /// tick, also while a modal dialog runs its own loop.
-        /// </summary>
-        private static void RunUntil(Func<bool> done, Action<Form> onDialog, int seconds = 60)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !(f is MainWindow)).ToList())
-                    onDialog(form);
-            };
-            timer.Start();
-            try
-            {
-                DateTime end = DateTime.Now.AddSeconds(seconds);
-                while (!done())
-                {
-                    Assert.True(DateTime.Now < end, "timed out");
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-        }
-
         [Fact]
         public void Mode25ImpersonationListsUsersMapsFoldersAndValidates()
         {
             // The source holds a store in a folder per mailbox owner.
-            string root = Path.Combine(Path.GetTempPath(), "welnelix-o365-" + Guid.NewGuid().ToString("N"));
-            foreach (string owner in new[] { "alice.smith", "BOB", "carol.archive", "zed" })
-                StandIn.SampleStore.Write(Path.Combine(root, "source", owner, "sample.db"));
-            using (var server = new GraphServer(Users))
+            Support.InFolder(root =>
             {
-                Support.WithWindow(window =>
+                foreach (string owner in new[] { "alice.smith", "BOB", "carol.archive", "zed" })
+                    StandIn.SampleStore.Write(Path.Combine(root, "source", owner, "sample.db"));
+                using (var server = new GraphServer(Users))
                 {
-                    ConversionTests.Scan(window, Path.Combine(root, "source"));
-                    Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 25;
-                    Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
-                    Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
-                    Support.Get<TextBox>(window, "userNameBox").Text = "admin@example.com";
-                    Support.Set(window, "OutputDirectory", root);
-                    DataGridView grid = Support.Get<DataGridView>(window, "reportGrid");
-
-                    // The account picker lists the tenant's users that have a mailbox; continuing with none ticked
-                    // gives the picker's own warning, then all are ticked and taken.
-                    List<string> shown = null;
-                    string warning = null;
-                    bool onWindowThread = false;
-                    Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
-                    RunUntil(() => grid.Rows.Count == 4, form =>
+                    Support.WithWindow(window =>
                     {
-                        if (form.GetType().Name == "MessageBoxForm")
+                        Support.Scan(window, Path.Combine(root, "source"));
+                        Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 25;
+                        Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
+                        Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
+                        Support.Get<TextBox>(window, "userNameBox").Text = "admin@example.com";
+                        Support.Set(window, "OutputDirectory", root);
+                        DataGridView grid = Support.Get<DataGridView>(window, "reportGrid");
+
+                        // The account picker (on the window's thread) lists the tenant's users that have a mailbox; continuing
+                        // with none ticked gives the picker's own warning, then all are ticked and taken.
+                        SearchMails picker = null;
+                        List<string> shown = null;
+                        bool onWindowThread = false;
+                        List<string> warnings = Support.Answering(() =>
                         {
-                            warning = Support.Get<string>(form, "msgbox_text");
-                            form.BeginInvoke(new Action(form.Close));
-                        }
-                        else if (form is SearchMails picker && shown == null)
+                            Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
+                            Support.Until(() => grid.Rows.Count == 4);
+                        }, form =>
                         {
-                            shown = Support.Get<ListView>(picker, "listMail").Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text).ToList();
+                            picker = (SearchMails)form;
                             onWindowThread = !picker.InvokeRequired;
+                            shown = Support.Get<ListView>(picker, "listMail").Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text).ToList();
                             picker.BeginInvoke(new Action(Support.Get<Button>(picker, "btnBrowse").PerformClick));
-                        }
-                        else if (form is SearchMails chosen && warning != null && !chosen.IsDisposed)
+                        }, box =>
                         {
-                            Support.Get<CheckBox>(chosen, "chkBoxMigrateAll").Checked = true;
-                            Support.Get<Button>(chosen, "btnBrowse").PerformClick();
-                        }
+                            box.Close();
+                            picker.BeginInvoke(new Action(() =>
+                            {
+                                Support.Get<CheckBox>(picker, "chkBoxMigrateAll").Checked = true;
+                                Support.Get<Button>(picker, "btnBrowse").PerformClick();
+                            }));
+                        });
+                        Assert.Equal(new[] { "Administrator|admin@example.com", "Alice Smith|alice.smith@example.com", "Bob Jones|bob.jones@example.com", "Carol White|carol.white@example.com" }, shown);
+                        Assert.Equal(new[] { App.Strings.StringTable.GetString1499() }, warnings);
+                        Assert.True(onWindowThread);
+
+                        // Folder names (in the order the scan found them) are matched to addresses: as they are, ignoring
+                        // case, or cut at a dot.
+                        string[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).OrderBy(r => r, StringComparer.Ordinal).ToArray();
+                        Assert.Equal(new[] { "BOB|bob.jones@example.com", "alice.smith|alice.smith@example.com", "carol.archive|carol.white@example.com", "zed|Select target mailbox" }, Rows());
+
+                        // The column menu puts the picked address into the clicked row.
+                        int zed = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "zed").Index;
+                        Support.Call(window, "OnResultCellClick", grid, new DataGridViewCellEventArgs(2, zed));
+                        ContextMenuStrip menu = Support.Get<ContextMenuStrip>(window, "gridContextMenu");
+                        menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "bob.jones@example.com").PerformClick();
+                        Assert.Equal("bob.jones@example.com", grid.Rows[zed].Cells[1].Value);
+
+                        // Validate takes each row's mailbox and runs the conversion worker to its end.
+                        List<string> finished = Support.Answering(() =>
+                        {
+                            Support.Get<Button>(window, "validateButton").PerformClick();
+                            Thread worker = Support.Get<Thread>(window, "workerThread");
+                            Support.Until(() => !worker.IsAlive, 120);
+                        });
+                        Assert.Equal(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value), Support.Get<List<string>>(window, "MailboxAddresses"));
+                        Assert.StartsWith(App.Strings.StringTable.StringAt581(), finished[0]);
+
+                        // Each folder's messages, contacts and appointments are in its owner's mailbox, under the run's folder.
+                        GraphServiceClient reader = server.Reader();
+                        string run = Support.Get<string>(window, "CurrentTargetName");
+                        string Folder(string user, params string[] path) => path.Aggregate("msgfolderroot", (id, name) =>
+                            reader.Users[user].MailFolders[id].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id);
+                        string alice = "alice.smith@example.com";
+                        string inbox = Folder(alice, run, "alice.smith", "sample", "alice@example.com", "Inbox");
+                        Assert.Equal(new[] { "Meeting agenda", "Welcome to the team" }, reader.Users[alice].MailFolders[inbox].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n));
+                        string contacts = reader.Users[alice].ContactFolders.GetAsync().Result.Value.Single(f => f.DisplayName == run + "/alice.smith/sample/alice@example.com/Contacts").Id;
+                        Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, reader.Users[alice].ContactFolders[contacts].Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n));
+                        string calendar = reader.Users[alice].Calendars.GetAsync().Result.Value.Single(c => c.Name == run + "/alice.smith/sample/alice@example.com/Calendar").Id;
+                        Assert.Equal("Project meeting", reader.Users[alice].Calendars[calendar].Events.GetAsync().Result.Value.Single().Subject);
+                        string old = Folder("bob.jones@example.com", run, "zed", "sample", "bob@example.org", "Archive", "Old");
+                        Assert.Equal("Old notes", reader.Users["bob.jones@example.com"].MailFolders[old].Messages.GetAsync().Result.Value.Single().Subject);
                     });
-                    Assert.Equal(new[] { "Administrator|admin@example.com", "Alice Smith|alice.smith@example.com", "Bob Jones|bob.jones@example.com", "Carol White|carol.white@example.com" }, shown);
-                    Assert.Equal(App.Strings.StringTable.GetString1499(), warning);
-                    Assert.True(onWindowThread);
-
-                    // Folder names (in the order the scan found them) are matched to addresses: as they are, ignoring
-                    // case, or cut at a dot.
-                    string[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "|" + r.Cells[1].Value).OrderBy(r => r, StringComparer.Ordinal).ToArray();
-                    Assert.Equal(new[] { "BOB|bob.jones@example.com", "alice.smith|alice.smith@example.com", "carol.archive|carol.white@example.com", "zed|Select target mailbox" }, Rows());
-
-                    // The column menu puts the picked address into the clicked row.
-                    int zed = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "zed").Index;
-                    Support.Call(window, "OnResultCellClick", grid, new DataGridViewCellEventArgs(2, zed));
-                    ContextMenuStrip menu = Support.Get<ContextMenuStrip>(window, "gridContextMenu");
-                    menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "bob.jones@example.com").PerformClick();
-                    Assert.Equal("bob.jones@example.com", grid.Rows[zed].Cells[1].Value);
-
-                    // Validate takes each row's mailbox and runs the conversion worker to its end.
-                    List<string> finished = Support.Answering(() =>
-                    {
-                        Support.Get<Button>(window, "validateButton").PerformClick();
-                        Thread worker = Support.Get<Thread>(window, "workerThread");
-                        while (worker.IsAlive)
-                            Application.DoEvents();
-                    });
-                    Assert.Equal(grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value), Support.Get<List<string>>(window, "MailboxAddresses"));
-                    Assert.StartsWith(App.Strings.StringTable.StringAt581(), finished[0]);
-
-                    // Each folder's messages, contacts and appointments are in its owner's mailbox, under the run's folder.
-                    GraphServiceClient reader = server.Reader();
-                    string run = Support.Get<string>(window, "CurrentTargetName");
-                    string Folder(string user, params string[] path) => path.Aggregate("msgfolderroot", (id, name) =>
-                        reader.Users[user].MailFolders[id].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id);
-                    string alice = "alice.smith@example.com";
-                    string inbox = Folder(alice, run, "alice.smith", "sample", "alice@example.com", "Inbox");
-                    Assert.Equal(new[] { "Meeting agenda", "Welcome to the team" }, reader.Users[alice].MailFolders[inbox].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n));
-                    string contacts = reader.Users[alice].ContactFolders.GetAsync().Result.Value.Single(f => f.DisplayName == run + "/alice.smith/sample/alice@example.com/Contacts").Id;
-                    Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, reader.Users[alice].ContactFolders[contacts].Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n));
-                    string calendar = reader.Users[alice].Calendars.GetAsync().Result.Value.Single(c => c.Name == run + "/alice.smith/sample/alice@example.com/Calendar").Id;
-                    Assert.Equal("Project meeting", reader.Users[alice].Calendars[calendar].Events.GetAsync().Result.Value.Single().Subject);
-                    string old = Folder("bob.jones@example.com", run, "zed", "sample", "bob@example.org", "Archive", "Old");
-                    Assert.Equal("Old notes", reader.Users["bob.jones@example.com"].MailFolders[old].Messages.GetAsync().Result.Value.Single().Subject);
-                });
-            }
-            Directory.Delete(root, true);
+                }
+            });
         }
 
         [Fact]
         public void SignedInUserUploadMergesIntoTheMailboxsDefaultFolders()
         {
             // Mode 23 with advanced settings, as its sign-in leaves the program: the Graph client holds the user's token.
-            string root = Path.Combine(Path.GetTempPath(), "welnelix-o365-" + Guid.NewGuid().ToString("N"));
-            StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
-            using (var server = new GraphServer(Users))
+            Support.InFolder(root =>
             {
-                Support.WithWindow(window =>
+                StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
+                using (var server = new GraphServer(Users))
                 {
-                    ConversionTests.Scan(window, Path.Combine(root, "source"));
-                    Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
-                    Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
-                    Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
-                    Support.Get<TextBox>(window, "userNameBox").Text = "carol.white@example.com";
-                    Support.Set(window, "OutputDirectory", root);
-                    MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token(StandIn.SignIn.TokenFor("carol.white@example.com")));
-                    List<string> texts = Support.Answering(() =>
+                    Support.WithWindow(window =>
                     {
-                        Support.Call(window, "StartProcessingThread");
-                        Thread worker = Support.Get<Thread>(window, "workerThread");
-                        while (worker.IsAlive)
-                            Application.DoEvents();
-                    });
-                    Assert.StartsWith(App.Strings.StringTable.StringAt581(), texts.Single());
+                        Support.Scan(window, Path.Combine(root, "source"));
+                        Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
+                        Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
+                        Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
+                        Support.Get<TextBox>(window, "userNameBox").Text = "carol.white@example.com";
+                        Support.Set(window, "OutputDirectory", root);
+                        MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token(StandIn.SignIn.TokenFor("carol.white@example.com")));
+                        List<string> texts = Support.Answering(() =>
+                        {
+                            Support.Call(window, "StartProcessingThread");
+                            Thread worker = Support.Get<Thread>(window, "workerThread");
+                            Support.Until(() => !worker.IsAlive);
+                        });
+                        Assert.StartsWith(App.Strings.StringTable.StringAt581(), texts.Single());
 
-                    // Standard folders of both accounts (and their subfolders) land in the mailbox's own; others under its top.
-                    var mailbox = server.Reader().Users["carol.white@example.com"];
-                    string[] Subjects(string folder) => mailbox.MailFolders[folder].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n, StringComparer.Ordinal).ToArray();
-                    string Child(string folder, string name) => mailbox.MailFolders[folder].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id;
-                    Assert.Equal(new[] { "Meeting agenda", "Newsletter March", "Welcome to the team" }, Subjects("inbox"));
-                    Assert.Equal(new[] { "Budget 2024" }, Subjects(Child(Child("inbox", "Projects"), "2024")));
-                    Assert.Equal(new[] { "Re: Welcome to the team" }, Subjects("sentitems"));
-                    Assert.Equal(new[] { "Old notes" }, Subjects(Child(Child(Child("msgfolderroot", "bob@example.org"), "Archive"), "Old")));
-                    Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, mailbox.Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n, StringComparer.Ordinal));
-                    Assert.Equal("Project meeting", mailbox.Calendar.Events.GetAsync().Result.Value.Single().Subject);
-                });
-            }
-            Directory.Delete(root, true);
+                        // Standard folders of both accounts (and their subfolders) land in the mailbox's own; others under its top.
+                        var mailbox = server.Reader().Users["carol.white@example.com"];
+                        string[] Subjects(string folder) => mailbox.MailFolders[folder].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+                        string Child(string folder, string name) => mailbox.MailFolders[folder].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id;
+                        Assert.Equal(new[] { "Meeting agenda", "Newsletter March", "Welcome to the team" }, Subjects("inbox"));
+                        Assert.Equal(new[] { "Budget 2024" }, Subjects(Child(Child("inbox", "Projects"), "2024")));
+                        Assert.Equal(new[] { "Re: Welcome to the team" }, Subjects("sentitems"));
+                        Assert.Equal(new[] { "Old notes" }, Subjects(Child(Child(Child("msgfolderroot", "bob@example.org"), "Archive"), "Old")));
+                        Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, mailbox.Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n, StringComparer.Ordinal));
+                        Assert.Equal("Project meeting", mailbox.Calendar.Events.GetAsync().Result.Value.Single().Subject);
+                    });
+                }
+            });
         }
 
         /// <summary>
         /// Opens the window with "impersonate users" ticked and the program's Graph client signed in as the application,
-        /// as the mode 25 admin sign-in leaves them, and hands the test the window and a reader of the stand-in.
+        /// as the mode 25 admin sign-in leaves them, and hands the test the window, a reader of the stand-in and a log file.
         /// </summary>
-        private static void WithAdminGraph(Action<MainWindow, GraphServiceClient> test)
+        private static void WithAdminGraph(Action<MainWindow, GraphServiceClient, string> test)
         {
             using (var server = new GraphServer(Users))
             {
-                Support.WithWindow(window =>
+                Support.InFolder(folder => Support.WithWindow(window =>
                 {
                     Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
                     MainWindow.Constants.graphClientTarget = server.Reader();
-                    test(window, server.Reader());
-                });
+                    test(window, server.Reader(), Path.Combine(folder, "log.txt"));
+                }));
             }
         }
 
@@ -211,9 +179,8 @@ namespace WelneLix.Tests
         [Fact]
         public void GraphMessageBuildersUploadBodiesRecipientsAttachmentsAndInlineImages()
         {
-            WithAdminGraph((window, reader) =>
+            WithAdminGraph((window, reader, log) =>
             {
-                string log = Path.GetTempFileName();
                 var html = Message(@"From: Dave Brown <dave@partner.example>
 To: Alice Smith <alice.smith@example.com>, bob.jones@example.com
 Cc: Carol White <carol.white@example.com>
@@ -306,7 +273,7 @@ inner body
         [Fact]
         public void ContactFolderAndContactBuildersCreateTheContactWithItsFields()
         {
-            WithAdminGraph((window, reader) =>
+            WithAdminGraph((window, reader, log) =>
             {
                 var item = new MapiContact();
                 item.NameInfo.GivenName = "Erin";
@@ -330,7 +297,6 @@ inner body
 
                 // The contact folder is made once; looking it up ignores case, and a sign-in that has lapsed in
                 // between is renewed with the admin sign-in.
-                string log = Path.GetTempFileName();
                 string folderId = Task.Run(() => window.CreateContactFolder("Friends", log, "bob.jones@example.com", "")).Result;
                 MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
                 Assert.Equal(folderId, Task.Run(() => window.FindContactFolderOut("friends", App.Strings.StringTable.RootDir(), log, "bob.jones@example.com", "")).Result.Id);
@@ -360,9 +326,8 @@ inner body
         [Fact]
         public void CalendarBuildersPostTheEventWithItsRecurrenceOrganizerAndAttachments()
         {
-            WithAdminGraph((window, reader) =>
+            WithAdminGraph((window, reader, log) =>
             {
-                string log = Path.GetTempFileName();
                 Support.Set(window, "defaultOrganizerAddress", "alice.smith@example.com");
                 string ics = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nSUMMARY:Team sync\r\nLOCATION:Room 1\r\nDESCRIPTION:<p>Agenda</p>\r\n" +
                     "DTSTART:20240304T090000\r\nDTEND:20240304T100000\r\nRRULE:FREQ=WEEKLY;INTERVAL=2;BYDAY=MO,WE;COUNT=10\r\n" +

@@ -13,22 +13,34 @@ namespace WelneLix.Tests
     public class PstTests
     {
         /// <summary>A written store's entries (folders end in '/'), each with its text.</summary>
-        internal static Dictionary<string, string> ReadStore(string path)
+        private static Dictionary<string, string> ReadStore(string path)
         {
             using (var zip = new ZipArchive(File.OpenRead(path), ZipArchiveMode.Read))
                 return zip.Entries.ToDictionary(e => e.FullName, e => new StreamReader(e.Open()).ReadToEnd());
         }
 
-        private static string NewFolder()
+        [Fact]
+        public void PstGetsTheTickedFoldersMessagesInTheirTree()
         {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "welnelix-pst-" + Guid.NewGuid().ToString("N"))).FullName;
+            Support.InFolder(root =>
+            {
+                List<string> texts = Support.Convert(root, 0, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/Out.pst");
+
+                Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + root + "/Out.pst", texts[0]);
+                Dictionary<string, string> store = ReadStore(root + "/Out.pst");
+                Assert.Equal(new[] { "sample/alice@example.com/Inbox/000001.eml", "sample/alice@example.com/Inbox/000002.eml" },
+                    store.Keys.Where(k => k.StartsWith("sample/alice@example.com/Inbox/0")).OrderBy(k => k, StringComparer.Ordinal));
+                Assert.Contains("Subject: Meeting agenda", store["sample/alice@example.com/Inbox/000002.eml"]);
+                Assert.Contains("sample/alice@example.com/Drafts/", store.Keys);
+                Assert.Contains("sample/bob@example.org/Archive/Old/", store.Keys);
+                Assert.Equal(7, store.Keys.Count(k => k.EndsWith(".eml")));
+            });
         }
 
         [Fact]
         public void PstPerSourceFileOpensOneStorePerFolderNameBesideTheChosenPath()
         {
-            string dir = NewFolder();
-            try
+            Support.InFolder(dir =>
             {
                 File.WriteAllText(dir + "/Out_Home.pst", "taken");
                 Support.WithWindow(window =>
@@ -53,18 +65,13 @@ namespace WelneLix.Tests
                 Assert.Equal("Out_Team", ReadStore(dir + "/Out_Team.pst")[".store"]);
                 Assert.Equal("Out_Home_0", ReadStore(dir + "/Out_Home_0.pst")[".store"]);
                 Assert.Equal("taken", File.ReadAllText(dir + "/Out_Home.pst"));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            });
         }
 
         [Fact]
         public void PstAtAPathThatCannotBeWrittenGivesTheErrorInsteadOfSuccess()
         {
-            string dir = NewFolder();
-            try
+            Support.InFolder(dir =>
             {
                 Support.WithWindow(window =>
                 {
@@ -76,18 +83,13 @@ namespace WelneLix.Tests
                     Assert.Contains("missing", texts[0]);
                 });
                 Assert.Empty(Directory.GetFileSystemEntries(dir));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            });
         }
 
         [Fact]
         public void CheckPstSizeContinuesInTheNextFileOnlyPastTheChosenLimit()
         {
-            string dir = NewFolder();
-            try
+            Support.InFolder(dir =>
             {
                 Support.WithWindow(window =>
                 {
@@ -120,11 +122,7 @@ namespace WelneLix.Tests
                 Assert.Equal("Out_1", split[".store"]);
                 Assert.Contains("Subject: After the split", split["store.db/Account/Inbox/000001.eml"]);
                 Assert.Equal(new[] { ".store", "Inbox/" }, ReadStore(dir + "/Out.pst").Keys.OrderBy(n => n, StringComparer.Ordinal));
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
+            });
         }
     }
 }

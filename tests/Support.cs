@@ -1,16 +1,21 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace WelneLix.Tests
 {
     /// <summary>
-    /// Reaches the window's private fields and methods the way its own handlers use them.
+    /// Reaches the window's private fields and methods the way its own handlers use them, and takes the steps a user
+    /// takes in it.
     /// </summary>
     internal static class Support
     {
@@ -50,6 +55,16 @@ namespace WelneLix.Tests
             throw new MissingMethodException(type.Name, name);
         }
 
+        /// <summary>Runs the window's messages until done holds; fails after the given seconds.</summary>
+        public static void Until(Func<bool> done, int seconds = 60)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); !done(); Thread.Sleep(10))
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Application.DoEvents();
+            }
+        }
+
         /// <summary>
         /// Runs action (on this, the window's thread) while a timer answers the modal boxes and dialogs it opens:
         /// the n-th one is handed to the n-th answer, any beyond them is closed; one opened on a worker thread is
@@ -84,7 +99,7 @@ namespace WelneLix.Tests
                 };
                 timer.Start();
                 action();
-                for (DateTime end = DateTime.Now.AddSeconds(30); count < answers.Length && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                for (DateTime end = DateTime.Now.AddSeconds(30); count < answers.Length && DateTime.Now < end; Thread.Sleep(20))
                     Application.DoEvents();
             }
             return texts;
@@ -106,6 +121,20 @@ namespace WelneLix.Tests
             };
         }
 
+        /// <summary>Hands the test a new empty folder, removed afterwards.</summary>
+        public static void InFolder(Action<string> test)
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "welnelix-test-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                test(folder);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>
         /// Opens the main window as the program does and hands it to the test; it is closed afterwards.
         /// </summary>
@@ -122,6 +151,68 @@ namespace WelneLix.Tests
             {
                 window.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Steps 2 and 3 as a user takes them: the source folder typed, Next scans it into the tree (step 3), then
+        /// Next with all of it ticked (step 4).
+        /// </summary>
+        public static void Scan(MainWindow window, string source)
+        {
+            Set(window, "currentStep", 2);
+            Get<TextBox>(window, "sourcePathBox").Text = source;
+            Set(window, "strSourceDirectory", source);
+            Call(window, "OnNextClicked", null, EventArgs.Empty);
+            BackgroundWorker scan = Get<BackgroundWorker>(window, "scanWorker");
+            Until(() => !scan.IsBusy);
+            Call(window, "OnNextClicked", null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// A conversion as a user runs it: the sample store in root/source (written unless one is there) scanned and
+        /// ticked, on step 4 the format, the output folder root/out (the log goes to root) and the options, then Next;
+        /// waits for the conversion. The boxes and dialogs from the format on are handed to the answers (as Answering
+        /// does) and their texts returned. What the program saves on the desktop goes to root/desktop.
+        /// </summary>
+        public static List<string> Convert(string root, int mode, Action<MainWindow> options = null, params Action<Form>[] answers)
+        {
+            string source = Path.Combine(root, "source");
+            if (!File.Exists(Path.Combine(source, "sample.db")))
+                StandIn.SampleStore.Write(Path.Combine(source, "sample.db"));
+            string desktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(root, "desktop"));
+            List<string> texts = null;
+            try
+            {
+                WithWindow(window =>
+                {
+                    Scan(window, source);
+                    // The run has ended when the action button no longer offers to stop it (ResetControlState) and the
+                    // thread it ran on, if any, has shown its last message box: the program drops the thread from
+                    // workerThread before that, and the online modes start it only once signed in.
+                    BackgroundWorker online = Get<BackgroundWorker>(window, "exchangeWorker");
+                    Button action = Get<Button>(window, "actionButton");
+                    Thread worker = null;
+                    texts = Answering(() =>
+                    {
+                        Get<ComboBox>(window, "formatComboBox").SelectedIndex = mode;
+                        Get<TextBox>(window, "outputPathBox").Text = Path.Combine(root, "out");
+                        Set(window, "OutputDirectory", root);
+                        options?.Invoke(window);
+                        Call(window, "OnNextClicked", null, EventArgs.Empty);
+                        Until(() =>
+                        {
+                            worker = Get<Thread>(window, "workerThread") ?? worker;
+                            return !online.IsBusy && action.Text != App.Strings.StringTable.btnStop() && worker?.IsAlive != true;
+                        }, 120);
+                    }, answers);
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
+            }
+            return texts;
         }
     }
 }

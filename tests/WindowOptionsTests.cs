@@ -10,18 +10,12 @@ using Xunit;
 namespace WelneLix.Tests
 {
     /// <summary>
-    /// The window around the conversion: saved settings, output choices, folder-name presets, closing, and the
-    /// filter rules.
+    /// The window around the conversion: saved settings, output choices, closing, and the filter rules.
     /// </summary>
     public class WindowOptionsTests
     {
         private static readonly string[] FilterChecks = { "senderFilterCheck", "ccFilterCheck", "fromFilterCheck", "passwordCheckBox", "dateFilterCheck", "customNameCheck" };
         private static readonly string[] FilterBoxes = { "senderFilterBox", "ccFilterBox", "fromFilterBox", "passwordTextBox", "dateFilterBox", "customNameBox" };
-
-        private static string TempPath(string name)
-        {
-            return Path.Combine(Path.GetTempPath(), "welnelix-" + Guid.NewGuid().ToString("N") + name);
-        }
 
         private static void Click(MainWindow window, string tab, string button)
         {
@@ -33,10 +27,10 @@ namespace WelneLix.Tests
         [Fact]
         public void SettingsExportedAndLoadedBackRestoreEveryControl()
         {
-            string file = TempPath("_settings.cfg");
             DateTime from = new DateTime(2023, 2, 1, 9, 30, 0), to = new DateTime(2023, 3, 15, 18, 0, 0);
-            Support.WithWindow(window =>
+            Support.InFolder(folder => Support.WithWindow(window =>
             {
+                string file = Path.Combine(folder, "settings.cfg");
                 Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = true;
                 Support.Get<CheckBox>(window, "dateFilterCheck2").Checked = true;
                 Support.Get<DateTimePicker>(window, "fromDatePicker").Value = from;
@@ -72,24 +66,22 @@ namespace WelneLix.Tests
                     Assert.Equal(i != 1, Support.Get<CheckBox>(window, FilterChecks[i]).Checked);
                     Assert.Equal(i == 1 ? "other" : "value " + i, Support.Get<TextBox>(window, FilterBoxes[i]).Text);
                 }
-            });
-            File.Delete(file);
+            }));
         }
 
         [Fact]
         public void LoadingAFileThatIsNotASettingsFileGivesTheCodesMessage()
         {
-            string file = TempPath(".cfg");
-            File.WriteAllText(file, "just some notes\r\nTrue\r\nnot settings\r\n");
-            Support.WithWindow(window =>
+            Support.InFolder(folder => Support.WithWindow(window =>
             {
+                string file = Path.Combine(folder, "notes.cfg");
+                File.WriteAllText(file, "just some notes\r\nTrue\r\nnot settings\r\n");
                 Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = true;
                 var shown = Support.Answering(() => Click(window, "filterTab", "loadSettingsButton"),
                     Support.Choose(Support.Get<OpenFileDialog>(window, "settingsOpenDialog"), file), Support.Press(DialogResult.OK));
                 Assert.Equal(new[] { StringTable.GetString1457() }, shown);
                 Assert.False(Support.Get<CheckBox>(window, "dateFilterCheck2").Checked);
-            });
-            File.Delete(file);
+            }));
         }
 
         [Fact]
@@ -116,11 +108,27 @@ namespace WelneLix.Tests
         }
 
         [Fact]
+        public void InstallRunsTheInstallerBesideTheProgramAndComesBackToTheConversion()
+        {
+            Support.InFolder(folder => Support.WithWindow(window =>
+            {
+                string installer = Path.Combine(folder, StringTable.GetCachedString1094());
+                File.WriteAllText(installer, "#!/bin/sh\ntouch \"$0.ran\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + installer + "\"").WaitForExit();
+                Support.Set(window, "strInstallationPath", folder);
+                Support.Get<TabControl>(window, "mainTabs").SelectedTab = Support.Get<TabPage>(window, "aboutTab");
+
+                Support.Call(window, "OnInstallClicked", null, EventArgs.Empty);
+
+                Assert.True(File.Exists(installer + ".ran"));
+                Assert.Same(Support.Get<TabPage>(window, "wizardTab"), Support.Get<TabControl>(window, "mainTabs").SelectedTab);
+            }));
+        }
+
+        [Fact]
         public void BrowseAndNextToTheSourcePutTheOutputWhereTheySay()
         {
-            string parent = TempPath(string.Empty);
-            Directory.CreateDirectory(parent);
-            Support.WithWindow(window =>
+            Support.InFolder(parent => Support.WithWindow(window =>
             {
                 Support.Call(window, "ConvertStart", 4);
                 Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 1;
@@ -139,21 +147,7 @@ namespace WelneLix.Tests
                 nextToSource.Checked = true;
                 Assert.Equal(parent, Support.Get<TextBox>(window, "outputPathBox").Text);
                 Assert.False(Support.Get<Button>(window, "browseButton").Enabled);
-            });
-            Directory.Delete(parent, true);
-        }
-
-        [Fact]
-        public void FolderNamePresetsFollowTheLanguagePicked()
-        {
-            Support.WithWindow(window =>
-            {
-                ComboBox presets = Support.Get<ComboBox>(window, "fileNamingComboBox");
-                presets.SelectedIndex = presets.Items.IndexOf("German");
-                object[] labels = { "deleted items", "inbox", "outbox", "drafts", "sent items", "calendar", "contacts" };
-                Support.Call(window, "LoadPresetLabels", labels);
-                Assert.Equal(new object[] { "Gelöschte Elemente", "Posteingang", "Postausgang", "Entwürfe", "sent items", "Kalender", "Kontakte" }, labels);
-            });
+            }));
         }
 
         private static MapiMessage Message(string subject, string to, DateTime date)
@@ -177,9 +171,10 @@ namespace WelneLix.Tests
                 MapiMessage message = Message("Quarterly Report", "Anna Berg", day);
                 Assert.True(Matches(window, message, "From: Carl Dahl", day));
 
-                string[] checks = { "fromFilterCheck", "senderFilterCheck", "ccFilterCheck" };
-                string[] boxes = { "fromFilterBox", "senderFilterBox", "ccFilterBox" };
-                string[] hits = { "report", "CARL", "berg" };
+                // The from box searches the subject, the cc box the To names (the sender box is tried in a conversion).
+                string[] checks = { "fromFilterCheck", "ccFilterCheck" };
+                string[] boxes = { "fromFilterBox", "ccFilterBox" };
+                string[] hits = { "report", "berg" };
                 for (int i = 0; i < checks.Length; i++)
                 {
                     Support.Get<CheckBox>(window, checks[i]).Checked = true;

@@ -84,7 +84,8 @@ namespace WelneLix.Tests
                     open.RemoveAll(form => !form.Visible);
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        if (!form.Modal || !form.Visible || open.Contains(form))
+                        // A box shown on a worker thread is answered once it has its window, so that it is answered on that thread.
+                        if (!form.Modal || !form.Visible || !form.IsHandleCreated || open.Contains(form))
                             continue;
                         open.Add(form);
                         FieldInfo text = form.GetType().GetField("msgbox_text", All);

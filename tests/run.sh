@@ -2,25 +2,32 @@
 # Builds the program and its tests, then runs every test with xunit's console runner under Mono and Xvfb.
 # The verdict is read from the runner's XML report: Mono 6.8 can abort at exit while finalizing libgdiplus fonts
 # ("double free or corruption" in GdipDeleteFontFamily), after every test has finished and the report is written;
-# a runner still alive 20 seconds after its report is complete is stopped.
+# a runner still alive 20 seconds after its report is complete is stopped. The same libraries can also abort the
+# runner in the middle of the run (heap corruption while a worker thread's message box and the window paint at once);
+# a run that ends without a complete report is started once more.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build tests/WelneLix.Tests.csproj -nologo -v q
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-report="$(mktemp -d)/results.xml"
 export MONO_IOMAP=all
-setsid xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/WelneLix.Tests.dll -parallel none -noshadow -xml "$report" "$@" &
-pid=$!
-while kill -0 "$pid" 2>/dev/null; do
-    if [ -s "$report" ] && grep -q '</assemblies>' "$report"; then
-        for _ in $(seq 200); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
-        kill -9 -- "-$pid" 2>/dev/null || true
-        break
-    fi
-    sleep 1
-done
-wait "$pid" || true
+report="$(mktemp -d)/results.xml"
+run() {
+    rm -f "$report"
+    setsid xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/WelneLix.Tests.dll -parallel none -noshadow -xml "$report" "$@" &
+    pid=$!
+    while kill -0 "$pid" 2>/dev/null; do
+        if [ -s "$report" ] && grep -q '</assemblies>' "$report"; then
+            for _ in $(seq 200); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+            kill -9 -- "-$pid" 2>/dev/null || true
+            break
+        fi
+        sleep 1
+    done
+    wait "$pid" || true
+}
+run "$@"
+grep -qs '</assemblies>' "$report" || run "$@"
 python3 - "$report" <<'PY'
 import sys, xml.etree.ElementTree as ET
 try:

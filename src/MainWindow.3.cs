@@ -246,6 +246,8 @@ namespace WelneLix
 		/// </summary>
 		private void RefreshOptionLayout(object sender, EventArgs e)
 		{
+			// Unticked before the button's text is set: its CheckedChanged handler renames the button.
+			this.ImpersonateUsersCheckBox.Checked = false;
 			this.actionButton.Text = StringTable.ax();
 
 			this.primaryValueLabel.Visible = false;

@@ -116,40 +116,43 @@ namespace WelneLix.Tests
         [Fact]
         public void SignedInUserUploadMergesIntoTheMailboxsDefaultFolders()
         {
-            // Mode 23 with advanced settings, as its sign-in leaves the program: the Graph client holds the user's token.
+            // Mode 23 with advanced settings signs in silently as the machine's signed-in user; "Admin Account" ticked
+            // for mode 25 does not carry over.
+            void Options(MainWindow window)
+            {
+                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 25;
+                Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
+                Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
+                Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
+                Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
+                Support.Get<TextBox>(window, "userNameBox").Text = "carol.white@example.com";
+            }
             Support.InFolder(root =>
             {
-                StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
                 using (var server = new GraphServer(Users))
                 {
-                    Support.WithWindow(window =>
+                    // With nobody signed in on the machine, no token comes.
+                    Assert.Equal(new[] { App.Strings.StringTable.GetString1599() }, Support.Convert(root, 23, Options));
+                    Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", "carol.white@example.com");
+                    try
                     {
-                        Support.Scan(window, Path.Combine(root, "source"));
-                        Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 23;
-                        Support.Get<CheckBox>(window, "chxAdvanceSetting").Checked = true;
-                        Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
-                        Support.Get<TextBox>(window, "userNameBox").Text = "carol.white@example.com";
-                        Support.Set(window, "OutputDirectory", root);
-                        MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token(StandIn.SignIn.TokenFor("carol.white@example.com")));
-                        List<string> texts = Support.Answering(() =>
-                        {
-                            Support.Call(window, "StartProcessingThread");
-                            Thread worker = Support.Get<Thread>(window, "workerThread");
-                            Support.Until(() => !worker.IsAlive);
-                        });
-                        Assert.StartsWith(App.Strings.StringTable.StringAt581(), texts.Single());
+                        Assert.StartsWith(App.Strings.StringTable.StringAt581(), Support.Convert(root, 23, Options).Single());
+                    }
+                    finally
+                    {
+                        Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", null);
+                    }
 
-                        // Standard folders of both accounts (and their subfolders) land in the mailbox's own; others under its top.
-                        var mailbox = server.Reader().Users["carol.white@example.com"];
-                        string[] Subjects(string folder) => mailbox.MailFolders[folder].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n, StringComparer.Ordinal).ToArray();
-                        string Child(string folder, string name) => mailbox.MailFolders[folder].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id;
-                        Assert.Equal(new[] { "Meeting agenda", "Newsletter March", "Welcome to the team" }, Subjects("inbox"));
-                        Assert.Equal(new[] { "Budget 2024" }, Subjects(Child(Child("inbox", "Projects"), "2024")));
-                        Assert.Equal(new[] { "Re: Welcome to the team" }, Subjects("sentitems"));
-                        Assert.Equal(new[] { "Old notes" }, Subjects(Child(Child(Child("msgfolderroot", "bob@example.org"), "Archive"), "Old")));
-                        Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, mailbox.Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n, StringComparer.Ordinal));
-                        Assert.Equal("Project meeting", mailbox.Calendar.Events.GetAsync().Result.Value.Single().Subject);
-                    });
+                    // Standard folders of both accounts (and their subfolders) land in the mailbox's own; others under its top.
+                    var mailbox = server.Reader().Users["carol.white@example.com"];
+                    string[] Subjects(string folder) => mailbox.MailFolders[folder].Messages.GetAsync().Result.Value.Select(m => m.Subject).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+                    string Child(string folder, string name) => mailbox.MailFolders[folder].ChildFolders.GetAsync().Result.Value.Single(f => f.DisplayName == name).Id;
+                    Assert.Equal(new[] { "Meeting agenda", "Newsletter March", "Welcome to the team" }, Subjects("inbox"));
+                    Assert.Equal(new[] { "Budget 2024" }, Subjects(Child(Child("inbox", "Projects"), "2024")));
+                    Assert.Equal(new[] { "Re: Welcome to the team" }, Subjects("sentitems"));
+                    Assert.Equal(new[] { "Old notes" }, Subjects(Child(Child(Child("msgfolderroot", "bob@example.org"), "Archive"), "Old")));
+                    Assert.Equal(new[] { "Carol Smith", "Jürgen Müller" }, mailbox.Contacts.GetAsync().Result.Value.Select(c => c.DisplayName).OrderBy(n => n, StringComparer.Ordinal));
+                    Assert.Equal("Project meeting", mailbox.Calendar.Events.GetAsync().Result.Value.Single().Subject);
                 }
             });
         }

@@ -1,5 +1,6 @@
 // Plain stand-in for Microsoft's sign-in library (Microsoft.Identity.Client, MSAL). Sign-in is not rebuilt: the
-// interactive sign-in signs in the account that setting WELNELIX_SIGNIN_USER names, a client-credentials request signs
+// account that setting WELNELIX_SIGNIN_USER names is the machine's signed-in user, whom every public client knows (a
+// silent request for it is answered) and whom the interactive sign-in signs in; a client-credentials request signs
 // the application in, and the tokens are those the EWS and Graph stand-ins accept (StandIn.SignIn). No client secret
 // is asked for.
 using System;
@@ -77,6 +78,14 @@ namespace Microsoft.Identity.Client
     internal sealed class PublicClientApplication : IPublicClientApplication
     {
         private readonly List<IAccount> accounts = new List<IAccount>();
+
+        /// <summary>The machine's user is signed in to the service: every new client knows that account.</summary>
+        public PublicClientApplication()
+        {
+            string user = Environment.GetEnvironmentVariable("WELNELIX_SIGNIN_USER");
+            if (!string.IsNullOrWhiteSpace(user))
+                accounts.Add(new Account(user));
+        }
 
         public Task<IEnumerable<IAccount>> GetAccountsAsync() => Task.FromResult<IEnumerable<IAccount>>(accounts.ToList());
 

@@ -15,8 +15,9 @@ namespace WelneLix
             ConvertStart(currentStep);
             Shown += (sender, e) => RestackChildren(this);
             // Mono answers InvokeRequired from a control's own handle only, and the workers hand their UI work over
-            // through sourceFolderOption, which is hidden on most pages: its handle is made with the window.
-            Shown += (sender, e) => sourceFolderOption.Handle.ToString();
+            // through sourceFolderOption, which is hidden on most pages: its handle is made once the options panel
+            // shows (made while the panel is hidden, Mono leaves its window unviewable).
+            optionsPanel.VisibleChanged += (sender, e) => { if (optionsPanel.Visible) sourceFolderOption.Handle.ToString(); };
         }
 
         /// <summary>

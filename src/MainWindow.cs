@@ -203,6 +203,7 @@ namespace WelneLix
                         // exportName keeps the default name unless both filterEnabledCheck and customNameCheck are checked, in which
                         // case customNameBox.Text is used instead.
                         exportName = StringTable.defMailboxName();
+                        ShowSummaryMessage = false;
                         // The option checks run in a fixed order. Only the first empty field is
                         // reported, and nothing else in the step runs.
                         if (filterEnabledCheck.Checked)

@@ -1295,9 +1295,9 @@ namespace App.Strings
         public static string errMailboxName() => "Please enter the custom name.";
         public static string errNofileSelected() => "No source files were found for the selected folders.";
         public static string errNofolderSelected() => "Please select at least one folder to convert.";
-        public static string errOptionPath1() => "Please enter the sender address to filter by.";
-        public static string errOptionPath2() => "Please enter the Cc address to filter by.";
-        public static string errOptionPath3() => "Please enter the From address to filter by.";
+        public static string errOptionPath1() => "Please enter the Subject text to filter by.";
+        public static string errOptionPath2() => "Please enter the Sender to filter by.";
+        public static string errOptionPath3() => "Please enter the To address to filter by.";
         public static string errOptionPath4() => "Please enter the password.";
         public static string errOptionPath5() => "Please enter the date text.";
         public static string errSearchRunning() => "The source folder is still being scanned. Please wait until the scan has finished.";

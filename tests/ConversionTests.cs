@@ -183,6 +183,7 @@ namespace WelneLix.Tests
                 List<List<string>> contacts = CsvRecords(File.ReadAllText(root + "/csv/out/sample/alice@example.com/Contacts.csv", Encoding.Unicode));
                 Assert.Equal(new[] { 78, 78 }, contacts.Select(r => r.Count));
                 Assert.Equal(new[] { "Jürgen", "Müller" }, new[] { contacts[1][1], contacts[1][3] });
+                Assert.Contains("+49 89 5550100", contacts[1]);
 
                 // vCard: a file per contact; messages and appointments have no vCard form.
                 Support.Convert(root + "/vcf", 13);
@@ -263,18 +264,25 @@ namespace WelneLix.Tests
                 // The store's folder in the output is taken by a file.
                 Directory.CreateDirectory(root + "/out");
                 File.WriteAllText(root + "/out/sample", "taken");
+                StandIn.SampleStore.Write(root + "/source/sample.db");
+                Support.WithWindow(window =>
+                {
+                    Support.Scan(window, root + "/source");
+                    List<string> texts = Support.ConvertIn(window, root, 2);
 
-                List<string> texts = Support.Convert(root, 2);
+                    Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);
+                    Assert.Equal(StringTable.StringAt586(), texts[1]);
+                    Assert.Contains(@"sample\alice@example.com\Inbox: ", File.ReadAllText(root + "/ConversionLog.txt"));
+                    Assert.Equal(new[] { root + "/out/sample" }, Directory.GetFileSystemEntries(root + "/out"));
 
-                Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);
-                Assert.Equal(StringTable.StringAt586(), texts[1]);
-                Assert.Contains(@"sample\alice@example.com\Inbox: ", File.ReadAllText(root + "/ConversionLog.txt"));
-                Assert.Equal(new[] { root + "/out/sample" }, Directory.GetFileSystemEntries(root + "/out"));
+                    // The next run of the session writes everything: no pointer to the log.
+                    Assert.Single(Support.ConvertIn(window, root, 2, _ => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/written"));
 
-                // An output path under a file cannot be made at all.
-                texts = Support.Convert(root, 2, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/out/sample/out");
-                Assert.Single(texts);
-                Assert.Contains("IOException", texts[0]);
+                    // An output path under a file cannot be made at all.
+                    texts = Support.ConvertIn(window, root, 2, _ => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/out/sample/out");
+                    Assert.Single(texts);
+                    Assert.Contains("IOException", texts[0]);
+                });
             });
         }
     }

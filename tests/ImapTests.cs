@@ -132,6 +132,8 @@ namespace WelneLix.Tests
             Support.InFolder(root =>
             {
                 IList<StandIn.SampleStore.Item> items = StandIn.SampleStore.Write(Path.Combine(root, "source", "sample.db"));
+                // A run's folder is named by its start time to the second: start in a second that names no earlier run.
+                Support.Until(() => !server.Folders("alice").Any(f => f.StartsWith(DateTime.Now.ToString(StringTable.strDateTimeFormat()))));
                 List<string> texts = Support.Convert(root, mode, options);
                 Assert.StartsWith(StringTable.StringAt581() + completion, texts.Single());
                 run = texts[0].Substring((StringTable.StringAt581() + completion).Length);

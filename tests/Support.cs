@@ -171,49 +171,58 @@ namespace WelneLix.Tests
 
         /// <summary>
         /// A conversion as a user runs it: the sample store in root/source (written unless one is there) scanned and
-        /// ticked, on step 4 the format, the output folder root/out (the log goes to root) and the options, then Next;
-        /// waits for the conversion. The boxes and dialogs from the format on are handed to the answers (as Answering
-        /// does) and their texts returned. What the program saves on the desktop goes to root/desktop.
+        /// ticked, then ConvertIn.
         /// </summary>
         public static List<string> Convert(string root, int mode, Action<MainWindow> options = null, params Action<Form>[] answers)
         {
             string source = Path.Combine(root, "source");
             if (!File.Exists(Path.Combine(source, "sample.db")))
                 StandIn.SampleStore.Write(Path.Combine(source, "sample.db"));
+            List<string> texts = null;
+            WithWindow(window =>
+            {
+                Scan(window, source);
+                texts = ConvertIn(window, root, mode, options, answers);
+            });
+            return texts;
+        }
+
+        /// <summary>
+        /// A conversion in a window whose store is scanned and ticked: on step 4 the format, the output folder root/out
+        /// (the log goes to root) and the options, then Next; waits for the conversion. The boxes and dialogs from the
+        /// format on are handed to the answers (as Answering does) and their texts returned. What the program saves on
+        /// the desktop goes to root/desktop.
+        /// </summary>
+        public static List<string> ConvertIn(MainWindow window, string root, int mode, Action<MainWindow> options = null, params Action<Form>[] answers)
+        {
             string desktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(root, "desktop"));
-            List<string> texts = null;
             try
             {
-                WithWindow(window =>
+                // The run has ended when the action button no longer offers to stop it (ResetControlState) and the
+                // thread it ran on, if any, has shown its last message box: the program drops the thread from
+                // workerThread before that, and the online modes start it only once signed in.
+                BackgroundWorker online = Get<BackgroundWorker>(window, "exchangeWorker");
+                Button action = Get<Button>(window, "actionButton");
+                Thread worker = null;
+                return Answering(() =>
                 {
-                    Scan(window, source);
-                    // The run has ended when the action button no longer offers to stop it (ResetControlState) and the
-                    // thread it ran on, if any, has shown its last message box: the program drops the thread from
-                    // workerThread before that, and the online modes start it only once signed in.
-                    BackgroundWorker online = Get<BackgroundWorker>(window, "exchangeWorker");
-                    Button action = Get<Button>(window, "actionButton");
-                    Thread worker = null;
-                    texts = Answering(() =>
+                    Get<ComboBox>(window, "formatComboBox").SelectedIndex = mode;
+                    Get<TextBox>(window, "outputPathBox").Text = Path.Combine(root, "out");
+                    Set(window, "OutputDirectory", root);
+                    options?.Invoke(window);
+                    Call(window, "OnNextClicked", null, EventArgs.Empty);
+                    Until(() =>
                     {
-                        Get<ComboBox>(window, "formatComboBox").SelectedIndex = mode;
-                        Get<TextBox>(window, "outputPathBox").Text = Path.Combine(root, "out");
-                        Set(window, "OutputDirectory", root);
-                        options?.Invoke(window);
-                        Call(window, "OnNextClicked", null, EventArgs.Empty);
-                        Until(() =>
-                        {
-                            worker = Get<Thread>(window, "workerThread") ?? worker;
-                            return !online.IsBusy && action.Text != App.Strings.StringTable.btnStop() && worker?.IsAlive != true;
-                        }, 120);
-                    }, answers);
-                });
+                        worker = Get<Thread>(window, "workerThread") ?? worker;
+                        return !online.IsBusy && action.Text != App.Strings.StringTable.btnStop() && worker?.IsAlive != true;
+                    }, 120);
+                }, answers);
             }
             finally
             {
                 Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
             }
-            return texts;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using App.Strings;
@@ -130,7 +131,11 @@ namespace WelneLix.Tests
         {
             Support.InFolder(parent => Support.WithWindow(window =>
             {
-                Support.Call(window, "ConvertStart", 4);
+                StandIn.SampleStore.Write(Path.Combine(parent, "Store", "sample.db"));
+                Support.Scan(window, Path.Combine(parent, "Store"));
+                CheckBox nextToSource = Support.Get<CheckBox>(window, "sourceFolderOption");
+                // The workers hand their UI work over through the box, hidden for now.
+                Assert.True(System.Threading.Tasks.Task.Run(() => nextToSource.InvokeRequired).Result);
                 Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 1;
                 FolderBrowserDialog folderDialog = Support.Get<FolderBrowserDialog>(window, "folderDialog");
                 folderDialog.SelectedPath = parent;
@@ -141,9 +146,24 @@ namespace WelneLix.Tests
                 Assert.StartsWith(StringTable.defMailboxName() + "_", Path.GetFileName(chosen));
                 Assert.True(Directory.Exists(chosen));
 
-                Support.Set(window, "strSourceDirectory", Path.Combine(parent, "Store"));
-                CheckBox nextToSource = Support.Get<CheckBox>(window, "sourceFolderOption");
-                Assert.True(nextToSource.Visible);
+                // The box's dark green text is drawn on the screen, not only marked visible.
+                Support.Until(() =>
+                {
+                    System.Drawing.Rectangle area = nextToSource.Parent.RectangleToScreen(nextToSource.Bounds);
+                    using (var shot = new System.Drawing.Bitmap(area.Width, area.Height))
+                    {
+                        using (var graphics = System.Drawing.Graphics.FromImage(shot))
+                            graphics.CopyFromScreen(area.Location, System.Drawing.Point.Empty, area.Size);
+                        for (int x = 0; x < area.Width; x++)
+                            for (int y = 0; y < area.Height; y++)
+                            {
+                                System.Drawing.Color pixel = shot.GetPixel(x, y);
+                                if (pixel.G > pixel.R + 30 && pixel.G > pixel.B + 30)
+                                    return true;
+                            }
+                        return false;
+                    }
+                }, 5);
                 nextToSource.Checked = true;
                 Assert.Equal(parent, Support.Get<TextBox>(window, "outputPathBox").Text);
                 Assert.False(Support.Get<Button>(window, "browseButton").Enabled);
@@ -160,6 +180,30 @@ namespace WelneLix.Tests
         private static bool Matches(MainWindow window, MapiMessage message, string content, DateTime delivery)
         {
             return (bool)Support.Call(window, "MessageMatchesFilters", message, content, delivery);
+        }
+
+        [Fact]
+        public void AnEmptyTickedFilterIsAskedForByItsLabel()
+        {
+            Support.InFolder(root =>
+            {
+                StandIn.SampleStore.Write(root + "/source/sample.db");
+                Support.WithWindow(window =>
+                {
+                    Support.Scan(window, root + "/source");
+                    Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = true;
+                    CheckBox[] checks = new[] { "fromFilterCheck", "senderFilterCheck", "ccFilterCheck" }.Select(name => Support.Get<CheckBox>(window, name)).ToArray();
+                    string[] asked = checks.Select(check =>
+                    {
+                        check.Checked = true;
+                        string text = Support.ConvertIn(window, root, 2).Single();
+                        check.Checked = false;
+                        return checks.Single(c => text.Contains(c.Text)).Text;
+                    }).ToArray();
+                    Assert.Equal(checks.Select(c => c.Text), asked);
+                    Assert.False(Directory.Exists(root + "/out"));
+                });
+            });
         }
 
         [Fact]

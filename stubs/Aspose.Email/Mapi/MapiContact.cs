@@ -203,8 +203,8 @@ namespace Aspose.Email.Mapi
         public MapiElectronicAddress Email1 { get; set; }
         public MapiElectronicAddress Email2 { get; set; }
         public MapiElectronicAddress Email3 { get; set; }
-        public MapiElectronicAddress BusinessFax { get; set; }
-        public MapiElectronicAddress HomeFax { get; set; }
+        public MapiElectronicAddress BusinessFax { get; set; } = new MapiElectronicAddress();
+        public MapiElectronicAddress HomeFax { get; set; } = new MapiElectronicAddress();
 
         /// <summary>The first of Email1, Email2, Email3 that has an address, or null.</summary>
         public MapiElectronicAddress DefaultEmailAddress

@@ -264,10 +264,8 @@ namespace WelneLix.Tests
                 // The store's folder in the output is taken by a file.
                 Directory.CreateDirectory(root + "/out");
                 File.WriteAllText(root + "/out/sample", "taken");
-                StandIn.SampleStore.Write(root + "/source/sample.db");
-                Support.WithWindow(window =>
+                Support.WithScannedWindow(root, window =>
                 {
-                    Support.Scan(window, root + "/source");
                     List<string> texts = Support.ConvertIn(window, root, 2);
 
                     Assert.Equal(StringTable.StringAt581() + StringTable.StringAt582() + Path.Combine(root, "out"), texts[0]);

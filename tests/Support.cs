@@ -170,20 +170,26 @@ namespace WelneLix.Tests
         }
 
         /// <summary>
-        /// A conversion as a user runs it: the sample store in root/source (written unless one is there) scanned and
-        /// ticked, then ConvertIn.
+        /// Opens the window with the sample store in root/source (written unless one is there) scanned and ticked, as
+        /// Scan leaves it on step 4, and hands it to the test.
         /// </summary>
-        public static List<string> Convert(string root, int mode, Action<MainWindow> options = null, params Action<Form>[] answers)
+        public static void WithScannedWindow(string root, Action<MainWindow> test)
         {
             string source = Path.Combine(root, "source");
             if (!File.Exists(Path.Combine(source, "sample.db")))
                 StandIn.SampleStore.Write(Path.Combine(source, "sample.db"));
-            List<string> texts = null;
             WithWindow(window =>
             {
                 Scan(window, source);
-                texts = ConvertIn(window, root, mode, options, answers);
+                test(window);
             });
+        }
+
+        /// <summary>A conversion as a user runs it: WithScannedWindow, then ConvertIn.</summary>
+        public static List<string> Convert(string root, int mode, Action<MainWindow> options = null, params Action<Form>[] answers)
+        {
+            List<string> texts = null;
+            WithScannedWindow(root, window => texts = ConvertIn(window, root, mode, options, answers));
             return texts;
         }
 

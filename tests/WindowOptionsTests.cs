@@ -129,10 +129,8 @@ namespace WelneLix.Tests
         [Fact]
         public void BrowseAndNextToTheSourcePutTheOutputWhereTheySay()
         {
-            Support.InFolder(parent => Support.WithWindow(window =>
+            Support.InFolder(parent => Support.WithScannedWindow(parent, window =>
             {
-                StandIn.SampleStore.Write(Path.Combine(parent, "Store", "sample.db"));
-                Support.Scan(window, Path.Combine(parent, "Store"));
                 CheckBox nextToSource = Support.Get<CheckBox>(window, "sourceFolderOption");
                 // The workers hand their UI work over through the box, hidden for now.
                 Assert.True(System.Threading.Tasks.Task.Run(() => nextToSource.InvokeRequired).Result);
@@ -187,10 +185,8 @@ namespace WelneLix.Tests
         {
             Support.InFolder(root =>
             {
-                StandIn.SampleStore.Write(root + "/source/sample.db");
-                Support.WithWindow(window =>
+                Support.WithScannedWindow(root, window =>
                 {
-                    Support.Scan(window, root + "/source");
                     Support.Get<CheckBox>(window, "filterEnabledCheck").Checked = true;
                     CheckBox[] checks = new[] { "fromFilterCheck", "senderFilterCheck", "ccFilterCheck" }.Select(name => Support.Get<CheckBox>(window, name)).ToArray();
                     string[] asked = checks.Select(check =>

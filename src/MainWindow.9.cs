@@ -15,13 +15,17 @@ namespace WelneLix
     {
         bool ExportToFile(string sDestPst, string sBasePath)
         {
+            bool bExported = true;
+
             try
             {
                 String sPath = sBasePath;
 
                 long nCurrentPosition = 0;
                 FileStream fOut = new FileStream(sDestPst, FileMode.Create, FileAccess.Write, FileShare.None);
-                StreamWriter tw = new StreamWriter(fOut, System.Text.Encoding.ASCII);
+                // Sources are read and written as Latin-1, one char per byte, so every byte of a
+                // message is written back unchanged and the offsets below count bytes.
+                StreamWriter tw = new StreamWriter(fOut, System.Text.Encoding.GetEncoding(28591));
 
                 bool bValidPathSourceAndDestFile = true;
                 bool bSourceIsFile = false;
@@ -78,41 +82,34 @@ namespace WelneLix
 
                                 string sFile = sourcePaths[i];
 
-                                // The extension is taken from the last '.'; a path with a
-                                // backslash but no dot gives nPos -1, Remove throws, and the item
-                                // is skipped by the catch.
-                                if (sFile.LastIndexOf(@"\") != -1)
+                                // The extension is taken from the last '.' of the file name; a
+                                // name without a dot has none and is written as a message.
+                                if (sFile.LastIndexOf(@"\") != -1 && sFile.LastIndexOf('.') > sFile.LastIndexOf('\\'))
                                 {
                                     int nPos = sFile.LastIndexOf('.');
 
                                     string sExt = sFile;
                                     sExt = sExt.Remove(0, nPos);
 
-                                    // A source with this extension replaces the output file as a
-                                    // whole: the writer is closed, the file is copied over the
-                                    // output, and writing resumes at its end, so anything written
-                                    // before is overwritten.
+                                    // A source with this extension is already in the output's
+                                    // form: its bytes are appended after what was written before,
+                                    // and the position moves past them.
                                     if (sExt == StringTable.StringAt763() && System.IO.File.Exists(sFile))
                                     {
-                                        tw.Close();
-                                        fOut.Close();
+                                        tw.Flush();
 
-                                        System.IO.File.Copy(sFile, sDestPst, true);
-
-                                        // The reopened stream is not truncated, so later items are
-                                        // appended after the copied content.
-                                        fOut = new FileStream(sDestPst, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
-                                        tw = new StreamWriter(fOut, System.Text.Encoding.ASCII);
-                                        // nCurrentPosition is not advanced by the copied file's
-                                        // length, so later offsets do not include it.
-                                        fOut.Seek(0, SeekOrigin.End);
+                                        using (FileStream fMbox = File.OpenRead(sFile))
+                                        {
+                                            fMbox.CopyTo(fOut);
+                                            nCurrentPosition += fMbox.Length;
+                                        }
 
                                         continue;
                                     }
                                 }
 
                                 using (FileStream fs = File.OpenRead(sFile))
-                                using (BinaryReader binRead = new BinaryReader(fs))
+                                using (BinaryReader binRead = new BinaryReader(fs, System.Text.Encoding.GetEncoding(28591)))
                                 {
                                     try
                                     {
@@ -120,9 +117,8 @@ namespace WelneLix
                                         long nSize = fs.Length;
                                         // The buffer is 1000 chars longer than the file so the
                                         // backward scans can read i2 + 1 without leaving the
-                                        // array; BinaryReader.Read(char[]) decodes with its
-                                        // default encoding, so a char count is not a byte count
-                                        // for multi-byte input.
+                                        // array; read as Latin-1, the file fills exactly its
+                                        // first nSize chars.
                                         char[] arrContent = new char[nSize + 1000];
                                         binRead.Read(arrContent, 0, (int)nSize);
 
@@ -245,9 +241,8 @@ namespace WelneLix
                                         }
 
                                         // The offset is cast to int, so offsets past int.MaxValue
-                                        // wrap; it counts chars, which equals bytes in the ASCII
-                                        // stream but not in the UTF-8 stream opened after a copy
-                                        // in the folder branch.
+                                        // wrap; it counts chars, which are bytes in the Latin-1
+                                        // stream.
                                         itemOffsets.Add((int)nCurrentPosition);
                                         // The recorded size is the content length plus 47 fixed
                                         // chars; this only matches what is written below while the
@@ -264,12 +259,11 @@ namespace WelneLix
                                         tw.Write(sBoundaryFooter);
                                         nCurrentPosition += sBoundaryFooter.Length;
 
-                                        // On the path where no tag rewrite happened, arrContent
-                                        // still holds the 1000 trailing padding chars, so they are
-                                        // written and counted in nCurrentPosition but not in the
-                                        // recorded size.
-                                        tw.Write(arrContent);
-                                        nCurrentPosition += arrContent.Length;
+                                        // Where no tag rewrite happened, arrContent still holds
+                                        // the 1000 trailing padding chars, so only its first nSize
+                                        // chars are written.
+                                        tw.Write(arrContent, 0, (int)nSize);
+                                        nCurrentPosition += nSize;
 
                                         tw.Write(sBoundaryFooter);
                                         nCurrentPosition += sBoundaryFooter.Length;
@@ -279,11 +273,13 @@ namespace WelneLix
                                     }
                                     catch (System.Exception)
                                     {
+                                        bExported = false;
                                     }
                                 }
                             }
                             catch
                             {
+                                bExported = false;
                             }
                         }
                     }
@@ -338,17 +334,13 @@ namespace WelneLix
 
                                         if (sExt == StringTable.StringAt763() && System.IO.File.Exists(sDBFile))
                                         {
-                                            tw.Close();
-                                            fOut.Close();
+                                            tw.Flush();
 
-                                            System.IO.File.Copy(sDBFile, sDestPst, true);
-
-                                            fOut = new FileStream(sDestPst, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
-                                            // This reopen uses UTF-8 while the first stream used
-                                            // ASCII, so chars written after it may take more than
-                                            // one byte each.
-                                            tw = new StreamWriter(fOut, System.Text.Encoding.UTF8);
-                                            fOut.Seek(0, SeekOrigin.End);
+                                            using (FileStream fMbox = File.OpenRead(sDBFile))
+                                            {
+                                                fMbox.CopyTo(fOut);
+                                                nCurrentPosition += fMbox.Length;
+                                            }
 
                                             continue;
                                         }
@@ -356,7 +348,7 @@ namespace WelneLix
 
                                     // .................... Write into file stream ...................
                                     using (FileStream fs = File.OpenRead(sDBFile))
-                                    using (BinaryReader binRead = new BinaryReader(fs))
+                                    using (BinaryReader binRead = new BinaryReader(fs, System.Text.Encoding.GetEncoding(28591)))
                                     {
                                         try
                                         {
@@ -542,8 +534,8 @@ namespace WelneLix
                                             tw.Write(sBoundaryFooter);
                                             nCurrentPosition += sBoundaryFooter.Length;
 
-                                            tw.Write(arrContent);
-                                            nCurrentPosition += arrContent.Length;
+                                            tw.Write(arrContent, 0, (int)nSize);
+                                            nCurrentPosition += nSize;
 
                                             tw.Write(sBoundaryFooter);
                                             nCurrentPosition += sBoundaryFooter.Length;
@@ -553,11 +545,13 @@ namespace WelneLix
                                         }
                                         catch (System.Exception)
                                         {
+                                            bExported = false;
                                         }
                                     }
                                 }
                                 catch
                                 {
+                                    bExported = false;
                                 }
                             }
                         }
@@ -565,6 +559,7 @@ namespace WelneLix
                 }
                 catch
                 {
+                    bExported = false;
                 }
 
                 // The stream is closed only on the normal path; an exception before this leaves it
@@ -574,10 +569,12 @@ namespace WelneLix
             }
             catch
             {
+                bExported = false;
             }
 
-            // Always returns true, even when nothing was written or an error was caught.
-            return true;
+            // False when the output could not be written or an item failed; the items that
+            // could be written stay in the output.
+            return bExported;
         }
         /// <summary>
         /// Maps the input's suffix to a fixed name for the current preset, then returns that

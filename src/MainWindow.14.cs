@@ -328,9 +328,15 @@ namespace WelneLix
                             }
                         }
 
-                        // WriteZipAndClose runs even when NewZip or AppendFiles failed. Its result
-                        // is not checked before FileMaking is read.
+                        // WriteZipAndClose runs even when NewZip or AppendFiles failed. When it
+                        // fails, the output folder is kept and the user is told.
                         success = zip.WriteZipAndClose();
+
+                        if (FileMaking && !success)
+                        {
+                            FileMaking = false;
+                            MessageBox.Show(StringTable.GetCachedString1081());
+                        }
 
                         if (FileMaking)
                         {
@@ -510,8 +516,9 @@ namespace WelneLix
                     }
                 }
 
-                // Each step after the loop (move, zip, delete) has its own try. A failure in one
-                // does not stop the next, and it is not reported.
+                // Each step after the loop (move, zip, delete) has its own try. A failure to move is
+                // not reported; a failure to archive is, and the work subfolder is then kept.
+                bool archiveWritten = false;
                 try
                 {
                     ReportStatusCode(-3);
@@ -535,10 +542,11 @@ namespace WelneLix
                     // The archive is written inside the folder being archived. CreateZipArchive
                     // decides whether it includes its own partly written file.
                     CreateZipArchive(outputPathBox.Text.ToString(), temp);
+                    archiveWritten = true;
                 }
                 catch
                 {
-
+                    MessageBox.Show(StringTable.GetCachedString1081());
                 }
 
                 try
@@ -546,9 +554,10 @@ namespace WelneLix
                     string temp = "";
                     temp = outputPathBox.Text.ToString() + StringTable.aO() + StringTable.GetCachedString1088();
                     ReportStatusCode(-2);
-                    // Only this work subfolder is deleted; the archive and the rest of the output
-                    // stay.
-                    Directory.Delete(temp, true);
+                    // Only this work subfolder is deleted, once the archive holds it; the archive
+                    // and the rest of the output stay.
+                    if (archiveWritten)
+                        Directory.Delete(temp, true);
                 }
                 catch (Exception ex)
                 {

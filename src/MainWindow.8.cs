@@ -24,6 +24,8 @@ namespace WelneLix
         /// <param name="strZipedfileName">Zip file path</param>
         private void CreateZipArchive(string strDirectory, string strZipedfileName)
         {
+            System.IO.FileStream strmZipFile = null;
+
             try
             {
                 // next position
@@ -36,7 +38,7 @@ namespace WelneLix
                 string[] strEntries = Directory.GetFileSystemEntries(strDirectory, StringTable.StringAt718(), SearchOption.AllDirectories);
                 
                 // Create zip and open it
-                System.IO.FileStream strmZipFile = System.IO.File.Create(strZipedfileName);
+                strmZipFile = System.IO.File.Create(strZipedfileName);
 
                 // creating the initial elements for zip file	
                 // local file header signature     4 bytes  (0x04034b50)
@@ -72,7 +74,7 @@ namespace WelneLix
                         strEntryName = strEntryName.Replace(StringTable.PathSeparator(), StringTable.StringAt540());
 
                         // if its a directory, add "/" at the end of the name
-                        if (fileSystemInfo.Attributes == System.IO.FileAttributes.Directory)
+                        if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
                             strEntryName += StringTable.StringAt540();
 
                         offsetList.Add((UInt64)strmZipFile.Position);
@@ -101,7 +103,7 @@ namespace WelneLix
 
                         try
                         {
-                            if (fileSystemInfo.Attributes != System.IO.FileAttributes.Directory)
+                            if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                             {
                                 // if it isn't a directory
                                 string strFilePath = strEntrie;
@@ -127,7 +129,7 @@ namespace WelneLix
                                 strmZipFile.Write(offset, 0, 4);
                             }
                         }
-                        catch { }
+                        catch { throw; }
 
                         // LENGTH
                         byte[] lengthBuffer = new byte[] { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
@@ -175,7 +177,7 @@ namespace WelneLix
                         strmZipFile.Write(unCompressSize, 0, 4);
 
                         // if it is not a directory, we copy the content to the stream
-                        if (fileSystemInfo.Attributes != System.IO.FileAttributes.Directory)
+                        if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                         {
                             string strData = strEntrie;
                             byte[] byteArrayData = System.IO.File.ReadAllBytes(strData);
@@ -183,7 +185,9 @@ namespace WelneLix
                         }
 
                     }
-                    catch { }
+                    // An entry that cannot be read (a file locked or gone) would leave its header
+                    // without its data: the archive fails as a whole, for the caller to report.
+                    catch { throw; }
                 }
 
                 // local headers completed.
@@ -217,7 +221,7 @@ namespace WelneLix
                         strEntryName = strEntryName.Replace(StringTable.PathSeparator(), StringTable.StringAt540());
 
                         // if its a directory, add "/" at the end of the name
-                        if (fileSystemInfo.Attributes == System.IO.FileAttributes.Directory)
+                        if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
                             strEntryName += StringTable.StringAt540();
 
                         // starts of header
@@ -238,7 +242,7 @@ namespace WelneLix
 
                         try
                         {
-                            if (fileSystemInfo.Attributes != System.IO.FileAttributes.Directory)
+                            if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                             {
                                 // if is not a directory
                                 string drFilePath = filesEntries;
@@ -267,7 +271,7 @@ namespace WelneLix
                                 strmZipFile.Write(cdFileSize, 0, 4);
                             }
                         }
-                        catch { }
+                        catch { throw; }
 
                         // length
                         byte[] byteBuffers = { 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff };
@@ -336,7 +340,7 @@ namespace WelneLix
                         // end structure of central directory entry
                         countValue2 += 1;
                     }
-                    catch { }
+                    catch { throw; }
 
                 } // end correct entries
 
@@ -446,7 +450,12 @@ namespace WelneLix
 
                 strmZipFile.Close();
             }
-            catch { }
+            catch
+            {
+                // The partly written file is closed and the caller learns that the archive failed.
+                if (strmZipFile != null) strmZipFile.Close();
+                throw;
+            }
         }
 
         /// <summary>
@@ -512,7 +521,7 @@ namespace WelneLix
 
                         // if the attachment is in the message body, int it's an embedded file 
                         // and have to save it on the email directory
-                        if (msg.BodyHtml.Contains(attachment.DisplayName))
+                        if (attachment.DisplayName != null && msg.BodyHtml.Contains(attachment.DisplayName))
                         {
                             try
                             {
@@ -900,9 +909,9 @@ namespace WelneLix
                     strHTML = strHTML.Remove(startFromBlock3, endFromBlock3 - startFromBlock3);
 
                     // later, we format the content of the value that we need to put inside the place holder
-                    string dateFormat = msg.DeliveryTime.Year.ToString() + StringTable.DateSeparator()
-                        + msg.DeliveryTime.Month.ToString() + StringTable.DateSeparator()
-                        + msg.DeliveryTime.Day.ToString() + StringTable.StringAt751() + msg.DeliveryTime.Hour + StringTable.StringAt752() + msg.DeliveryTime.Minute + StringTable.StringAt752() + msg.DeliveryTime.Second;
+                    string dateFormat = eml.Date.Year.ToString() + StringTable.DateSeparator()
+                        + eml.Date.Month.ToString() + StringTable.DateSeparator()
+                        + eml.Date.Day.ToString() + StringTable.StringAt751() + eml.Date.Hour + StringTable.StringAt752() + eml.Date.Minute + StringTable.StringAt752() + eml.Date.Second;
 
                     // here we prepare to insert the correct value in the correct place
                     string sent = string.Empty;
@@ -1014,7 +1023,12 @@ namespace WelneLix
 
                 File.WriteAllBytes(fullPath, System.Text.Encoding.UTF8.GetBytes(strHTML));
             }
-            catch { }
+            catch
+            {
+                // A template that cannot be copied or a file that cannot be written reaches the
+                // caller, which logs the message as not converted.
+                throw;
+            }
         }
 
         /// <summary>

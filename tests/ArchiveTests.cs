@@ -105,6 +105,12 @@ namespace WelneLix.Tests
                 List<string> subjects = entries.Where(e => e.Key.EndsWith(".mbox") && !e.Key.Contains("/._")).SelectMany(e => MboxSubjects(new MemoryStream(e.Value))).ToList();
                 Assert.Equal(Subjects.OrderBy(s => s), subjects.OrderBy(s => s));
                 Assert.Equal(new[] { "Welcome to the team", "Meeting agenda" }, MboxSubjects(new MemoryStream(entries["Contents/Resources/sample/alice@example.com/Inbox.mbox"])));
+
+                // A zip that cannot be written (its name is taken by a folder) is reported, and the bundle stays unzipped.
+                Directory.CreateDirectory(root + "/kept.zip");
+                List<string> texts = Support.Convert(root, 20, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/kept");
+                Assert.Equal(new[] { StringTable.GetCachedString1081(), StringTable.StringAt581() + StringTable.StringAt582() + root + "/kept" }, texts);
+                Assert.Equal(new[] { "Welcome to the team", "Meeting agenda" }, MboxSubjects(new MemoryStream(File.ReadAllBytes(root + "/kept/Contents/Resources/sample/alice@example.com/Inbox.mbox"))));
             });
         }
 
@@ -113,6 +119,8 @@ namespace WelneLix.Tests
         {
             Support.InFolder(root =>
             {
+                // A read-only folder already in the output folder.
+                Directory.CreateDirectory(root + "/out/Old").Attributes |= FileAttributes.ReadOnly;
                 Support.Convert(root, 21, window => Support.Set(window, "strInstallationPath", Path.GetDirectoryName(typeof(MainWindow).Assembly.Location)));
 
                 string archive = Directory.GetFiles(root + "/out").Single();
@@ -136,6 +144,17 @@ namespace WelneLix.Tests
                 XDocument contacts = XDocument.Parse(Encoding.UTF8.GetString(entries["Local/Contacts.xml"]));
                 Assert.Equal("2", (string)contacts.Root.Attribute("count"));
                 Assert.Equal(new[] { "Carol", "Jürgen" }, contacts.Root.Elements("contact").Select(c => c.Element("OPFContactCopyFirstName").Value));
+                Assert.Contains("Old/", entries.Keys);
+
+                // Run from a folder without the templates, with a file in the output folder open elsewhere: the messages
+                // that cannot be written are logged, and the archive that cannot be made is reported and its files kept.
+                Directory.CreateDirectory(root + "/kept");
+                List<string> texts;
+                using (FileStream open = new FileStream(root + "/kept/notes.txt", FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                    texts = Support.Convert(root, 21, window => Support.Get<TextBox>(window, "outputPathBox").Text = root + "/kept");
+                Assert.Equal(new[] { StringTable.GetCachedString1081(), StringTable.StringAt581() + StringTable.StringAt582() + root + "/kept", StringTable.StringAt586() }, texts);
+                Assert.Contains(@"sample\alice@example.com\Inbox: 0 of 2 items converted", File.ReadAllText(root + "/ConversionLog.txt"));
+                Assert.True(Directory.Exists(root + "/kept/Local/sample/alice@example.com/Inbox"));
             });
         }
 

@@ -870,7 +870,7 @@ namespace WelneLix
 
         /// <summary>
         /// Exports every store through a shared MboxrdStorageWriter. A new writer is opened for
-        /// each item without the prefix when that item's folder is first created.
+        /// each item without the prefix, on that item's own mbox file.
         /// </summary>
         private void ExportToMboxWriter()
         {
@@ -935,30 +935,25 @@ namespace WelneLix
                                 dest = outputPathBox.Text + StringTable.aO() +
                                     fileName + StringTable.bC();
 
-                                // A writer is opened only the first time this folder is created.
-                                // Running again into an existing folder keeps the current writer.
+                                // Each store gets its own writer, also when its folder and mbox file
+                                // are there from an earlier run: the file is then added to.
                                 if (!Directory.Exists(dest))
                                 {
                                     DirectoryInfo createDest = Directory.CreateDirectory(dest);
-                                    currentMboxPath = outputPathBox.Text + StringTable.aO() +
-                                        fileName;
-
-                                    if (!File.Exists(currentMboxPath))
-                                    {
-                                        // The previous writer is disposed before being replaced,
-                                        // so its file is closed and only one mbox file is open for
-                                        // writing at a time.
-                                        if (mboxWriter != null)
-                                        {
-                                            mboxWriter.Dispose();
-                                            mboxWriter = null;
-                                        }
-
-                                        // The second argument is false, as passed to the
-                                        // MboxrdStorageWriter constructor.
-                                        mboxWriter = new MboxrdStorageWriter(currentMboxPath, false);
-                                    }
                                 }
+                                currentMboxPath = outputPathBox.Text + StringTable.aO() +
+                                    fileName;
+
+                                // The previous writer is disposed before being replaced,
+                                // so its file is closed and only one mbox file is open for
+                                // writing at a time.
+                                if (mboxWriter != null)
+                                {
+                                    mboxWriter.Dispose();
+                                    mboxWriter = null;
+                                }
+
+                                mboxWriter = new MboxrdStorageWriter(currentMboxPath, File.Exists(currentMboxPath));
                             }
                         }
 

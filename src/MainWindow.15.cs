@@ -390,7 +390,7 @@ namespace WelneLix
                         }
                     }
                 }
-                else if (text.IndexOf(StringTable.StringAt675(), 0) > 0)
+                else if (text.IndexOf(StringTable.StringAt675(), 0) >= 0)
                 {
                     string[] replacements =
                     {
@@ -542,6 +542,7 @@ namespace WelneLix
         /// </summary>
         private bool ScanMboxFile(TreeNode node, string filePath, bool checkOnly)
         {
+            FileStream stream = null;
             try
             {
                 try
@@ -552,7 +553,7 @@ namespace WelneLix
                     FileAttributes attributes = File.GetAttributes(filePath);
                     if ((attributes & FileAttributes.Directory) != FileAttributes.Directory)
                     {
-                        FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                        stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                         BinaryReader reader = new BinaryReader(stream);
                         MboxrdStorageReader mbox = new MboxrdStorageReader(stream, new MboxLoadOptions());
                         Aspose.Email.MailMessage message = mbox.ReadNextMessage();
@@ -576,9 +577,11 @@ namespace WelneLix
                                 int length = (int)(position - lastPosition);
                                 // Only the first 1000 bytes of each message are searched, so a
                                 // label header further down is missed. Example: a message spanning
-                                // bytes 0 to 5000 is searched in 0 to 1000.
+                                // bytes 0 to 5000 is searched in 0 to 1000. The stream is then put
+                                // back past the message for the next read.
                                 if (length > 1000) length = 1000;
                                 byte[] header = reader.ReadBytes(length);
+                                stream.Seek(position, SeekOrigin.Begin);
                                 // Moving lastPosition on before the search means a failure below
                                 // still leaves the next window aligned with the next message.
                                 lastPosition = position;
@@ -656,13 +659,13 @@ namespace WelneLix
                                 catch
                                 {
                                     // A failed read is retried once; if that also throws, the
-                                    // outer catch swallows it and the loop runs again with the
-                                    // same message.
+                                    // outer catch ends the scan.
                                     message = mbox.ReadNextMessage();
                                 }
                             }
                             catch
                             {
+                                message = null;
                             }
                         }
 
@@ -683,6 +686,7 @@ namespace WelneLix
                 catch
                 {
                     ResetControlState();
+                    if (stream != null) stream.Close();
                 }
             }
             catch

@@ -99,7 +99,7 @@ namespace WelneLix
                         // Modes 18 and 19 create a file at the stamped path, then a sibling folder
                         // with the reports suffix. That folder becomes the output path and the
                         // default root.
-                        System.IO.File.Create(currentMboxPath);
+                        System.IO.File.Create(currentMboxPath).Close();
 
                         currentMboxPath = strDestDirPath + StringTable.ReportsFolderSuffix();
                         System.IO.Directory.CreateDirectory(currentMboxPath);
@@ -299,7 +299,7 @@ namespace WelneLix
                 if (message.Subject.ToString().Length > 0)
                 {
                     subject = message.Subject.ToString();
-                    subject.Trim();
+                    subject = subject.Trim();
                     // These replacements turn characters Windows rejects in file names, plus tab
                     // and newline, into underscores.
                     subject = subject.Replace(':', '_');
@@ -325,7 +325,7 @@ namespace WelneLix
                 if (message.From.ToString().Length > 0)
                 {
                     sender = message.From.ToString();
-                    sender.Trim();
+                    sender = sender.Trim();
                     sender = sender.Replace(':', '_');
                     sender = sender.Replace('*', '_');
                     sender = sender.Replace('?', '_');

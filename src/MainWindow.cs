@@ -494,7 +494,7 @@ namespace WelneLix
                                         else
                                             currentMboxPath = defaultOutputRoot + StringTable.strSlash() + exportName + StringTable.strExportSeparator() + nowDt;
 
-                                        System.IO.File.Create(currentMboxPath);
+                                        System.IO.File.Create(currentMboxPath).Close();
 
                                         // currentMboxPath first names a file and is then reused as the export
                                         // folder path. That path also becomes the new outputPathBox.Text.

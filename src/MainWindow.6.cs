@@ -379,10 +379,10 @@ namespace WelneLix
                                             try
                                             {
                                                 RelativeFolderPath = srcMboxFiles[fileIndex].ToString().Substring(nameIndex);
-                                                // Replace removes every occurrence of the matched
-                                                // name, not only the first one. That leaves the path
-                                                // beneath the match, minus its leading separator.
-                                                RelativeFolderPath = RelativeFolderPath.Replace(folderName, StringTable.aj());
+                                                // Only the matched name itself is cut off the front,
+                                                // whatever its casing in the path. That leaves the
+                                                // path beneath the match, minus its leading separator.
+                                                RelativeFolderPath = RelativeFolderPath.Substring(folderName.Length);
                                                 if (RelativeFolderPath.IndexOf(StringTable.aO()) == 0)
                                                 {
                                                     RelativeFolderPath = RelativeFolderPath.Substring(1);
@@ -541,9 +541,6 @@ namespace WelneLix
                 {
                     SplitOccurred = true;
                     PstSplitCount++;
-                    // The current store is disposed before the next one is created, so CurrentPst
-                    // never refers to two open files at once.
-                    CurrentPst.Dispose();
                     string newPstPath = CurrentPstPath;
                     // This strips the last four characters, on the assumption that the path ends
                     // in a four-character extension. The counter and the extension are then
@@ -552,8 +549,13 @@ namespace WelneLix
                     // so the counter alone keeps the names distinct.
                     newPstPath = newPstPath.Remove(newPstPath.Length - 4, 4);
                     newPstPath = newPstPath + StringTable.Bz() + PstSplitCount.ToString() + StringTable.StringAt475();
+                    // The next store is created before the current one is disposed: when it cannot
+                    // be created, the caller goes on writing into the current store, and the next
+                    // message tries the next file name.
+                    Aspose.Email.Storage.Pst.PersonalStorage nextPst = Aspose.Email.Storage.Pst.PersonalStorage.Create(newPstPath, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                    CurrentPst.Dispose();
+                    CurrentPst = nextPst;
                     CurrentPstFilePath = newPstPath;
-                    CurrentPst = Aspose.Email.Storage.Pst.PersonalStorage.Create(newPstPath, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
                     // The display name follows the same counter as the file name, so a store's
                     // display name and its file match.
                     string displayName = PstDisplayName + StringTable.Bz() + PstSplitCount.ToString();

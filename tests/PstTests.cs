@@ -115,12 +115,19 @@ namespace WelneLix.Tests
                     Assert.Equal(dir + "/Out_1.pst", Support.Get<string>(window, "CurrentPstFilePath"));
                     var message = new Aspose.Email.MailMessage { Subject = "After the split" };
                     ((FolderInfo)args[0]).AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(message));
+
+                    // The next file's name is taken by a folder: the store in use stays open and takes the next message.
+                    Directory.CreateDirectory(dir + "/Out_2.pst");
+                    Support.Set(window, "CurrentPstFilePath", dir + "/big.pst");
+                    Support.Call(window, "CheckPstSize", args);
+                    ((FolderInfo)args[0]).AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(new Aspose.Email.MailMessage { Subject = "Kept" }));
                     Support.Get<PersonalStorage>(window, "CurrentPst").Dispose();
                 });
                 Dictionary<string, string> split = ReadStore(dir + "/Out_1.pst");
-                Assert.Equal(new[] { ".store", "store.db/", "store.db/Account/", "store.db/Account/Inbox/", "store.db/Account/Inbox/000001.eml" }, split.Keys.OrderBy(n => n, StringComparer.Ordinal));
+                Assert.Equal(new[] { ".store", "store.db/", "store.db/Account/", "store.db/Account/Inbox/", "store.db/Account/Inbox/000001.eml", "store.db/Account/Inbox/000002.eml" }, split.Keys.OrderBy(n => n, StringComparer.Ordinal));
                 Assert.Equal("Out_1", split[".store"]);
                 Assert.Contains("Subject: After the split", split["store.db/Account/Inbox/000001.eml"]);
+                Assert.Contains("Subject: Kept", split["store.db/Account/Inbox/000002.eml"]);
                 Assert.Equal(new[] { ".store", "Inbox/" }, ReadStore(dir + "/Out.pst").Keys.OrderBy(n => n, StringComparer.Ordinal));
             });
         }

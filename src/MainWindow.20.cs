@@ -604,8 +604,8 @@ namespace WelneLix
                             }
                         }
 
-                        // There is only one retry. If it throws, the exception is swallowed and
-                        // createdContact stays null, and no second status line is written.
+                        // There is only one retry. If it throws, its error is reported the same
+                        // way and createdContact stays null.
                         try
                         {
                             if (ImpersonateUsersCheckBox.Checked)
@@ -617,7 +617,10 @@ namespace WelneLix
                                 createdContact = await Constants.graphClientTarget.Me.Contacts.PostAsync(contact);
                             }
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            SetStatusText(StringTable.LogPrefix() + string.Format(Constants.TWELVE, ex) + StringTable.GetString1579(), statusFlag);
+                        }
                     }
                 }
             }
@@ -669,7 +672,7 @@ namespace WelneLix
                             }
                         }
 
-                        // There is one retry into the same folder, and its failure is silent and
+                        // There is one retry into the same folder; its failure is reported and
                         // leaves null.
                         try
                         {
@@ -682,7 +685,10 @@ namespace WelneLix
                                 createdContact = await Constants.graphClientTarget.Me.ContactFolders[contactFolderId].Contacts.PostAsync(contact);
                             }
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            SetStatusText(StringTable.LogPrefix() + string.Format(Constants.TWELVE, ex) + StringTable.GetString1579(), statusFlag);
+                        }
                     }
                 }
             }

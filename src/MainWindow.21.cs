@@ -275,6 +275,7 @@ namespace WelneLix
                                     catch
                                     {
                                     }
+                                    registryKey.Close();
                                 }
                                 // flag is true only when a confidential client can be built from
                                 // the cached tenant ID. Otherwise the external helper is run to
@@ -347,9 +348,11 @@ namespace WelneLix
                                                 catch
                                                 {
                                                 }
+                                                registryKey.Close();
                                             }
                                         }
                                         str8 = null;
+                                        process.Dispose();
                                         process = null;
                                     }
                                     catch
@@ -375,13 +378,13 @@ namespace WelneLix
                                     .Build();
                                 AuthenticationResult result2 = await client2.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
                                 Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(result2.AccessToken));
-                                // Users are read in pages of 100 through .Result, which blocks
-                                // until each page arrives. Paging follows OdataNextLink until it
-                                // is absent or a page request fails.
-                                UserCollectionResponse usrRsps = Constants.graphClientTarget.Users.GetAsync(delegate (RequestConfiguration<Microsoft.Graph.Users.UsersRequestBuilder.UsersRequestBuilderGetQueryParameters> req)
+                                // Users are read in pages of 100, each awaited so the window stays
+                                // responsive. Paging follows OdataNextLink until it is absent or a
+                                // page request fails.
+                                UserCollectionResponse usrRsps = await Constants.graphClientTarget.Users.GetAsync(delegate (RequestConfiguration<Microsoft.Graph.Users.UsersRequestBuilder.UsersRequestBuilderGetQueryParameters> req)
                                 {
                                     req.QueryParameters.Top = 100;
-                                }).Result;
+                                });
                                 while (usrRsps.Value != null)
                                 {
                                     foreach (User current in usrRsps.Value)
@@ -410,7 +413,7 @@ namespace WelneLix
                                     {
                                         try
                                         {
-                                            usrRsps = Constants.graphClientTarget.Users.WithUrl(usrRsps.OdataNextLink).GetAsync().Result;
+                                            usrRsps = await Constants.graphClientTarget.Users.WithUrl(usrRsps.OdataNextLink).GetAsync();
                                         }
                                         catch (Exception)
                                         {

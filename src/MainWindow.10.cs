@@ -714,7 +714,7 @@ namespace WelneLix
                     z1++;
                     System.Threading.Thread.Sleep(100);
                 }
-                // The admin sign-in returns 0 on success and 1 on failure.
+                // AcquireAdminTargetTokenAsync returns 0 on success and 1 on failure.
                 if (t3.Result == 0)
                 {
                     return true;
@@ -757,8 +757,8 @@ namespace WelneLix
                 var accounts = await MainWindow.Constants.clientApplicationTarget.GetAccountsAsync();
                 MainWindow.Constants.resultTarget = await MainWindow.Constants.clientApplicationTarget.AcquireTokenSilent(Scopes, accounts.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().ConfigureAwait(false);
 
-                // iAsyncThreadRet is the flag RefreshAdminTargetTok polls. It must be set on
-                // success and on failure alike, or the poll runs for the full 5 s.
+                // iAsyncThreadRet is set on success and on failure alike and is returned: 1 on
+                // success, -1 on failure. RefreshAdminTargetTok does not run this method.
                 MainWindow.Constants.iAsyncThreadRet = 1;
             }
             catch (Exception )

@@ -177,10 +177,12 @@ namespace WelneLix
                                     break;
                                 }
                             }
-                            // Whatever happened in the catch, paging ends here: even when the
-                            // token refresh and the retried page request both succeed, the retried
-                            // page is never scanned, and the method falls through to return null.
-                            break;
+                            else
+                            {
+                                // Any other failure ends paging here; after a successful token
+                                // refresh and retry, the loop goes on to scan the retried page.
+                                break;
+                            }
                         }
                     }
                     else
@@ -326,7 +328,10 @@ namespace WelneLix
                                     break;
                                 }
                             }
-                            break;
+                            else
+                            {
+                                break;
+                            }
                         }
                     }
                     else
@@ -356,13 +361,12 @@ namespace WelneLix
                 {
                     if (ImpersonateUsersCheckBox.Checked == true)
                     {
-                        // Only SELECT_ONLY_ID is requested, but DisplayName is compared below, so
-                        // the matching relies on that select list including the name.
-                        allFolders = Constants.graphClientTarget.Users[id].ContactFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_ONLY_ID).Result;
+                        // DisplayName is compared below, so the select list must include the name.
+                        allFolders = Constants.graphClientTarget.Users[id].ContactFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_CONTACT_FOLDERS).Result;
                     }
                     else
                     {
-                        allFolders = Constants.graphClientTarget.Me.ContactFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_ONLY_ID).Result;
+                        allFolders = Constants.graphClientTarget.Me.ContactFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_CONTACT_FOLDERS).Result;
                     }
                     while (allFolders.Value != null)
                     {
@@ -399,11 +403,11 @@ namespace WelneLix
                 {
                     if (ImpersonateUsersCheckBox.Checked == true)
                     {
-                        allFolders = Constants.graphClientTarget.Users[id].ContactFolders[RootID].ChildFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_ONLY_ID).Result;
+                        allFolders = Constants.graphClientTarget.Users[id].ContactFolders[RootID].ChildFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_CONTACT_FOLDERS).Result;
                     }
                     else
                     {
-                        allFolders = Constants.graphClientTarget.Me.ContactFolders[RootID].ChildFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_ONLY_ID).Result;
+                        allFolders = Constants.graphClientTarget.Me.ContactFolders[RootID].ChildFolders.GetAsync(x => x.QueryParameters.Select = Constants.SELECT_CONTACT_FOLDERS).Result;
                     }
                     while (allFolders.Value != null)
                     {
@@ -581,8 +585,8 @@ namespace WelneLix
             {
                 string ccreate = string.Format(Constants.TWELVE, excreate);
                 AppendLineToFile(StringTable.LogLinePrefix() + ccreate + StringTable.StringAt855(), strReportPath);
-                // After the refresh, the retry always posts a new calendar, even in merge mode,
-                // where the first attempt had read the default calendar.
+                // After the refresh, the retry repeats the first attempt: the default calendar in
+                // merge mode, otherwise a new calendar.
                 if (ccreate.IndexOf(StringTable.StringAt839(), 0) != -1 || ccreate.IndexOf(StringTable.StringAt840(), 0) != -1 || ccreate.IndexOf(StringTable.StringAt841(), 0) != -1 || ccreate.IndexOf(StringTable.StringAt842(), 0) != -1 || ccreate.IndexOf(StringTable.StringAt843(), 0) != -1 || ccreate.IndexOf(StringTable.StringAt844(), 0) != -1 || ccreate.IndexOf(StringTable.StringAt845(), 0) != -1)
                 {
                     if (ImpersonateUsersCheckBox.Checked == true)
@@ -603,7 +607,18 @@ namespace WelneLix
                     }
                     try
                     {
-                        if (ImpersonateUsersCheckBox.Checked == true)
+                        if (MergeIntoSingleFolderCheckBox.Checked)
+                        {
+                            if (ImpersonateUsersCheckBox.Checked == true)
+                            {
+                                folder = Constants.graphClientTarget.Users[id].Calendar.GetAsync().GetAwaiter().GetResult();
+                            }
+                            else
+                            {
+                                folder = Constants.graphClientTarget.Me.Calendar.GetAsync().GetAwaiter().GetResult();
+                            }
+                        }
+                        else if (ImpersonateUsersCheckBox.Checked == true)
                         {
                             folder = Constants.graphClientTarget.Users[id].Calendars.PostAsync(calendar, x => x = null).GetAwaiter().GetResult();
                         }

@@ -211,7 +211,7 @@ namespace WelneLix
                 var result = new Microsoft.Graph.Models.Attachment();
                 // The subject is cut to 100 characters and characters that are not allowed in
                 // paths are stripped. The result is stored in SafeSubject for the limit report.
-                string subject = mapiCalendar.Subject.Length > 100 ? mapiCalendar.Subject.Substring(0, 100) : mapiCalendar.Subject;
+                string subject = mapiCalendar.Subject?.Length > 100 ? mapiCalendar.Subject.Substring(0, 100) : mapiCalendar.Subject;
                 if (string.IsNullOrWhiteSpace(subject))
                 {
                     subject = "CalendarEvent";
@@ -352,7 +352,7 @@ namespace WelneLix
                     //From
                     if (mailMessage.From != null)
                     {
-                        // The first attempt uses the full From string. If that throws, the bare
+                        // The first attempt uses the bare From address. If that throws, the
                         // address is extracted from the address or display name. If no address is
                         // found, From is left unset.
                         try
@@ -361,7 +361,7 @@ namespace WelneLix
                             {
                                 EmailAddress = new EmailAddress
                                 {
-                                    Address = mailMessage.From.ToString()
+                                    Address = mailMessage.From.Address
                                 }
                             };
                         } catch
@@ -493,8 +493,8 @@ namespace WelneLix
                         {
                             // The attachment name carries the content id after the separator, with
                             // the angle brackets stripped, so the content id can be recovered
-                            // later. An attachment without a ContentId throws here; it is retried
-                            // once and then dropped.
+                            // later. An attachment without a ContentId throws here; it is then
+                            // added under its name alone.
                             var attachment = new FileAttachment
                             {
                                 OdataType = "#microsoft.graph.fileAttachment",
@@ -512,7 +512,7 @@ namespace WelneLix
                                 {
                                     OdataType = "#microsoft.graph.fileAttachment",
 
-                                    Name = att.Name + Startup.doubleSeperator + att.ContentId.Replace("<", "").Replace(">", ""),
+                                    Name = att.Name,
                                     ContentBytes = ReadAttachmentBytes(att)
 
                                 };
@@ -642,7 +642,7 @@ namespace WelneLix
                             {
                                 EmailAddress = new EmailAddress
                                 {
-                                    Address = mailMessage.From.ToString()
+                                    Address = mailMessage.From.Address
                                 }
                             };
                         }
@@ -791,7 +791,7 @@ namespace WelneLix
                                 {
                                     OdataType = "#microsoft.graph.fileAttachment",
 
-                                    Name = att.Name + Startup.doubleSeperator + att.ContentId.Replace("<", "").Replace(">", ""),
+                                    Name = att.Name,
                                     ContentBytes = ReadAttachmentBytes(att)
 
                                 };

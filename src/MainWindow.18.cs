@@ -19,6 +19,7 @@ partial class MainWindow
     {
         Attachment? _postedAttach = null;
         List<Attachment> sAttachments = new List<Attachment>();
+        int postedCount = 0;
         try
         {
             foreach (MapiAttachment fileAttachment in calItem.Attachments)
@@ -37,10 +38,16 @@ partial class MainWindow
             // Me, the signed-in account, and UpUser is not used.
             if (ImpersonateUsersCheckBox.Checked)
                 foreach (var at in sAttachments)
+                {
                     _postedAttach = await Constants.graphClientTarget.Users[UpUser].Events[getUpID].Attachments.PostAsync(at);
+                    postedCount++;
+                }
             else
                 foreach (var at in sAttachments)
+                {
                     _postedAttach = await Constants.graphClientTarget.Me.Events[getUpID].Attachments.PostAsync(at);
+                    postedCount++;
+                }
         }
         catch (Exception _retriErrTarget)
         {
@@ -69,10 +76,11 @@ partial class MainWindow
                     return null;
                 }
 
-                // The retry re-posts the whole list from the first attachment, so any attachments
-                // posted before the failure are sent again and can appear twice on the event.
+                // The retry posts only the attachments after those already posted, so none
+                // appears twice on the event.
                 try
                 {
+                    sAttachments.RemoveRange(0, postedCount);
                     if (ImpersonateUsersCheckBox.Checked)
                         foreach (FileAttachment at in sAttachments)
                             _postedAttach = await Constants.graphClientTarget.Users[UpUser].Events[getUpID].Attachments.PostAsync(at);

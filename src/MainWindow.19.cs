@@ -304,10 +304,10 @@ namespace WelneLix
                             // The name comes from the first non-empty source in this order: Name,
                             // then the disposition FileName, then the ContentType Name.
                             string name = att1.Name;
-                            if (!(name.Length > 0))
+                            if (string.IsNullOrEmpty(name))
                             {
                                 name = att1.ContentDisposition.FileName;
-                                if (!(name.Length > 0))
+                                if (string.IsNullOrEmpty(name))
                                 {
                                     name = att1.ContentType.Name;
                                 }
@@ -459,11 +459,12 @@ namespace WelneLix
                         SingleValueExtendedProperties = new List<Microsoft.Graph.Models.SingleValueLegacyExtendedProperty> {
                             new Microsoft.Graph.Models.SingleValueLegacyExtendedProperty
                             {
-                                // These are raw MAPI properties set by tag. 0x0039 and 0x0E06 both
-                                // receive sentDate, so the item shows the source date instead of
-                                // the upload time.
-                                Id = "String 0x0E07",
-                                Value="r",
+                                // These are raw MAPI properties set by tag. The message flags
+                                // (0x0E07, an integer) mark the item read or unread and not a
+                                // draft. 0x0039 and 0x0E06 both receive sentDate, so the item
+                                // shows the source date instead of the upload time.
+                                Id = "Integer 0x0E07",
+                                Value = sourceMessagesToRead ? "1" : "0",
                             },
                             new Microsoft.Graph.Models.SingleValueLegacyExtendedProperty
                             {
@@ -530,6 +531,7 @@ namespace WelneLix
                                     AppendLineToFile(StringTable.GetString1568(), logFile);
                                     return null;
                                 }
+                                graphClientTarget = Constants.graphClientTarget;
                             }
                             else
                             {
@@ -599,7 +601,7 @@ namespace WelneLix
                                 string resourceName = resource.ContentDisposition.FileName;
                                 // Linked resources have no Name fallback. They use the disposition
                                 // FileName, or else the ContentType Name.
-                                if (!(resourceName.Length > 0))
+                                if (string.IsNullOrEmpty(resourceName))
                                 {
                                     resourceName = resource.ContentType.Name;
                                 }
@@ -658,6 +660,7 @@ namespace WelneLix
                                                 AppendLineToFile(StringTable.GetString1573(), logFile);
                                                 return null;
                                             }
+                                            graphClientTarget = Constants.graphClientTarget;
                                         }
                                         else
                                         {
@@ -720,7 +723,7 @@ namespace WelneLix
                                         }
 
                                         string viewResourceName = viewResource.ContentDisposition.FileName;
-                                        if (!(viewResourceName.Length > 0))
+                                        if (string.IsNullOrEmpty(viewResourceName))
                                         {
                                             viewResourceName = viewResource.ContentType.Name;
                                         }
@@ -777,6 +780,7 @@ namespace WelneLix
                                                         // failed upload.
                                                         return null;
                                                     }
+                                                    graphClientTarget = Constants.graphClientTarget;
                                                 }
                                                 else
                                                 {

@@ -921,23 +921,13 @@ namespace WelneLix
             return Encoding.UTF8.GetString(data);
         }
         /// <summary>
-        /// Rebuilds the Exchange client with a fresh token; any failure leaves Client disposed or
-        /// unchanged and is not reported.
+        /// Rebuilds the Exchange client with a fresh token; when no token comes, Client is left as
+        /// it was, and the failure is not reported.
         /// </summary>
         void ConnectWithOAuth()
         {
             try
             {
-                try
-                {
-                    // The old client is disposed first; an error here, including a null client, is
-                    // ignored so reconnecting continues.
-                    Client.Dispose();
-                }
-                catch
-                {
-                }
-
                 string[] scopes = { StringTable.StringAt808() };
 
                 // Blocking on .Result runs the async token calls synchronously on the calling
@@ -952,6 +942,16 @@ namespace WelneLix
                 string sAccessToken = authResult.AccessToken;
 
                 oauthCredential = new AsposeClient.OAuthNetworkCredential(sAccessToken);
+
+                try
+                {
+                    // The old client is disposed once the new token is there; an error here,
+                    // including a null client, is ignored so reconnecting continues.
+                    Client.Dispose();
+                }
+                catch
+                {
+                }
 
                 // The credential was just created, so it is never null here and the user name and
                 // password branch does not run.

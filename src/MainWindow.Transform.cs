@@ -291,12 +291,11 @@ namespace WelneLix
                             byte[] attach_data = null;
                             string attach_fname = cur_attach.Name;
                             // Name fallback order is the attachment name, then the disposition
-                            // filename, then the content-type name. The Length checks assume each
-                            // value is not null; a null throws and ends the whole attachment loop.
-                            if (attach_fname.Length <= 0)
+                            // filename, then the content-type name; a null counts as empty.
+                            if (string.IsNullOrEmpty(attach_fname))
                             {
                                 attach_fname = cur_attach.ContentDisposition.FileName;
-                                if (attach_fname.Length <= 0)
+                                if (string.IsNullOrEmpty(attach_fname))
                                 {
                                     attach_fname = cur_attach.ContentType.Name;
                                 }
@@ -342,6 +341,7 @@ namespace WelneLix
                 catch (System.Exception str_ex)
                 {
                     string error_message = string.Format(StringTable.StringAt853(), str_ex);
+                    AppendLineToFile(string.Concat(Constants.SPACE, error_message), ex_log_filename);
                 }
 
                 //Check for message with image attachments and embedded inline images
@@ -416,8 +416,8 @@ namespace WelneLix
                     string error_message = string.Format(StringTable.StringAt853(), head_ex);
                 }
 
-                // If building the message throws, message stays null, nothing is posted, and the
-                // method returns null.
+                // If building the message throws, message stays null, nothing is posted, the
+                // error is logged, and the method returns null.
                 Microsoft.Graph.Models.Message message = null;
                 try
                 {
@@ -473,6 +473,7 @@ namespace WelneLix
                 catch (System.Exception msg_ex)
                 {
                     string error_message = string.Format(StringTable.StringAt853(), msg_ex);
+                    AppendLineToFile(string.Concat(Constants.SPACE, error_message, StringTable.GetString1575()), ex_log_filename);
                 }
 
                 Microsoft.Graph.Models.Message mail_item_out = null;
@@ -500,25 +501,26 @@ namespace WelneLix
                     {
                         string error_message = string.Format(Constants.TWELVE, ex);
                         AppendLineToFile(string.Concat(Constants.SPACE, error_message, StringTable.GetString1567()), ex_log_filename);
-                        // A retry only happens when the error text contains none of the seven
-                        // table strings; those messages count as permanent and are only logged.
-                        if (ex.Message.IndexOf(StringTable.StringAt839(), 0) == -1 &&
-                            ex.Message.IndexOf(StringTable.StringAt840(), 0) == -1 &&
-                            ex.Message.IndexOf(StringTable.StringAt841(), 0) == -1 &&
-                            ex.Message.IndexOf(StringTable.StringAt842(), 0) == -1 &&
-                            ex.Message.IndexOf(StringTable.StringAt843(), 0) == -1 &&
-                            ex.Message.IndexOf(StringTable.StringAt844(), 0) == -1 &&
-                            ex.Message.IndexOf(StringTable.StringAt845(), 0) == -1)
+                        // A token refresh and one retry happen only when the error text
+                        // contains one of the seven table strings; other errors are only logged.
+                        if (ex.Message.IndexOf(StringTable.StringAt839(), 0) != -1 ||
+                            ex.Message.IndexOf(StringTable.StringAt840(), 0) != -1 ||
+                            ex.Message.IndexOf(StringTable.StringAt841(), 0) != -1 ||
+                            ex.Message.IndexOf(StringTable.StringAt842(), 0) != -1 ||
+                            ex.Message.IndexOf(StringTable.StringAt843(), 0) != -1 ||
+                            ex.Message.IndexOf(StringTable.StringAt844(), 0) != -1 ||
+                            ex.Message.IndexOf(StringTable.StringAt845(), 0) != -1)
                         {
                             if (ImpersonateUsersCheckBox.Checked)
                             {
                                 // In admin mode, a failed token refresh abandons this item and
-                                // returns null.
+                                // returns null; after a renewal the retry uses the new client.
                                 if (!RefreshAdminTargetTok())
                                 {
                                     AppendLineToFile(StringTable.GetString1568(), ex_log_filename);
                                     return null;
                                 }
+                                graphClient = Constants.graphClientTarget;
                             }
                             else
                             {
@@ -593,9 +595,8 @@ namespace WelneLix
 
                                     string attach_fname = mtf.ContentDisposition.FileName;
                                     // No further fallback after the content-type name; a null
-                                    // disposition filename throws and ends this loop through the
-                                    // outer catch.
-                                    if (attach_fname.Length <= 0)
+                                    // disposition filename counts as empty.
+                                    if (string.IsNullOrEmpty(attach_fname))
                                     {
                                         attach_fname = mtf.ContentType.Name;
                                     }
@@ -631,13 +632,13 @@ namespace WelneLix
                                     {
                                         string error_message = string.Format(StringTable.StringAt853(), id);
                                         AppendLineToFile(string.Concat(StringTable.GetString1570(), error_message), ex_log_filename);
-                                        if (id.Message.IndexOf(StringTable.StringAt839(), 0) == -1 &&
-                                            id.Message.IndexOf(StringTable.StringAt840(), 0) == -1 &&
-                                            id.Message.IndexOf(StringTable.StringAt841(), 0) == -1 &&
-                                            id.Message.IndexOf(StringTable.StringAt842(), 0) == -1 &&
-                                            id.Message.IndexOf(StringTable.StringAt843(), 0) == -1 &&
-                                            id.Message.IndexOf(StringTable.StringAt844(), 0) == -1 &&
-                                            id.Message.IndexOf(StringTable.StringAt845(), 0) == -1)
+                                        if (id.Message.IndexOf(StringTable.StringAt839(), 0) != -1 ||
+                                            id.Message.IndexOf(StringTable.StringAt840(), 0) != -1 ||
+                                            id.Message.IndexOf(StringTable.StringAt841(), 0) != -1 ||
+                                            id.Message.IndexOf(StringTable.StringAt842(), 0) != -1 ||
+                                            id.Message.IndexOf(StringTable.StringAt843(), 0) != -1 ||
+                                            id.Message.IndexOf(StringTable.StringAt844(), 0) != -1 ||
+                                            id.Message.IndexOf(StringTable.StringAt845(), 0) != -1)
                                         {
                                             // A refresh failure here returns null even though the
                                             // message was already created in the mailbox, so the
@@ -650,6 +651,7 @@ namespace WelneLix
                                                     AppendLineToFile(StringTable.GetString1573(), ex_log_filename);
                                                     return null;
                                                 }
+                                                graphClient = Constants.graphClientTarget;
                                             }
                                             else
                                             {
@@ -719,7 +721,7 @@ namespace WelneLix
                                             }
 
                                             string attach_fname = av.ContentDisposition.FileName;
-                                            if (attach_fname.Length <= 0)
+                                            if (string.IsNullOrEmpty(attach_fname))
                                             {
                                                 attach_fname = av.ContentType.Name;
                                             }
@@ -755,13 +757,13 @@ namespace WelneLix
                                             {
                                                 string error_message = string.Format(StringTable.StringAt853(), ida);
                                                 AppendLineToFile(string.Concat(StringTable.GetString1570(), error_message), ex_log_filename);
-                                                if (ida.Message.IndexOf(StringTable.StringAt839(), 0) == -1 &&
-                                                    ida.Message.IndexOf(StringTable.StringAt840(), 0) == -1 &&
-                                                    ida.Message.IndexOf(StringTable.StringAt841(), 0) == -1 &&
-                                                    ida.Message.IndexOf(StringTable.StringAt842(), 0) == -1 &&
-                                                    ida.Message.IndexOf(StringTable.StringAt843(), 0) == -1 &&
-                                                    ida.Message.IndexOf(StringTable.StringAt844(), 0) == -1 &&
-                                                    ida.Message.IndexOf(StringTable.StringAt845(), 0) == -1)
+                                                if (ida.Message.IndexOf(StringTable.StringAt839(), 0) != -1 ||
+                                                    ida.Message.IndexOf(StringTable.StringAt840(), 0) != -1 ||
+                                                    ida.Message.IndexOf(StringTable.StringAt841(), 0) != -1 ||
+                                                    ida.Message.IndexOf(StringTable.StringAt842(), 0) != -1 ||
+                                                    ida.Message.IndexOf(StringTable.StringAt843(), 0) != -1 ||
+                                                    ida.Message.IndexOf(StringTable.StringAt844(), 0) != -1 ||
+                                                    ida.Message.IndexOf(StringTable.StringAt845(), 0) != -1)
                                                 {
                                                     if (ImpersonateUsersCheckBox.Checked)
                                                     {
@@ -772,6 +774,7 @@ namespace WelneLix
                                                             AppendLineToFile(StringTable.GetString1574(), ex_log_filename);
                                                             return null;
                                                         }
+                                                        graphClient = Constants.graphClientTarget;
                                                     }
                                                     else
                                                     {

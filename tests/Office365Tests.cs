@@ -270,6 +270,24 @@ inner body
                 Assert.Equal("Plain notes", plainStored.Body.Content.Trim());
                 Assert.False(plainStored.IsRead);
                 Assert.Equal("forwarded.eml", reader.Users["carol.white@example.com"].Messages[uploaded.Id].Attachments.GetAsync().Result.Value.Single().Name);
+                Assert.Equal("0", plainStored.SingleValueExtendedProperties.Single(p => p.Id == "Integer 0x0E07").Value);
+
+                // The single-message builders: the sender's bare address, and an attachment without a content id by its name.
+                string folder = Path.GetDirectoryName(log);
+                foreach (Func<Task<Message>> build in new Func<Task<Message>>[] {
+                    () => window.CreateGraphMessageDraft(MainWindow.Constants.graphClientTarget, html, "inbox", true, "bob.jones@example.com", "bob", folder),
+                    () => window.CreateGraphMessage(MainWindow.Constants.graphClientTarget, html, "inbox", true, "bob.jones@example.com", "bob", folder) })
+                {
+                    var made = reader.Users["bob.jones@example.com"].Messages[Run(build).Id];
+                    Assert.Equal("dave@partner.example", made.GetAsync().Result.From.EmailAddress.Address);
+                    Assert.Equal(new[] { "report.pdf" }, made.Attachments.GetAsync().Result.Value.Select(a => a.Name));
+                }
+
+                // A message without a sender is not taken, and the log says why; a lapsed sign-in is renewed and the post repeated.
+                Assert.Null(Run(() => window.transform_to_o365mail_admin(Message("To: carol.white@example.com\nSubject: Draft\n\nbody\n"), MainWindow.Constants.graphClientTarget, "drafts", false, "carol.white@example.com", "", folder)));
+                Assert.Contains(App.Strings.StringTable.GetString1575(), File.ReadAllText(Path.Combine(folder, "ConversionLog.txt")));
+                MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
+                Assert.NotNull(Run(() => window.transform_to_o365mail_admin(plain, MainWindow.Constants.graphClientTarget, "inbox", true, "carol.white@example.com", "", log)));
             });
         }
 
@@ -303,6 +321,7 @@ inner body
                 string folderId = Task.Run(() => window.CreateContactFolder("Friends", log, "bob.jones@example.com", "")).Result;
                 MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
                 Assert.Equal(folderId, Task.Run(() => window.FindContactFolderOut("friends", App.Strings.StringTable.RootDir(), log, "bob.jones@example.com", "")).Result.Id);
+                Assert.Equal(folderId, window.GetContactFolderID("Friends", "", log, "bob.jones@example.com"));
 
                 Contact created = Run(() => (Task<Contact>)Support.Call(window, "CreateTargetContactAsync", item, folderId, false, "", false, "bob.jones@example.com"));
                 Contact stored = reader.Users["bob.jones@example.com"].ContactFolders[folderId].Contacts[created.Id].GetAsync().Result;
@@ -340,6 +359,10 @@ inner body
 
                 Event graphEvent = window.ConvertMapiCalendarToGraphEvent(appointment);
                 string calendarId = reader.Users["alice.smith@example.com"].Calendar.GetAsync().Result.Id;
+                // Merging takes the mailbox's own calendar, also after a lapsed sign-in is renewed.
+                Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
+                MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
+                Assert.Equal(calendarId, window.CreateCalendarFolder("Team", log, "alice.smith@example.com", ""));
                 Event posted = Run(() => (Task<Event>)Support.Call(window, "CalCrePost", graphEvent, "", "alice.smith@example.com", calendarId, log));
                 Assert.NotNull(posted);
                 Assert.NotNull(Run(() => (Task<Microsoft.Graph.Models.Attachment>)Support.Call(window, "CalAttach", appointment, "", posted.Id, "alice.smith@example.com", calendarId, log)));

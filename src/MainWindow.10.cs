@@ -55,9 +55,9 @@ namespace WelneLix
                             try
                             {
                                 // If impersonation fails, the code still goes on to read the
-                                // target user's mailbox info. If that read also throws,
-                                // mailboxInfo keeps the signed-in user's value and later folders
-                                // are resolved there.
+                                // target user's mailbox info. If that read also throws, no
+                                // folder is resolved: the signed-in user's mailbox is dropped so
+                                // that nothing of this user lands there.
                                 Client.ImpersonateUser(Aspose.Email.Clients.Exchange.WebService.ItemChoice.SmtpAddress, mailboxUser);
                             }
                             catch (Exception)
@@ -67,7 +67,10 @@ namespace WelneLix
                             mailboxInfo = XYS;
                         }
                         catch
-                        { }
+                        {
+                            mailboxInfo = null;
+                            return;
+                        }
                     }
                 }
 

@@ -220,8 +220,8 @@ namespace WelneLix
                         }
                         useInfo = mailboxInfo;
                         // Impersonation tries to list every mailbox and hands off through
-                        // ReportProgress(1) without starting processing. If listing fails, it
-                        // falls through to normal processing.
+                        // ReportProgress(1) without starting processing. If listing fails, the
+                        // outer catch reports it.
                         if (ImpersonateUsersCheckBox.Checked)
                         {
                             try
@@ -233,6 +233,7 @@ namespace WelneLix
                             }
                             catch
                             {
+                                throw;
                             }
                         }
                         else
@@ -457,16 +458,13 @@ namespace WelneLix
                 }
                 catch
                 {
-                    // An error here is ignored if a Client was already created; processing then
-                    // still starts.
-                    if (object.ReferenceEquals(Client, null))
-                    {
-                        str = StringTable.GetString1599();
-                        MessageBoxButtons buttons2 = MessageBoxButtons.OK;
-                        MessageBox.Show(str, MessageBoxTitle, buttons2, MessageBoxIcon.Exclamation);
-                        ResetControlState();
-                        return;
-                    }
+                    // A failure once the client was built (its mailbox can't be read, or the mailboxes
+                    // listed) stops the flow as a failed sign-in does.
+                    str = StringTable.GetString1599();
+                    MessageBoxButtons buttons2 = MessageBoxButtons.OK;
+                    MessageBox.Show(str, MessageBoxTitle, buttons2, MessageBoxIcon.Exclamation);
+                    ResetControlState();
+                    return;
                 }
                 StartProcessingThread();
             }

@@ -344,8 +344,8 @@ namespace WelneLix
                         try
                         {
                             // With impersonation, the mailbox list is loaded and reported, and the
-                            // method returns without starting a thread. If GetMailboxes throws, it
-                            // falls through to StartMailThread instead.
+                            // method returns without starting a thread. If GetMailboxes throws, the
+                            // catch below reports it.
                             sourceContacts = Client.GetMailboxes();
 
                             rbTruAdminMbxLst = true;
@@ -356,6 +356,7 @@ namespace WelneLix
                         }
                         catch
                         {
+                            throw;
                         }
                     }
                     else
@@ -365,21 +366,18 @@ namespace WelneLix
                 }
                 catch (System.Exception)
                 {
-                    // An exception after the client was created is ignored here, so execution
-                    // still reaches StartMailThread. Only a failure to create the client stops the
-                    // flow.
-                    if (Client == null)
-                    {
-                        string strErrMsg = StringTable.StringAt541();
+                    // A failure once the client was created (its mailbox can't be read, e.g. for a
+                    // wrong password, or the mailboxes listed) stops the flow as a failure to create
+                    // it does.
+                    string strErrMsg = StringTable.StringAt541();
 
-                        MessageBoxButtons intButton = MessageBoxButtons.OK;
+                    MessageBoxButtons intButton = MessageBoxButtons.OK;
 
-                        MessageBox.Show(strErrMsg, MessageBoxTitle, intButton, MessageBoxIcon.Warning);
+                    MessageBox.Show(strErrMsg, MessageBoxTitle, intButton, MessageBoxIcon.Warning);
 
-                        ResetControlState();
+                    ResetControlState();
 
-                        return;
-                    }
+                    return;
                 }
 
                 StartMailThread();
@@ -556,10 +554,7 @@ namespace WelneLix
                     {
                         blnLoggedIn = imap.Login(strLoginName, strIMAP_Password);
 
-                        if (blnLoggedIn)
-                        {
-                            imap.Disconnect();
-                        }
+                        imap.Disconnect();
                     }
 
                     // Mode 30 falls back to two further hosts, StringAt559 and then StringAt560,
@@ -1014,7 +1009,7 @@ namespace WelneLix
 
         /// <summary>
         /// For modes 22 and 28 with hide-details checked, it signs in through Google OAuth and
-        /// starts the export even if authorisation throws. Otherwise it tries MailBee first (i_TransferEngine =
+        /// starts the export once a token has come. Otherwise it tries MailBee first (i_TransferEngine =
         /// 1) and then Aspose IMAP (i_TransferEngine = 0), and sets the target folder up the same way.
         /// </summary>
         public void GmailOption()
@@ -1054,8 +1049,8 @@ namespace WelneLix
 
                     gmailService = Stubs.GmailAuthorizer.CreateGmailService(gmailApplicationName, gmailClientId, gmailClientSecret, gmailUnusedArgument1, userNameBox.Text, strInstallationPath, gmailUnusedArgument3, ref strAuthToken, ref gmailCredential, strInstallationPath + StringTable.StringAt570());
 
-                    // An empty token leaves gmailAccounts empty and strIMAP_UserName unchanged, but the export thread is
-                    // still started.
+                    // An empty token means the sign-in failed: it gets the catch's message and reset below, and no
+                    // export thread is started.
                     if (strAuthToken.Length > 0)
                     {
                         gmailAccessToken = strAuthToken;
@@ -1075,9 +1070,22 @@ namespace WelneLix
                             strIMAP_UserName = userNameBox.Text;
                         }
                     }
+                    else
+                    {
+                        MessageBox.Show(StringTable.StringAt542(), MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+
+                        ResetControlState();
+
+                        return;
+                    }
                 }
                 catch
                 {
+                    MessageBox.Show(StringTable.StringAt542(), MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+
+                    ResetControlState();
+
+                    return;
                 }
 
                 StartExportThread();
@@ -1096,27 +1104,9 @@ namespace WelneLix
 
                     try
                     {
+                        // An empty field has been warned of, and the form reset, by TestImapConnection.
                         if (userNameBox.Text.Trim() == string.Empty || passwordBox.Text.Trim() == string.Empty)
                         {
-                            string strErrMsg = string.Empty;
-
-                            if (conversionMode == 22)
-                                strErrMsg = StringTable.StringAt543();
-                            else if (conversionMode == 28)
-                                strErrMsg = StringTable.StringAt545();
-                            else if (conversionMode == 24)
-                                strErrMsg = StringTable.StringAt544();
-                            else if (conversionMode == 29)
-                                strErrMsg = StringTable.StringAt546();
-                            else if (conversionMode == 30)
-                                strErrMsg = StringTable.StringAt547();
-                            else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
-                                strErrMsg = StringTable.StringAt548();
-
-                            MessageBox.Show(strErrMsg, MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-
-                            ResetControlState();
-
                             return;
                         }
 
@@ -1155,19 +1145,9 @@ namespace WelneLix
                             }
                             else if (conversionMode == 31 || conversionMode == 32 || conversionMode == 33 || conversionMode == 34)
                             {
+                                // As above, TestImapConnection has warned of an empty server or port.
                                 if (primaryValueBox.Text.Trim() == string.Empty || secondaryValueBox.Text.Trim() == string.Empty)
                                 {
-                                    string strErrMsg = string.Empty;
-
-                                    if (primaryValueBox.Text.Trim() == string.Empty)
-                                        strErrMsg = StringTable.StringAt557();
-                                    else
-                                        strErrMsg = StringTable.StringAt558();
-
-                                    MessageBox.Show(strErrMsg, MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-
-                                    ResetControlState();
-
                                     return;
                                 }
 
@@ -1267,6 +1247,8 @@ namespace WelneLix
                                 // give up here with a mode-specific warning.
                                 if (conversionMode != 30)
                                 {
+                                    client?.Dispose();
+
                                     MessageBoxButtons intButton = MessageBoxButtons.OK;
 
                                     if (conversionMode == 22 || conversionMode == 28)
@@ -1322,6 +1304,8 @@ namespace WelneLix
                                 }
                                 catch
                                 {
+                                    client?.Dispose();
+
                                     MessageBoxButtons intButton = MessageBoxButtons.OK;
 
                                     if (conversionMode == 22 || conversionMode == 28)

@@ -762,8 +762,8 @@ namespace WelneLix
 
                             // must occur before Login...
                             b_chilkat_imap_ClientLogin = chilkat_imap_Client.Connect(strIMAP_Server);
-                            // If Connect or Login fails, nothing here runs and the loop moves on
-                            // to the next file without a message.
+                            // If Connect or Login fails, the loop moves on to the next file without
+                            // a message (a connection whose login failed is closed first).
                             if (b_chilkat_imap_ClientLogin == true)
                             {
                                 // Connection done...
@@ -773,6 +773,7 @@ namespace WelneLix
                                     // If user has opted to cancel at any point of time...
                                     if (cancelRequested)
                                     {
+                                        chilkat_imap_Client.Disconnect();
                                         break;
                                     }
 
@@ -798,11 +799,13 @@ namespace WelneLix
                                                         + StringTable.StringAt540() + mboxFileName;
 
                                                     // Create the user folder in the destination before adding any data...
-                                                    b_chilkat_imap_ClientLogin = chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
+                                                    // A folder left by an earlier run is refused by CreateMailbox, so one
+                                                    // that can be selected counts as made.
+                                                    b_chilkat_imap_ClientLogin = chilkat_imap_Client.SelectMailbox(strDestinationDirectory) || chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
                                                     if (b_chilkat_imap_ClientLogin == false)
                                                     {
                                                         strDestinationDirectory = StringTable.StringAt567() + this.outputPathBox.Text.ToString();
-                                                        b_chilkat_imap_ClientLogin = chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
+                                                        b_chilkat_imap_ClientLogin = chilkat_imap_Client.SelectMailbox(strDestinationDirectory) || chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
 
                                                         if (b_chilkat_imap_ClientLogin == true)
                                                         {
@@ -811,7 +814,7 @@ namespace WelneLix
                                                             b_RootLocationChanged = true;
 
                                                             strDestinationDirectory = strDestinationDirectory + StringTable.MailboxSeparator() + mboxFileName;
-                                                            b_chilkat_imap_ClientLogin = chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
+                                                            b_chilkat_imap_ClientLogin = chilkat_imap_Client.SelectMailbox(strDestinationDirectory) || chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
                                                         }
                                                     }
                                                 }
@@ -838,9 +841,9 @@ namespace WelneLix
                                     {
                                     }
 
-                                    // At this point the flag holds the last CreateMailbox result
-                                    // when the per-file folder was made. Otherwise it holds the
-                                    // login result.
+                                    // At this point the flag tells whether the per-file folder is
+                                    // there (selected or made) when it was asked for. Otherwise it
+                                    // holds the login result.
                                     if (b_chilkat_imap_ClientLogin == true)
                                     {
                                         cKImap_Client = chilkat_imap_Client;
@@ -886,6 +889,10 @@ namespace WelneLix
 
                                         return;
                                     }
+                                }
+                                else
+                                {
+                                    chilkat_imap_Client.Disconnect();
                                 }
                             }
                         }
@@ -976,6 +983,9 @@ namespace WelneLix
                                 }
                                 catch
                                 {
+                                    // The client signs in on its first call here: a refused sign-in
+                                    // or folder ends the run with the message below.
+                                    throw;
                                 }
 
                                 aspose_Client = aspose_gmail_Client;
@@ -1055,6 +1065,9 @@ namespace WelneLix
                                 }
                                 catch
                                 {
+                                    // A refused connection, sign-in or folder ends the run with the
+                                    // message below.
+                                    throw;
                                 }
 
                             }
@@ -1445,6 +1458,10 @@ namespace WelneLix
                             }
                             catch
                             {
+                                // Without this user's folder the items would go to the previous
+                                // file's one: the run ends with the message below, as it does
+                                // without impersonation.
+                                throw;
                             }
                         }
 

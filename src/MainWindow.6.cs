@@ -194,6 +194,10 @@ namespace WelneLix
                                 }
                             } catch
                             {
+                                // Without this user's folder the items would go to the previous
+                                // file's one: the run ends with the message below, as it does
+                                // without impersonation.
+                                throw;
                             }
                         }
                         CurrentSourcePath = srcMboxFiles[fileIndex].ToString();

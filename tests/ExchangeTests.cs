@@ -87,6 +87,9 @@ namespace WelneLix.Tests
                 user.Text = Alice;
                 Assert.Equal(new[] { StringTable.GetString1599() }, Support.Answering(() => Support.Call(window, "ConnectTargetMailbox"), OK));
                 Assert.Null(Support.Get<object>(window, "Client"));
+                // Signed in as bob, with alice's address typed: her mailbox can't be read, so no run starts.
+                Environment.SetEnvironmentVariable("WELNELIX_SIGNIN_USER", Bob);
+                Assert.Equal(new[] { StringTable.GetString1599() }, Support.Answering(() => Support.Call(window, "ConnectTargetMailbox"), OK));
             });
         }
 
@@ -193,10 +196,10 @@ namespace WelneLix.Tests
                 Assert.True(Directory.Exists(Mailbox(Alice, "Import", "Reports")));
                 Assert.False(Directory.Exists(Mailbox(Alice, "Import", "Projects")));
 
-                // Bob may not impersonate: his folders stay in his own mailbox.
+                // Bob may not impersonate: no folder is made for alice, neither in her mailbox nor in his.
                 SignIn(window, Bob);
-                Resolve(window, 11, Alice, "Plans");
-                Assert.True(Directory.Exists(Mailbox(Bob, "Import", "Plans")));
+                Assert.Null(Resolve(window, 11, Alice, "Plans"));
+                Assert.False(Directory.Exists(Mailbox(Bob, "Import", "Plans")));
                 Assert.False(Directory.Exists(Mailbox(Alice, "Import", "Plans")));
             });
         }

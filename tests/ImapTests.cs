@@ -217,20 +217,19 @@ namespace WelneLix.Tests
                 Assert.Equal(new[] { StringTable.StringAt569() }, Support.Answering(() => Support.Call(window, "GmailOption")));
             });
 
-            // The token folder can't be made (a file has its name): the sign-in fails, and the upload still starts without
-            // a token; the server refuses each folder, and the summary points to the log.
+            // The token folder can't be made (a file has its name): the sign-in fails, the program says so and no upload
+            // starts.
             Support.InFolder(root =>
             {
                 File.WriteAllText(Path.Combine(root, "GmailToken"), "");
+                string[] before = server.Folders("alice");
                 List<string> texts = Support.Convert(root, 22, window =>
                 {
                     Support.Set(window, "strInstallationPath", root);
                     Support.Get<TextBox>(window, "userNameBox").Text = "alice@gmail.com";
                 });
-                Assert.Equal(2, texts.Count);
-                Assert.StartsWith(StringTable.StringAt581() + StringTable.StringAt595(), texts[0]);
-                Assert.Equal(StringTable.StringAt586(), texts[1]);
-                Assert.DoesNotContain(server.Folders("alice"), f => f.StartsWith(texts[0].Substring((StringTable.StringAt581() + StringTable.StringAt595()).Length)));
+                Assert.Equal(new[] { StringTable.StringAt542() }, texts);
+                Assert.Equal(before, server.Folders("alice"));
             });
         }
 

@@ -177,6 +177,23 @@ namespace Chilkat
             }
         }
 
+        /// <summary>Makes the mailbox the selected one; false when it does not exist or can't be selected.</summary>
+        public bool SelectMailbox(string mailbox)
+        {
+            try
+            {
+                IMailFolder folder = StandIn.ImapEndpoint.Find(client, mailbox);
+                if (folder == null)
+                    return false;
+                folder.Open(FolderAccess.ReadWrite);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         public bool CreateMailbox(string mailbox)
         {
             try

@@ -756,10 +756,9 @@ namespace WelneLix
                     return;
                 }
 
-                // Splitting on the line-break characters with RemoveEmptyEntries drops blank
-                // lines, so an empty filter value saved on its own line vanishes and every later
-                // field shifts up by one.
-                string[] fields = content.Split(StringTable.StringAt767().ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                // Split on the separator itself, keeping empty fields, so an empty filter value
+                // saved on its own line keeps its place.
+                string[] fields = content.Split(new[] { StringTable.StringAt767() }, StringSplitOptions.None);
                 string enabledMarker = StringTable.GetString1458();
                 // Field 0 is skipped; the marker check above only proves the marker appears
                 // somewhere in the file, not that it is at field 0.
@@ -817,11 +816,12 @@ namespace WelneLix
                 }
 
                 // This slot fills the password controls, not a filter, so the field order here has
-                // to match whatever writes the file.
+                // to match whatever writes the file. The export encrypts the password for the
+                // current user.
                 if (fields[index++] == enabledMarker)
                 {
                     passwordCheckBox.Checked = true;
-                    passwordTextBox.Text = fields[index++];
+                    passwordTextBox.Text = Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(fields[index++]), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
                 }
                 else
                 {

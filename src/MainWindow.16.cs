@@ -10,8 +10,8 @@ namespace WelneLix
 		/// <summary>
 		/// Builds a settings file in a fixed order: date range, sender, CC, from, password, date
 		/// text, custom name. Each field writes a marker followed by a separator, and a value and
-		/// separator only when its box is checked. Whatever reads the file must walk the fields in
-		/// this same order.
+		/// separator only when its box is checked; the password value is encrypted for the current
+		/// user. Whatever reads the file must walk the fields in this same order.
 		/// </summary>
 		private void OnExportClick(object obj, System.EventArgs e)
 		{
@@ -144,7 +144,9 @@ namespace WelneLix
 
 							var passwordText = passwordTextBox.Text.ToString();
 
-							vars += passwordText.ToString();
+							// The password is stored encrypted for the current user (DPAPI), as
+							// Base64 of the protected bytes; only that user can read it back.
+							vars += System.Convert.ToBase64String(System.Security.Cryptography.ProtectedData.Protect(System.Text.Encoding.UTF8.GetBytes(passwordText), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
 							vars += App.Strings.StringTable.StringAt767();
 						}
 						else
@@ -214,13 +216,13 @@ namespace WelneLix
 						vars = System.Convert.ToBase64String(dats);
 						System.IO.File.WriteAllBytes(FileName, System.Text.Encoding.UTF8.GetBytes(vars));
 					}
-					catch
+					catch (System.Exception ex)
 					{
-
+						// A file that cannot be written is reported, and no success is shown.
+						System.Windows.Forms.MessageBox.Show(ex.Message, this.MessageBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+						return;
 					}
 
-					// The success message is shown even when writing the file failed, because that
-					// failure is swallowed above.
 					string qwerty1 = App.Strings.StringTable.GetString1462();
 					System.Windows.Forms.MessageBox.Show(qwerty1, this.MessageBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
 				}

@@ -36,16 +36,21 @@ namespace WelneLix.Tests
                 Support.Get<CheckBox>(window, "dateFilterCheck2").Checked = true;
                 Support.Get<DateTimePicker>(window, "fromDatePicker").Value = from;
                 Support.Get<DateTimePicker>(window, "toDatePicker").Value = to;
+                // A ticked filter may be empty (the sender's here).
+                string Value(int i) => i == 0 ? string.Empty : "value " + i;
                 for (int i = 0; i < FilterChecks.Length; i++)
                 {
                     Support.Get<CheckBox>(window, FilterChecks[i]).Checked = i != 1;
-                    Support.Get<TextBox>(window, FilterBoxes[i]).Text = "value " + i;
+                    Support.Get<TextBox>(window, FilterBoxes[i]).Text = Value(i);
                 }
 
                 var shown = Support.Answering(() => Click(window, "filterTab", "exportSettingsButton"),
                     Support.Choose(Support.Get<SaveFileDialog>(window, "saveDialog"), file), Support.Press(DialogResult.OK));
                 Assert.Equal(new[] { StringTable.GetString1462() }, shown);
-                Assert.True(File.Exists(file));
+                // The password is not in the file as written, nor in its Base64 layer.
+                string saved = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(file)));
+                Assert.Contains("\r\nvalue 2\r\n", saved);
+                Assert.DoesNotContain("value 3", saved);
 
                 Support.Get<CheckBox>(window, "dateFilterCheck2").Checked = false;
                 Support.Get<DateTimePicker>(window, "fromDatePicker").Value = new DateTime(2020, 1, 1);
@@ -65,8 +70,17 @@ namespace WelneLix.Tests
                 for (int i = 0; i < FilterChecks.Length; i++)
                 {
                     Assert.Equal(i != 1, Support.Get<CheckBox>(window, FilterChecks[i]).Checked);
-                    Assert.Equal(i == 1 ? "other" : "value " + i, Support.Get<TextBox>(window, FilterBoxes[i]).Text);
+                    Assert.Equal(i == 1 ? "other" : Value(i), Support.Get<TextBox>(window, FilterBoxes[i]).Text);
                 }
+
+                // A file that cannot be written is reported with its error, not announced as saved. (The dialog's
+                // question whether to replace the file comes while its button is pressed, so that press is posted.)
+                Action<Form> choose = Support.Choose(Support.Get<SaveFileDialog>(window, "saveDialog"), file);
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))
+                    shown = Support.Answering(() => Click(window, "filterTab", "exportSettingsButton"),
+                        form => form.BeginInvoke(choose, form), Support.Press(DialogResult.Yes), Support.Press(DialogResult.OK));
+                Assert.DoesNotContain(StringTable.GetString1462(), shown);
+                Assert.Contains(file, shown.Last());
             }));
         }
 

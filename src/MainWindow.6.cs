@@ -619,7 +619,7 @@ namespace WelneLix
         /// <summary>
         /// This builds one comma-separated row with every field wrapped in double quotes. A field
         /// that throws is written as empty quotes, so the row always has the same number of
-        /// columns. Quotes inside values are not escaped.
+        /// columns. A quote inside a value is doubled; the body and the addresses drop theirs.
         /// </summary>
         private string BuildMessageRow(Aspose.Email.Mapi.MapiMessage message, Aspose.Email.MailMessage mailMessage, string outputFolder)
         {
@@ -638,7 +638,7 @@ namespace WelneLix
                 }
                 try
                 {
-                    row = string.Concat(new string[] { row, quote.ToString(), message.Subject, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(message.Subject), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -701,7 +701,7 @@ namespace WelneLix
                             attachmentNames += StringTable.StringAt665();
                         }
                     }
-                    row = string.Concat(new string[] { row, quote.ToString(), attachmentNames, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(attachmentNames), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -736,7 +736,7 @@ namespace WelneLix
                         {
                         }
                     }
-                    row = string.Concat(new string[] { row, quote.ToString(), attachmentFolder, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(attachmentFolder), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -748,8 +748,8 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// The calendar row follows the same rule: quoted fields, with empty quotes when a value
-        /// throws.
+        /// The calendar row follows the same rule: quoted fields (a quote in a value doubled), with
+        /// empty quotes when a value throws.
         /// </summary>
         private string BuildCalendarRow(Aspose.Email.Mapi.MapiCalendar calendar)
         {
@@ -760,7 +760,7 @@ namespace WelneLix
                 char comma = ',';
                 try
                 {
-                    row = string.Concat(new string[] { row, quote.ToString(), calendar.Subject, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(calendar.Subject), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -800,7 +800,7 @@ namespace WelneLix
                 try
                 {
                     string reminderFile = calendar.ReminderFileParameter;
-                    row = string.Concat(new string[] { row, quote.ToString(), reminderFile, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(reminderFile), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -812,7 +812,7 @@ namespace WelneLix
                 try
                 {
                     string billing = calendar.Billing;
-                    row = string.Concat(new string[] { row, quote.ToString(), billing, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(billing), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -822,7 +822,7 @@ namespace WelneLix
                     string[] categories = calendar.Categories;
                     // Only the first category is written. A null or empty category array falls
                     // into the catch and gives an empty field.
-                    row = string.Concat(new string[] { row, quote.ToString(), categories[0], quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(categories[0]), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -830,7 +830,7 @@ namespace WelneLix
                 try
                 {
                     string location = calendar.Location;
-                    row = string.Concat(new string[] { row, quote.ToString(), location, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(location), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -838,7 +838,7 @@ namespace WelneLix
                 try
                 {
                     string mileage = calendar.Mileage;
-                    row = string.Concat(new string[] { row, quote.ToString(), mileage, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(mileage), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());

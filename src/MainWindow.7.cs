@@ -12,9 +12,10 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
     {
         #region Contact CSV format
         /// <summary>
-        /// Builds one CSV line for a contact. Each known field is written as "value", and each bare
-        /// comma is an empty column, so every column keeps a fixed position. Every value, and every
-        /// empty column, ends with its own comma, so the row also ends with a comma.
+        /// Builds one CSV line for a contact. Each known field is written as "value" (a quote in it
+        /// doubled), and each bare comma is an empty column, so every column keeps a fixed position.
+        /// Every value, and every empty column, ends with its own comma, so the row also ends with a
+        /// comma.
         /// </summary>
         private string BuildContactCsvRow(Aspose.Email.Mapi.MapiContact contact)
         {
@@ -26,11 +27,11 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 {
                     // A null property adds nothing in string concatenation and yields "". Only a
                     // null parent object, such as NameInfo, throws and falls through to the catch.
-                    row += quote + contact.NameInfo.DisplayNamePrefix + quote + comma;
-                    row += quote + contact.NameInfo.GivenName + quote + comma;
-                    row += quote + contact.NameInfo.MiddleName + quote + comma;
-                    row += quote + contact.NameInfo.Surname + quote + comma;
-                    row += quote + contact.NameInfo.Generation + quote + comma;
+                    row += quote + CsvText(contact.NameInfo.DisplayNamePrefix) + quote + comma;
+                    row += quote + CsvText(contact.NameInfo.GivenName) + quote + comma;
+                    row += quote + CsvText(contact.NameInfo.MiddleName) + quote + comma;
+                    row += quote + CsvText(contact.NameInfo.Surname) + quote + comma;
+                    row += quote + CsvText(contact.NameInfo.Generation) + quote + comma;
                 }
                 catch
                 {
@@ -44,9 +45,9 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 }
                 try
                 {
-                    row += quote + contact.ProfessionalInfo.CompanyName + quote + comma;
-                    row += quote + contact.ProfessionalInfo.DepartmentName + quote + comma;
-                    row += quote + contact.ProfessionalInfo.Title + quote + comma;
+                    row += quote + CsvText(contact.ProfessionalInfo.CompanyName) + quote + comma;
+                    row += quote + CsvText(contact.ProfessionalInfo.DepartmentName) + quote + comma;
+                    row += quote + CsvText(contact.ProfessionalInfo.Title) + quote + comma;
                 }
                 catch
                 {
@@ -56,7 +57,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 }
                 try
                 {
-                    row += quote + contact.PhysicalAddresses.WorkAddress.Street + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.WorkAddress.Street) + quote + comma;
                 }
                 catch
                 {
@@ -68,10 +69,10 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 row += comma;
                 try
                 {
-                    row += quote + contact.PhysicalAddresses.WorkAddress.City + quote + comma;
-                    row += quote + contact.PhysicalAddresses.WorkAddress.StateOrProvince + quote + comma;
-                    row += quote + contact.PhysicalAddresses.WorkAddress.PostalCode + quote + comma;
-                    row += quote + contact.PhysicalAddresses.WorkAddress.Country + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.WorkAddress.City) + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.WorkAddress.StateOrProvince) + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.WorkAddress.PostalCode) + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.WorkAddress.Country) + quote + comma;
                 }
                 catch
                 {
@@ -82,7 +83,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 }
                 try
                 {
-                    row += quote + contact.PhysicalAddresses.HomeAddress.Street + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.HomeAddress.Street) + quote + comma;
                 }
                 catch
                 {
@@ -92,10 +93,10 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 row += comma;
                 try
                 {
-                    row += quote + contact.PhysicalAddresses.HomeAddress.City + quote + comma;
-                    row += quote + contact.PhysicalAddresses.HomeAddress.StateOrProvince + quote + comma;
-                    row += quote + contact.PhysicalAddresses.HomeAddress.PostalCode + quote + comma;
-                    row += quote + contact.PhysicalAddresses.HomeAddress.Country + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.HomeAddress.City) + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.HomeAddress.StateOrProvince) + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.HomeAddress.PostalCode) + quote + comma;
+                    row += quote + CsvText(contact.PhysicalAddresses.HomeAddress.Country) + quote + comma;
                 }
                 catch
                 {
@@ -115,8 +116,8 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 row += comma;
                 try
                 {
-                    row += quote + contact.ElectronicAddresses.BusinessFax.FaxNumber + quote + comma;
-                    row += quote + contact.Telephones.BusinessTelephoneNumber + quote + comma;
+                    row += quote + CsvText(contact.ElectronicAddresses.BusinessFax.FaxNumber) + quote + comma;
+                    row += quote + CsvText(contact.Telephones?.BusinessTelephoneNumber) + quote + comma;
                 }
                 catch
                 {
@@ -130,7 +131,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 row += comma;
                 try
                 {
-                    row += quote + contact.Telephones.HomeTelephoneNumber + quote + comma;
+                    row += quote + CsvText(contact.Telephones.HomeTelephoneNumber) + quote + comma;
                 }
                 catch
                 {
@@ -140,7 +141,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 row += comma;
                 try
                 {
-                    row += quote + contact.Telephones.MobileTelephoneNumber + quote + comma;
+                    row += quote + CsvText(contact.Telephones.MobileTelephoneNumber) + quote + comma;
                 }
                 catch
                 {
@@ -166,7 +167,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 row += comma;
                 try
                 {
-                    row += quote + contact.ElectronicAddresses.Email1.EmailAddress + quote + comma;
+                    row += quote + CsvText(contact.ElectronicAddresses.Email1.EmailAddress) + quote + comma;
                 }
                 catch
                 {
@@ -205,7 +206,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                 {
                     // The notes field is the last column written, so its trailing comma ends the
                     // row.
-                    row += quote + contact.PersonalInfo.Notes + quote + comma;
+                    row += quote + CsvText(contact.PersonalInfo.Notes) + quote + comma;
                 }
                 catch
                 {
@@ -218,6 +219,12 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
             // If an error escapes the inner handlers, the row built so far is returned. It may be
             // short, but it is never null.
             return row;
+        }
+
+        /// <summary>A value as it goes between a CSV field's quotes: each quote in it doubled (RFC 4180).</summary>
+        private static string CsvText(string value)
+        {
+            return value?.Replace("\"", "\"\"");
         }
         #endregion
         #region Support methods

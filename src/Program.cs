@@ -18,7 +18,7 @@ namespace WelneLix
             try
             {
                 // Code 34 is the double quote and code 44 the comma. Every populated or
-                // placeholder field is written as quote, value, quote, comma.
+                // placeholder field is written as quote, value (its quotes doubled), quote, comma.
                 char chQuote = (char) 34;
                 char chComma = (char) 44;
 
@@ -35,22 +35,22 @@ namespace WelneLix
                     {
                         //first name
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.GivenName
+                                       + CsvText(mapiContact.NameInfo.GivenName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //middle name
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.MiddleName
+                                       + CsvText(mapiContact.NameInfo.MiddleName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //last name
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Surname
+                                       + CsvText(mapiContact.NameInfo.Surname)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //nickname
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Nickname
+                                       + CsvText(mapiContact.NameInfo.Nickname)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -71,7 +71,7 @@ namespace WelneLix
                         // A null ElectronicAddresses or Email1 makes this member access throw, and
                         // the catch writes an empty field 5 instead.
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email1.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email1.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -89,7 +89,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.HomeTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.HomeTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -101,7 +101,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.BusinessTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.BusinessTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -113,7 +113,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.BusinessFax.FaxNumber
+                                       + CsvText(mapiContact.ElectronicAddresses.BusinessFax.FaxNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -125,7 +125,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.MobileTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.MobileTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -137,7 +137,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.OtherTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.OtherTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -152,7 +152,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.DefaultEmailAddress.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.DefaultEmailAddress.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -164,7 +164,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email2.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email2.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -176,7 +176,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email3.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email3.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -194,10 +194,10 @@ namespace WelneLix
                         // Format 4 writes the title before the company, while format 3 writes the
                         // company first.
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.Title
+                                       + CsvText(mapiContact.ProfessionalInfo.Title)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.CompanyName
+                                       + CsvText(mapiContact.ProfessionalInfo.CompanyName)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -214,19 +214,19 @@ namespace WelneLix
                         // Formats 4 and 2 read WorkAddress.Address, while formats 3 and 1 read
                         // Street. In this format the state comes before the postal code.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Address
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Address)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -244,19 +244,19 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Address
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Address)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -308,27 +308,27 @@ namespace WelneLix
                     {
                         //first
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.GivenName
+                                       + CsvText(mapiContact.NameInfo.GivenName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //last
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Surname
+                                       + CsvText(mapiContact.NameInfo.Surname)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //middle
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.MiddleName
+                                       + CsvText(mapiContact.NameInfo.MiddleName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //display
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.DisplayName
+                                       + CsvText(mapiContact.NameInfo.DisplayName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //nickname
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Nickname
+                                       + CsvText(mapiContact.NameInfo.Nickname)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -345,7 +345,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email1.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email1.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -360,20 +360,20 @@ namespace WelneLix
                         // 2 and 4, and puts PostalCode before StateOrProvince. Formats 1, 2 and 4
                         // put the state first.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Street
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Street)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         //country
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -389,7 +389,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.HomeTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.HomeTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -401,7 +401,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.HomeFax.FaxNumber
+                                       + CsvText(mapiContact.ElectronicAddresses.HomeFax.FaxNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -413,7 +413,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.MobileTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.MobileTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -428,19 +428,19 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Street
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Street)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -459,7 +459,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.BusinessTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.BusinessTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -471,7 +471,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.BusinessFax.FaxNumber
+                                       + CsvText(mapiContact.ElectronicAddresses.BusinessFax.FaxNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -484,7 +484,7 @@ namespace WelneLix
                     {
                         // Only format 3 writes the pager, at field 24.
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.PagerTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.PagerTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -496,13 +496,13 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.CompanyName
+                                       + CsvText(mapiContact.ProfessionalInfo.CompanyName)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.Title
+                                       + CsvText(mapiContact.ProfessionalInfo.Title)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.DepartmentName
+                                       + CsvText(mapiContact.ProfessionalInfo.DepartmentName)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -522,7 +522,7 @@ namespace WelneLix
                     {
                         // Notes is field 29, the last one in this format.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PersonalInfo.Notes
+                                       + CsvText(mapiContact.PersonalInfo.Notes)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -540,22 +540,22 @@ namespace WelneLix
                     {
                         //first
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.GivenName
+                                       + CsvText(mapiContact.NameInfo.GivenName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //last
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Surname
+                                       + CsvText(mapiContact.NameInfo.Surname)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //display
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.DisplayName
+                                       + CsvText(mapiContact.NameInfo.DisplayName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //nickname
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Nickname
+                                       + CsvText(mapiContact.NameInfo.Nickname)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -570,7 +570,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email1.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email1.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -582,7 +582,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email2.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email2.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -600,10 +600,10 @@ namespace WelneLix
                         // Both phones share one try, so a null Telephones empties field 8 and
                         // field 9 together.
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.BusinessTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.BusinessTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.HomeTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.HomeTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -616,7 +616,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.BusinessFax.FaxNumber
+                                       + CsvText(mapiContact.ElectronicAddresses.BusinessFax.FaxNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -631,7 +631,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.MobileTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.MobileTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -645,19 +645,19 @@ namespace WelneLix
                         // The home address comes before the work address in this format, the
                         // reverse of format 4.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Address
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Address)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -673,19 +673,19 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Address
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Address)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -705,13 +705,13 @@ namespace WelneLix
                         // The order here is title, department, company. Format 1 uses company,
                         // department, title, and format 3 uses company, title, department.
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.Title
+                                       + CsvText(mapiContact.ProfessionalInfo.Title)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.DepartmentName
+                                       + CsvText(mapiContact.ProfessionalInfo.DepartmentName)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.CompanyName
+                                       + CsvText(mapiContact.ProfessionalInfo.CompanyName)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -736,7 +736,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.PersonalInfo.Notes
+                                       + CsvText(mapiContact.PersonalInfo.Notes)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -753,27 +753,27 @@ namespace WelneLix
                     {
                         //prefix
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.DisplayNamePrefix
+                                       + CsvText(mapiContact.NameInfo.DisplayNamePrefix)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //first
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.GivenName
+                                       + CsvText(mapiContact.NameInfo.GivenName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //middle
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.MiddleName
+                                       + CsvText(mapiContact.NameInfo.MiddleName)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //last
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Surname
+                                       + CsvText(mapiContact.NameInfo.Surname)
                                        + chQuote.ToString() + chComma.ToString();
 
                         //suffix
                         str = str + chQuote.ToString()
-                                       + mapiContact.NameInfo.Generation
+                                       + CsvText(mapiContact.NameInfo.Generation)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -790,13 +790,13 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.CompanyName
+                                       + CsvText(mapiContact.ProfessionalInfo.CompanyName)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.DepartmentName
+                                       + CsvText(mapiContact.ProfessionalInfo.DepartmentName)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.ProfessionalInfo.Title
+                                       + CsvText(mapiContact.ProfessionalInfo.Title)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -813,7 +813,7 @@ namespace WelneLix
                         // The street and the city-to-country part sit in separate try blocks, and
                         // two bare empty columns, fields 10 and 11, lie between them.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Street
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Street)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -827,16 +827,16 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.WorkAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.WorkAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -855,7 +855,7 @@ namespace WelneLix
                         // Same layout as the work address: street at 16, two bare columns, then
                         // city to country at 19 to 22.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Street
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Street)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -867,16 +867,16 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.City
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.City)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.PostalCode
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.PostalCode)
                                        + chQuote.ToString() + chComma.ToString();
                         str = str + chQuote.ToString()
-                                       + mapiContact.PhysicalAddresses.HomeAddress.Country
+                                       + CsvText(mapiContact.PhysicalAddresses.HomeAddress.Country)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -903,7 +903,7 @@ namespace WelneLix
                         // In this format the fax comes before the business phone, at fields 31 and
                         // 32, which is the reverse of the other formats.
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.BusinessFax.FaxNumber
+                                       + CsvText(mapiContact.ElectronicAddresses.BusinessFax.FaxNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -915,7 +915,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.BusinessTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.BusinessTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -934,7 +934,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.HomeTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.HomeTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -950,7 +950,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.Telephones.MobileTelephoneNumber
+                                       + CsvText(mapiContact.Telephones.MobileTelephoneNumber)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -994,7 +994,7 @@ namespace WelneLix
                     try
                     {
                         str = str + chQuote.ToString()
-                                       + mapiContact.ElectronicAddresses.Email1.EmailAddress
+                                       + CsvText(mapiContact.ElectronicAddresses.Email1.EmailAddress)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch
@@ -1050,7 +1050,7 @@ namespace WelneLix
                     {
                         // Notes is the last field, and like the others it ends with a comma.
                         str = str + chQuote.ToString()
-                                       + mapiContact.PersonalInfo.Notes
+                                       + CsvText(mapiContact.PersonalInfo.Notes)
                                        + chQuote.ToString() + chComma.ToString();
                     }
                     catch

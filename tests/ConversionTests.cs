@@ -133,10 +133,16 @@ namespace WelneLix.Tests
             List<string> record = new List<string>();
             StringBuilder field = new StringBuilder();
             bool quoted = false;
+            char previous = '\0';
             foreach (char c in text)
             {
                 if (c == '"')
+                {
+                    // A doubled quote in a quoted field is one quote of its text.
+                    if (!quoted && previous == '"')
+                        field.Append(c);
                     quoted = !quoted;
+                }
                 else if (c == ',' && !quoted)
                 {
                     record.Add(field.ToString());
@@ -149,6 +155,7 @@ namespace WelneLix.Tests
                 }
                 else if (c != '\r' || quoted)
                     field.Append(c);
+                previous = c;
             }
             return records;
         }
@@ -172,16 +179,34 @@ namespace WelneLix.Tests
                 Assert.Equal(0, new FileInfo(root + "/mbox/out/sample/alice@example.com/Drafts.mbox").Length);
 
                 // CSV in the encoding picked: one row per item, 8 columns for a message, 12 for an appointment, 78 for a contact.
+                // A message's subject, a contact's note and an appointment's subject hold quotes (and a comma).
+                IList<StandIn.SampleStore.Item> items = StandIn.SampleStore.Write(root + "/csv/source/sample.db");
+                using (SqliteConnection conn = new SqliteConnection("Data Source=" + root + "/csv/source/sample.db;Pooling=False"))
+                {
+                    conn.Open();
+                    foreach (var (id, from, to) in new[] { (1, "Subject: Welcome to the team", "Subject: Welcome to the \"team\""),
+                        (6, "END:VCARD", "NOTE:Met at the \"Spring\\, 2024\" fair\r\nEND:VCARD"), (8, "SUMMARY:Project meeting", "SUMMARY:Project \"Q2\" meeting") })
+                    {
+                        SqliteCommand update = new SqliteCommand("UPDATE Bodies SET Body = @body WHERE MessageID = @id", conn);
+                        update.Parameters.AddWithValue("@body", items[id - 1].Text.Replace(from, to));
+                        update.Parameters.AddWithValue("@id", id);
+                        update.ExecuteNonQuery();
+                    }
+                }
                 Support.Convert(root + "/csv", 12, window => Support.Get<ComboBox>(window, "encodingComboBox").SelectedIndex = 1);
                 byte[] inbox = File.ReadAllBytes(root + "/csv/out/sample/alice@example.com/Inbox.csv");
                 Assert.Equal(new byte[] { 0xFF, 0xFE }, inbox.Take(2));
                 List<List<string>> rows = CsvRecords(Encoding.Unicode.GetString(inbox, 2, inbox.Length - 2));
                 Assert.Equal(new[] { 8, 8 }, rows.Select(r => r.Count));
                 Assert.Equal(new[] { "Meeting agenda", "carol@example.com", "Alice Jones", "", "agenda.txt;" }, new[] { rows[1][1], rows[1][3], rows[1][4], rows[1][5], rows[1][6] });
+                Assert.Equal("Welcome to the \"team\"", rows[0][1]);
                 Assert.StartsWith("1. Budget", File.ReadAllText(rows[1][7].Replace('\\', '/') + "/agenda.txt"));
-                Assert.Equal(new[] { 12 }, CsvRecords(File.ReadAllText(root + "/csv/out/sample/alice@example.com/Calendar.csv", Encoding.Unicode)).Select(r => r.Count));
+                List<List<string>> calendar = CsvRecords(File.ReadAllText(root + "/csv/out/sample/alice@example.com/Calendar.csv", Encoding.Unicode));
+                Assert.Equal(new[] { 12 }, calendar.Select(r => r.Count));
+                Assert.Equal("Project \"Q2\" meeting", calendar[0][0]);
                 List<List<string>> contacts = CsvRecords(File.ReadAllText(root + "/csv/out/sample/alice@example.com/Contacts.csv", Encoding.Unicode));
                 Assert.Equal(new[] { 78, 78 }, contacts.Select(r => r.Count));
+                Assert.Equal("Met at the \"Spring, 2024\" fair", contacts[0][77]);
                 Assert.Equal(new[] { "Jürgen", "Müller" }, new[] { contacts[1][1], contacts[1][3] });
                 Assert.Contains("+49 89 5550100", contacts[1]);
 

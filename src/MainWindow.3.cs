@@ -650,7 +650,7 @@ namespace WelneLix
 								using (StreamReader reader = new StreamReader(file_account))
 								{
 									reader.ReadLine();
-									file_name_account = reader.ReadLine();
+									file_name_account = reader.ReadLine() ?? string.Empty;
 									file_name_account = file_name_account.Replace(StringTable.StringAt495(), StringTable.aj());
 								}
 							}
@@ -1076,10 +1076,12 @@ namespace WelneLix
 												if (candidate_address.Contains(search_str))
 												{
 													this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
+													break;
 												}
 												else if (candidate_address.IndexOf(search_str, 0, StringComparison.OrdinalIgnoreCase) != -1)
 												{
 													this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
+													break;
 												}
 												else
 												{
@@ -1095,10 +1097,12 @@ namespace WelneLix
 														if (candidate_address.Contains(search_str))
 														{
 															this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
+															break;
 														}
 														else if (candidate_address.IndexOf(search_str, 0, StringComparison.OrdinalIgnoreCase) != -1)
 														{
 															this.reportGrid.Rows[k].Cells[1].Value = candidate_address;
+															break;
 														}
 													}
 												}

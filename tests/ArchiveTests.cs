@@ -165,6 +165,15 @@ namespace WelneLix.Tests
                         Support.Get<FolderBrowserDialog>(window, "folderDialog").SelectedPath = root + "/chosen";
                         Support.Get<Button>(window, "browseButton").PerformClick();
                     }, Support.Press(DialogResult.OK), Support.Press(DialogResult.OK));
+
+                    // A profile list without its second line: the profile folder ending in ".default" is taken.
+                    string profile = Directory.CreateDirectory(root + "/config/Thunderbird/Profiles/x1y2.default").FullName;
+                    File.WriteAllText(root + "/config/Thunderbird/profiles.ini", "[General]\n");
+                    Support.WithWindow(window =>
+                    {
+                        Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 18;
+                        Assert.Equal(profile + "\\Mail\\Local Folders", Support.Get<TextBox>(window, "outputPathBox").Text);
+                    });
                 }
                 finally
                 {

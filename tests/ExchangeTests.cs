@@ -113,6 +113,27 @@ namespace WelneLix.Tests
             Assert.Equal(new[] { "FN:Carol Smith", "FN:Jürgen Müller" }, Items(Path.Combine(store, "alice@example.com", "Contacts")));
             Assert.Equal(new[] { "SUMMARY:Project meeting" }, Items(Path.Combine(store, "alice@example.com", "Calendar")));
             Assert.Equal(new[] { "Old notes" }, Items(Path.Combine(store, "bob@example.org", "Archive", "Old")));
+
+            // With "impersonate users", Next lists the server's mailboxes and maps a store folder per owner to the first
+            // mailbox that matches it: bob's, not a later one that matches only ignoring case.
+            File.AppendAllText(Path.Combine(root, "exchange.test", "accounts"), "BOBBY@contoso.test\tpassword\n");
+            Support.InFolder(source =>
+            {
+                StandIn.SampleStore.Write(Path.Combine(source, "bob", "sample.db"));
+                Support.WithWindow(window =>
+                {
+                    Support.Scan(window, source);
+                    Support.Get<ComboBox>(window, "formatComboBox").SelectedIndex = 26;
+                    Support.Get<TextBox>(window, "primaryValueBox").Text = "exchange.test";
+                    Support.Get<TextBox>(window, "userNameBox").Text = "alice";
+                    Support.Get<TextBox>(window, "passwordBox").Text = "secret";
+                    Support.Get<CheckBox>(window, "ImpersonateUsersCheckBox").Checked = true;
+                    DataGridView grid = Support.Get<DataGridView>(window, "reportGrid");
+                    Support.Call(window, "OnNextClicked", null, EventArgs.Empty);
+                    Support.Until(() => grid.Rows.Count == 1 && !Support.Get<System.ComponentModel.BackgroundWorker>(window, "exchangeWorker").IsBusy);
+                    Assert.Equal("bob <bob@contoso.test>", grid.Rows[0].Cells[1].Value);
+                });
+            });
         }
 
         [Fact]

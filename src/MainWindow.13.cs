@@ -292,13 +292,13 @@ namespace WelneLix
 							}
 						}
 
-						// If this call throws, the catch below swallows the error and the loop
+						// If this call throws, the catch below logs the error and the loop
 						// moves on to the next file.
 						ReadFolderStructure(16, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					// This is the only increment on the normal path. It also runs after a
-					// swallowed exception, so one bad file never stalls the loop.
+					// logged exception, so one bad file never stalls the loop.
 					nCount++;
 				}
 
@@ -412,7 +412,7 @@ namespace WelneLix
 
 						ReadFolderStructure(17, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -513,7 +513,7 @@ namespace WelneLix
 
 						ReadFolderStructure(18, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -614,7 +614,7 @@ namespace WelneLix
 
 						ReadFolderStructure(19, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -715,7 +715,7 @@ namespace WelneLix
 
 						ReadFolderStructure(20, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -816,7 +816,7 @@ namespace WelneLix
 
 						ReadFolderStructure(2, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -917,7 +917,7 @@ namespace WelneLix
 
 						ReadFolderStructure(5, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -1018,7 +1018,7 @@ namespace WelneLix
 
 						ReadFolderStructure(6, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -1119,7 +1119,7 @@ namespace WelneLix
 
 						ReadFolderStructure(7, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -1221,7 +1221,7 @@ namespace WelneLix
 
 						ReadFolderStructure(8, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 
@@ -1323,7 +1323,7 @@ namespace WelneLix
 
 						ReadFolderStructure(1, null, saveTo, srcMboxFiles[nCount].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[nCount]);
 					}
-					catch { }
+					catch (Exception ex) { AppendLogEntry(srcMboxFiles[nCount] + ": " + ex.Message); ShowSummaryMessage = true; }
 					nCount++;
 				}
 

@@ -673,14 +673,16 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                     }
                     else
                     {
-                        // An I/O error here is swallowed, and exportedCount is not increased for
+                        // An I/O error here is logged, and exportedCount is not increased for
                         // this contact.
                         File.AppendAllText(outputPath, document);
                         exportedCount++;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    AppendLogEntry(outputPath + ": " + ex.Message);
+                    ShowSummaryMessage = true;
                 }
             }
             catch

@@ -92,9 +92,7 @@ namespace WelneLix
 							if (!listMail.Items.Contains(item))
 							{
 								listMail.Items.Add(item);
-								// Items[i] assumes every earlier contact produced a row. After a
-								// skipped contact, i points past the end or at another row.
-								listMail.Items[i].ImageIndex = 2;
+								item.ImageIndex = 2;
 							}
 						}
 						catch
@@ -129,7 +127,7 @@ namespace WelneLix
 						if (!listMail.Items.Contains(item))
 						{
 							listMail.Items.Add(item);
-							listMail.Items[i].ImageIndex = 2;
+							item.ImageIndex = 2;
 						}
 					}
 					catch{}

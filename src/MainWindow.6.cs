@@ -625,7 +625,7 @@ namespace WelneLix
         /// <summary>
         /// This builds one comma-separated row with every field wrapped in double quotes. A field
         /// that throws is written as empty quotes, so the row always has the same number of
-        /// columns. Quotes inside values are not escaped.
+        /// columns. A quote inside a value is doubled; the body and the addresses drop theirs.
         /// </summary>
         private string BuildMessageRow(Aspose.Email.Mapi.MapiMessage message, Aspose.Email.MailMessage mailMessage, string outputFolder)
         {
@@ -644,7 +644,7 @@ namespace WelneLix
                 }
                 try
                 {
-                    row = string.Concat(new string[] { row, quote.ToString(), message.Subject, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(message.Subject), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -707,7 +707,7 @@ namespace WelneLix
                             attachmentNames += StringTable.StringAt665();
                         }
                     }
-                    row = string.Concat(new string[] { row, quote.ToString(), attachmentNames, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(attachmentNames), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -742,7 +742,7 @@ namespace WelneLix
                         {
                         }
                     }
-                    row = string.Concat(new string[] { row, quote.ToString(), attachmentFolder, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(attachmentFolder), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -754,8 +754,8 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// The calendar row follows the same rule: quoted fields, with empty quotes when a value
-        /// throws.
+        /// The calendar row follows the same rule: quoted fields (a quote in a value doubled), with
+        /// empty quotes when a value throws.
         /// </summary>
         private string BuildCalendarRow(Aspose.Email.Mapi.MapiCalendar calendar)
         {
@@ -766,7 +766,7 @@ namespace WelneLix
                 char comma = ',';
                 try
                 {
-                    row = string.Concat(new string[] { row, quote.ToString(), calendar.Subject, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(calendar.Subject), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -806,7 +806,7 @@ namespace WelneLix
                 try
                 {
                     string reminderFile = calendar.ReminderFileParameter;
-                    row = string.Concat(new string[] { row, quote.ToString(), reminderFile, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(reminderFile), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -818,7 +818,7 @@ namespace WelneLix
                 try
                 {
                     string billing = calendar.Billing;
-                    row = string.Concat(new string[] { row, quote.ToString(), billing, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(billing), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -828,7 +828,7 @@ namespace WelneLix
                     string[] categories = calendar.Categories;
                     // Only the first category is written. A null or empty category array falls
                     // into the catch and gives an empty field.
-                    row = string.Concat(new string[] { row, quote.ToString(), categories[0], quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(categories[0]), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -836,7 +836,7 @@ namespace WelneLix
                 try
                 {
                     string location = calendar.Location;
-                    row = string.Concat(new string[] { row, quote.ToString(), location, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(location), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());
@@ -844,7 +844,7 @@ namespace WelneLix
                 try
                 {
                     string mileage = calendar.Mileage;
-                    row = string.Concat(new string[] { row, quote.ToString(), mileage, quote.ToString(), comma.ToString() });
+                    row = string.Concat(new string[] { row, quote.ToString(), CsvText(mileage), quote.ToString(), comma.ToString() });
                 } catch
                 {
                     row = string.Concat(row, quote.ToString(), quote.ToString(), comma.ToString());

@@ -821,11 +821,19 @@ namespace WelneLix
 
                 // This slot fills the password controls, not a filter, so the field order here has
                 // to match whatever writes the file. The export encrypts the password for the
-                // current user.
+                // current user; an older file's plain password is read as it is.
                 if (fields[index++] == enabledMarker)
                 {
                     passwordCheckBox.Checked = true;
-                    passwordTextBox.Text = Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(fields[index++]), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+                    passwordTextBox.Text = fields[index++];
+                    try
+                    {
+                        passwordTextBox.Text = Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(passwordTextBox.Text), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+                    }
+                    catch
+                    {
+                        // A file saved before the password was encrypted holds it as it was typed.
+                    }
                 }
                 else
                 {

@@ -81,6 +81,15 @@ namespace WelneLix.Tests
                         form => form.BeginInvoke(choose, form), Support.Press(DialogResult.Yes), Support.Press(DialogResult.OK));
                 Assert.DoesNotContain(StringTable.GetString1462(), shown);
                 Assert.Contains(file, shown.Last());
+
+                // A file saved before the password was encrypted holds it as typed, and loads the same.
+                string encrypted = saved.Split(new[] { "\r\n" }, StringSplitOptions.None).Single(f => f.Length > 40);
+                File.WriteAllText(file, Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(saved.Replace(encrypted, "value 3"))));
+                Support.Get<TextBox>(window, "passwordTextBox").Text = "other";
+                shown = Support.Answering(() => Click(window, "filterTab", "loadSettingsButton"),
+                    Support.Choose(Support.Get<OpenFileDialog>(window, "settingsOpenDialog"), file), Support.Press(DialogResult.OK));
+                Assert.Equal(new[] { StringTable.GetString1459() }, shown);
+                Assert.Equal("value 3", Support.Get<TextBox>(window, "passwordTextBox").Text);
             }));
         }
 

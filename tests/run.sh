@@ -11,6 +11,9 @@ dotnet build tests/WelneLix.Tests.csproj -nologo -v q
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
+# Mono's file dialogs go to the desktop folder when their remembered folder is gone (a finished test's folder); where
+# there is no desktop folder they stop on a message box of their own, which the tests can't answer.
+mkdir -p "$HOME/Desktop"
 report="$(mktemp -d)/results.xml"
 run() {
     rm -f "$report"

@@ -8,7 +8,7 @@ namespace WelneLix
 {
     /// <summary>
     /// The form's own state: every field the code reads that is not a designer control. The
-    /// designer's controls are declared at the end of MainWindow.2.cs.
+    /// designer's controls are declared at the end of MainWindow.Designer.cs.
     /// </summary>
     public partial class MainWindow : Form
     {

@@ -343,7 +343,7 @@ namespace WelneLix
 
                     // Sent and received dates are copied only when this startup option is on. Both
                     // are set to the same UTC value taken from the message Date.
-                    if (Startup.boolP1)
+                    if (Startup.copyMessageDates)
                     {
                         newMessage.ReceivedDateTime = mailMessage.Date.ToUniversalTime();
                         newMessage.SentDateTime = mailMessage.Date.ToUniversalTime();
@@ -627,7 +627,7 @@ namespace WelneLix
                         InternetMessageHeaders = new List<InternetMessageHeader>()
                     };
 
-                    if (Startup.boolP1)
+                    if (Startup.copyMessageDates)
                     {
                         newMessage.ReceivedDateTime = mailMessage.Date.ToUniversalTime();
                         newMessage.SentDateTime = mailMessage.Date.ToUniversalTime();
@@ -977,7 +977,7 @@ namespace WelneLix
             // Finds a table whose columns match one candidate name from each of the three lists,
             // searching the listed table names. An empty result skips straight to the two-table
             // layout.
-            string Tablename = GetTableColumnFromOtherItems(conn, new string[] { StringTable.StringAt882(), StringTable.StringAt874(), StringTable.StringAt889() }, new Dictionary<string, string[]>
+            string Tablename = FindTable(conn, new string[] { StringTable.StringAt882(), StringTable.StringAt874(), StringTable.StringAt889() }, new Dictionary<string, string[]>
         {
             { StringTable.StringAt882(), Data },
             { StringTable.StringAt874(), lookups },
@@ -986,9 +986,9 @@ namespace WelneLix
 
             if (!string.IsNullOrEmpty(Tablename))
             {
-                string MetadataIDColumn = GetTableColumnFromOtherItems(conn, Tablename, Data);
-                string StreamMetadataIdColumn = GetTableColumnFromOtherItems(conn, Tablename, lookups);
-                string Wrapped_EntityBlobIdColumn = GetTableColumnFromOtherItems(conn, Tablename, meta);
+                string MetadataIDColumn = FindColumn(conn, Tablename, Data);
+                string StreamMetadataIdColumn = FindColumn(conn, Tablename, lookups);
+                string Wrapped_EntityBlobIdColumn = FindColumn(conn, Tablename, meta);
 
                 // All three columns must be found. If any is missing, the single-table read is not
                 // attempted.
@@ -1016,13 +1016,13 @@ namespace WelneLix
 
             // The two-table layout needs one table with data and meta columns and a second table
             // with data and lookup columns. The query joins them on their data columns.
-            string MetaBy_Table_MetadataIDColumn = GetTableColumnFromOtherItems(conn, new string[] { StringTable.StringAt882(), StringTable.StringAt889() }, new Dictionary<string, string[]>
+            string MetaBy_Table_MetadataIDColumn = FindTable(conn, new string[] { StringTable.StringAt882(), StringTable.StringAt889() }, new Dictionary<string, string[]>
         {
             { StringTable.StringAt882(), Data },
             { StringTable.StringAt889(), meta }
         }, new string[] { StringTable.StringAt890(), StringTable.GetCachedString907(), StringTable.StringAt902(), StringTable.GetCachedString904(), StringTable.GetCachedString905(), StringTable.GetCachedString906() });
 
-            string BlobBy_Table_MetadataIDColumn = GetTableColumnFromOtherItems(conn, new string[] { StringTable.StringAt882(), StringTable.StringAt874() }, new Dictionary<string, string[]>
+            string BlobBy_Table_MetadataIDColumn = FindTable(conn, new string[] { StringTable.StringAt882(), StringTable.StringAt874() }, new Dictionary<string, string[]>
         {
             { StringTable.StringAt882(), Data },
             { StringTable.StringAt874(), lookups }
@@ -1030,11 +1030,11 @@ namespace WelneLix
 
             if (!string.IsNullOrEmpty(MetaBy_Table_MetadataIDColumn) && !string.IsNullOrEmpty(BlobBy_Table_MetadataIDColumn))
             {
-                string MetaBy_DataColumn = GetTableColumnFromOtherItems(conn, MetaBy_Table_MetadataIDColumn, Data);
-                string MetaBy_MetaColumn = GetTableColumnFromOtherItems(conn, MetaBy_Table_MetadataIDColumn, meta);
+                string MetaBy_DataColumn = FindColumn(conn, MetaBy_Table_MetadataIDColumn, Data);
+                string MetaBy_MetaColumn = FindColumn(conn, MetaBy_Table_MetadataIDColumn, meta);
 
-                string BlobBy_DataColumn = GetTableColumnFromOtherItems(conn, BlobBy_Table_MetadataIDColumn, Data);
-                string BlobBy_LookupColumn = GetTableColumnFromOtherItems(conn, BlobBy_Table_MetadataIDColumn, lookups);
+                string BlobBy_DataColumn = FindColumn(conn, BlobBy_Table_MetadataIDColumn, Data);
+                string BlobBy_LookupColumn = FindColumn(conn, BlobBy_Table_MetadataIDColumn, lookups);
 
                 if (!string.IsNullOrEmpty(MetaBy_DataColumn) && !string.IsNullOrEmpty(MetaBy_MetaColumn) &&
                     !string.IsNullOrEmpty(BlobBy_DataColumn) && !string.IsNullOrEmpty(BlobBy_LookupColumn))
@@ -1078,7 +1078,7 @@ namespace WelneLix
         {
             content = null;
 
-            using (OleDbConnection conn = ConnectMBox(dbPath))
+            using (OleDbConnection conn = OpenStore(dbPath))
             {
                 if (conn == null) return false;
                 return TryReadMessageByIds(conn, messageId, mailboxId, out content);

@@ -295,7 +295,7 @@ namespace WelneLix
 
     private static bool ResolveAccount(string folderName, ref DatabaseSession parms)
     {
-      return A(parms.Connection, folderName, parms.Tables, parms.ColumnMap);
+      return AnyTableHoldsFolder(parms.Connection, folderName, parms.Tables, parms.ColumnMap);
     }
 
 

@@ -65,7 +65,7 @@ namespace WelneLix
         /// <summary>
         /// Opens the store at databasePath for reading; null when it cannot be opened.
         /// </summary>
-        private OleDbConnection ConnectMBox(string databasePath)
+        private OleDbConnection OpenStore(string databasePath)
         {
             OleDbConnection conn = new OleDbConnection(StoreConnectionString(databasePath, string.Empty, true));
             try
@@ -124,7 +124,7 @@ namespace WelneLix
         /// The first of the candidate names (in their order, case ignored) that is a column of
         /// table, spelt as the table spells it; empty when none is.
         /// </summary>
-        private static string GetTableColumnFromOtherItems(OleDbConnection conn, string table, string[] candidates)
+        private static string FindColumn(OleDbConnection conn, string table, string[] candidates)
         {
             DataTable columns = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, table, null });
             foreach (string candidate in candidates)
@@ -145,7 +145,7 @@ namespace WelneLix
         /// The first of candidateTables (in their order, case ignored) that is a table of the store
         /// and has, for each of roles, a column among columns[role]; empty when none has.
         /// </summary>
-        private static string GetTableColumnFromOtherItems(OleDbConnection conn, string[] roles, Dictionary<string, string[]> columns, string[] candidateTables)
+        private static string FindTable(OleDbConnection conn, string[] roles, Dictionary<string, string[]> columns, string[] candidateTables)
         {
             DataTable tables = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
             foreach (string candidate in candidateTables)
@@ -154,7 +154,7 @@ namespace WelneLix
                 {
                     string table = row["TABLE_NAME"].ToString();
                     if (string.Equals(table, candidate, StringComparison.OrdinalIgnoreCase) &&
-                        roles.All(role => GetTableColumnFromOtherItems(conn, table, columns[role]).Length > 0))
+                        roles.All(role => FindColumn(conn, table, columns[role]).Length > 0))
                     {
                         return table;
                     }
@@ -167,7 +167,7 @@ namespace WelneLix
         /// True when one of tables holds a row whose column (the first of columnMap[table] that
         /// the table has) equals folderName.
         /// </summary>
-        private static bool A(OleDbConnection conn, string folderName, string[] tables, Dictionary<string, string[]> columnMap)
+        private static bool AnyTableHoldsFolder(OleDbConnection conn, string folderName, string[] tables, Dictionary<string, string[]> columnMap)
         {
             foreach (string table in tables)
             {
@@ -176,7 +176,7 @@ namespace WelneLix
                     continue;
                 }
 
-                string column = GetTableColumnFromOtherItems(conn, table, candidates);
+                string column = FindColumn(conn, table, candidates);
                 if (column.Length == 0)
                 {
                     continue;
@@ -230,12 +230,12 @@ namespace WelneLix
     }
 
     /// <summary>
-    /// Start-up options: boolP1 copies a message's date into the sent and received dates of an
+    /// Start-up options: copyMessageDates copies a message's date into the sent and received dates of an
     /// uploaded message; doubleSeperator joins an attachment's name and its content id.
     /// </summary>
     public static class Startup
     {
-        public static bool boolP1;
+        public static bool copyMessageDates;
         public static string doubleSeperator = "__";
     }
 }

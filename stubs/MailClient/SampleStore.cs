@@ -7,7 +7,7 @@
 //                                                         otherwise Messages has the Body column: one-table layout).
 // Body holds an item's full text: the MIME source of a message, a vCard of a contact (Contacts folder), an iCalendar
 // text of an appointment (Calendar folder); stored as plain text, or as bytes: gzip, zlib or Base64 of the UTF-8 text.
-// To read a container: open the store with the program's ConnectMBox(path), list its items with
+// To read a container: open the store with the program's OpenStore(path), list its items with
 // "SELECT MessageID FROM Messages WHERE ContainerID = ? ORDER BY MessageID", and read each one with
 // TryReadMessageByIds(connection, messageId, containerId, out content): content.Text is the item's text. The tree
 // nodes of the containers keep their StoreDBContainersTable row (store path, account, container id) in Tag.

@@ -931,9 +931,9 @@ namespace WelneLix
         {
             content = null;
 
-            // Returns without querying when there is no connection, when the app is offline, or
+            // Returns without querying when there is no connection, when the scan was stopped, or
             // when cancellation was requested.
-            if (conn == null || isOffline || cancelRequested) return false;
+            if (conn == null || scanStopRequested || cancelRequested) return false;
 
             string[] lookups = new string[]
             {

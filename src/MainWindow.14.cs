@@ -1222,9 +1222,9 @@ namespace WelneLix
         {
             try
             {
-                // Stops early when offline or cancelled, and for an empty path or a missing parent
+                // Stops early when the scan is stopped or cancelled, and for an empty path or a missing parent
                 // node.
-                if (isOffline || cancelRequested || string.IsNullOrWhiteSpace(strSource) || rootNode == null)
+                if (scanStopRequested || cancelRequested || string.IsNullOrWhiteSpace(strSource) || rootNode == null)
                     return;
 
                 foreach (string file1 in Directory.EnumerateFiles(strSource, StringTable.StringAt768(), SearchOption.TopDirectoryOnly))
@@ -1234,7 +1234,7 @@ namespace WelneLix
                     DatabasePathMatcher matcher = new DatabasePathMatcher();
                     matcher.DatabasePath = file1;
 
-                    if (isOffline)
+                    if (scanStopRequested)
                     {
                         return;
                     }
@@ -1270,7 +1270,7 @@ namespace WelneLix
 
                     foreach (int folderUnreadMails in unreadMails)
                     {
-                        if (isOffline)
+                        if (scanStopRequested)
                         {
                             break;
                         }
@@ -1279,13 +1279,13 @@ namespace WelneLix
                     }
                 }
 
-                if (isOffline || cancelRequested)
+                if (scanStopRequested || cancelRequested)
                     return;
 
                 foreach (string nextHomeFolder in Directory.EnumerateDirectories(
                     strSource, StringTable.StringAt718(), SearchOption.TopDirectoryOnly))
                 {
-                    if (isOffline)
+                    if (scanStopRequested)
                     {
                         break;
                     }
@@ -1300,7 +1300,7 @@ namespace WelneLix
                         // holds a store file.
                         foreach (string file1HomeFolder in Directory.EnumerateFiles(nextHomeFolder, StringTable.StringAt768(), SearchOption.AllDirectories))
                         {
-                            if (isOffline)
+                            if (scanStopRequested)
                             {
                                 break;
                             }
@@ -1355,7 +1355,7 @@ namespace WelneLix
 
                 for (int i = 0; i < messageFiles.Length; i++)
                 {
-                    if (isOffline)
+                    if (scanStopRequested)
                     {
                         break;
                     }
@@ -1386,7 +1386,7 @@ namespace WelneLix
 
                 for (int i = 0; i < homeFolders.Length; i++)
                 {
-                    if (isOffline)
+                    if (scanStopRequested)
                     {
                         break;
                     }
@@ -1415,7 +1415,7 @@ namespace WelneLix
 
                     for (int j = 0; j < file1HomeFolder.Length; j++)
                     {
-                        if (isOffline)
+                        if (scanStopRequested)
                         {
                             break;
                         }

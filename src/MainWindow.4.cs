@@ -33,7 +33,7 @@ namespace WelneLix
                     attachmentsSaved = false;
                     optionsGroup.Visible = false;
                     optionsButton.Visible = false;
-                    isOffline = false;
+                    scanStopRequested = false;
                     // This only drops the reference. A thread that is still running is neither
                     // stopped nor joined here.
                     workerThread = null;

@@ -33,7 +33,7 @@ namespace WelneLix
         private bool cancelRequested;
 
         // Stops the store scans (the Stop button of the scan group); cleared before each scan.
-        private bool isOffline;
+        private bool scanStopRequested;
 
         // True once the source was scanned into the tree: every checked path is taken as it is.
         private bool IncludeAllFiles;

@@ -107,7 +107,7 @@ namespace WelneLix
         /// </summary>
         private void OnOptionsButtonClick(object sender, EventArgs e)
         {
-            isOffline = true;
+            scanStopRequested = true;
         }
 
         /// <summary>

@@ -565,7 +565,7 @@ namespace WelneLix
                             scanningNodes.Add(node);
                         }
 
-                        while (message != null && !isOffline)
+                        while (message != null && !scanStopRequested)
                         {
                             try
                             {
@@ -673,9 +673,9 @@ namespace WelneLix
                         stream.Close();
                         mbox.Dispose();
 
-                        // When the scan stopped because the app went offline, the node stays in
+                        // When the scan was stopped, the node stays in
                         // scanningNodes so selecting it later rescans.
-                        if (!isOffline && !checkOnly)
+                        if (!scanStopRequested && !checkOnly)
                         {
                             scanningNodes.Remove(node);
                         }

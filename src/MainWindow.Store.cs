@@ -105,7 +105,7 @@ namespace WelneLix
         {
             foreach (StoreDBContainersTable container in containerTables.Where(c => c.iAccountID == accountId && c.iParentContainerID == parentContainerId).ToList())
             {
-                if (isOffline)
+                if (scanStopRequested)
                 {
                     return;
                 }

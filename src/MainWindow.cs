@@ -565,7 +565,7 @@ namespace WelneLix
                 if ((currentStep) == 3)
                 {
                     IncludeAllFiles = true;
-                    isOffline = false;
+                    scanStopRequested = false;
                     if (rootNode != null) rootNode.Nodes.Clear();
                     if (sourceTreeView != null) sourceTreeView.Nodes.Clear();
                     FolderNames.Clear();

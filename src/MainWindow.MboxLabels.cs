@@ -185,7 +185,7 @@ namespace WelneLix
                     return;
                 }
 
-                ExportArguments arguments = new ExportArguments();
+                NodeScanArguments arguments = new NodeScanArguments();
                 arguments.Window = this;
 
                 List<string> pathParts = new List<string>();
@@ -199,7 +199,7 @@ namespace WelneLix
                 }
 
                 string path = string.Empty;
-                arguments.Caption = string.Empty;
+                arguments.FilePath = string.Empty;
                 bool fileFound = false;
                 int fileIndex = 0;
                 for (int i = pathParts.Count - 1; i >= 0; i--)
@@ -212,7 +212,7 @@ namespace WelneLix
                         // folder inside it.
                         fileIndex = i - 1;
                         fileFound = true;
-                        arguments.Caption = path;
+                        arguments.FilePath = path;
                         break;
                     }
                     if (i != 0)
@@ -233,14 +233,14 @@ namespace WelneLix
 
                     // The check-only scan decides whether the file has labels before any worker is
                     // started; files without labels fall through and only record the path.
-                    if (ScanMboxFile(sourceTreeView.SelectedNode, arguments.Caption, true))
+                    if (ScanMboxFile(sourceTreeView.SelectedNode, arguments.FilePath, true))
                     {
-                        NodeApplier applier = new NodeApplier();
-                        applier.Arguments = arguments;
+                        NodeScanner scanner = new NodeScanner();
+                        scanner.Arguments = arguments;
                         optionsGroup.Visible = true;
                         optionsButton.Visible = true;
-                        applier.Node = sourceTreeView.SelectedNode;
-                        processingThread = new Thread(new ThreadStart(applier.SelectNodeWithCaption));
+                        scanner.Node = sourceTreeView.SelectedNode;
+                        processingThread = new Thread(new ThreadStart(scanner.ScanIntoNode));
                         processingThread.Start();
                         return;
                     }

@@ -7,23 +7,23 @@ namespace WelneLix
         /// <summary>
         /// What a node scan works on: the window and the path of the mbox file behind the node.
         /// </summary>
-        private sealed class ExportArguments
+        private sealed class NodeScanArguments
         {
             public MainWindow Window;
-            public string Caption;
+            public string FilePath;
         }
 
         /// <summary>
         /// Runs the full label scan of the file named by Arguments into Node, on the thread that starts it.
         /// </summary>
-        private sealed class NodeApplier
+        private sealed class NodeScanner
         {
-            public ExportArguments Arguments;
+            public NodeScanArguments Arguments;
             public TreeNode Node;
 
-            public void SelectNodeWithCaption()
+            public void ScanIntoNode()
             {
-                Arguments.Window.ScanMboxFile(Node, Arguments.Caption, false);
+                Arguments.Window.ScanMboxFile(Node, Arguments.FilePath, false);
             }
         }
     }

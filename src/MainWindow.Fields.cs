@@ -77,7 +77,7 @@ namespace WelneLix
         private string inputFilePath = string.Empty;
 
         // Path of the node selected in the tree.
-        private string currentSourcePath = string.Empty;
+        private string selectedNodePath = string.Empty;
 
         // Source file of the item being converted.
         private string CurrentSourcePath = string.Empty;

@@ -180,7 +180,7 @@ namespace WelneLix
         {
             try
             {
-                if (currentSourcePath == string.Empty)
+                if (selectedNodePath == string.Empty)
                 {
                     return;
                 }
@@ -246,9 +246,9 @@ namespace WelneLix
                     }
                 }
 
-                // Not reached when a worker is started above, so currentSourcePath keeps its old
+                // Not reached when a worker is started above, so selectedNodePath keeps its old
                 // value in that case.
-                currentSourcePath = path;
+                selectedNodePath = path;
             }
             catch
             {

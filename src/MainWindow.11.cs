@@ -50,10 +50,10 @@ namespace WelneLix
                 }
                 catch (Exception exRoot)
                 {
-                    // Constants.TWELVE formats the whole exception, including its type and inner
+                    // Constants.ERROR_FORMAT formats the whole exception, including its type and inner
                     // errors, so the substring checks below search that full text and not only
                     // Message.
-                    string cRoot = string.Format(Constants.TWELVE, exRoot);
+                    string cRoot = string.Format(Constants.ERROR_FORMAT, exRoot);
                     AppendLineToFile(StringTable.LogLinePrefix() + cRoot + StringTable.StringAt838(), strReportPath);
                     // The exception text is matched against a fixed set of substrings; only those
                     // cases lead to a token refresh and a single retry, and any other failure
@@ -94,7 +94,7 @@ namespace WelneLix
                         }
                         catch (Exception exRoot2)
                         {
-                            string cRoot2 = string.Format(Constants.TWELVE, exRoot2);
+                            string cRoot2 = string.Format(Constants.ERROR_FORMAT, exRoot2);
                             AppendLineToFile(StringTable.LogLinePrefix() + cRoot2 + StringTable.StringAt847(), strReportPath);
                         }
                     }
@@ -136,7 +136,7 @@ namespace WelneLix
                         }
                         catch (Exception exRoot)
                         {
-                            string cRoot = string.Format(Constants.TWELVE, exRoot);
+                            string cRoot = string.Format(Constants.ERROR_FORMAT, exRoot);
                             AppendLineToFile(StringTable.LogLinePrefix() + cRoot + StringTable.StringAt848(), strReportPath);
                             // When a later page fails, a smaller set of substrings is checked than
                             // on the first request, so some failures that would cause a refresh on
@@ -172,7 +172,7 @@ namespace WelneLix
                                 }
                                 catch (Exception exRoot2)
                                 {
-                                    string cRoot2 = string.Format(Constants.TWELVE, exRoot2);
+                                    string cRoot2 = string.Format(Constants.ERROR_FORMAT, exRoot2);
                                     AppendLineToFile(StringTable.LogLinePrefix() + cRoot2 + StringTable.StringAt848(), strReportPath);
                                     break;
                                 }
@@ -211,7 +211,7 @@ namespace WelneLix
                 }
                 catch (Exception exChd)
                 {
-                    string cChd = string.Format(Constants.TWELVE, exChd);
+                    string cChd = string.Format(Constants.ERROR_FORMAT, exChd);
                     AppendLineToFile(StringTable.LogLinePrefix() + cChd + StringTable.StringAt838(), strReportPath);
                     // Only the listed failures get a refresh and one retry; any other failure
                     // returns null at once, so a missing parent folder and an unknown folder name
@@ -248,7 +248,7 @@ namespace WelneLix
                         }
                         catch (Exception exChd2)
                         {
-                            string cChd2 = string.Format(Constants.TWELVE, exChd2);
+                            string cChd2 = string.Format(Constants.ERROR_FORMAT, exChd2);
                             AppendLineToFile(StringTable.LogLinePrefix() + cChd2 + StringTable.StringAt847(), strReportPath);
                             return null;
                         }
@@ -290,7 +290,7 @@ namespace WelneLix
                         }
                         catch (Exception exChd)
                         {
-                            string cChd = string.Format(Constants.TWELVE, exChd);
+                            string cChd = string.Format(Constants.ERROR_FORMAT, exChd);
                             AppendLineToFile(StringTable.LogLinePrefix() + cChd + StringTable.StringAt848(), strReportPath);
                             if (cChd.IndexOf(StringTable.StringAt842(), 0) != -1 || cChd.IndexOf(StringTable.StringAt843(), 0) != -1 || cChd.IndexOf(StringTable.StringAt845(), 0) != -1 || cChd.IndexOf(StringTable.StringAt844(), 0) != -1)
                             {
@@ -323,7 +323,7 @@ namespace WelneLix
                                 }
                                 catch (Exception exChd2)
                                 {
-                                    string cChd2 = string.Format(Constants.TWELVE, exChd2);
+                                    string cChd2 = string.Format(Constants.ERROR_FORMAT, exChd2);
                                     AppendLineToFile(StringTable.LogLinePrefix() + cChd2 + StringTable.StringAt848(), strReportPath);
                                     break;
                                 }
@@ -477,7 +477,7 @@ namespace WelneLix
             }
             catch (Exception excreate)
             {
-                string ccreate = string.Format(Constants.TWELVE, excreate);
+                string ccreate = string.Format(Constants.ERROR_FORMAT, excreate);
                 AppendLineToFile(StringTable.LogLinePrefix() + ccreate + StringTable.StringAt855(), strReportPath);
                 // This match is checked before the auth substrings, so an error that matches both
                 // takes the lookup path and never refreshes the token.
@@ -532,7 +532,7 @@ namespace WelneLix
                         }
                         catch (Exception excreate2)
                         {
-                            string ccreate2 = string.Format(Constants.TWELVE, excreate2);
+                            string ccreate2 = string.Format(Constants.ERROR_FORMAT, excreate2);
                             AppendLineToFile(StringTable.LogLinePrefix() + ccreate2 + StringTable.StringAt858(), strReportPath);
                         }
                     }
@@ -583,7 +583,7 @@ namespace WelneLix
             }
             catch (Exception excreate)
             {
-                string ccreate = string.Format(Constants.TWELVE, excreate);
+                string ccreate = string.Format(Constants.ERROR_FORMAT, excreate);
                 AppendLineToFile(StringTable.LogLinePrefix() + ccreate + StringTable.StringAt855(), strReportPath);
                 // After the refresh, the retry repeats the first attempt: the default calendar in
                 // merge mode, otherwise a new calendar.
@@ -635,7 +635,7 @@ namespace WelneLix
                     }
                     catch (Exception excreate2)
                     {
-                        string ccreate2 = string.Format(Constants.TWELVE, excreate2);
+                        string ccreate2 = string.Format(Constants.ERROR_FORMAT, excreate2);
                         AppendLineToFile(StringTable.LogLinePrefix() + ccreate2 + StringTable.StringAt858(), strReportPath);
                     }
                 }

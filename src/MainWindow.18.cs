@@ -51,7 +51,7 @@ partial class MainWindow
         }
         catch (Exception _retriErrTarget)
         {
-            string strerrTarget = string.Format(Constants.TWELVE, _retriErrTarget);
+            string strerrTarget = string.Format(Constants.ERROR_FORMAT, _retriErrTarget);
             AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1534(), ErrTip);
             // Only errors whose text contains one of these markers get a token refresh and a
             // second pass; any other error is logged once and the method returns what was posted
@@ -90,7 +90,7 @@ partial class MainWindow
                 }
                 catch (Exception _retryErrTarget)
                 {
-                    string str_RetryErrTarget = string.Format(Constants.TWELVE, _retryErrTarget);
+                    string str_RetryErrTarget = string.Format(Constants.ERROR_FORMAT, _retryErrTarget);
                     AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1536(), ErrTip);
                 }
             }
@@ -115,7 +115,7 @@ partial class MainWindow
         }
         catch (Exception _retriErrTarget)
         {
-            string strerrTarget = string.Format(Constants.TWELVE, _retriErrTarget);
+            string strerrTarget = string.Format(Constants.ERROR_FORMAT, _retriErrTarget);
             AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1534(), ErrTip);
             // Same marker test as for attachments: only a matching error triggers one refresh and
             // one more attempt, and a second failure is only logged.
@@ -145,7 +145,7 @@ partial class MainWindow
                 }
                 catch (Exception _retryErrTarget)
                 {
-                    string str_RetryErrTarget = string.Format(Constants.TWELVE, _retryErrTarget);
+                    string str_RetryErrTarget = string.Format(Constants.ERROR_FORMAT, _retryErrTarget);
                     AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1536(), ErrTip);
                 }
             }
@@ -193,7 +193,7 @@ partial class MainWindow
         }
         catch (Exception _retriErrTarget)
         {
-            string strerrTarget = string.Format(Constants.TWELVE, _retriErrTarget);
+            string strerrTarget = string.Format(Constants.ERROR_FORMAT, _retriErrTarget);
             AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1540(), ErrTip);
             // A patch failure whose text matches a marker refreshes the token and patches once
             // more with the same upevt and event id.
@@ -225,7 +225,7 @@ partial class MainWindow
                 }
                 catch (Exception _retryErrTarget)
                 {
-                    string str_RetryErrTarget = string.Format(Constants.TWELVE, _retryErrTarget);
+                    string str_RetryErrTarget = string.Format(Constants.ERROR_FORMAT, _retryErrTarget);
                     AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1542(), ErrTip);
                 }
             }

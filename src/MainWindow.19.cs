@@ -53,7 +53,7 @@ namespace WelneLix
                 catch (Exception ex2)
                 {
                     ex = ex2;
-                    string errorMsg = string.Format(Constants.TWELVE, ex);
+                    string errorMsg = string.Format(Constants.ERROR_FORMAT, ex);
                     AppendLineToFile("EXCEPTION: " + errorMsg + Environment.NewLine, logFile);
                 }
 
@@ -508,7 +508,7 @@ namespace WelneLix
                     catch (Exception ex2)
                     {
                         ex = ex2;
-                        string errorMsg = string.Format(Constants.TWELVE, ex);
+                        string errorMsg = string.Format(Constants.ERROR_FORMAT, ex);
                         AppendLineToFile("EXCEPTION: " + errorMsg + StringTable.GetString1567(), logFile);
 
                         // Token expiry is detected only by matching text in the exception message,
@@ -561,7 +561,7 @@ namespace WelneLix
                             }
                             catch (Exception ex3)
                             {
-                                string retryMsg = string.Format(Constants.TWELVE, ex3);
+                                string retryMsg = string.Format(Constants.ERROR_FORMAT, ex3);
                                 AppendLineToFile("EXCEPTION: " + retryMsg + StringTable.GetString1569(), logFile);
                             }
                         }
@@ -686,7 +686,7 @@ namespace WelneLix
                                         }
                                         catch (Exception ex3)
                                         {
-                                            string retryMsg = string.Format(Constants.TWELVE, ex3);
+                                            string retryMsg = string.Format(Constants.ERROR_FORMAT, ex3);
                                             AppendLineToFile("EXCEPTION: " + retryMsg + StringTable.GetString1569(), logFile);
                                         }
                                     }
@@ -804,7 +804,7 @@ namespace WelneLix
                                                 }
                                                 catch (Exception ex3)
                                                 {
-                                                    string retryMsg = string.Format(Constants.TWELVE, ex3);
+                                                    string retryMsg = string.Format(Constants.ERROR_FORMAT, ex3);
                                                     AppendLineToFile("EXCEPTION: " + retryMsg + StringTable.GetString1569(), logFile);
                                                 }
                                             }

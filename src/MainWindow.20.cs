@@ -572,7 +572,7 @@ namespace WelneLix
                 {
                     // The full exception is formatted into the message so that IsTokenError can
                     // search all of its text, not only the top-level message.
-                    errorMessage = string.Format(Constants.TWELVE, ex);
+                    errorMessage = string.Format(Constants.ERROR_FORMAT, ex);
                 }
 
                 if (errorMessage != null)
@@ -619,7 +619,7 @@ namespace WelneLix
                         }
                         catch (Exception ex)
                         {
-                            SetStatusText(StringTable.LogPrefix() + string.Format(Constants.TWELVE, ex) + StringTable.GetString1579(), statusFlag);
+                            SetStatusText(StringTable.LogPrefix() + string.Format(Constants.ERROR_FORMAT, ex) + StringTable.GetString1579(), statusFlag);
                         }
                     }
                 }
@@ -642,7 +642,7 @@ namespace WelneLix
                 }
                 catch (Exception ex)
                 {
-                    errorMessage = string.Format(Constants.TWELVE, ex);
+                    errorMessage = string.Format(Constants.ERROR_FORMAT, ex);
                 }
 
                 if (errorMessage != null)
@@ -687,7 +687,7 @@ namespace WelneLix
                         }
                         catch (Exception ex)
                         {
-                            SetStatusText(StringTable.LogPrefix() + string.Format(Constants.TWELVE, ex) + StringTable.GetString1579(), statusFlag);
+                            SetStatusText(StringTable.LogPrefix() + string.Format(Constants.ERROR_FORMAT, ex) + StringTable.GetString1579(), statusFlag);
                         }
                     }
                 }

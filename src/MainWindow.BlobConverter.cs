@@ -389,7 +389,7 @@ namespace WelneLix
     /// </summary>
     public class GraphTokenProviderTarget : Aspose.Email.Clients.ITokenProvider
     {
-      public string[] scope1 = new string[]
+      public string[] scopes = new string[]
       {
         App.Strings.StringTable.GetString1505(),
         App.Strings.StringTable.GetString1506(),
@@ -454,7 +454,7 @@ namespace WelneLix
           // contains the listed text are caught here. Any other exception reaches the caller.
           var account = accounts.FirstOrDefault();
 
-          Constants.resultTarget = await publicClient.AcquireTokenSilent(scope1, account).ExecuteAsync();
+          Constants.resultTarget = await publicClient.AcquireTokenSilent(scopes, account).ExecuteAsync();
         }
         catch (Microsoft.Identity.Client.MsalServiceException ex) when (ex.Message.Contains(App.Strings.StringTable.GetString1515()))
         {
@@ -490,7 +490,7 @@ namespace WelneLix
 		    try
 		    {
 			    var acct = Constants.resultTarget.Account;
-					Constants.resultTarget =  publicClient.AcquireTokenSilent(scope1, acct).WithForceRefresh(true).ExecuteAsync().Result;
+					Constants.resultTarget =  publicClient.AcquireTokenSilent(scopes, acct).WithForceRefresh(true).ExecuteAsync().Result;
 
 					System.Console.WriteLine(App.Strings.StringTable.GetString1514());
 		    }
@@ -521,7 +521,7 @@ namespace WelneLix
     /// </summary>
     public class GraphTokenProvider : Aspose.Email.Clients.ITokenProvider
     {
-      public string[] scope1 = new string[] { App.Strings.StringTable.GetString1505(), App.Strings.StringTable.GetString1506(), App.Strings.StringTable.GetString1507(), App.Strings.StringTable.GetString1508(), App.Strings.StringTable.GetString1509(), App.Strings.StringTable.GetString1510(), App.Strings.StringTable.GetString1511(), App.Strings.StringTable.GetString1512() };
+      public string[] scopes = new string[] { App.Strings.StringTable.GetString1505(), App.Strings.StringTable.GetString1506(), App.Strings.StringTable.GetString1507(), App.Strings.StringTable.GetString1508(), App.Strings.StringTable.GetString1509(), App.Strings.StringTable.GetString1510(), App.Strings.StringTable.GetString1511(), App.Strings.StringTable.GetString1512() };
 
       private readonly Microsoft.Identity.Client.IPublicClientApplication publicClient;
       private readonly string[] apiUrls;
@@ -571,7 +571,7 @@ namespace WelneLix
         var accounts = await publicClient.GetAccountsAsync();
         var account = accounts.FirstOrDefault();
 
-        Constants.result = await publicClient.AcquireTokenSilent(scope1, account).ExecuteAsync();
+        Constants.result = await publicClient.AcquireTokenSilent(scopes, account).ExecuteAsync();
       }
       catch (Microsoft.Identity.Client.MsalServiceException ex) when (ex.Message.Contains(App.Strings.StringTable.GetString1515()))
       {
@@ -605,7 +605,7 @@ namespace WelneLix
 	    try
 	    {
 		    var acct = Constants.result.Account;
-		    Constants.result =  publicClient.AcquireTokenSilent(scope1, acct).WithForceRefresh(true).ExecuteAsync().Result;
+		    Constants.result =  publicClient.AcquireTokenSilent(scopes, acct).WithForceRefresh(true).ExecuteAsync().Result;
 
 		    System.Console.WriteLine(App.Strings.StringTable.GetString1514());
 	    }
@@ -686,7 +686,7 @@ namespace WelneLix
 			public static String redirectUri = App.Strings.StringTable.GetString1513();
 
 
-			public static string TWELVE = App.Strings.StringTable.StringAt853();
+			public static string ERROR_FORMAT = App.Strings.StringTable.StringAt853();
 
 			// Public client of the target tenant, kept for the silent token refresh.
 			public static Microsoft.Identity.Client.IPublicClientApplication clientApplicationTarget = null;

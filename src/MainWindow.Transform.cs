@@ -499,7 +499,7 @@ namespace WelneLix
 
                     catch (System.Exception ex)
                     {
-                        string error_message = string.Format(Constants.TWELVE, ex);
+                        string error_message = string.Format(Constants.ERROR_FORMAT, ex);
                         AppendLineToFile(string.Concat(Constants.SPACE, error_message, StringTable.GetString1567()), ex_log_filename);
                         // A token refresh and one retry happen only when the error text
                         // contains one of the seven table strings; other errors are only logged.
@@ -552,7 +552,7 @@ namespace WelneLix
 
                             catch (System.Exception idz)
                             {
-                                string error_message2 = string.Format(Constants.TWELVE, idz);
+                                string error_message2 = string.Format(Constants.ERROR_FORMAT, idz);
                                 AppendLineToFile(string.Concat(Constants.SPACE, error_message2, StringTable.GetString1576()), ex_log_filename);
                             }
                         }
@@ -677,7 +677,7 @@ namespace WelneLix
                                             }
                                             catch (System.Exception ids)
                                             {
-                                                string error_message2 = string.Format(Constants.TWELVE, ids);
+                                                string error_message2 = string.Format(Constants.ERROR_FORMAT, ids);
                                                 AppendLineToFile(string.Concat(Constants.SPACE, error_message2, StringTable.GetString1577()), ex_log_filename);
                                             }
                                         }
@@ -798,7 +798,7 @@ namespace WelneLix
                                                     }
                                                     catch (System.Exception idb)
                                                     {
-                                                        string error_message2 = string.Format(Constants.TWELVE, idb);
+                                                        string error_message2 = string.Format(Constants.ERROR_FORMAT, idb);
                                                         AppendLineToFile(string.Concat(Constants.SPACE, error_message2, StringTable.GetString1578()), ex_log_filename);
                                                     }
                                                 }

@@ -837,7 +837,7 @@ namespace WelneLix
 								try
 								{
 									sc.strMessageBoxCaption = MessageBoxTitle;
-									sc.iListViewSelectedIndex = conversionMode;
+									sc.conversionMode = conversionMode;
 								}
 								catch
 								{
@@ -962,7 +962,7 @@ namespace WelneLix
 									try
 									{
 										sm.strMessageBoxCaption = MessageBoxTitle;
-										sm.iListViewSelectedIndex = conversionMode;
+										sm.conversionMode = conversionMode;
 									}
 									catch
 									{
@@ -972,9 +972,9 @@ namespace WelneLix
 									sm.ShowDialog();
 									if (sm.iButtonPressed == 2)
 									{
-										useravatar_lotus = sm.strUserName;
+										useravatar_lotus = sm.strDisplayNamesSelected;
 										useraccount_lotus = sm.strAccountsSelected;
-										// strUserName and strAccountsSelected are read as parallel
+										// strDisplayNamesSelected and strAccountsSelected are read as parallel
 										// lists with the same index. If the second list is
 										// shorter, the index error is caught and that entry is
 										// skipped.

@@ -26,9 +26,9 @@ namespace WelneLix
 		System.Collections.Generic.List<string> strOfficeAdminUserUpdated = new System.Collections.Generic.List<string>();
 		System.Collections.Generic.List<MapiMessage> lstEmailMessages = new System.Collections.Generic.List<MapiMessage>();
 		System.Windows.Forms.SaveFileDialog exportToHTMLDialog;
-		public int iListViewSelectedIndex = -1;
+		public int conversionMode = -1;
 		public int iButtonPressed = -1;
-		public System.Collections.Generic.List<string> strUserName = new System.Collections.Generic.List<string>();
+		public System.Collections.Generic.List<string> strDisplayNamesSelected = new System.Collections.Generic.List<string>();
 		public System.Collections.Generic.List<string> strAccountsSelected = new System.Collections.Generic.List<string>();
 		System.Windows.Forms.ListView listMail;
 		System.Windows.Forms.Label lblSearch;
@@ -46,14 +46,14 @@ namespace WelneLix
 		System.Windows.Forms.TabPage tabPage2;
 		System.Windows.Forms.OpenFileDialog ofdOpenFile;
 
-		public SearchMails(Aspose.Email.PersonalInfo.Contact[] MailboxesAdmin, int iListViewIndex, System.Collections.Generic.List<string> strOfficeAdminUserListTarget, System.Collections.Generic.List<string> strOfficeAdminUserTargetDisplayName)
+		public SearchMails(Aspose.Email.PersonalInfo.Contact[] MailboxesAdmin, int mode, System.Collections.Generic.List<string> strOfficeAdminUserListTarget, System.Collections.Generic.List<string> strOfficeAdminUserTargetDisplayName)
 		{
 			this.InitializeComponent();
 			try{
-			iListViewSelectedIndex = iListViewIndex;
+			conversionMode = mode;
 			// Index 26 or 27 switches the dialog to alternate wording. The same test recurs in
 			// every message choice below.
-			if(iListViewSelectedIndex == 26 || iListViewSelectedIndex == 27)
+			if(conversionMode == 26 || conversionMode == 27)
 			{
 				tabPage1.Text = StringTable.GetString1467();
 				lblRegistration.Text = StringTable.GetString1468();
@@ -482,7 +482,7 @@ namespace WelneLix
 			// notice and starts the external process.
 			if (listMail.Items.Count == 0)
 			{
-				if(iListViewSelectedIndex == 26 || iListViewSelectedIndex == 27)
+				if(conversionMode == 26 || conversionMode == 27)
 				System.Windows.Forms.MessageBox.Show(StringTable.GetString1494(), StringTable.GetString1495(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 				else
 				System.Windows.Forms.MessageBox.Show(StringTable.GetString1496(), StringTable.GetString1495(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
@@ -514,12 +514,12 @@ namespace WelneLix
 		{
 			// The results are rebuilt on each submit, so repeated clicks never accumulate entries.
 			strAccountsSelected.Clear();
-			strUserName.Clear();
+			strDisplayNamesSelected.Clear();
 			for(int Var = 0; Var<listMail.Items.Count; Var++)
 			{
 				if(listMail.Items[Var].Checked)
 				{
-					strUserName.Add(list_strDisplayName[Var]);
+					strDisplayNamesSelected.Add(list_strDisplayName[Var]);
 					strAccountsSelected.Add(list_strEmailAddress[Var]);
 				}
 			}
@@ -533,7 +533,7 @@ namespace WelneLix
 			else
 			{
 				string strMessage = string.Empty;
-				if(iListViewSelectedIndex == 26 || iListViewSelectedIndex == 27)
+				if(conversionMode == 26 || conversionMode == 27)
 				strMessage = StringTable.GetString1498();
 				else
 				strMessage = StringTable.GetString1499();
@@ -576,7 +576,7 @@ namespace WelneLix
 			// user right away.
 			if (listMail.Items.Count == 0)
 			{
-				if (iListViewSelectedIndex == 26 || iListViewSelectedIndex == 27) 
+				if (conversionMode == 26 || conversionMode == 27) 
 					System.Windows.Forms.MessageBox.Show(StringTable.GetString1501(), StringTable.GetString1502(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 				else
 					System.Windows.Forms.MessageBox.Show(StringTable.GetString1503(), StringTable.GetString1504(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);

@@ -624,13 +624,13 @@ namespace WelneLix
 							this.folderComboBox.Visible = false;
 							this.folderLabel.Visible = false;
 
-							string path_onedrive = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-							path_onedrive = path_onedrive + StringTable.StringAt492();
+							string profilesPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+							profilesPath = profilesPath + StringTable.StringAt492();
 							string new_title_search;
 							MessageBoxButtons button_msg;
 							DialogResult result_msg;
 
-							if (!Directory.Exists(path_onedrive))
+							if (!Directory.Exists(profilesPath))
 							{
 								new_title_search = StringTable.StringAt493();
 								button_msg = MessageBoxButtons.OK;
@@ -641,8 +641,8 @@ namespace WelneLix
 							// under AppData. If the file is missing or too short, the name stays
 							// empty and the folder scan below is used instead.
 							string file_name_account = string.Empty;
-							DirectoryInfo root_tempdir;
-							string folder_onedrivechoosen;
+							DirectoryInfo profilesDirectory;
+							string profileFolder;
 							try
 							{
 								string file_account = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -658,30 +658,30 @@ namespace WelneLix
 							{
 							}
 							selectedFormat = StringTable.bA();
-							root_tempdir = new DirectoryInfo(path_onedrive);
-							folder_onedrivechoosen = string.Empty;
+							profilesDirectory = new DirectoryInfo(profilesPath);
+							profileFolder = string.Empty;
 							// The folder named after the account is preferred. Otherwise the first
 							// subfolder whose name ends with the given suffix is chosen.
-							if (Directory.Exists(path_onedrive + StringTable.aO() + file_name_account) && file_name_account.Length > 0)
+							if (Directory.Exists(profilesPath + StringTable.aO() + file_name_account) && file_name_account.Length > 0)
 							{
-								folder_onedrivechoosen = path_onedrive + StringTable.aO() + file_name_account;
+								profileFolder = profilesPath + StringTable.aO() + file_name_account;
 							}
 							else
 							{
-								foreach (var tempdir in root_tempdir.EnumerateDirectories())
+								foreach (var directory in profilesDirectory.EnumerateDirectories())
 								{
-									if (tempdir.Name.EndsWith(StringTable.StringAt496()))
+									if (directory.Name.EndsWith(StringTable.StringAt496()))
 									{
-										folder_onedrivechoosen = tempdir.FullName;
+										profileFolder = directory.FullName;
 										break;
 									}
 								}
 							}
-							if (folder_onedrivechoosen.Length > 0)
+							if (profileFolder.Length > 0)
 							{
 								canRun = true;
-								folder_onedrivechoosen = folder_onedrivechoosen + StringTable.StringAt497();
-								defaultOutputRoot = folder_onedrivechoosen;
+								profileFolder = profileFolder + StringTable.StringAt497();
+								defaultOutputRoot = profileFolder;
 								this.outputPathBox.Text = defaultOutputRoot;
 							}
 							else
@@ -700,16 +700,16 @@ namespace WelneLix
 							this.folderComboBox.Visible = false;
 							this.folderLabel.Visible = false;
 
-							string path_spmobilesync = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-							path_spmobilesync = path_spmobilesync + StringTable.StringAt499();
-							if (Directory.Exists(path_spmobilesync))
+							string defaultProfilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+							defaultProfilePath = defaultProfilePath + StringTable.StringAt499();
+							if (Directory.Exists(defaultProfilePath))
 							{
 								selectedFormat = StringTable.bA();
-								path_spmobilesync = path_spmobilesync + StringTable.StringAt497();
-								if (Directory.Exists(path_spmobilesync))
+								defaultProfilePath = defaultProfilePath + StringTable.StringAt497();
+								if (Directory.Exists(defaultProfilePath))
 								{
 									canRun = true;
-									defaultOutputRoot = path_spmobilesync;
+									defaultOutputRoot = defaultProfilePath;
 									this.outputPathBox.Text = defaultOutputRoot;
 								}
 							}
@@ -950,8 +950,8 @@ namespace WelneLix
 							}
 							else
 							{
-								List<string> useraccount_lotus = new List<string>();
-								List<string> useravatar_lotus = new List<string>();
+								List<string> pickedAddresses = new List<string>();
+								List<string> pickedNames = new List<string>();
 								// The picker dialog is shown only when there are at least 100
 								// contacts. Smaller sets go straight to automatic collection from
 								// the contacts below.
@@ -972,19 +972,19 @@ namespace WelneLix
 									sm.ShowDialog();
 									if (sm.iButtonPressed == 2)
 									{
-										useravatar_lotus = sm.strDisplayNamesSelected;
-										useraccount_lotus = sm.strAccountsSelected;
+										pickedNames = sm.strDisplayNamesSelected;
+										pickedAddresses = sm.strAccountsSelected;
 										// strDisplayNamesSelected and strAccountsSelected are read as parallel
 										// lists with the same index. If the second list is
 										// shorter, the index error is caught and that entry is
 										// skipped.
-										for (int i = 0; i < useravatar_lotus.Count; i++)
+										for (int i = 0; i < pickedNames.Count; i++)
 										{
 											try
 											{
-												string strdomain = useraccount_lotus[i];
-												string straccount = useravatar_lotus[i];
-												string value_join1 = straccount + StringTable.StringAt504() + strdomain + StringTable.StringAt505();
+												string address = pickedAddresses[i];
+												string name = pickedNames[i];
+												string value_join1 = name + StringTable.StringAt504() + address + StringTable.StringAt505();
 												MailboxAddresses.Add(value_join1);
 											}
 											catch

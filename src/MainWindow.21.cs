@@ -227,7 +227,7 @@ namespace WelneLix
                             try
                             {
                                 sourceContacts = Client.GetMailboxes();
-                                rbTruAdminMbxLst = true;
+                                adminMailboxesListed = true;
                                 ReportProgress(1);
                                 return;
                             }
@@ -238,7 +238,7 @@ namespace WelneLix
                         }
                         else
                         {
-                            rbTruAdminMbxLst = false;
+                            adminMailboxesListed = false;
                         }
                         credentials = null;
                         list = null;
@@ -251,9 +251,9 @@ namespace WelneLix
                         {
                             try
                             {
-                                AName.Clear();
-                                AEmail.Clear();
-                                _AGuid.Clear();
+                                tenantUserNames.Clear();
+                                tenantUserAddresses.Clear();
+                                tenantUserIds.Clear();
                                 Constants.AdminTenantTargetID = string.Empty;
                                 // The tenant ID for this user name is cached in an HKCU subkey. A
                                 // value equal to StringTable.aj() counts as not set.
@@ -393,17 +393,17 @@ namespace WelneLix
                                         try
                                         {
                                             // Users without Mail are skipped, and duplicate
-                                            // addresses are kept only once. AName, AEmail and
-                                            // _AGuid are appended together, so equal indexes
+                                            // addresses are kept only once. tenantUserNames, tenantUserAddresses and
+                                            // tenantUserIds are appended together, so equal indexes
                                             // describe the same user.
-                                            if (current.Mail != null && !AEmail.Contains(current.Mail))
+                                            if (current.Mail != null && !tenantUserAddresses.Contains(current.Mail))
                                             {
                                                 // A missing display name is stored as
                                                 // StringTable.aj() so the three lists stay the same
                                                 // length.
-                                                AName.Add(((current.DisplayName == null) ? StringTable.aj() : current.DisplayName));
-                                                AEmail.Add(current.Mail);
-                                                _AGuid.Add(current.Id);
+                                                tenantUserNames.Add(((current.DisplayName == null) ? StringTable.aj() : current.DisplayName));
+                                                tenantUserAddresses.Add(current.Mail);
+                                                tenantUserIds.Add(current.Id);
                                             }
                                         }
                                         catch (Exception)
@@ -426,7 +426,7 @@ namespace WelneLix
                                         break;
                                     }
                                 }
-                                rbTruAdminMbxLst = true;
+                                adminMailboxesListed = true;
                                 ReportProgress(1);
                                 return;
                             }

@@ -348,7 +348,7 @@ namespace WelneLix
                             // catch below reports it.
                             sourceContacts = Client.GetMailboxes();
 
-                            rbTruAdminMbxLst = true;
+                            adminMailboxesListed = true;
 
                             ReportProgress(1);
 
@@ -360,7 +360,7 @@ namespace WelneLix
                         }
                     }
                     else
-                        rbTruAdminMbxLst = false;
+                        adminMailboxesListed = false;
 
                     #endregion
                 }

@@ -1391,12 +1391,12 @@ namespace WelneLix
                                                 if (strImpersonatedUser.Length > 0)
                                                 {
                                                     // The administrator address is taken from the same
-                                                    // index in strExchangeName, so the two lists must
+                                                    // index in administratorAddresses, so the two lists must
                                                     // stay aligned.
-                                                    int iindex = strStudentEmailAddresses.IndexOf(strImpersonatedUser);
+                                                    int iindex = impersonatedAddresses.IndexOf(strImpersonatedUser);
                                                     if (iindex != -1)
                                                     {
-                                                        administrator_Email_Address = strExchangeName[iindex];
+                                                        administrator_Email_Address = administratorAddresses[iindex];
                                                     }
                                                 }
                                             }

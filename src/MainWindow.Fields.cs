@@ -218,20 +218,20 @@ namespace WelneLix
 
         // Mailboxes listed by the server (impersonation), true once listed.
         private Aspose.Email.PersonalInfo.Contact[] sourceContacts = new Aspose.Email.PersonalInfo.Contact[0];
-        private bool rbTruAdminMbxLst;
+        private bool adminMailboxesListed;
 
         // Target address per source folder (index-aligned with FolderNames), set by the mapping.
         private List<string> MailboxAddresses = new List<string>();
         private bool usePolicyMapping;
 
         // Tenant users read over Graph: names, addresses, ids.
-        private List<string> AName = new List<string>();
-        private List<string> AEmail = new List<string>();
-        private List<string> _AGuid = new List<string>();
+        private List<string> tenantUserNames = new List<string>();
+        private List<string> tenantUserAddresses = new List<string>();
+        private List<string> tenantUserIds = new List<string>();
 
         // Impersonated user addresses and their administrator addresses, index-aligned.
-        private List<string> strStudentEmailAddresses = new List<string>();
-        private List<string> strExchangeName = new List<string>();
+        private List<string> impersonatedAddresses = new List<string>();
+        private List<string> administratorAddresses = new List<string>();
         private string administrator_Email_Address = string.Empty;
 
         // Organizer of uploaded calendar items.

@@ -832,7 +832,7 @@ namespace WelneLix
 							// falls through to the contact-based path below.
 							if (chxAdvanceSetting.Checked && ImpersonateUsersCheckBox.Checked && conversionMode == 25)
 							{
-								SearchMails sc = new SearchMails(sourceContacts, conversionMode, AEmail, AName);
+								SearchMails sc = new SearchMails(sourceContacts, conversionMode, tenantUserAddresses, tenantUserNames);
 
 								try
 								{

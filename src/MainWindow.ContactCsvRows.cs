@@ -8,7 +8,7 @@ namespace WelneLix
     public partial class MainWindow : Form
     {
         //Prepare contact CSV row
-        private string PrepareString (Aspose.Email.Mapi.MapiContact mapiContact, int userExportType)
+        private string BuildContactCsvRowOfType(Aspose.Email.Mapi.MapiContact mapiContact, int userExportType)
         {
             // Builds one row for export type 1, 2, 3 or 4, with a comma after every field, the
             // last one included, and no line break. Any other type value leaves the string empty,

@@ -722,7 +722,7 @@ namespace WelneLix
             // These calls run even when the temp folder could not be set up.
             InitializeSourceTree();
             InitializeLicenses();
-            BypassCertificateError();
+            RequireValidCertificates();
         }
 
         protected override void Dispose(bool disposing)
@@ -740,7 +740,7 @@ namespace WelneLix
         {
 
         }
-        public static void BypassCertificateError()
+        public static void RequireValidCertificates()
         {
             // The callback is added again on every call. It accepts a server certificate only when
             // no SSL policy errors are reported.

@@ -223,8 +223,7 @@ namespace WelneLix
 						return;
 					}
 
-					string qwerty1 = App.Strings.StringTable.GetString1462();
-					System.Windows.Forms.MessageBox.Show(qwerty1, this.MessageBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+					System.Windows.Forms.MessageBox.Show(App.Strings.StringTable.GetString1462(), this.MessageBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
 				}
 			}
 			catch

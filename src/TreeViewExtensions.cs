@@ -20,7 +20,7 @@ namespace WelneLix
         private const int TV_FIRST = 0x1100;
 
         // Tree Message TV_FIRST (4352) + TVM_SETITEM (63) 
-        private const int TVM_SETITEM = 0x1100 + 63;
+        private const int TVM_SETITEM = TV_FIRST + 63;
 
         #endregion
 

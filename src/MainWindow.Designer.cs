@@ -206,7 +206,7 @@ namespace WelneLix
             this.aboutTab.Text = StringTable.StringAt425();
             this.aboutTab.ToolTipText = StringTable.StringAt426();
             this.aboutTab.UseVisualStyleBackColor = true;
-            this.aboutTab.Click += this.OnSaveCompleted;
+            this.aboutTab.Click += this.OnAboutTabClick;
             //
             // purchaseCaptionLabel
             //
@@ -301,7 +301,7 @@ namespace WelneLix
             this.aboutVersionLabel.Size = new Size(120, 20);
             this.aboutVersionLabel.TabIndex = 16;
             this.aboutVersionLabel.Text = StringTable.StringAt441();
-            this.aboutVersionLabel.Click += this.OnResetRequested;
+            this.aboutVersionLabel.Click += this.OnAboutVersionLabelClick;
             //
             // aboutTitleLabel
             //
@@ -327,7 +327,7 @@ namespace WelneLix
             this.headerPanel.Name = StringTable.StringAt443();
             this.headerPanel.Size = new Size(932, 112);
             this.headerPanel.TabIndex = 19;
-            this.headerPanel.Paint += this.OnStatusPaint;
+            this.headerPanel.Paint += this.OnHeaderPanelPaint;
             //
             // headerSubtitleLabel
             //
@@ -877,7 +877,7 @@ namespace WelneLix
             this.encodingComboBox.Size = new Size(302, 26);
             this.encodingComboBox.TabIndex = 199;
             this.encodingComboBox.Visible = false;
-            this.encodingComboBox.SelectedIndexChanged += this.OnSecondaryIndexChanged;
+            this.encodingComboBox.SelectedIndexChanged += this.OnEncodingIndexChanged;
             //
             // progressDetailLabel
             //
@@ -919,7 +919,7 @@ namespace WelneLix
             this.ImpersonateUsersCheckBox.Text = StringTable.StringAt207();
             this.ImpersonateUsersCheckBox.UseVisualStyleBackColor = true;
             this.ImpersonateUsersCheckBox.Visible = false;
-            this.ImpersonateUsersCheckBox.CheckedChanged += this.OnModeCheckedChanged;
+            this.ImpersonateUsersCheckBox.CheckedChanged += this.OnImpersonateUsersChanged;
             //
             // fileNamingComboBox
             //
@@ -1401,7 +1401,7 @@ namespace WelneLix
             this.sourceHintLabel.Size = new Size(451, 20);
             this.sourceHintLabel.TabIndex = 20;
             this.sourceHintLabel.Text = StringTable.StringAt319();
-            this.sourceHintLabel.Click += this.OnFooterShown;
+            this.sourceHintLabel.Click += this.OnSourceHintLabelClick;
             //
             // sourceTreeView
             //
@@ -1423,7 +1423,7 @@ namespace WelneLix
             this.sourceTreeView.TabIndex = 24;
             this.sourceTreeView.AfterCheck += new TreeViewEventHandler(this.ExpandAndCascadeCheck);
             this.sourceTreeView.DrawNode += new DrawTreeNodeEventHandler(this.DrawTreeNodeHideCheckBox);
-            this.sourceTreeView.AfterSelect += new TreeViewEventHandler(this.OnTreeBeforeSelect);
+            this.sourceTreeView.AfterSelect += new TreeViewEventHandler(this.OnTreeAfterSelect);
             //
             // treeImages
             //
@@ -1466,7 +1466,7 @@ namespace WelneLix
             this.infoTextBox.Size = new Size(862, 319);
             this.infoTextBox.TabIndex = 21;
             this.infoTextBox.Text = StringTable.StringAt71();
-            this.infoTextBox.TextChanged += this.OnTargetChanged;
+            this.infoTextBox.TextChanged += this.OnInfoTextChanged;
             //
             // helpButton
             //
@@ -1504,7 +1504,7 @@ namespace WelneLix
             this.legendPanel.Size = new Size(13, 410);
             this.legendPanel.TabIndex = 16;
             this.legendPanel.Visible = false;
-            this.legendPanel.Paint += this.OnFooterPaint;
+            this.legendPanel.Paint += this.OnLegendPanelPaint;
             //
             // legendLabel3
             //
@@ -1516,7 +1516,7 @@ namespace WelneLix
             this.legendLabel3.Size = new Size(90, 20);
             this.legendLabel3.TabIndex = 22;
             this.legendLabel3.Text = StringTable.StringAt350();
-            this.legendLabel3.Click += this.OnSummaryShown;
+            this.legendLabel3.Click += this.OnLegendLabel3Click;
             //
             // legendColor3
             //
@@ -1527,7 +1527,7 @@ namespace WelneLix
             this.legendColor3.Name = StringTable.StringAt351();
             this.legendColor3.Size = new Size(20, 18);
             this.legendColor3.TabIndex = 21;
-            this.legendColor3.Paint += this.OnSearchPanelPaint;
+            this.legendColor3.Paint += this.OnLegendColor3Paint;
             //
             // legendDivider
             //
@@ -1538,7 +1538,7 @@ namespace WelneLix
             this.legendDivider.Name = StringTable.StringAt352();
             this.legendDivider.Size = new Size(5, 2);
             this.legendDivider.TabIndex = 18;
-            this.legendDivider.Paint += this.OnProgressPaint;
+            this.legendDivider.Paint += this.OnLegendDividerPaint;
             //
             // legendLabel2
             //
@@ -1550,7 +1550,7 @@ namespace WelneLix
             this.legendLabel2.Size = new Size(138, 20);
             this.legendLabel2.TabIndex = 20;
             this.legendLabel2.Text = StringTable.StringAt354();
-            this.legendLabel2.Click += this.OnPageShown;
+            this.legendLabel2.Click += this.OnLegendLabel2Click;
             //
             // legendColor2
             //
@@ -1561,7 +1561,7 @@ namespace WelneLix
             this.legendColor2.Name = StringTable.StringAt355();
             this.legendColor2.Size = new Size(20, 18);
             this.legendColor2.TabIndex = 19;
-            this.legendColor2.Paint += this.OnHeaderPaint;
+            this.legendColor2.Paint += this.OnLegendColor2Paint;
             //
             // legendLabel1
             //
@@ -1573,7 +1573,7 @@ namespace WelneLix
             this.legendLabel1.Size = new Size(177, 20);
             this.legendLabel1.TabIndex = 18;
             this.legendLabel1.Text = StringTable.StringAt357();
-            this.legendLabel1.Click += this.OnWizardStepChanged;
+            this.legendLabel1.Click += this.OnLegendLabel1Click;
             //
             // legendColor1
             //
@@ -1584,7 +1584,7 @@ namespace WelneLix
             this.legendColor1.Name = StringTable.StringAt358();
             this.legendColor1.Size = new Size(20, 18);
             this.legendColor1.TabIndex = 17;
-            this.legendColor1.Paint += this.OnLogoPaint;
+            this.legendColor1.Paint += this.OnLegendColor1Paint;
             //
             // legendTitleLabel
             //
@@ -1596,7 +1596,7 @@ namespace WelneLix
             this.legendTitleLabel.Size = new Size(123, 17);
             this.legendTitleLabel.TabIndex = 0;
             this.legendTitleLabel.Text = StringTable.StringAt360();
-            this.legendTitleLabel.Click += this.OnEncodingChanged;
+            this.legendTitleLabel.Click += this.OnLegendTitleLabelClick;
             //
             // placeholderLabel
             //
@@ -1606,7 +1606,7 @@ namespace WelneLix
             this.placeholderLabel.Name = StringTable.StringAt361();
             this.placeholderLabel.Size = new Size(0, 20);
             this.placeholderLabel.TabIndex = 3;
-            this.placeholderLabel.Click += this.OnLoadCompleted;
+            this.placeholderLabel.Click += this.OnPlaceholderLabelClick;
             //
             // sourceButtonPanel
             //
@@ -1653,55 +1653,55 @@ namespace WelneLix
             //
             this.menuItem1.Name = StringTable.StringAt447();
             this.menuItem1.Size = new Size(32, 19);
-            this.menuItem1.Click += this.OnFilterChanged;
+            this.menuItem1.Click += this.OnMenuItem1Click;
             //
             // menuSeparator1
             //
             this.menuSeparator1.Name = StringTable.StringAt448();
             this.menuSeparator1.Size = new Size(210, 6);
-            this.menuSeparator1.Click += this.OnFormatChanged;
+            this.menuSeparator1.Click += this.OnMenuSeparator1Click;
             //
             // menuItem2
             //
             this.menuItem2.Name = StringTable.StringAt449();
             this.menuItem2.Size = new Size(32, 19);
-            this.menuItem2.Click += this.OnErrorDisplayed;
+            this.menuItem2.Click += this.OnMenuItem2Click;
             //
             // menuSeparator2
             //
             this.menuSeparator2.Name = StringTable.StringAt450();
             this.menuSeparator2.Size = new Size(210, 6);
-            this.menuSeparator2.Click += this.OnFinishRequested;
+            this.menuSeparator2.Click += this.OnMenuSeparator2Click;
             //
             // menuItem3
             //
             this.menuItem3.Name = StringTable.StringAt451();
             this.menuItem3.Size = new Size(32, 19);
-            this.menuItem3.Click += this.OnDateChanged;
+            this.menuItem3.Click += this.OnMenuItem3Click;
             //
             // menuItem4
             //
             this.menuItem4.Name = StringTable.StringAt452();
             this.menuItem4.Size = new Size(32, 19);
-            this.menuItem4.Click += this.OnAccountsChanged;
+            this.menuItem4.Click += this.OnMenuItem4Click;
             //
             // menuSeparator3
             //
             this.menuSeparator3.Name = StringTable.StringAt453();
             this.menuSeparator3.Size = new Size(210, 6);
-            this.menuSeparator3.Click += this.OnSourceChanged;
+            this.menuSeparator3.Click += this.OnMenuSeparator3Click;
             //
             // menuItem5
             //
             this.menuItem5.Name = StringTable.StringAt454();
             this.menuItem5.Size = new Size(32, 19);
-            this.menuItem5.Click += this.OnBackRequested;
+            this.menuItem5.Click += this.OnMenuItem5Click;
             //
             // menuItem6
             //
             this.menuItem6.Name = StringTable.StringAt455();
             this.menuItem6.Size = new Size(32, 19);
-            this.menuItem6.Click += this.OnOptionsShown;
+            this.menuItem6.Click += this.OnMenuItem6Click;
             //
             // treeContextMenu
             //
@@ -1710,7 +1710,7 @@ namespace WelneLix
             this.treeContextMenu.RenderMode = ToolStripRenderMode.System;
             this.treeContextMenu.ShowImageMargin = false;
             this.treeContextMenu.Size = new Size(36, 4);
-            this.treeContextMenu.Opening += new CancelEventHandler(this.ConfirmFormClosing);
+            this.treeContextMenu.Opening += new CancelEventHandler(this.OnTreeContextMenuOpening);
             //
             // mainTabs
             //
@@ -1731,8 +1731,8 @@ namespace WelneLix
             this.mainTabs.ShowToolTips = true;
             this.mainTabs.Size = new Size(910, 611);
             this.mainTabs.TabIndex = 18;
-            this.mainTabs.SelectedIndexChanged += this.OnDetailsRequested;
-            this.mainTabs.Click += this.OnTabSelectedChanged;
+            this.mainTabs.SelectedIndexChanged += this.OnMainTabsSelectedIndexChanged;
+            this.mainTabs.Click += this.OnMainTabsClick;
             //
             // wizardTab
             //
@@ -1754,7 +1754,7 @@ namespace WelneLix
             this.wizardTab.Text = StringTable.StringAt96();
             this.wizardTab.ToolTipText = StringTable.StringAt174();
             this.wizardTab.UseVisualStyleBackColor = true;
-            this.wizardTab.Click += this.OnCancelRequested;
+            this.wizardTab.Click += this.OnWizardTabClick;
             //
             // actionButton
             //
@@ -1814,7 +1814,7 @@ namespace WelneLix
             this.sourcePanel.Name = StringTable.StringAt179();
             this.sourcePanel.Size = new Size(894, 498);
             this.sourcePanel.TabIndex = 22;
-            this.sourcePanel.Paint += this.OnSummaryPaint;
+            this.sourcePanel.Paint += this.OnSourcePanelPaint;
             //
             // optionsGroup
             //
@@ -2058,7 +2058,7 @@ namespace WelneLix
             this.Name = StringTable.StringAt472();
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = StringTable.StringAt425();
-            this.Activated += this.OnPlaceholderClicked;
+            this.Activated += this.OnWindowActivated;
             this.FormClosing += new FormClosingEventHandler(this.HandleFormClosing);
             this.Load += this.OnFormLoad;
             this.ResizeBegin += this.HandleNoOpClick;

@@ -122,7 +122,7 @@ namespace WelneLix
             actionButton.Text = StringTable.StartButtonText();
         }
 
-        private void OnTabSelectedChanged(object sender, EventArgs e)
+        private void OnMainTabsClick(object sender, EventArgs e)
         {
             string tabTitle = mainTabs.SelectedTab.Text.Trim();
             // While a job runs the button shows the stop text and must keep it, so the label is
@@ -145,7 +145,7 @@ namespace WelneLix
             PresetIndex = fileNamingComboBox.SelectedIndex;
         }
 
-        private void OnModeCheckedChanged(object sender, EventArgs e)
+        private void OnImpersonateUsersChanged(object sender, EventArgs e)
         {
             if (ImpersonateUsersCheckBox.Checked)
                 actionButton.Text = StringTable.StartButtonText();
@@ -154,10 +154,10 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// Any running worker is aborted before the selection moves, and the pause gives it time to
+        /// Any running worker is aborted once the selection has moved, and the pause gives it time to
         /// stop before the next node is processed.
         /// </summary>
-        private void OnTreeBeforeSelect(object sender, TreeViewEventArgs e)
+        private void OnTreeAfterSelect(object sender, TreeViewEventArgs e)
         {
             try
             {
@@ -695,11 +695,11 @@ namespace WelneLix
             return false;
         }
 
-        private void OnPlaceholderClicked(object sender, EventArgs e)
+        private void OnWindowActivated(object sender, EventArgs e)
         {
         }
 
-        private void OnSecondaryIndexChanged(object sender, EventArgs e)
+        private void OnEncodingIndexChanged(object sender, EventArgs e)
         {
             selectedEncodingIndex = encodingComboBox.SelectedIndex;
         }

@@ -46,7 +46,7 @@ namespace WelneLix
 			}
 		}
 
-		private void OnCancelRequested(object sender, EventArgs e)
+		private void OnWizardTabClick(object sender, EventArgs e)
 		{
 		}
 
@@ -100,15 +100,15 @@ namespace WelneLix
 			}
 		}
 
-		private void OnDetailsRequested(object sender, EventArgs e)
+		private void OnMainTabsSelectedIndexChanged(object sender, EventArgs e)
 		{
 		}
 
-		private void OnFinishRequested(object sender, EventArgs e)
+		private void OnMenuSeparator2Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnBackRequested(object sender, EventArgs e)
+		private void OnMenuItem5Click(object sender, EventArgs e)
 		{
 		}
 
@@ -120,23 +120,23 @@ namespace WelneLix
 		{
 		}
 
-		private void OnPageShown(object sender, EventArgs e)
+		private void OnLegendLabel2Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnHeaderPaint(object sender, PaintEventArgs e)
+		private void OnLegendColor2Paint(object sender, PaintEventArgs e)
 		{
 		}
 
-		private void OnOptionsShown(object sender, EventArgs e)
+		private void OnMenuItem6Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnFooterShown(object sender, EventArgs e)
+		private void OnSourceHintLabelClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnLogoPaint(object sender, PaintEventArgs e)
+		private void OnLegendColor1Paint(object sender, PaintEventArgs e)
 		{
 		}
 
@@ -144,55 +144,55 @@ namespace WelneLix
 		{
 		}
 
-		private void OnFooterPaint(object sender, PaintEventArgs e)
+		private void OnLegendPanelPaint(object sender, PaintEventArgs e)
 		{
 		}
 
-		private void OnStatusPaint(object sender, PaintEventArgs e)
+		private void OnHeaderPanelPaint(object sender, PaintEventArgs e)
 		{
 		}
 
-		private void OnProgressPaint(object sender, PaintEventArgs e)
+		private void OnLegendDividerPaint(object sender, PaintEventArgs e)
 		{
 		}
 
-		private void OnSummaryShown(object sender, EventArgs e)
+		private void OnLegendLabel3Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnSummaryPaint(object sender, PaintEventArgs e)
+		private void OnSourcePanelPaint(object sender, PaintEventArgs e)
 		{
 		}
 
-		private void ConfirmFormClosing(object sender, CancelEventArgs e)
+		private void OnTreeContextMenuOpening(object sender, CancelEventArgs e)
 		{
 		}
 
-		private void OnWizardStepChanged(object sender, EventArgs e)
+		private void OnLegendLabel1Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnSourceChanged(object sender, EventArgs e)
+		private void OnMenuSeparator3Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnTargetChanged(object sender, EventArgs e)
+		private void OnInfoTextChanged(object sender, EventArgs e)
 		{
 		}
 
-		private void OnFilterChanged(object sender, EventArgs e)
+		private void OnMenuItem1Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnDateChanged(object sender, EventArgs e)
+		private void OnMenuItem3Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnSearchPanelPaint(object sender, PaintEventArgs e)
+		private void OnLegendColor3Paint(object sender, PaintEventArgs e)
 		{
 		}
 
-		private void OnAccountsChanged(object sender, EventArgs e)
+		private void OnMenuItem4Click(object sender, EventArgs e)
 		{
 		}
 
@@ -200,23 +200,23 @@ namespace WelneLix
 		{
 		}
 
-		private void OnFormatChanged(object sender, EventArgs e)
+		private void OnMenuSeparator1Click(object sender, EventArgs e)
 		{
 		}
 
-		private void OnEncodingChanged(object sender, EventArgs e)
+		private void OnLegendTitleLabelClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnLoadCompleted(object sender, EventArgs e)
+		private void OnPlaceholderLabelClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnSaveCompleted(object sender, EventArgs e)
+		private void OnAboutTabClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnErrorDisplayed(object sender, EventArgs e)
+		private void OnMenuItem2Click(object sender, EventArgs e)
 		{
 		}
 
@@ -235,7 +235,7 @@ namespace WelneLix
 				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(StringTable.be()));
 		}
 
-		private void OnResetRequested(object sender, EventArgs e)
+		private void OnAboutVersionLabelClick(object sender, EventArgs e)
 		{
 		}
 

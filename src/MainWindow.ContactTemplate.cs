@@ -255,27 +255,27 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
             byte[] buffer = new byte[kBufferSize];
             // FileShare.None holds the source exclusively until the copy finishes. If destination
             // is the same path, opening it again fails before anything is written.
-            using (FileStream fileOutputStream = new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.None, kBufferSize))
+            using (FileStream inputStream = new FileStream(source, FileMode.Open, FileAccess.Read, FileShare.None, kBufferSize))
             {
-                using (BinaryReader binaryWriter = new BinaryReader(fileOutputStream))
+                using (BinaryReader reader = new BinaryReader(inputStream))
                 {
                     // FileMode.Create truncates any existing destination, so an earlier output at
                     // that path is replaced and not appended to.
-                    using (FileStream fileOutputStream2 = new FileStream(destination, FileMode.Create, FileAccess.Write, FileShare.None, kBufferSize))
+                    using (FileStream outputStream = new FileStream(destination, FileMode.Create, FileAccess.Write, FileShare.None, kBufferSize))
                     {
-                        using (BinaryWriter binaryWriter2 = new BinaryWriter(fileOutputStream2))
+                        using (BinaryWriter writer = new BinaryWriter(outputStream))
                         {
                             string str = StringTable.StringAt671();
                             str += exportedCount + StringTable.StringAt663() + StringTable.StringAt672();
                             // The header goes in as raw UTF-8 bytes with no length prefix.
                             // BinaryWriter.Write(string) would add a length prefix, so it is not
                             // used.
-                            binaryWriter2.Write(Encoding.UTF8.GetBytes(str));
+                            writer.Write(Encoding.UTF8.GetBytes(str));
                             while (true)
                             {
                                 // Read returns 0 only at end of stream. A short read that is not
                                 // zero is written out and the loop goes on.
-                                int count = binaryWriter.Read(buffer, 0, kBufferSize);
+                                int count = reader.Read(buffer, 0, kBufferSize);
                                 if (count == 0)
                                 {
                                     break;
@@ -283,13 +283,13 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
 
                                 // Only count bytes are written. The tail of the buffer may still
                                 // hold data from an earlier, longer read.
-                                binaryWriter2.Write(buffer, 0, count);
+                                writer.Write(buffer, 0, count);
 
                             }
                             string strx = StringTable.StringAt673();
                             // The footer is written after the last chunk, so it always follows the
                             // copied body.
-                            binaryWriter2.Write(Encoding.UTF8.GetBytes(strx));
+                            writer.Write(Encoding.UTF8.GetBytes(strx));
 
                         }
                     }

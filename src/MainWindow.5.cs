@@ -448,10 +448,10 @@ namespace WelneLix
 
                     // Initialize with empty text opens the session for the current Notes user. Any
                     // failure here ends the conversion before a single file is touched.
-                    ncSessNcls = new Domino.NotesSessionClass();
-                    ncSessNcls.Initialize(StringTable.EmptyText());
+                    notesSession = new Domino.NotesSessionClass();
+                    notesSession.Initialize(StringTable.EmptyText());
 
-                    strNotesVersion = ncSessNcls.NotesVersion;
+                    strNotesVersion = notesSession.NotesVersion;
                     strNotesVersion = strNotesVersion.Replace(StringTable.StringAt572(), StringTable.EmptyText());
                     // Substring(0, 3) throws on a version string shorter than three characters.
                     // The catch then reports the session error and abandons the whole run.
@@ -527,7 +527,7 @@ namespace WelneLix
                                     // opened.
                                     String strDataBase_ODS_FileName = StringTable.StringAt576() + strItemDbName + StringTable.StringAt577();
 
-                                    sess_dbitem = ncSessNcls.GetDatabase(StringTable.EmptyText(), strDataBase_ODS_FileName, true);
+                                    sess_dbitem = notesSession.GetDatabase(StringTable.EmptyText(), strDataBase_ODS_FileName, true);
                                     // A new database is made from the template at the output path for
                                     // the first entry; the later ones are written into that one.
                                     // The ACL entry is then granted reader access on it.
@@ -551,7 +551,7 @@ namespace WelneLix
                                 String strSource_ODS_Database = outputPathBox.Text + StringTable.PathSeparator() + mboxFileName + StringTable.StringAt491();
                                 String strDataBase_ODS_FileName = StringTable.StringAt576() + strItemDbName + StringTable.StringAt577();
 
-                                sess_dbitem = ncSessNcls.GetDatabase(StringTable.EmptyText(), strDataBase_ODS_FileName, true);
+                                sess_dbitem = notesSession.GetDatabase(StringTable.EmptyText(), strDataBase_ODS_FileName, true);
                                 sess_db_doc = sess_dbitem.CreateFromTemplate(StringTable.EmptyText(), strSource_ODS_Database, true, 0);
 
                                 sess_db_doc.GrantAccess(StringTable.StringAt578(), Domino.ACLLEVEL.ACLLEVEL_READER);
@@ -584,7 +584,7 @@ namespace WelneLix
 
                 try
                 {
-                    ncSessNcls = null;
+                    notesSession = null;
                 }
                 catch
                 {

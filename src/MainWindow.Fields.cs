@@ -166,7 +166,7 @@ namespace WelneLix
 
         #region Notes
 
-        private Domino.NotesSessionClass ncSessNcls;
+        private Domino.NotesSessionClass notesSession;
         private Domino.NotesDatabase sess_db_doc;
         private object sess_doc;
 

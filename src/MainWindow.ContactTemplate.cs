@@ -236,7 +236,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
             {
                 // NextDouble is in [0, 1), so 26 * x + 65 lies in [65, 91) and the floor is
                 // 65..90, the codes of 'A'..'Z'. For example, x = 0.5 gives 78, which is 'N'.
-                char letter = Convert.ToChar(Convert.ToInt32(Math.Floor((double)(26.0f * this.random.NextDouble() + 65.0f))));
+                char letter = Convert.ToChar(Convert.ToInt32(Math.Floor(26.0f * this.random.NextDouble() + 65.0f)));
                 builder.Append(letter);
             }
             return builder.ToString().ToUpper();

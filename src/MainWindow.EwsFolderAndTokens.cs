@@ -703,7 +703,7 @@ namespace WelneLix
         /// After that, t3.Result still blocks until the task finishes, so the timeout only limits
         /// the polling.
         /// </summary>
-        public bool RefreshAdminTargetTok()
+        public bool RefreshAdminTargetToken()
         {
             try
             {
@@ -738,7 +738,7 @@ namespace WelneLix
         /// silent refresh then needs an account already in that client's cache, or it throws and
         /// the method returns -1.
         /// </summary>
-        public async Task<int> Tab1ELogin1AdminTarget()
+        public async Task<int> AcquireTargetTokenSilentAsync()
         {
             try
             {
@@ -761,7 +761,7 @@ namespace WelneLix
                 MainWindow.Constants.resultTarget = await MainWindow.Constants.clientApplicationTarget.AcquireTokenSilent(Scopes, accounts.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().ConfigureAwait(false);
 
                 // iAsyncThreadRet is set on success and on failure alike and is returned: 1 on
-                // success, -1 on failure. RefreshAdminTargetTok does not run this method.
+                // success, -1 on failure. RefreshAdminTargetToken does not run this method.
                 MainWindow.Constants.iAsyncThreadRet = 1;
             }
             catch (Exception )
@@ -771,7 +771,7 @@ namespace WelneLix
             return MainWindow.Constants.iAsyncThreadRet;
         }
 
-        public bool RefreshOTar(string strUserEmailAdd)
+        public bool RefreshUserTargetToken(string strUserEmailAdd)
         {
             try
             {

@@ -64,13 +64,13 @@ partial class MainWindow
                     // Impersonation uses the admin token refresh, while the signed-in path
                     // refreshes the token for TargetAcct; either failure ends the method with
                     // null.
-                    if (RefreshAdminTargetTok() == false)
+                    if (RefreshAdminTargetToken() == false)
                     {
                         AppendLineToFile(StringTable.GetString1535(), ErrTip);
                         return null;
                     }
                 }
-                else if (!RefreshOTar(TargetAcct))
+                else if (!RefreshUserTargetToken(TargetAcct))
                 {
                     AppendLineToFile(StringTable.GetString1535(), ErrTip);
                     return null;
@@ -124,13 +124,13 @@ partial class MainWindow
             {
                 if (ImpersonateUsersCheckBox.Checked)
                 {
-                    if (RefreshAdminTargetTok() == false)
+                    if (RefreshAdminTargetToken() == false)
                     {
                         AppendLineToFile(StringTable.GetString1535(), ErrTip);
                         return null;
                     }
                 }
-                else if (!RefreshOTar(TargetAcct))
+                else if (!RefreshUserTargetToken(TargetAcct))
                 {
                     AppendLineToFile(StringTable.GetString1535(), ErrTip);
                     return null;
@@ -202,13 +202,13 @@ partial class MainWindow
             {
                 if (ImpersonateUsersCheckBox.Checked)
                 {
-                    if (RefreshAdminTargetTok() == false)
+                    if (RefreshAdminTargetToken() == false)
                     {
                         AppendLineToFile(StringTable.GetString1541(), ErrTip);
                         return null;
                     }
                 }
-                else if (!RefreshOTar(TargetAcct))
+                else if (!RefreshUserTargetToken(TargetAcct))
                 {
                     AppendLineToFile(StringTable.GetString1541(), ErrTip);
                     return null;

@@ -584,10 +584,10 @@ namespace WelneLix
                     {
                         // The sign-in is renewed before the retry; posting again on the old token
                         // would fail the same way. The admin refresh matches Users[...], and
-                        // RefreshOTar matches Me for targetAccount.
+                        // RefreshUserTargetToken matches Me for targetAccount.
                         if (ImpersonateUsersCheckBox.Checked)
                         {
-                            if (!RefreshAdminTargetTok())
+                            if (!RefreshAdminTargetToken())
                             {
                                 SetStatusText(StringTable.GetString1580(), statusFlag);
                                 // A failed renewal ends this contact with null and does not try
@@ -597,7 +597,7 @@ namespace WelneLix
                         }
                         else
                         {
-                            if (!RefreshOTar(targetAccount))
+                            if (!RefreshUserTargetToken(targetAccount))
                             {
                                 SetStatusText(StringTable.GetString1580(), statusFlag);
                                 return null;
@@ -652,10 +652,10 @@ namespace WelneLix
                     if (IsTokenError(errorMessage))
                     {
                         // The renewal is chosen the same way as the post target: admin renewal
-                        // when impersonating, otherwise RefreshOTar for targetAccount.
+                        // when impersonating, otherwise RefreshUserTargetToken for targetAccount.
                         if (ImpersonateUsersCheckBox.Checked)
                         {
-                            if (!RefreshAdminTargetTok())
+                            if (!RefreshAdminTargetToken())
                             {
                                 // This uses a different message from the default-folder branch, so
                                 // the status shows which kind of target failed to renew.
@@ -665,7 +665,7 @@ namespace WelneLix
                         }
                         else
                         {
-                            if (!RefreshOTar(targetAccount))
+                            if (!RefreshUserTargetToken(targetAccount))
                             {
                                 SetStatusText(StringTable.GetString1581(), statusFlag);
                                 return null;

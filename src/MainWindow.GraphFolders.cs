@@ -62,7 +62,7 @@ namespace WelneLix
                     {
                         if (ImpersonateUsersCheckBox.Checked == true)
                         {
-                            if (!RefreshAdminTargetTok())
+                            if (!RefreshAdminTargetToken())
                             {
                                 AppendLineToFile(StringTable.StringAt846(), strReportPath);
                                 return null;
@@ -70,11 +70,11 @@ namespace WelneLix
                         }
                         else
                         {
-                            // RefreshOTar is called with the signed-in user's address, while
-                            // RefreshAdminTargetTok takes no user; the two modes renew different
+                            // RefreshUserTargetToken is called with the signed-in user's address, while
+                            // RefreshAdminTargetToken takes no user; the two modes renew different
                             // tokens, so the branch must follow the same checkbox that chose
                             // Users[id] or Me.
-                            if (!RefreshOTar(strUserEmailAdd) == true)
+                            if (!RefreshUserTargetToken(strUserEmailAdd) == true)
                             {
                                 AppendLineToFile(StringTable.StringAt846(), strReportPath);
                                 return null;
@@ -145,7 +145,7 @@ namespace WelneLix
                             {
                                 if (ImpersonateUsersCheckBox.Checked == true)
                                 {
-                                    if (!RefreshAdminTargetTok())
+                                    if (!RefreshAdminTargetToken())
                                     {
                                         AppendLineToFile(StringTable.StringAt849(), strReportPath);
                                         break;
@@ -153,7 +153,7 @@ namespace WelneLix
                                 }
                                 else
                                 {
-                                    if (!RefreshOTar(strUserEmailAdd) == true)
+                                    if (!RefreshUserTargetToken(strUserEmailAdd) == true)
                                     {
                                         AppendLineToFile(StringTable.StringAt849(), strReportPath);
                                         break;
@@ -220,7 +220,7 @@ namespace WelneLix
                     {
                         if (ImpersonateUsersCheckBox.Checked == true)
                         {
-                            if (!RefreshAdminTargetTok())
+                            if (!RefreshAdminTargetToken())
                             {
                                 AppendLineToFile(StringTable.StringAt850(), strReportPath);
                                 return null;
@@ -228,7 +228,7 @@ namespace WelneLix
                         }
                         else
                         {
-                            if (!RefreshOTar(strUserEmailAdd) == true)
+                            if (!RefreshUserTargetToken(strUserEmailAdd) == true)
                             {
                                 AppendLineToFile(StringTable.StringAt851(), strReportPath);
                                 return null;
@@ -296,7 +296,7 @@ namespace WelneLix
                             {
                                 if (ImpersonateUsersCheckBox.Checked == true)
                                 {
-                                    if (!RefreshAdminTargetTok())
+                                    if (!RefreshAdminTargetToken())
                                     {
                                         AppendLineToFile(StringTable.StringAt850(), strReportPath);
                                         break;
@@ -304,7 +304,7 @@ namespace WelneLix
                                 }
                                 else
                                 {
-                                    if (!RefreshOTar(strUserEmailAdd) == true)
+                                    if (!RefreshUserTargetToken(strUserEmailAdd) == true)
                                     {
                                         AppendLineToFile(StringTable.StringAt852(), strReportPath);
                                         break;
@@ -498,7 +498,7 @@ namespace WelneLix
                     {
                         if (ImpersonateUsersCheckBox.Checked == true)
                         {
-                            if (!RefreshAdminTargetTok())
+                            if (!RefreshAdminTargetToken())
                             {
                                 AppendLineToFile(StringTable.StringAt857(), strReportPath);
                                 // The root marker is returned here as the failure value, the same
@@ -509,7 +509,7 @@ namespace WelneLix
                         }
                         else
                         {
-                            if (!RefreshOTar(strUserEmailAdd) == true)
+                            if (!RefreshUserTargetToken(strUserEmailAdd) == true)
                             {
                                 AppendLineToFile(StringTable.StringAt857(), strReportPath);
                                 return StringTable.RootDir();
@@ -591,7 +591,7 @@ namespace WelneLix
                 {
                     if (ImpersonateUsersCheckBox.Checked == true)
                     {
-                        if (!RefreshAdminTargetTok())
+                        if (!RefreshAdminTargetToken())
                         {
                             AppendLineToFile(StringTable.StringAt859(), strReportPath);
                             return StringTable.RootDir();
@@ -599,7 +599,7 @@ namespace WelneLix
                     }
                     else
                     {
-                        if (!RefreshOTar(strUserEmailAdd) == true)
+                        if (!RefreshUserTargetToken(strUserEmailAdd) == true)
                         {
                             AppendLineToFile(StringTable.StringAt859(), strReportPath);
                             return StringTable.RootDir();

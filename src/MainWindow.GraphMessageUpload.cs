@@ -526,7 +526,7 @@ namespace WelneLix
                             {
                                 // Under impersonation, a failed admin refresh stops this message
                                 // and returns null.
-                                if (!RefreshAdminTargetTok())
+                                if (!RefreshAdminTargetToken())
                                 {
                                     AppendLineToFile(StringTable.GetString1568(), logFile);
                                     return null;
@@ -655,7 +655,7 @@ namespace WelneLix
                                             // A failed admin refresh at this point returns null,
                                             // even though the message was already created in the
                                             // mailbox.
-                                            if (!RefreshAdminTargetTok())
+                                            if (!RefreshAdminTargetToken())
                                             {
                                                 AppendLineToFile(StringTable.GetString1573(), logFile);
                                                 return null;
@@ -772,7 +772,7 @@ namespace WelneLix
                                             {
                                                 if (ImpersonateUsersCheckBox.Checked)
                                                 {
-                                                    if (!RefreshAdminTargetTok())
+                                                    if (!RefreshAdminTargetToken())
                                                     {
                                                         AppendLineToFile(StringTable.GetString1574(), logFile);
                                                         // Returns null even though the message already

@@ -515,7 +515,7 @@ namespace WelneLix
                             {
                                 // In admin mode, a failed token refresh abandons this item and
                                 // returns null; after a renewal the retry uses the new client.
-                                if (!RefreshAdminTargetTok())
+                                if (!RefreshAdminTargetToken())
                                 {
                                     AppendLineToFile(StringTable.GetString1568(), ex_log_filename);
                                     return null;
@@ -646,7 +646,7 @@ namespace WelneLix
                                             // exists.
                                             if (ImpersonateUsersCheckBox.Checked)
                                             {
-                                                if (!RefreshAdminTargetTok())
+                                                if (!RefreshAdminTargetToken())
                                                 {
                                                     AppendLineToFile(StringTable.GetString1573(), ex_log_filename);
                                                     return null;
@@ -769,7 +769,7 @@ namespace WelneLix
                                                     {
                                                         // Same rule as before: a refresh failure returns
                                                         // null after the message has already been stored.
-                                                        if (!RefreshAdminTargetTok())
+                                                        if (!RefreshAdminTargetToken())
                                                         {
                                                             AppendLineToFile(StringTable.GetString1574(), ex_log_filename);
                                                             return null;

@@ -11,11 +11,11 @@ namespace WelneLix;
 partial class MainWindow
 {
     /// <summary>
-    /// Uploads every attachment of the archived appointment to the already-created event getUpID;
+    /// Uploads every attachment of the archived appointment to the already-created event eventId;
     /// returns only the last attachment posted, or null if there are none or the upload never
     /// succeeds.
     /// </summary>
-    private async Task<Attachment?> CalAttach(MapiCalendar calItem, string TargetAcct, string getUpID, string UpUser, string toFolder, string ErrTip)
+    private async Task<Attachment?> PostEventAttachmentsAsync(MapiCalendar calItem, string targetAccount, string eventId, string mailboxUser, string calendarId, string logFolder)
     {
         Attachment? _postedAttach = null;
         List<Attachment> sAttachments = new List<Attachment>();
@@ -34,25 +34,25 @@ partial class MainWindow
                 };
                 sAttachments.Add(_attach2);
             }
-            // Impersonation addresses the event through Users[UpUser]; otherwise it goes through
-            // Me, the signed-in account, and UpUser is not used.
+            // Impersonation addresses the event through Users[mailboxUser]; otherwise it goes through
+            // Me, the signed-in account, and mailboxUser is not used.
             if (ImpersonateUsersCheckBox.Checked)
                 foreach (var at in sAttachments)
                 {
-                    _postedAttach = await Constants.graphClientTarget.Users[UpUser].Events[getUpID].Attachments.PostAsync(at);
+                    _postedAttach = await Constants.graphClientTarget.Users[mailboxUser].Events[eventId].Attachments.PostAsync(at);
                     postedCount++;
                 }
             else
                 foreach (var at in sAttachments)
                 {
-                    _postedAttach = await Constants.graphClientTarget.Me.Events[getUpID].Attachments.PostAsync(at);
+                    _postedAttach = await Constants.graphClientTarget.Me.Events[eventId].Attachments.PostAsync(at);
                     postedCount++;
                 }
         }
         catch (Exception _retriErrTarget)
         {
             string strerrTarget = string.Format(Constants.TWELVE, _retriErrTarget);
-            AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1534(), ErrTip);
+            AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1534(), logFolder);
             // Only errors whose text contains one of these markers get a token refresh and a
             // second pass; any other error is logged once and the method returns what was posted
             // so far.
@@ -62,17 +62,17 @@ partial class MainWindow
                 if (ImpersonateUsersCheckBox.Checked)
                 {
                     // Impersonation uses the admin token refresh, while the signed-in path
-                    // refreshes the token for TargetAcct; either failure ends the method with
+                    // refreshes the token for targetAccount; either failure ends the method with
                     // null.
                     if (RefreshAdminTargetToken() == false)
                     {
-                        AppendLineToFile(StringTable.GetString1535(), ErrTip);
+                        AppendLineToFile(StringTable.GetString1535(), logFolder);
                         return null;
                     }
                 }
-                else if (!RefreshUserTargetToken(TargetAcct))
+                else if (!RefreshUserTargetToken(targetAccount))
                 {
-                    AppendLineToFile(StringTable.GetString1535(), ErrTip);
+                    AppendLineToFile(StringTable.GetString1535(), logFolder);
                     return null;
                 }
 
@@ -83,15 +83,15 @@ partial class MainWindow
                     sAttachments.RemoveRange(0, postedCount);
                     if (ImpersonateUsersCheckBox.Checked)
                         foreach (FileAttachment at in sAttachments)
-                            _postedAttach = await Constants.graphClientTarget.Users[UpUser].Events[getUpID].Attachments.PostAsync(at);
+                            _postedAttach = await Constants.graphClientTarget.Users[mailboxUser].Events[eventId].Attachments.PostAsync(at);
                     else
                         foreach (FileAttachment at in sAttachments)
-                            _postedAttach = await Constants.graphClientTarget.Me.Events[getUpID].Attachments.PostAsync(at);
+                            _postedAttach = await Constants.graphClientTarget.Me.Events[eventId].Attachments.PostAsync(at);
                 }
                 catch (Exception _retryErrTarget)
                 {
                     string str_RetryErrTarget = string.Format(Constants.TWELVE, _retryErrTarget);
-                    AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1536(), ErrTip);
+                    AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1536(), logFolder);
                 }
             }
         }
@@ -101,7 +101,7 @@ partial class MainWindow
     /// Creates the event, then patches three extended properties onto it; returns the patched
     /// event, or null when creation fails, the patch fails, or a token refresh fails.
     /// </summary>
-    private async Task<Microsoft.Graph.Models.Event?> CalCrePost(Microsoft.Graph.Models.Event? caleventTarget, string TargetAcct, string UpUser, string toFolder, string ErrTip)
+    private async Task<Microsoft.Graph.Models.Event?> PostCalendarEventAsync(Microsoft.Graph.Models.Event? caleventTarget, string targetAccount, string mailboxUser, string calendarId, string logFolder)
     {
         Microsoft.Graph.Models.Event? eventadd = null;
         Microsoft.Graph.Models.Event? upd = null;
@@ -109,14 +109,14 @@ partial class MainWindow
         try
         {
             if (ImpersonateUsersCheckBox.Checked)
-                eventadd = await Constants.graphClientTarget.Users[UpUser].Calendars[toFolder].Events.PostAsync(caleventTarget);
+                eventadd = await Constants.graphClientTarget.Users[mailboxUser].Calendars[calendarId].Events.PostAsync(caleventTarget);
             else
-                eventadd = await Constants.graphClientTarget.Me.Calendars[toFolder].Events.PostAsync(caleventTarget);
+                eventadd = await Constants.graphClientTarget.Me.Calendars[calendarId].Events.PostAsync(caleventTarget);
         }
         catch (Exception _retriErrTarget)
         {
             string strerrTarget = string.Format(Constants.TWELVE, _retriErrTarget);
-            AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1534(), ErrTip);
+            AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1534(), logFolder);
             // Same marker test as for attachments: only a matching error triggers one refresh and
             // one more attempt, and a second failure is only logged.
             if ((strerrTarget.IndexOf(StringTable.StringAt839(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt840(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt841(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt842(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt843(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt844(), 0) != -1)
@@ -126,27 +126,27 @@ partial class MainWindow
                 {
                     if (RefreshAdminTargetToken() == false)
                     {
-                        AppendLineToFile(StringTable.GetString1535(), ErrTip);
+                        AppendLineToFile(StringTable.GetString1535(), logFolder);
                         return null;
                     }
                 }
-                else if (!RefreshUserTargetToken(TargetAcct))
+                else if (!RefreshUserTargetToken(targetAccount))
                 {
-                    AppendLineToFile(StringTable.GetString1535(), ErrTip);
+                    AppendLineToFile(StringTable.GetString1535(), logFolder);
                     return null;
                 }
 
                 try
                 {
                     if (ImpersonateUsersCheckBox.Checked)
-                        eventadd = await Constants.graphClientTarget.Users[UpUser].Calendars[toFolder].Events.PostAsync(caleventTarget);
+                        eventadd = await Constants.graphClientTarget.Users[mailboxUser].Calendars[calendarId].Events.PostAsync(caleventTarget);
                     else
-                        eventadd = await Constants.graphClientTarget.Me.Calendars[toFolder].Events.PostAsync(caleventTarget);
+                        eventadd = await Constants.graphClientTarget.Me.Calendars[calendarId].Events.PostAsync(caleventTarget);
                 }
                 catch (Exception _retryErrTarget)
                 {
                     string str_RetryErrTarget = string.Format(Constants.TWELVE, _retryErrTarget);
-                    AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1536(), ErrTip);
+                    AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1536(), logFolder);
                 }
             }
         }
@@ -185,16 +185,16 @@ partial class MainWindow
                     };
 
                 if (ImpersonateUsersCheckBox.Checked)
-                    upd = await Constants.graphClientTarget.Users[UpUser].Calendars[toFolder].Events[eventadd.Id].PatchAsync(upevt);
+                    upd = await Constants.graphClientTarget.Users[mailboxUser].Calendars[calendarId].Events[eventadd.Id].PatchAsync(upevt);
                 else
-                    upd = await Constants.graphClientTarget.Me.Calendars[toFolder].Events[eventadd.Id].PatchAsync(upevt);
+                    upd = await Constants.graphClientTarget.Me.Calendars[calendarId].Events[eventadd.Id].PatchAsync(upevt);
 
             }
         }
         catch (Exception _retriErrTarget)
         {
             string strerrTarget = string.Format(Constants.TWELVE, _retriErrTarget);
-            AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1540(), ErrTip);
+            AppendLineToFile(StringTable.GetRetryMessagePrefix() + strerrTarget + StringTable.GetString1540(), logFolder);
             // A patch failure whose text matches a marker refreshes the token and patches once
             // more with the same upevt and event id.
             if ((strerrTarget.IndexOf(StringTable.StringAt839(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt840(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt841(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt842(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt843(), 0) != -1) || (strerrTarget.IndexOf(StringTable.StringAt844(), 0) != -1)
@@ -204,13 +204,13 @@ partial class MainWindow
                 {
                     if (RefreshAdminTargetToken() == false)
                     {
-                        AppendLineToFile(StringTable.GetString1541(), ErrTip);
+                        AppendLineToFile(StringTable.GetString1541(), logFolder);
                         return null;
                     }
                 }
-                else if (!RefreshUserTargetToken(TargetAcct))
+                else if (!RefreshUserTargetToken(targetAccount))
                 {
-                    AppendLineToFile(StringTable.GetString1541(), ErrTip);
+                    AppendLineToFile(StringTable.GetString1541(), logFolder);
                     return null;
                 }
 
@@ -219,14 +219,14 @@ partial class MainWindow
                     // Reaching this retry means eventadd was not null, because the patch is only
                     // attempted when creation succeeded.
                     if (ImpersonateUsersCheckBox.Checked)
-                        upd = await Constants.graphClientTarget.Users[UpUser].Calendars[toFolder].Events[eventadd.Id].PatchAsync(upevt);
+                        upd = await Constants.graphClientTarget.Users[mailboxUser].Calendars[calendarId].Events[eventadd.Id].PatchAsync(upevt);
                     else
-                        upd = await Constants.graphClientTarget.Me.Calendars[toFolder].Events[eventadd.Id].PatchAsync(upevt);
+                        upd = await Constants.graphClientTarget.Me.Calendars[calendarId].Events[eventadd.Id].PatchAsync(upevt);
                 }
                 catch (Exception _retryErrTarget)
                 {
                     string str_RetryErrTarget = string.Format(Constants.TWELVE, _retryErrTarget);
-                    AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1542(), ErrTip);
+                    AppendLineToFile(StringTable.GetRetryMessagePrefix() + str_RetryErrTarget + StringTable.GetString1542(), logFolder);
                 }
             }
         }

@@ -52,9 +52,9 @@ namespace WelneLix
                     target.CalendarId = GraphFolderMade(CreateCalendarFolder(name, OutputDirectory, target.User, target.User));
                 Event graphEvent = ConvertMapiCalendarToGraphEvent(item.Calendar);
                 graphEvent.Attendees = ConvertRecipientsToAttendees(item.Calendar.Attendees);
-                Event posted = GraphUploaded(CalCrePost(graphEvent, target.User, target.User, target.CalendarId, OutputDirectory).GetAwaiter().GetResult());
+                Event posted = GraphUploaded(PostCalendarEventAsync(graphEvent, target.User, target.User, target.CalendarId, OutputDirectory).GetAwaiter().GetResult());
                 if (item.Calendar.Attachments.Count > 0)
-                    GraphUploaded(CalAttach(item.Calendar, target.User, posted.Id, target.User, target.CalendarId, OutputDirectory).GetAwaiter().GetResult());
+                    GraphUploaded(PostEventAttachmentsAsync(item.Calendar, target.User, posted.Id, target.User, target.CalendarId, OutputDirectory).GetAwaiter().GetResult());
                 return true;
             }
             if (target.MailFolderId == null)

@@ -363,9 +363,9 @@ inner body
                 Support.Get<CheckBox>(window, "MergeIntoSingleFolderCheckBox").Checked = true;
                 MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
                 Assert.Equal(calendarId, window.CreateCalendarFolder("Team", log, "alice.smith@example.com", ""));
-                Event posted = Run(() => (Task<Event>)Support.Call(window, "CalCrePost", graphEvent, "", "alice.smith@example.com", calendarId, log));
+                Event posted = Run(() => (Task<Event>)Support.Call(window, "PostCalendarEventAsync", graphEvent, "", "alice.smith@example.com", calendarId, log));
                 Assert.NotNull(posted);
-                Assert.NotNull(Run(() => (Task<Microsoft.Graph.Models.Attachment>)Support.Call(window, "CalAttach", appointment, "", posted.Id, "alice.smith@example.com", calendarId, log)));
+                Assert.NotNull(Run(() => (Task<Microsoft.Graph.Models.Attachment>)Support.Call(window, "PostEventAttachmentsAsync", appointment, "", posted.Id, "alice.smith@example.com", calendarId, log)));
 
                 Event stored = reader.Users["alice.smith@example.com"].Calendars[calendarId].Events[posted.Id].GetAsync().Result;
                 Assert.Equal("Team sync", stored.Subject);

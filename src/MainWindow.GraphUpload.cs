@@ -68,7 +68,7 @@ namespace WelneLix
                     target.MailFolderId = GraphMailFolder(target.User, StringTable.RootDir(), merge ? segments : new[] { CurrentTargetName }.Concat(segments));
             }
             // The store keeps no read flag; archived mail arrives read.
-            GraphUploaded(transform_to_o365mail_admin(item.Mail, Constants.graphClientTarget, target.MailFolderId, true, target.User, StringTable.aj(), OutputDirectory).GetAwaiter().GetResult());
+            GraphUploaded(TransformToOffice365MailAsync(item.Mail, Constants.graphClientTarget, target.MailFolderId, true, target.User, StringTable.aj(), OutputDirectory).GetAwaiter().GetResult());
             return true;
         }
 

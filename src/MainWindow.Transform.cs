@@ -18,7 +18,7 @@ namespace WelneLix
         /// attachments only after the message exists, because they need the id of the created
         /// message.
         /// </summary>
-        public async System.Threading.Tasks.Task<Microsoft.Graph.Models.Message> transform_to_o365mail_admin(Aspose.Email.MailMessage msgin, GraphServiceClient graphClient, string written_message_folder_id, bool msg_was_read, string targetUsername, string resourceDestination, string ex_log_filename)
+        public async System.Threading.Tasks.Task<Microsoft.Graph.Models.Message> TransformToOffice365MailAsync(Aspose.Email.MailMessage msgin, GraphServiceClient graphClient, string written_message_folder_id, bool msg_was_read, string targetUsername, string resourceDestination, string ex_log_filename)
         {
             // Set to true by either the message-level or the per-view linked resources; it is the
             // only thing that decides whether the second upload phase runs.

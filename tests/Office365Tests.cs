@@ -217,7 +217,7 @@ Content-Transfer-Encoding: base64
 JVBERi0xLjQ=
 --outer--
 ");
-                Message created = Run(() => window.transform_to_o365mail_admin(html, MainWindow.Constants.graphClientTarget, "inbox", true, "alice.smith@example.com", "", log));
+                Message created = Run(() => window.TransformToOffice365MailAsync(html, MainWindow.Constants.graphClientTarget, "inbox", true, "alice.smith@example.com", "", log));
                 Assert.NotNull(created);
 
                 Message stored = reader.Users["alice.smith@example.com"].MailFolders["inbox"].Messages[created.Id].GetAsync().Result;
@@ -284,10 +284,10 @@ inner body
                 }
 
                 // A message without a sender is not taken, and the log says why; a lapsed sign-in is renewed and the post repeated.
-                Assert.Null(Run(() => window.transform_to_o365mail_admin(Message("To: carol.white@example.com\nSubject: Draft\n\nbody\n"), MainWindow.Constants.graphClientTarget, "drafts", false, "carol.white@example.com", "", folder)));
+                Assert.Null(Run(() => window.TransformToOffice365MailAsync(Message("To: carol.white@example.com\nSubject: Draft\n\nbody\n"), MainWindow.Constants.graphClientTarget, "drafts", false, "carol.white@example.com", "", folder)));
                 Assert.Contains(App.Strings.StringTable.GetString1575(), File.ReadAllText(Path.Combine(folder, "ConversionLog.txt")));
                 MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new GraphServer.Token("standin.lapsed"));
-                Assert.NotNull(Run(() => window.transform_to_o365mail_admin(plain, MainWindow.Constants.graphClientTarget, "inbox", true, "carol.white@example.com", "", log)));
+                Assert.NotNull(Run(() => window.TransformToOffice365MailAsync(plain, MainWindow.Constants.graphClientTarget, "inbox", true, "carol.white@example.com", "", log)));
             });
         }
 

@@ -31,8 +31,7 @@ namespace WelneLix
                 // yields null, the silent call throws, and the outer catch ends the method without
                 // reaching a folder.
                 var result = authClient.AcquireTokenSilent(scopes, accounts.Result.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().Result;
-                string TokenStringGlobal = result.AccessToken;
-                oauthCredential = new Aspose.Email.Clients.OAuthNetworkCredential(TokenStringGlobal);
+                oauthCredential = new Aspose.Email.Clients.OAuthNetworkCredential(result.AccessToken);
 
                 //Connect to Exchange Online
                 if (oauthCredential != null)
@@ -63,8 +62,7 @@ namespace WelneLix
                             catch (Exception)
                             {
                             }
-                            Aspose.Email.Clients.Exchange.ExchangeMailboxInfo XYS = Client.GetMailboxInfo(mailboxUser);
-                            mailboxInfo = XYS;
+                            mailboxInfo = Client.GetMailboxInfo(mailboxUser);
                         }
                         catch
                         {
@@ -74,7 +72,6 @@ namespace WelneLix
                     }
                 }
 
-                Aspose.Email.Clients.Exchange.ExchangeFolderInfo targFolder = new Aspose.Email.Clients.Exchange.ExchangeFolderInfo();
                 try
                 {
                     string LocationFld = string.Empty;

@@ -319,7 +319,7 @@ namespace WelneLix
         /// 500000 bytes. Other post failures return the empty message created at the start.
         /// </summary>
         public async System.Threading.Tasks.Task<GraphMessage> CreateGraphMessageDraft(GraphServiceClient graphClientTarget, Aspose.Email.MailMessage mailMessage, 
-            string folderID, bool flag, string strTargetOutlookUserName, string id, string strReportPath)
+            string folderID, bool isRead, string strTargetOutlookUserName, string id, string strReportPath)
         {
             var draft = new GraphMessage();
             try
@@ -337,7 +337,7 @@ namespace WelneLix
                         BccRecipients = new List<Microsoft.Graph.Models.Recipient>(),
                         Attachments = new List<Microsoft.Graph.Models.Attachment>(),
                         HasAttachments = mailMessage.Attachments.Count > 0,
-                        IsRead = flag,
+                        IsRead = isRead,
                         InternetMessageHeaders = new List<InternetMessageHeader>()
                     };
 
@@ -467,15 +467,15 @@ namespace WelneLix
                     }
 
                     // Other headers set
-                    foreach (KeyValuePair<String, String> oneQV in mailMessage.Headers)
+                    foreach (KeyValuePair<String, String> header in mailMessage.Headers)
                     {
                         try
                         {
 
                             newMessage.InternetMessageHeaders.Add(new InternetMessageHeader
                             {
-                                Name = oneQV.Key,
-                                Value = oneQV.Value
+                                Name = header.Key,
+                                Value = header.Value
                             });
 
                         }
@@ -605,7 +605,7 @@ namespace WelneLix
         /// empty message unless the size check sets it to null.
         /// </summary>
         public async System.Threading.Tasks.Task<GraphMessage> CreateGraphMessage(GraphServiceClient graphClientTarget, Aspose.Email.MailMessage mailMessage,
-            string folderID, bool flag, string strTargetOutlookUserName, string id, string strReportPath)
+            string folderID, bool isRead, string strTargetOutlookUserName, string id, string strReportPath)
         {
             var graphMessageCreated = new GraphMessage();
             try
@@ -623,7 +623,7 @@ namespace WelneLix
                         BccRecipients = new List<Microsoft.Graph.Models.Recipient>(),
                         Attachments = new List<Microsoft.Graph.Models.Attachment>(),
                         HasAttachments = mailMessage.Attachments.Count > 0,
-                        IsRead = flag,
+                        IsRead = isRead,
                         InternetMessageHeaders = new List<InternetMessageHeader>()
                     };
 
@@ -750,15 +750,15 @@ namespace WelneLix
                     }
 
                     // Other headers set
-                    foreach (KeyValuePair<String, String> oneQV in mailMessage.Headers)
+                    foreach (KeyValuePair<String, String> header in mailMessage.Headers)
                     {
                         try
                         {
 
                             newMessage.InternetMessageHeaders.Add(new InternetMessageHeader
                             {
-                                Name = oneQV.Key,
-                                Value = oneQV.Value
+                                Name = header.Key,
+                                Value = header.Value
                             });
 
                         }
@@ -1240,7 +1240,7 @@ namespace WelneLix
         /// </summary>
         private static byte[] ReadMessageBlob(
     OleDbConnection conn,
-    string credential_StoreTable,
+    string tableName,
     string metadataId,
     string streamMetadataId,
     string wrappedEntityBlobId,
@@ -1248,7 +1248,7 @@ namespace WelneLix
     int mailboxId)
         {
             string query = StringTable.GetCachedString918() + wrappedEntityBlobId +
-                           StringTable.GetCachedString911() + credential_StoreTable +
+                           StringTable.GetCachedString911() + tableName +
                            StringTable.GetCachedString919() + metadataId +
                            StringTable.GetCachedString920() + streamMetadataId +
                            StringTable.GetCachedString917();

@@ -15,7 +15,7 @@ namespace WelneLix
         /// Nearly every step catches its own exception and only logs it, so a failed step leaves
         /// its default value and the upload still goes ahead.
         /// </summary>
-        private async System.Threading.Tasks.Task<Microsoft.Graph.Models.Message> UploadIMAPMessageAsync(System.String UPN, Aspose.Email.MailMessage sourceMessagesToUpload, System.String folderName, GraphServiceClient graphClientTarget, bool sourceMessagesToRead, System.String resourceId, System.String logFile)
+        private async System.Threading.Tasks.Task<Microsoft.Graph.Models.Message> UploadIMAPMessageAsync(System.String UPN, Aspose.Email.MailMessage sourceMessagesToUpload, System.String folderName, GraphServiceClient graphClientTarget, bool isRead, System.String resourceId, System.String logFile)
         {
             string OdataType;
             Exception ex;
@@ -434,7 +434,7 @@ namespace WelneLix
                             ContentType = bodyType,
                             Content = bodyText,
                         },
-                        IsRead = sourceMessagesToRead,
+                        IsRead = isRead,
                         ToRecipients = to,
                         CcRecipients = cc,
                         BccRecipients = bcc,
@@ -464,7 +464,7 @@ namespace WelneLix
                                 // draft. 0x0039 and 0x0E06 both receive sentDate, so the item
                                 // shows the source date instead of the upload time.
                                 Id = "Integer 0x0E07",
-                                Value = sourceMessagesToRead ? "1" : "0",
+                                Value = isRead ? "1" : "0",
                             },
                             new Microsoft.Graph.Models.SingleValueLegacyExtendedProperty
                             {

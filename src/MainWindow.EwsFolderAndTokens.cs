@@ -14,7 +14,7 @@ namespace WelneLix
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        private void ConnectAndResolveFolder(int ItemType, string mailboxUser, ref Aspose.Email.Clients.Exchange.ExchangeFolderInfo NotesFldrInfo, string OLFldrInfo, string fullFldrInfo, bool NotesNote, bool IsContact, bool IsCalendar, bool IsTask, bool IsNote, bool IsDrafts)
+        private void ConnectAndResolveFolder(int ItemType, string mailboxUser, ref Aspose.Email.Clients.Exchange.ExchangeFolderInfo targetFolder, string OLFldrInfo, string fullFldrInfo, bool NotesNote, bool IsContact, bool IsCalendar, bool IsTask, bool IsNote, bool IsDrafts)
         {
             try
             {
@@ -127,25 +127,25 @@ namespace WelneLix
                             // this chain. The last two tests look at OLFldrInfo rather than
                             // strOldNm.
                             if (strOldNm.ToLower().EndsWith(StringTable.StringAt784()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.NotesUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.NotesUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt782()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.TasksUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.TasksUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt571()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.InboxUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.InboxUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt775()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt777()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.DraftsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.DraftsUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt778()) || strOldNm.ToLower().EndsWith(StringTable.StringAt785()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.SentItemsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.SentItemsUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt776()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.OutboxUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.OutboxUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt810()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.JournalUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.JournalUri);
                             else if (OLFldrInfo.ToLower().EndsWith(StringTable.StringAt780()) || OLFldrInfo.ToLower().EndsWith(StringTable.StringAt811()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.CalendarUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.CalendarUri);
                             else if (OLFldrInfo.ToLower().EndsWith(StringTable.StringAt779()) || OLFldrInfo.ToLower().EndsWith(StringTable.StringAt812()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.ContactsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.ContactsUri);
                             else
                             {
                                 //First check the SUB folders for Standard folder names and subfolders and map to them.
@@ -165,13 +165,13 @@ namespace WelneLix
                                     // CreateFolder expect.
                                     LocationFld = LocationFld.Replace(StringTable.StringAt814(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    // Find-or-create: FolderExists sets NotesFldrInfo to null when
+                                    // Find-or-create: FolderExists sets targetFolder to null when
                                     // the folder is missing, and only then is the folder created.
                                     // Running this again therefore reuses the existing folder
                                     // instead of making a duplicate.
-                                    Client.FolderExists(mailboxInfo.NotesUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.NotesUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.NotesUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.NotesUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt815(), StringComparison.OrdinalIgnoreCase) != -1)//Tasks:2
                                 {
@@ -182,9 +182,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt816(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.TasksUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.TasksUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.TasksUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.TasksUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt817(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(INBOX + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Inbox:3
                                 {
@@ -203,9 +203,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt818(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.InboxUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.InboxUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.InboxUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.InboxUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt819(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Deleted_Items + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Deleted Items:4
                                 {
@@ -221,9 +221,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt820(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.DeletedItemsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.DeletedItemsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.DeletedItemsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.DeletedItemsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt821(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Drafts + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Drafts:5
                                 {
@@ -239,9 +239,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt822(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.DraftsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.DraftsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.DraftsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.DraftsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt823(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(StringTable.StringAt824(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Sent_Items + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Sent_Items:6
                                 {
@@ -262,9 +262,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt825(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.SentItemsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.SentItemsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.SentItemsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.SentItemsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt826(), StringComparison.OrdinalIgnoreCase) != -1)//Outbox:7
                                 {
@@ -275,9 +275,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt827(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.OutboxUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.OutboxUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.OutboxUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.OutboxUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt828(), StringComparison.OrdinalIgnoreCase) != -1)//Journal:8
                                 {
@@ -288,9 +288,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt829(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.JournalUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.JournalUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.JournalUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.JournalUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt830(), StringComparison.OrdinalIgnoreCase) != -1)//Junk:9
                                 {
@@ -301,9 +301,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt831(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.JunkeMailsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.JunkeMailsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.JunkeMailsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.JunkeMailsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt832(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Junk + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Calendar:10
                                 {
@@ -322,15 +322,15 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt833(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.CalendarUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
+                                    Client.FolderExists(mailboxInfo.CalendarUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
                                     {
                                         // Typed folder creation runs with slash separators off and
                                         // switches them back on right after. If CreateFolder
                                         // throws, the flag stays false until the next call sets it
                                         // to true again at line 38.
                                         Client.UseSlashAsFolderSeparator = false;
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.CalendarUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
+                                        targetFolder = Client.CreateFolder(mailboxInfo.CalendarUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                         Client.UseSlashAsFolderSeparator = true;
                                     }
                                 }
@@ -348,11 +348,11 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt835(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.ContactsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
+                                    Client.FolderExists(mailboxInfo.ContactsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
                                     {
                                         Client.UseSlashAsFolderSeparator = false;
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.ContactsUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
+                                        targetFolder = Client.CreateFolder(mailboxInfo.ContactsUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
                                         Client.UseSlashAsFolderSeparator = true;
                                     }
                                 }
@@ -367,15 +367,15 @@ namespace WelneLix
                                         string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                                         try
                                         {
-                                            Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out NotesFldrInfo);
-                                            if (NotesFldrInfo == null)
-                                                NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation);
+                                            Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out targetFolder);
+                                            if (targetFolder == null)
+                                                targetFolder = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation);
                                         }
                                         catch
                                         {
-                                            Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out NotesFldrInfo);
-                                            if (NotesFldrInfo == null)
-                                                NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName);
+                                            Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out targetFolder);
+                                            if (targetFolder == null)
+                                                targetFolder = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName);
                                         }
                                     }
                                     else
@@ -388,21 +388,21 @@ namespace WelneLix
                                             string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                                             try
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
                                             catch
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
@@ -412,21 +412,21 @@ namespace WelneLix
                                             string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                                             try
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
                                             catch
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
@@ -529,10 +529,10 @@ namespace WelneLix
                             // give "Import" + sep + "A" + sep + "B".
                             string Finalloc = CurrentTargetName + StringTable.StringAt540() + loc;
                             // For contacts and calendars the folder is only looked up, never
-                            // created. A missing folder leaves NotesFldrInfo null, and the caller
+                            // created. A missing folder leaves targetFolder null, and the caller
                             // gets that null.
                             Client.UseSlashAsFolderSeparator = false;
-                            Client.FolderExists(mailboxInfo.ContactsUri, Finalloc, out NotesFldrInfo);
+                            Client.FolderExists(mailboxInfo.ContactsUri, Finalloc, out targetFolder);
                             Client.UseSlashAsFolderSeparator = true;
                         }
                         else if (IsCalendar)
@@ -540,17 +540,17 @@ namespace WelneLix
                             string loc = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                             string Finalloc = CurrentTargetName + StringTable.StringAt540() + loc;
                             Client.UseSlashAsFolderSeparator = false;
-                            Client.FolderExists(mailboxInfo.CalendarUri, Finalloc, out NotesFldrInfo);
+                            Client.FolderExists(mailboxInfo.CalendarUri, Finalloc, out targetFolder);
                             Client.UseSlashAsFolderSeparator = true;
                         }
                         else
                         {
                             string loc = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                             string Finalloc = CurrentTargetName + StringTable.StringAt540() + loc;
-                            Client.FolderExists(mailboxInfo.RootUri, Finalloc, out NotesFldrInfo);
-                            if (NotesFldrInfo == null)
+                            Client.FolderExists(mailboxInfo.RootUri, Finalloc, out targetFolder);
+                            if (targetFolder == null)
                             {
-                                NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, Finalloc);
+                                targetFolder = Client.CreateFolder(mailboxInfo.RootUri, Finalloc);
                             }
                         }
                     }

@@ -328,7 +328,7 @@ namespace WelneLix
                                         // Typed folder creation runs with slash separators off and
                                         // switches them back on right after. If CreateFolder
                                         // throws, the flag stays false until the next call sets it
-                                        // to true again at line 38.
+                                        // to true again after connecting.
                                         Client.UseSlashAsFolderSeparator = false;
                                         targetFolder = Client.CreateFolder(mailboxInfo.CalendarUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                         Client.UseSlashAsFolderSeparator = true;
@@ -779,8 +779,8 @@ namespace WelneLix
 
                 Aspose.Email.Clients.Graph.FolderInfoCollection folders = MainWindow.Constants.clientTarget.ListFolders();
 
-                // The Graph client is built from resultTarget's current token. If the refresh at
-                // 661 has not finished yet, that token may be the old one.
+                // The Graph client is built from resultTarget's current token. If the refresh started
+                // above has not finished yet, that token may be the old one.
                 MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(MainWindow.Constants.resultTarget.AccessToken));
                 return true;
             }

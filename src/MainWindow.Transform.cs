@@ -476,7 +476,6 @@ namespace WelneLix
                     AppendLineToFile(string.Concat(Constants.SPACE, error_message, StringTable.GetString1575()), ex_log_filename);
                 }
 
-                Microsoft.Graph.Models.Message mail_item_out = null;
                 Microsoft.Graph.Models.Message msg_res = null;
 
                 // First post the message
@@ -530,7 +529,7 @@ namespace WelneLix
                                 // the refresh result nor the ListFolders result is checked.
                                 RefreshTargetAccessToken(resourceDestination);
                                 Constants.clientTarget.ResourceId = resourceDestination;
-                                var x_result = Constants.clientTarget.ListFolders();
+                                Constants.clientTarget.ListFolders();
                                 Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                 graphClient = Constants.graphClientTarget;
                             }
@@ -657,7 +656,7 @@ namespace WelneLix
                                             {
                                                 RefreshTargetAccessToken(resourceDestination);
                                                 Constants.clientTarget.ResourceId = resourceDestination;
-                                                var x_result = Constants.clientTarget.ListFolders();
+                                                Constants.clientTarget.ListFolders();
                                                 Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                 // The replaced client is kept for the rest of this
                                                 // method's uploads as well as for later items.
@@ -780,7 +779,7 @@ namespace WelneLix
                                                     {
                                                         RefreshTargetAccessToken(resourceDestination);
                                                         Constants.clientTarget.ResourceId = resourceDestination;
-                                                        var x_result = Constants.clientTarget.ListFolders();
+                                                        Constants.clientTarget.ListFolders();
                                                         Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                         graphClient = Constants.graphClientTarget;
                                                     }
@@ -818,8 +817,7 @@ namespace WelneLix
 
                 // Failures of the inline uploads do not clear msg_res, so the created message is
                 // returned even when some images are missing.
-                mail_item_out = msg_res;
-                return mail_item_out;
+                return msg_res;
             }
             catch (System.Exception om_ex)
             {

@@ -18,7 +18,7 @@ namespace WelneLix
         /// attachments only after the message exists, because they need the id of the created
         /// message.
         /// </summary>
-        public async System.Threading.Tasks.Task<Microsoft.Graph.Models.Message> transform_to_o365mail_admin(Aspose.Email.MailMessage msgin, GraphServiceClient graphClient, string written_message_folder_id, bool msg_was_read, string targetUsername, string resourceDestination, string ex_log_filename)
+        public async System.Threading.Tasks.Task<Microsoft.Graph.Models.Message> TransformToOffice365MailAsync(Aspose.Email.MailMessage msgin, GraphServiceClient graphClient, string written_message_folder_id, bool msg_was_read, string targetUsername, string resourceDestination, string ex_log_filename)
         {
             // Set to true by either the message-level or the per-view linked resources; it is the
             // only thing that decides whether the second upload phase runs.
@@ -476,7 +476,6 @@ namespace WelneLix
                     AppendLineToFile(string.Concat(Constants.SPACE, error_message, StringTable.GetString1575()), ex_log_filename);
                 }
 
-                Microsoft.Graph.Models.Message mail_item_out = null;
                 Microsoft.Graph.Models.Message msg_res = null;
 
                 // First post the message
@@ -515,7 +514,7 @@ namespace WelneLix
                             {
                                 // In admin mode, a failed token refresh abandons this item and
                                 // returns null; after a renewal the retry uses the new client.
-                                if (!RefreshAdminTargetTok())
+                                if (!RefreshAdminTargetToken())
                                 {
                                     AppendLineToFile(StringTable.GetString1568(), ex_log_filename);
                                     return null;
@@ -530,7 +529,7 @@ namespace WelneLix
                                 // the refresh result nor the ListFolders result is checked.
                                 RefreshTargetAccessToken(resourceDestination);
                                 Constants.clientTarget.ResourceId = resourceDestination;
-                                var x_result = Constants.clientTarget.ListFolders();
+                                Constants.clientTarget.ListFolders();
                                 Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                 graphClient = Constants.graphClientTarget;
                             }
@@ -646,7 +645,7 @@ namespace WelneLix
                                             // exists.
                                             if (ImpersonateUsersCheckBox.Checked)
                                             {
-                                                if (!RefreshAdminTargetTok())
+                                                if (!RefreshAdminTargetToken())
                                                 {
                                                     AppendLineToFile(StringTable.GetString1573(), ex_log_filename);
                                                     return null;
@@ -657,7 +656,7 @@ namespace WelneLix
                                             {
                                                 RefreshTargetAccessToken(resourceDestination);
                                                 Constants.clientTarget.ResourceId = resourceDestination;
-                                                var x_result = Constants.clientTarget.ListFolders();
+                                                Constants.clientTarget.ListFolders();
                                                 Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                 // The replaced client is kept for the rest of this
                                                 // method's uploads as well as for later items.
@@ -769,7 +768,7 @@ namespace WelneLix
                                                     {
                                                         // Same rule as before: a refresh failure returns
                                                         // null after the message has already been stored.
-                                                        if (!RefreshAdminTargetTok())
+                                                        if (!RefreshAdminTargetToken())
                                                         {
                                                             AppendLineToFile(StringTable.GetString1574(), ex_log_filename);
                                                             return null;
@@ -780,7 +779,7 @@ namespace WelneLix
                                                     {
                                                         RefreshTargetAccessToken(resourceDestination);
                                                         Constants.clientTarget.ResourceId = resourceDestination;
-                                                        var x_result = Constants.clientTarget.ListFolders();
+                                                        Constants.clientTarget.ListFolders();
                                                         Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
                                                         graphClient = Constants.graphClientTarget;
                                                     }
@@ -818,8 +817,7 @@ namespace WelneLix
 
                 // Failures of the inline uploads do not clear msg_res, so the created message is
                 // returned even when some images are missing.
-                mail_item_out = msg_res;
-                return mail_item_out;
+                return msg_res;
             }
             catch (System.Exception om_ex)
             {

@@ -14,7 +14,7 @@ namespace WelneLix
 {
     public partial class MainWindow : System.Windows.Forms.Form
     {
-        private void ConnectAndResolveFolder(int ItemType, string mailboxUser, ref Aspose.Email.Clients.Exchange.ExchangeFolderInfo NotesFldrInfo, string OLFldrInfo, string fullFldrInfo, bool NotesNote, bool IsContact, bool IsCalendar, bool IsTask, bool IsNote, bool IsDrafts)
+        private void ConnectAndResolveFolder(int ItemType, string mailboxUser, ref Aspose.Email.Clients.Exchange.ExchangeFolderInfo targetFolder, string OLFldrInfo, string fullFldrInfo, bool NotesNote, bool IsContact, bool IsCalendar, bool IsTask, bool IsNote, bool IsDrafts)
         {
             try
             {
@@ -31,8 +31,7 @@ namespace WelneLix
                 // yields null, the silent call throws, and the outer catch ends the method without
                 // reaching a folder.
                 var result = authClient.AcquireTokenSilent(scopes, accounts.Result.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().Result;
-                string TokenStringGlobal = result.AccessToken;
-                oauthCredential = new Aspose.Email.Clients.OAuthNetworkCredential(TokenStringGlobal);
+                oauthCredential = new Aspose.Email.Clients.OAuthNetworkCredential(result.AccessToken);
 
                 //Connect to Exchange Online
                 if (oauthCredential != null)
@@ -63,8 +62,7 @@ namespace WelneLix
                             catch (Exception)
                             {
                             }
-                            Aspose.Email.Clients.Exchange.ExchangeMailboxInfo XYS = Client.GetMailboxInfo(mailboxUser);
-                            mailboxInfo = XYS;
+                            mailboxInfo = Client.GetMailboxInfo(mailboxUser);
                         }
                         catch
                         {
@@ -74,7 +72,6 @@ namespace WelneLix
                     }
                 }
 
-                Aspose.Email.Clients.Exchange.ExchangeFolderInfo targFolder = new Aspose.Email.Clients.Exchange.ExchangeFolderInfo();
                 try
                 {
                     string LocationFld = string.Empty;
@@ -130,25 +127,25 @@ namespace WelneLix
                             // this chain. The last two tests look at OLFldrInfo rather than
                             // strOldNm.
                             if (strOldNm.ToLower().EndsWith(StringTable.StringAt784()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.NotesUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.NotesUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt782()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.TasksUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.TasksUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt571()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.InboxUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.InboxUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt775()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt777()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.DraftsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.DraftsUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt778()) || strOldNm.ToLower().EndsWith(StringTable.StringAt785()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.SentItemsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.SentItemsUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt776()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.OutboxUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.OutboxUri);
                             else if (strOldNm.ToLower().EndsWith(StringTable.StringAt810()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.JournalUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.JournalUri);
                             else if (OLFldrInfo.ToLower().EndsWith(StringTable.StringAt780()) || OLFldrInfo.ToLower().EndsWith(StringTable.StringAt811()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.CalendarUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.CalendarUri);
                             else if (OLFldrInfo.ToLower().EndsWith(StringTable.StringAt779()) || OLFldrInfo.ToLower().EndsWith(StringTable.StringAt812()))
-                                NotesFldrInfo = Client.GetFolderInfo(mailboxInfo.ContactsUri);
+                                targetFolder = Client.GetFolderInfo(mailboxInfo.ContactsUri);
                             else
                             {
                                 //First check the SUB folders for Standard folder names and subfolders and map to them.
@@ -168,13 +165,13 @@ namespace WelneLix
                                     // CreateFolder expect.
                                     LocationFld = LocationFld.Replace(StringTable.StringAt814(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    // Find-or-create: FolderExists sets NotesFldrInfo to null when
+                                    // Find-or-create: FolderExists sets targetFolder to null when
                                     // the folder is missing, and only then is the folder created.
                                     // Running this again therefore reuses the existing folder
                                     // instead of making a duplicate.
-                                    Client.FolderExists(mailboxInfo.NotesUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.NotesUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.NotesUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.NotesUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt815(), StringComparison.OrdinalIgnoreCase) != -1)//Tasks:2
                                 {
@@ -185,9 +182,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt816(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.TasksUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.TasksUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.TasksUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.TasksUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt817(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(INBOX + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Inbox:3
                                 {
@@ -206,9 +203,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt818(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.InboxUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.InboxUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.InboxUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.InboxUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt819(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Deleted_Items + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Deleted Items:4
                                 {
@@ -224,9 +221,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt820(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.DeletedItemsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.DeletedItemsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.DeletedItemsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.DeletedItemsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt821(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Drafts + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Drafts:5
                                 {
@@ -242,9 +239,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt822(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.DraftsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.DraftsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.DraftsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.DraftsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt823(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(StringTable.StringAt824(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Sent_Items + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Sent_Items:6
                                 {
@@ -265,9 +262,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt825(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.SentItemsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.SentItemsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.SentItemsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.SentItemsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt826(), StringComparison.OrdinalIgnoreCase) != -1)//Outbox:7
                                 {
@@ -278,9 +275,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt827(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.OutboxUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.OutboxUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.OutboxUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.OutboxUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt828(), StringComparison.OrdinalIgnoreCase) != -1)//Journal:8
                                 {
@@ -291,9 +288,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt829(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.JournalUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.JournalUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.JournalUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.JournalUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt830(), StringComparison.OrdinalIgnoreCase) != -1)//Junk:9
                                 {
@@ -304,9 +301,9 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt831(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.JunkeMailsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.JunkeMailsUri, FinalLocation);
+                                    Client.FolderExists(mailboxInfo.JunkeMailsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
+                                        targetFolder = Client.CreateFolder(mailboxInfo.JunkeMailsUri, FinalLocation);
                                 }
                                 else if (LocationFld.IndexOf(StringTable.StringAt832(), StringComparison.OrdinalIgnoreCase) != -1 || LocationFld.IndexOf(Junk + StringTable.aO(), StringComparison.OrdinalIgnoreCase) != -1)//Calendar:10
                                 {
@@ -325,15 +322,15 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt833(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.CalendarUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
+                                    Client.FolderExists(mailboxInfo.CalendarUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
                                     {
                                         // Typed folder creation runs with slash separators off and
                                         // switches them back on right after. If CreateFolder
                                         // throws, the flag stays false until the next call sets it
-                                        // to true again at line 38.
+                                        // to true again after connecting.
                                         Client.UseSlashAsFolderSeparator = false;
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.CalendarUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
+                                        targetFolder = Client.CreateFolder(mailboxInfo.CalendarUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                         Client.UseSlashAsFolderSeparator = true;
                                     }
                                 }
@@ -351,11 +348,11 @@ namespace WelneLix
                                     }
                                     LocationFld = LocationFld.Replace(StringTable.StringAt835(), StringTable.aj());
                                     string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
-                                    Client.FolderExists(mailboxInfo.ContactsUri, FinalLocation, out NotesFldrInfo);
-                                    if (NotesFldrInfo == null)
+                                    Client.FolderExists(mailboxInfo.ContactsUri, FinalLocation, out targetFolder);
+                                    if (targetFolder == null)
                                     {
                                         Client.UseSlashAsFolderSeparator = false;
-                                        NotesFldrInfo = Client.CreateFolder(mailboxInfo.ContactsUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
+                                        targetFolder = Client.CreateFolder(mailboxInfo.ContactsUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
                                         Client.UseSlashAsFolderSeparator = true;
                                     }
                                 }
@@ -370,15 +367,15 @@ namespace WelneLix
                                         string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                                         try
                                         {
-                                            Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out NotesFldrInfo);
-                                            if (NotesFldrInfo == null)
-                                                NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation);
+                                            Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out targetFolder);
+                                            if (targetFolder == null)
+                                                targetFolder = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation);
                                         }
                                         catch
                                         {
-                                            Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out NotesFldrInfo);
-                                            if (NotesFldrInfo == null)
-                                                NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName);
+                                            Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out targetFolder);
+                                            if (targetFolder == null)
+                                                targetFolder = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName);
                                         }
                                     }
                                     else
@@ -391,21 +388,21 @@ namespace WelneLix
                                             string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                                             try
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
                                             catch
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Contact);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
@@ -415,21 +412,21 @@ namespace WelneLix
                                             string FinalLocation = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                                             try
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, FinalLocation, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, FinalLocation, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
                                             catch
                                             {
-                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out NotesFldrInfo);
-                                                if (NotesFldrInfo == null)
+                                                Client.FolderExists(mailboxInfo.RootUri, currentFolderName, out targetFolder);
+                                                if (targetFolder == null)
                                                 {
                                                     Client.UseSlashAsFolderSeparator = false;
-                                                    NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
+                                                    targetFolder = Client.CreateFolder(mailboxInfo.RootUri, currentFolderName, Aspose.Email.Clients.Exchange.ExchangeFolderType.Appointment);
                                                     Client.UseSlashAsFolderSeparator = true;
                                                 }
                                             }
@@ -532,10 +529,10 @@ namespace WelneLix
                             // give "Import" + sep + "A" + sep + "B".
                             string Finalloc = CurrentTargetName + StringTable.StringAt540() + loc;
                             // For contacts and calendars the folder is only looked up, never
-                            // created. A missing folder leaves NotesFldrInfo null, and the caller
+                            // created. A missing folder leaves targetFolder null, and the caller
                             // gets that null.
                             Client.UseSlashAsFolderSeparator = false;
-                            Client.FolderExists(mailboxInfo.ContactsUri, Finalloc, out NotesFldrInfo);
+                            Client.FolderExists(mailboxInfo.ContactsUri, Finalloc, out targetFolder);
                             Client.UseSlashAsFolderSeparator = true;
                         }
                         else if (IsCalendar)
@@ -543,17 +540,17 @@ namespace WelneLix
                             string loc = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                             string Finalloc = CurrentTargetName + StringTable.StringAt540() + loc;
                             Client.UseSlashAsFolderSeparator = false;
-                            Client.FolderExists(mailboxInfo.CalendarUri, Finalloc, out NotesFldrInfo);
+                            Client.FolderExists(mailboxInfo.CalendarUri, Finalloc, out targetFolder);
                             Client.UseSlashAsFolderSeparator = true;
                         }
                         else
                         {
                             string loc = LocationFld.Replace(StringTable.aO(), StringTable.StringAt540());
                             string Finalloc = CurrentTargetName + StringTable.StringAt540() + loc;
-                            Client.FolderExists(mailboxInfo.RootUri, Finalloc, out NotesFldrInfo);
-                            if (NotesFldrInfo == null)
+                            Client.FolderExists(mailboxInfo.RootUri, Finalloc, out targetFolder);
+                            if (targetFolder == null)
                             {
-                                NotesFldrInfo = Client.CreateFolder(mailboxInfo.RootUri, Finalloc);
+                                targetFolder = Client.CreateFolder(mailboxInfo.RootUri, Finalloc);
                             }
                         }
                     }
@@ -703,7 +700,7 @@ namespace WelneLix
         /// After that, t3.Result still blocks until the task finishes, so the timeout only limits
         /// the polling.
         /// </summary>
-        public bool RefreshAdminTargetTok()
+        public bool RefreshAdminTargetToken()
         {
             try
             {
@@ -738,7 +735,7 @@ namespace WelneLix
         /// silent refresh then needs an account already in that client's cache, or it throws and
         /// the method returns -1.
         /// </summary>
-        public async Task<int> Tab1ELogin1AdminTarget()
+        public async Task<int> AcquireTargetTokenSilentAsync()
         {
             try
             {
@@ -761,7 +758,7 @@ namespace WelneLix
                 MainWindow.Constants.resultTarget = await MainWindow.Constants.clientApplicationTarget.AcquireTokenSilent(Scopes, accounts.FirstOrDefault()).WithForceRefresh(true).ExecuteAsync().ConfigureAwait(false);
 
                 // iAsyncThreadRet is set on success and on failure alike and is returned: 1 on
-                // success, -1 on failure. RefreshAdminTargetTok does not run this method.
+                // success, -1 on failure. RefreshAdminTargetToken does not run this method.
                 MainWindow.Constants.iAsyncThreadRet = 1;
             }
             catch (Exception )
@@ -771,7 +768,7 @@ namespace WelneLix
             return MainWindow.Constants.iAsyncThreadRet;
         }
 
-        public bool RefreshOTar(string strUserEmailAdd)
+        public bool RefreshUserTargetToken(string strUserEmailAdd)
         {
             try
             {
@@ -782,8 +779,8 @@ namespace WelneLix
 
                 Aspose.Email.Clients.Graph.FolderInfoCollection folders = MainWindow.Constants.clientTarget.ListFolders();
 
-                // The Graph client is built from resultTarget's current token. If the refresh at
-                // 661 has not finished yet, that token may be the old one.
+                // The Graph client is built from resultTarget's current token. If the refresh started
+                // above has not finished yet, that token may be the old one.
                 MainWindow.Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(MainWindow.Constants.resultTarget.AccessToken));
                 return true;
             }

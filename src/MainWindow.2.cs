@@ -1647,7 +1647,7 @@ namespace WelneLix
             this.sourceHelpButton.Text = StringTable.StringAt367();
             this.sourceHelpButton.TextImageRelation = TextImageRelation.ImageBeforeText;
             this.sourceHelpButton.UseVisualStyleBackColor = false;
-            this.sourceHelpButton.Click += this.OnHelpClicked2;
+            this.sourceHelpButton.Click += this.OnSourceHelpClicked;
             //
             // menuItem1
             //

@@ -1182,7 +1182,7 @@ namespace WelneLix
             }
         }
 
-        private void OnHelpClicked2(object sender, EventArgs e)
+        private void OnSourceHelpClicked(object sender, EventArgs e)
         {
             Process.Start(new ProcessStartInfo(StringTable.GetCachedString1095()));
         }

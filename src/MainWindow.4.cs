@@ -394,7 +394,7 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// Starts RunConversion on a new thread and locks the credential, server and browse fields.
+        /// Starts UploadToExchange on a new thread and locks the credential, server and browse fields.
         /// Calls from a worker are marshalled to the UI thread.
         /// </summary>
         private void StartMailThread()
@@ -409,7 +409,7 @@ namespace WelneLix
                 else
                 {
                     actionButton.Enabled = true;
-                    workerThread = new Thread(new ThreadStart(RunConversion));
+                    workerThread = new Thread(new ThreadStart(UploadToExchange));
                     if (workerThread != null)
                     {
                         actionButton.Text = StringTable.Bb();

@@ -7,7 +7,7 @@ namespace WelneLix
 {
 	public partial class MainWindow : System.Windows.Forms.Form
 	{
-        private void RunConversion()
+        private void UploadToExchange()
         {
             try
             {

@@ -521,7 +521,7 @@ namespace WelneLix
             }
         }
 
-        public void CheckPstSize(ref Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string strTreePath, string strCurrentFolder)
+        public void CheckPstSize(ref Aspose.Email.Storage.Pst.FolderInfo writeFolder, string strTreePath, string strCurrentFolder)
         {
             try
             {
@@ -574,9 +574,8 @@ namespace WelneLix
                     {
                         // The new store starts with a folder named after the last segment of
                         // CurrentSourcePath. If that path has no backslash, the name stays empty.
-                        Aspose.Email.Storage.Pst.FolderInfo sourceFolder = CurrentPst.RootFolder.AddSubFolder(sourceName);
-                        folderInfo_Write = sourceFolder;
-                        LastFolder = folderInfo_Write;
+                        writeFolder = CurrentPst.RootFolder.AddSubFolder(sourceName);
+                        LastFolder = writeFolder;
                     } catch
                     {
                     }
@@ -584,7 +583,7 @@ namespace WelneLix
                     {
                         // This walks strCurrentFolder one backslash-separated segment at a time.
                         // It reuses folders that already exist and creates missing ones, so
-                        // folderInfo_Write ends at the same relative folder inside the new PST.
+                        // writeFolder ends at the same relative folder inside the new PST.
                         // Because the parameter is by ref, the caller continues writing into that
                         // folder.
                         string remainingPath = strCurrentFolder;
@@ -597,17 +596,16 @@ namespace WelneLix
                             if (separatorIndex != -1)
                             {
                                 string folderPart = remainingPath.Substring(0, separatorIndex);
-                                Aspose.Email.Storage.Pst.FolderInfo existingFolder = folderInfo_Write.GetSubFolder(folderPart);
-                                if (existingFolder == null) folderInfo_Write = folderInfo_Write.AddSubFolder(folderPart); else folderInfo_Write = existingFolder;
+                                Aspose.Email.Storage.Pst.FolderInfo existingFolder = writeFolder.GetSubFolder(folderPart);
+                                if (existingFolder == null) writeFolder = writeFolder.AddSubFolder(folderPart); else writeFolder = existingFolder;
                                 remainingPath = remainingPath.Remove(0, separatorIndex + 1);
                             } else
                             {
-                                Aspose.Email.Storage.Pst.FolderInfo leafFolder = folderInfo_Write.GetSubFolder(remainingPath);
+                                Aspose.Email.Storage.Pst.FolderInfo leafFolder = writeFolder.GetSubFolder(remainingPath);
                                 if (leafFolder == null)
                                 {
-                                    Aspose.Email.Storage.Pst.FolderInfo createdFolder = folderInfo_Write.AddSubFolder(remainingPath);
-                                    folderInfo_Write = createdFolder;
-                                } else folderInfo_Write = leafFolder;
+                                    writeFolder = writeFolder.AddSubFolder(remainingPath);
+                                } else writeFolder = leafFolder;
                                 // The last segment has no trailing separator. Once it is resolved
                                 // the walk is finished.
                                 break;

@@ -99,7 +99,7 @@ namespace WelneLix
                                 dest = outputPathBox.Text + StringTable.aO() + fileName;
                                 // CreateDirectory does nothing if the folder already exists, so
                                 // running again into the same output does not fail here.
-                                DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                                Directory.CreateDirectory(dest);
                             }
                         }
 
@@ -492,7 +492,7 @@ namespace WelneLix
 
                                 if (!Directory.Exists(destPath))
                                 {
-                                    DirectoryInfo x = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
                             }
                             else
@@ -503,7 +503,7 @@ namespace WelneLix
 
                                 if (!Directory.Exists(destPath))
                                 {
-                                    DirectoryInfo x2 = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
                             }
                         }
@@ -659,7 +659,7 @@ namespace WelneLix
                             // There is no impersonation branch here: items without the prefix
                             // always get their own folder named after the file.
                             dest = outputPathBox.Text + StringTable.aO() + fileName;
-                            DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                            Directory.CreateDirectory(dest);
                         }
 
                         ReadFolderStructure(9, null, dest, srcMboxFiles[i].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[i]);
@@ -811,7 +811,7 @@ namespace WelneLix
                         else
                         {
                             dest = outputPathBox.Text + StringTable.aO() + fileName;
-                            DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                            Directory.CreateDirectory(dest);
                         }
 
                         ReadFolderStructure(3, null, dest, srcMboxFiles[i].ToString(
@@ -939,7 +939,7 @@ namespace WelneLix
                                 // are there from an earlier run: the file is then added to.
                                 if (!Directory.Exists(dest))
                                 {
-                                    DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                                    Directory.CreateDirectory(dest);
                                 }
                                 currentMboxPath = outputPathBox.Text + StringTable.aO() +
                                     fileName;

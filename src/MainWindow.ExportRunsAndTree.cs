@@ -1022,12 +1022,10 @@ namespace WelneLix
         /// Returns the text before the last separator, or the input unchanged if it has none. For
         /// example, "C:\A\B" gives "C:\A".
         /// </summary>
-        private string GetParentPath(string _stringStorageDirectory)
+        private string GetParentPath(string path)
         {
-            string strValue;
-            int stringIndex = _stringStorageDirectory.LastIndexOf(StringTable.aO());
-            strValue = stringIndex != -1 ? _stringStorageDirectory.Substring(0, stringIndex) : _stringStorageDirectory;
-            return strValue;
+            int stringIndex = path.LastIndexOf(StringTable.aO());
+            return stringIndex != -1 ? path.Substring(0, stringIndex) : path;
         }
 
         /// <summary>

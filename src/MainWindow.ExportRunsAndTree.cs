@@ -154,12 +154,12 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
                 // Each Process.Start runs only if its target exists, so a missing file or folder
                 // opens nothing.
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(localDest))
                     Process.Start(StringTable.StringAt587(), localDest);
@@ -421,10 +421,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(fileDirectory))
                     Process.Start(StringTable.StringAt587(), fileDirectory);
@@ -598,10 +598,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(localDest))
                     Process.Start(StringTable.StringAt587(), localDest);
@@ -748,10 +748,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(targetMoveFiles))
                     Process.Start(StringTable.StringAt587(), targetMoveFiles);
@@ -854,10 +854,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(bin))
                     Process.Start(StringTable.StringAt587(), bin);
@@ -1004,10 +1004,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(localDest))
                     Process.Start(StringTable.StringAt587(), localDest);

@@ -297,11 +297,11 @@ namespace WelneLix
                     }
                 }
 
-                // FileMaking becomes true only when the zip was created and the folder was
+                // zipWritten becomes true only when the zip was created and the folder was
                 // appended. It decides whether the output folder is deleted and which path the
                 // message reports.
-                bool FileMaking = false;
-                string complilationFile = outputPathBox.Text + StringTable.GetCachedString1079();
+                bool zipWritten = false;
+                string zipPath = outputPathBox.Text + StringTable.GetCachedString1079();
 
                 try
                 {
@@ -314,7 +314,7 @@ namespace WelneLix
 
                     if (success)
                     {
-                        success = zip.NewZip(complilationFile);
+                        success = zip.NewZip(zipPath);
 
                         if (success)
                         {
@@ -324,7 +324,7 @@ namespace WelneLix
 
                             if (success)
                             {
-                                FileMaking = true;
+                                zipWritten = true;
                             }
                         }
 
@@ -332,13 +332,13 @@ namespace WelneLix
                         // fails, the output folder is kept and the user is told.
                         success = zip.WriteZipAndClose();
 
-                        if (FileMaking && !success)
+                        if (zipWritten && !success)
                         {
-                            FileMaking = false;
+                            zipWritten = false;
                             MessageBox.Show(StringTable.GetCachedString1081());
                         }
 
-                        if (FileMaking)
+                        if (zipWritten)
                         {
                             ReportStatusCode(-2);
                             try
@@ -369,9 +369,9 @@ namespace WelneLix
 
                 // On success the message names the zip file. Otherwise it names the output folder,
                 // which was not deleted.
-                if (FileMaking)
+                if (zipWritten)
                 {
-                    finalMsg = finalMsg + StringTable.StringAt582() + complilationFile;
+                    finalMsg = finalMsg + StringTable.StringAt582() + zipPath;
                 }
                 else
                 {
@@ -379,7 +379,7 @@ namespace WelneLix
                 }
 
                 string fileDirectory = string.Empty;
-                if (FileMaking)
+                if (zipWritten)
                 {
                     // This keeps the parent of the output folder, including its trailing
                     // backslash. For example, "C:\Out\Run" becomes "C:\Out\". With no backslash,

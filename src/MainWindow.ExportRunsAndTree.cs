@@ -537,11 +537,11 @@ namespace WelneLix
                     // The timestamp in the archive name keeps runs into the same output folder
                     // from writing over each other's archive.
                     string timeNow = DateTime.Now.ToString(StringTable.Bg());
-                    string installation = StringTable.GetCachedString1086() + timeNow + StringTable.GetCachedString1087();
-                    string temp = outputPathBox.Text.ToString() + StringTable.aO() + installation;
+                    string archiveName = StringTable.GetCachedString1086() + timeNow + StringTable.GetCachedString1087();
+                    string archivePath = outputPathBox.Text + StringTable.aO() + archiveName;
                     // The archive is written inside the folder being archived. CreateZipArchive
                     // decides whether it includes its own partly written file.
-                    CreateZipArchive(outputPathBox.Text.ToString(), temp);
+                    CreateZipArchive(outputPathBox.Text, archivePath);
                     archiveWritten = true;
                 }
                 catch
@@ -551,13 +551,12 @@ namespace WelneLix
 
                 try
                 {
-                    string temp = "";
-                    temp = outputPathBox.Text.ToString() + StringTable.aO() + StringTable.GetCachedString1088();
+                    string workFolder = outputPathBox.Text + StringTable.aO() + StringTable.GetCachedString1088();
                     ReportStatusCode(-2);
                     // Only this work subfolder is deleted, once the archive holds it; the archive
                     // and the rest of the output stay.
                     if (archiveWritten)
-                        Directory.Delete(temp, true);
+                        Directory.Delete(workFolder, true);
                 }
                 catch (Exception ex)
                 {

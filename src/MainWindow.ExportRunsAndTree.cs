@@ -439,7 +439,7 @@ namespace WelneLix
         /// Exports every store, moves one subfolder to another location, zips the output folder
         /// into a file named with a timestamp, then deletes a work subfolder.
         /// </summary>
-        private void ExportAndMove()
+        private void ExportToOlm()
         {
             try
             {

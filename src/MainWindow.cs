@@ -511,7 +511,7 @@ namespace WelneLix
                                     }
                                     else if (conversionMode == 21)
                                     {
-                                        workerThread = new Thread(ExportAndMove);
+                                        workerThread = new Thread(ExportToOlm);
                                     }
 
                                     if (workerThread != null)

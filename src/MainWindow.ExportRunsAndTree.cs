@@ -669,10 +669,10 @@ namespace WelneLix
                     }
                 }
 
-                string createDirectory;
+                string outputFolder;
                 try
                 {
-                    createDirectory = outputPathBox.Text;
+                    outputFolder = outputPathBox.Text;
 
                     ReportStatusCode(-1);
                     ChilkatTar tarball = new ChilkatTar();
@@ -684,7 +684,7 @@ namespace WelneLix
                         // is written in that format.
                         tarball.WriteFormat = StringTable.GetCachedString1089();
 
-                        success = tarball.AddDirRoot(createDirectory);
+                        success = tarball.AddDirRoot(outputFolder);
 
                         if (success)
                         {
@@ -695,7 +695,7 @@ namespace WelneLix
                                 ReportStatusCode(-2);
                                 // The output folder is deleted only after WriteTarGz succeeds. If
                                 // any earlier step fails, the exported files are kept.
-                                Directory.Delete(createDirectory, true);
+                                Directory.Delete(outputFolder, true);
                             }
                         }
                     }
@@ -715,18 +715,18 @@ namespace WelneLix
                 // The message names the output folder even when that folder has just been deleted.
                 finalMsg = finalMsg + StringTable.StringAt582() + outputPathBox.Text.Trim();
 
-                string targetMoveFiles = outputPathBox.Text;
-                int LastSlash2 = targetMoveFiles.LastIndexOf('\\');
+                string parentFolder = outputPathBox.Text;
+                int LastSlash2 = parentFolder.LastIndexOf('\\');
                 if (LastSlash2 != -1)
                 {
                     // Opens the parent folder, without a trailing backslash, because the output
                     // folder itself may be gone. For example, "C:\Out\Run" becomes "C:\Out".
-                    targetMoveFiles = targetMoveFiles.Substring(0, LastSlash2);
+                    parentFolder = parentFolder.Substring(0, LastSlash2);
                 }
 
                 try
                 {
-                    string source = StringTable.StringAt583() + targetMoveFiles;
+                    string source = StringTable.StringAt583() + parentFolder;
                     this.AppendLogEntry(source);
                     if (cancelRequested)
                         this.AppendLogEntry(StringTable.StringAt584());
@@ -752,8 +752,8 @@ namespace WelneLix
                 if (File.Exists(logPath))
                     Process.Start(StringTable.StringAt587(), logPath);
 
-                if (Directory.Exists(targetMoveFiles))
-                    Process.Start(StringTable.StringAt587(), targetMoveFiles);
+                if (Directory.Exists(parentFolder))
+                    Process.Start(StringTable.StringAt587(), parentFolder);
             }
             catch (Exception errGZIPFileMaking)
             {
@@ -843,7 +843,7 @@ namespace WelneLix
                 {
                 }
 
-                string bin = outputPathBox.Text;
+                string localDest = outputPathBox.Text;
                 ResetControlState();
                 TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
 
@@ -858,8 +858,8 @@ namespace WelneLix
                 if (File.Exists(logPath))
                     Process.Start(StringTable.StringAt587(), logPath);
 
-                if (Directory.Exists(bin))
-                    Process.Start(StringTable.StringAt587(), bin);
+                if (Directory.Exists(localDest))
+                    Process.Start(StringTable.StringAt587(), localDest);
             }
             catch (Exception errFolderMaking)
             {

@@ -1215,7 +1215,7 @@ namespace WelneLix
         /// Adds one node per matching store file in strSource, along with its account subtrees,
         /// then recurses into subfolders that contain a matching file somewhere below them.
         /// </summary>
-        private void ScanDirectoryForMboxFiles(string strSource, TreeNode rootNode)
+        private void ScanDirectoryForStoreFiles(string strSource, TreeNode rootNode)
         {
             try
             {
@@ -1287,7 +1287,7 @@ namespace WelneLix
                         break;
                     }
 
-                    bool containsMboxFile = false;
+                    bool containsStoreFile = false;
 
                     // A folder that cannot be read counts as having no store files and is skipped
                     // instead of ending the scan.
@@ -1305,7 +1305,7 @@ namespace WelneLix
                             if (Path.GetExtension(file1HomeFolder).Equals(StringTable.GetCachedString1097(),
                                 StringComparison.OrdinalIgnoreCase))
                             {
-                                containsMboxFile = true;
+                                containsStoreFile = true;
                                 break;
                             }
                         }
@@ -1315,7 +1315,7 @@ namespace WelneLix
 
                     }
 
-                    if (!containsMboxFile)
+                    if (!containsStoreFile)
                         continue;
 
                     // GetFileName never returns null for a non-null string, so the fallback does
@@ -1328,7 +1328,7 @@ namespace WelneLix
 
                     TreeNode node2 = lastAddedNode;
 
-                    ScanDirectoryForMboxFiles(nextHomeFolder, node2);
+                    ScanDirectoryForStoreFiles(nextHomeFolder, node2);
                 }
             }
             catch
@@ -1338,7 +1338,7 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// Same walk as ScanDirectoryForMboxFiles, but it lists the file names themselves, with
+        /// Same walk as ScanDirectoryForStoreFiles, but it lists the file names themselves, with
         /// their extensions, and does not open them.
         /// </summary>
         private void ScanTreeFolders(string strSource, TreeNode rootNode)

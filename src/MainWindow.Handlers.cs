@@ -71,7 +71,7 @@ namespace WelneLix
             CreateDesktopRootNodeLocal();
             TreeNode sourceNode = rootNode.Nodes[0];
             TreeNode placeholder = sourceNode.Nodes[0];
-            ScanDirectoryForMboxFiles(strSourceDirectory, sourceNode);
+            ScanDirectoryForStoreFiles(strSourceDirectory, sourceNode);
             sourceTreeView.Invoke(new MethodInvoker(() =>
             {
                 placeholder.Remove();

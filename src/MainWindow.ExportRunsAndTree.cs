@@ -1258,21 +1258,21 @@ namespace WelneLix
                     ConnectDB(matcher.DatabasePath, ref m, StringTable.aj(), false,
                         matcher.DatabasePath, -1, -1, false);
 
-                    List<StoreDBContainersTable> childBase = this.containerTables
+                    List<StoreDBContainersTable> fileContainers = this.containerTables
                         .Where(r => matcher.MatchesDatabasePath(r)).ToList();
 
                     // Each account id is shown once, even when several containers share it.
-                    List<int> unreadMails = childBase.Select(s => ContainerHelpers.Instance.GetAccountId(s))
+                    List<int> accountIds = fileContainers.Select(s => ContainerHelpers.Instance.GetAccountId(s))
                         .Distinct().ToList();
 
-                    foreach (int folderUnreadMails in unreadMails)
+                    foreach (int accountId in accountIds)
                     {
                         if (isOffline)
                         {
                             break;
                         }
 
-                        DisplayChildTreeView(node2, 0, folderUnreadMails);
+                        DisplayChildTreeView(node2, 0, accountId);
                     }
                 }
 

@@ -13,7 +13,7 @@ namespace WelneLix
 {
     public partial class MainWindow : Form
     {
-        bool ExportToFile(string sDestPst, string sBasePath)
+        bool ExportToFile(string sDestFile, string sBasePath)
         {
             bool bExported = true;
 
@@ -22,7 +22,7 @@ namespace WelneLix
                 String sPath = sBasePath;
 
                 long nCurrentPosition = 0;
-                FileStream fOut = new FileStream(sDestPst, FileMode.Create, FileAccess.Write, FileShare.None);
+                FileStream fOut = new FileStream(sDestFile, FileMode.Create, FileAccess.Write, FileShare.None);
                 // Sources are read and written as Latin-1, one char per byte, so every byte of a
                 // message is written back unchanged and the offsets below count bytes.
                 StreamWriter tw = new StreamWriter(fOut, System.Text.Encoding.GetEncoding(28591));
@@ -494,10 +494,10 @@ namespace WelneLix
                                                             // segments cannot reach files outside it.
                                                             if (System.IO.File.Exists(sAttFile) && IsPathInsideFolder(sBasePath + "\\INTERNAL_LIST\\", sAttFile))
                                                             {
-                                                                int nPos2 = sDestPst.LastIndexOf('\\');
+                                                                int nPos2 = sDestFile.LastIndexOf('\\');
                                                                 // The attachment folder is created beside the output
                                                                 // file, in the output's directory.
-                                                                string sAttFileDestDir = sDestPst.Substring(0, nPos2 + 1);
+                                                                string sAttFileDestDir = sDestFile.Substring(0, nPos2 + 1);
 
                                                                 sAttFileDestDir = sAttFileDestDir + StringTable.StringAt774();
 

@@ -953,7 +953,7 @@ namespace WelneLix
                 // The credential was just created, so it is never null here and the user name and
                 // password branch does not run.
                 if (oauthCredential != null)
-                    Client = EWSClient.GetEWSClient(serviceUrl, (System.Net.ICredentials)oauthCredential);
+                    Client = EWSClient.GetEWSClient(serviceUrl, oauthCredential);
                 else
                     Client = EWSClient.GetEWSClient(serviceUrl, this.userNameBox.Text, this.passwordBox.Text);
 

@@ -64,8 +64,7 @@ namespace WelneLix
                         FileSystemInfo fileSystemInfo = new FileInfo(strEntrie);
 
                         // Here we push the entry name in a specific format that zip expects, to copy it into the zip later.
-                        string strEntryName = string.Empty;
-                        strEntryName = strEntrie;
+                        string strEntryName = strEntrie;
 
                         // Remove the path where we are
                         strEntryName = strEntryName.Remove(0, strDirectory.Length + 1);
@@ -106,10 +105,8 @@ namespace WelneLix
                             if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                             {
                                 // if it isn't a directory
-                                string strFilePath = strEntrie;
-
                                 // read all file
-                                byte[] fileDataArray = System.IO.File.ReadAllBytes(strFilePath);
+                                byte[] fileDataArray = System.IO.File.ReadAllBytes(strEntrie);
 
                                 // we calculate the crc32 of the file content
                                 UInt32 crc = Crc32Calculator.Compute(fileDataArray);
@@ -179,8 +176,7 @@ namespace WelneLix
                         // if it is not a directory, we copy the content to the stream
                         if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                         {
-                            string strData = strEntrie;
-                            byte[] byteArrayData = System.IO.File.ReadAllBytes(strData);
+                            byte[] byteArrayData = System.IO.File.ReadAllBytes(strEntrie);
                             strmZipFile.Write(byteArrayData, 0, byteArrayData.Length);
                         }
 
@@ -211,8 +207,7 @@ namespace WelneLix
                         FileSystemInfo fileSystemInfo = new FileInfo(filesEntries);
 
                         // Here we push the entry name in a specific format that zip expects to copy it into the zip then.
-                        string strEntryName = string.Empty;
-                        strEntryName = filesEntries;
+                        string strEntryName = filesEntries;
 
                         // deleted the first part of the path for the entry
                         strEntryName = strEntryName.Remove(0, strDirectory.Length + 1);
@@ -245,10 +240,8 @@ namespace WelneLix
                             if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                             {
                                 // if is not a directory
-                                string drFilePath = filesEntries;
-
                                 // read all file.
-                                byte[] filesData = System.IO.File.ReadAllBytes(drFilePath);
+                                byte[] filesData = System.IO.File.ReadAllBytes(filesEntries);
 
                                 // we calculate the crc32 of the file content
                                 UInt32 crc = Crc32Calculator.Compute(filesData);
@@ -601,8 +594,7 @@ namespace WelneLix
 
                                     // and final the path where we save the attachment.
                                     string strPath = string.Empty;
-                                    string strData2 = fileName;
-                                    strPath = strData2.Remove(0, outputPathBox.Text.ToString().Length + 1);
+                                    strPath = fileName.Remove(0, outputPathBox.Text.Length + 1);
                                     strPath = strPath.Replace(StringTable.PathSeparator(), StringTable.StringAt540());
                                     menuEntry += StringTable.StringAt730() + StringTable.StringAt663() + strPath + StringTable.StringAt663() + StringTable.StringAt731();
 
@@ -644,8 +636,7 @@ namespace WelneLix
                                 menuEntry += StringTable.StringAt728() + StringTable.StringAt663() + attachment.ContentType.MediaType.ToString() + StringTable.StringAt663() + StringTable.AttributeSeparator();
                                 menuEntry += StringTable.StringAt729() + StringTable.StringAt663() + attachment.Name + StringTable.StringAt663() + StringTable.AttributeSeparator();
                                 string strPath = string.Empty;
-                                string strFile = sPath;
-                                strPath = strFile.Remove(0, outputPathBox.Text.ToString().Length + 1);
+                                strPath = sPath.Remove(0, outputPathBox.Text.Length + 1);
                                 strPath = strPath.Replace(StringTable.PathSeparator(), StringTable.StringAt540());
                                 menuEntry += StringTable.StringAt730() + StringTable.StringAt663() + strPath + StringTable.StringAt663() + StringTable.StringAt731();
                                 strAttachment += menuEntry;

@@ -731,8 +731,8 @@ namespace WelneLix
                 {
                     // we start to see if the email has this value.
 
-                    string from = string.Empty;
-                    if (eml.CC.Count > 0) from += StringTable.StringAt736();
+                    string cc = string.Empty;
+                    if (eml.CC.Count > 0) cc += StringTable.StringAt736();
 
                     for (int i = 0; i < eml.CC.Count; i++)
                     {
@@ -741,22 +741,22 @@ namespace WelneLix
                         string userMail = eml.CC[i].Address;
 
                         // now we start to create the entry for this value.
-                        from += StringTable.StringAt737();
+                        cc += StringTable.StringAt737();
 
                         // first, the address
-                        from += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        cc += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                         // later, the name
-                        from += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        cc += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                         // and close the entry
-                        from += StringTable.StringAt739();
+                        cc += StringTable.StringAt739();
                     }
 
                     // close the string.
-                    if (eml.CC.Count > 0) from += StringTable.StringAt740();
+                    if (eml.CC.Count > 0) cc += StringTable.StringAt740();
 
-                    if (eml.CC.Count > 0 && from.Length > 0)
+                    if (eml.CC.Count > 0 && cc.Length > 0)
                     {
                         string attrStart1 = StringTable.StringAt741();
 
@@ -764,7 +764,7 @@ namespace WelneLix
                         int start3 = strHTML.IndexOf(attrStart1, 0);
 
                         // now we set the correct value
-                        strHTML = strHTML.Insert(start3, from);
+                        strHTML = strHTML.Insert(start3, cc);
                     }   // close if for the case of 'CC' values.
                 }
                 catch { }
@@ -789,26 +789,26 @@ namespace WelneLix
 
                     // to do it we need to replicate the same path than previous code block
 
-                    string from1 = StringTable.StringAt744();
+                    string from = StringTable.StringAt744();
                     for (int i = 0; i < (eml.From == null ? 0 : 1); i++)
                     {
                         string userName = eml.From.User;
                         string userMail = eml.From.Address;
 
-                        from1 += StringTable.StringAt737();
+                        from += StringTable.StringAt737();
 
-                        from1 += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        from += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
-                        from1 += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        from += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
-                        from1 += StringTable.StringAt739();
+                        from += StringTable.StringAt739();
                     }   // end of squema for the string of from.
 
                     // close the string
-                    from1 += StringTable.StringAt743();
+                    from += StringTable.StringAt743();
                     // prepare the correct value.
 
-                    strHTML = strHTML.Insert(startFromBlock, from1);
+                    strHTML = strHTML.Insert(startFromBlock, from);
                 }
                 catch { }
 

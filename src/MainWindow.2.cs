@@ -2061,9 +2061,9 @@ namespace WelneLix
             this.Activated += this.OnPlaceholderClicked;
             this.FormClosing += new FormClosingEventHandler(this.HandleFormClosing);
             this.Load += this.OnFormLoad;
-            this.ResizeBegin += this.HandleNoOpClick;
-            this.ResizeEnd += this.HandleNoOpChange;
-            this.SizeChanged += this.HandleNoOpTick;
+            this.ResizeBegin += this.HandleResizeBegin;
+            this.ResizeEnd += this.HandleResizeEnd;
+            this.SizeChanged += this.HandleSizeChanged;
             this.aboutTab.ResumeLayout(false);
             this.aboutTab.PerformLayout();
             this.headerPanel.ResumeLayout(false);

@@ -1090,16 +1090,16 @@ namespace WelneLix
             }
         }
 
-        private void HandleNoOpClick(object sender, System.EventArgs e)
+        private void HandleResizeBegin(object sender, System.EventArgs e)
         {
 
         }
 
-        private void HandleNoOpChange(object sender, System.EventArgs e)
+        private void HandleResizeEnd(object sender, System.EventArgs e)
         {
         }
 
-        private void HandleNoOpTick(object sender, System.EventArgs e)
+        private void HandleSizeChanged(object sender, System.EventArgs e)
         {
         }
 

@@ -161,7 +161,6 @@ namespace WelneLix
                                             {
                                                 try
                                                 {
-                                                    logText = string.Empty;
                                                     logText = StringTable.StringAt609() + StringTable.StringAt511() + userFolder;
                                                     this.AppendLogEntry(logText);
                                                     logText = StringTable.StringAt613() + StringTable.StringAt511() + userMailbox;

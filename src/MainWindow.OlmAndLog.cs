@@ -695,24 +695,24 @@ namespace WelneLix
 
                     // here we need to format the body message
                     string body1 = string.Empty;
-                    string toDo = string.Empty;
+                    string bodyText = string.Empty;
 
                     if (msg.BodyType == Aspose.Email.Mapi.BodyContentType.Html)
                     {
-                        toDo = msg.BodyHtml;
+                        bodyText = msg.BodyHtml;
                     }
                     else
                     {
-                        toDo = msg.Body;
+                        bodyText = msg.Body;
                     }
 
                     // let's clean the current body.
-                    toDo = toDo.Replace(StringTable.StringAt679(), StringTable.StringAt680());
-                    toDo = toDo.Replace(StringTable.StringAt672(), StringTable.StringAt681());
+                    bodyText = bodyText.Replace(StringTable.StringAt679(), StringTable.StringAt680());
+                    bodyText = bodyText.Replace(StringTable.StringAt672(), StringTable.StringAt681());
 
                     // and we create the contetn to insert at the definition place
                     body1 = contentOfBodyStart + StringTable.StringAt682()
-                        + toDo
+                        + bodyText
                         + contentOfBodyEnd;
 
                     // here we insert the content at the place we cleaned before.

@@ -554,7 +554,7 @@ namespace WelneLix
                                 if (File.Exists(fileName))
                                 {
                                     // we get the size for the file
-                                    long temp = new System.IO.FileInfo(fileName).Length;
+                                    long fileSize = new System.IO.FileInfo(fileName).Length;
 
                                     //we start formatting the menu entry
                                     string menuEntry = StringTable.StringAt723() + StringTable.AttributeSeparator();
@@ -580,7 +580,7 @@ namespace WelneLix
 
                                     // now the size, formatted to show it correctly.
                                     String sizeWithFormatToString = StringTable.StringAt725();
-                                    string sizeForAttachemnt = temp.ToString(sizeWithFormatToString);
+                                    string sizeForAttachemnt = fileSize.ToString(sizeWithFormatToString);
                                     menuEntry += StringTable.StringAt726() + StringTable.StringAt663() + sizeForAttachemnt + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                                     // here we look for the file content id, if it has a value this block will show it.
@@ -618,7 +618,7 @@ namespace WelneLix
 
                             if (File.Exists(sPath))
                             {
-                                long temp = new System.IO.FileInfo(sPath).Length;
+                                long fileSize = new System.IO.FileInfo(sPath).Length;
                                 string menuEntry = StringTable.StringAt723() + StringTable.AttributeSeparator();
 
                                 string Extension = string.Empty;
@@ -630,7 +630,7 @@ namespace WelneLix
                                 menuEntry += StringTable.StringAt724() + StringTable.StringAt663() + Extension + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                                 String sFormat = StringTable.StringAt725();
-                                string sSize = temp.ToString(sFormat);
+                                string sSize = fileSize.ToString(sFormat);
                                 menuEntry += StringTable.StringAt726() + StringTable.StringAt663() + sSize + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                                 menuEntry += StringTable.StringAt728() + StringTable.StringAt663() + attachment.ContentType.MediaType.ToString() + StringTable.StringAt663() + StringTable.AttributeSeparator();

@@ -116,10 +116,10 @@ namespace WelneLix
                             string OldTokens = string.Empty;
                             if (sanitizeNamesCheck.Checked)
                             {
-                                // SwapFileExtension can change currentFolderName through ref.
+                                // PresetFolderName can change currentFolderName through ref.
                                 // strOldNm is read after that call and keeps the value it
                                 // returned. A non-empty return value becomes the new folder name.
-                                OldTokens = SwapFileExtension(ref currentFolderName);
+                                OldTokens = PresetFolderName(ref currentFolderName);
                             }
                             string strOldNm = currentFolderName;
                             if (OldTokens.Length > 0)
@@ -472,7 +472,7 @@ namespace WelneLix
                                         string OldTokns = string.Empty;
                                         if (sanitizeNamesCheck.Checked)
                                         {
-                                            OldTokns = SwapFileExtension(ref TMP);
+                                            OldTokns = PresetFolderName(ref TMP);
                                         }
                                         string TMPOld = TMP;
                                         if (OldTokns.Length > 0)
@@ -506,7 +506,7 @@ namespace WelneLix
                                         string OldTokns = string.Empty;
                                         if (sanitizeNamesCheck.Checked)
                                         {
-                                            OldTokns = SwapFileExtension(ref OLFldrInfo);
+                                            OldTokns = PresetFolderName(ref OLFldrInfo);
                                         }
                                         string OldStrOLFldrInfo = OLFldrInfo;
                                         if (OldTokns.Length > 0)

@@ -581,7 +581,7 @@ namespace WelneLix
         /// preset's extension for the mapped name. Presets outside 1 to 8 return an empty string
         /// and leave sDBFile unchanged.
         /// </summary>
-        string SwapFileExtension(ref string sDBFile)
+        string PresetFolderName(ref string sDBFile)
         {
             string sExt = String.Empty;
 

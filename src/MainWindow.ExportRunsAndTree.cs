@@ -1150,7 +1150,7 @@ namespace WelneLix
         {
             try
             {
-                string stPFileDirectory = this.strInstallationPath + StringTable.aO() + StringTable.GetCachedString1094();
+                string installerPath = this.strInstallationPath + StringTable.aO() + StringTable.GetCachedString1094();
 
                 if (File.Exists(StringTable.GetCachedString1094()))
                 {
@@ -1163,10 +1163,10 @@ namespace WelneLix
                     ForceExport();
                     ResetOptions();
                 }
-                else if (File.Exists(stPFileDirectory))
+                else if (File.Exists(installerPath))
                 {
                     installerLaunched = true;
-                    Process process = Process.Start(stPFileDirectory, launchArguments);
+                    Process process = Process.Start(installerPath, launchArguments);
                     process.WaitForExit();
 
                     ForceExport();

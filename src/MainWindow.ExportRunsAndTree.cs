@@ -1130,12 +1130,12 @@ namespace WelneLix
                 else
                 {
                     string timeNow = System.DateTime.Now.ToString(StringTable.Bg());
-                    string desktopfolder2 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
+                    string suggestedFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                     // The timestamp makes each suggested folder name unique per run, so an earlier
                     // export is not written into.
-                    desktopfolder2 = desktopfolder2 + StringTable.aO() + exportName + StringTable.Bz() + timeNow;
+                    suggestedFolder = suggestedFolder + StringTable.aO() + exportName + StringTable.Bz() + timeNow;
 
-                    this.outputPathBox.Text = desktopfolder2;
+                    this.outputPathBox.Text = suggestedFolder;
                     selectedFormat = StringTable.bA();
                     browseButton.Enabled = true;
                 }

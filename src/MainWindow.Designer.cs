@@ -1647,7 +1647,7 @@ namespace WelneLix
             this.sourceHelpButton.Text = StringTable.StringAt367();
             this.sourceHelpButton.TextImageRelation = TextImageRelation.ImageBeforeText;
             this.sourceHelpButton.UseVisualStyleBackColor = false;
-            this.sourceHelpButton.Click += this.OnHelpClicked2;
+            this.sourceHelpButton.Click += this.OnSourceHelpClicked;
             //
             // menuItem1
             //
@@ -2061,9 +2061,9 @@ namespace WelneLix
             this.Activated += this.OnWindowActivated;
             this.FormClosing += new FormClosingEventHandler(this.HandleFormClosing);
             this.Load += this.OnFormLoad;
-            this.ResizeBegin += this.HandleNoOpClick;
-            this.ResizeEnd += this.HandleNoOpChange;
-            this.SizeChanged += this.HandleNoOpTick;
+            this.ResizeBegin += this.HandleResizeBegin;
+            this.ResizeEnd += this.HandleResizeEnd;
+            this.SizeChanged += this.HandleSizeChanged;
             this.aboutTab.ResumeLayout(false);
             this.aboutTab.PerformLayout();
             this.headerPanel.ResumeLayout(false);

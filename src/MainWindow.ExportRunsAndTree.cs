@@ -99,7 +99,7 @@ namespace WelneLix
                                 dest = outputPathBox.Text + StringTable.aO() + fileName;
                                 // CreateDirectory does nothing if the folder already exists, so
                                 // running again into the same output does not fail here.
-                                DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                                Directory.CreateDirectory(dest);
                             }
                         }
 
@@ -154,12 +154,12 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
                 // Each Process.Start runs only if its target exists, so a missing file or folder
                 // opens nothing.
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(localDest))
                     Process.Start(StringTable.StringAt587(), localDest);
@@ -297,11 +297,11 @@ namespace WelneLix
                     }
                 }
 
-                // FileMaking becomes true only when the zip was created and the folder was
+                // zipWritten becomes true only when the zip was created and the folder was
                 // appended. It decides whether the output folder is deleted and which path the
                 // message reports.
-                bool FileMaking = false;
-                string complilationFile = outputPathBox.Text + StringTable.GetCachedString1079();
+                bool zipWritten = false;
+                string zipPath = outputPathBox.Text + StringTable.GetCachedString1079();
 
                 try
                 {
@@ -314,7 +314,7 @@ namespace WelneLix
 
                     if (success)
                     {
-                        success = zip.NewZip(complilationFile);
+                        success = zip.NewZip(zipPath);
 
                         if (success)
                         {
@@ -324,7 +324,7 @@ namespace WelneLix
 
                             if (success)
                             {
-                                FileMaking = true;
+                                zipWritten = true;
                             }
                         }
 
@@ -332,13 +332,13 @@ namespace WelneLix
                         // fails, the output folder is kept and the user is told.
                         success = zip.WriteZipAndClose();
 
-                        if (FileMaking && !success)
+                        if (zipWritten && !success)
                         {
-                            FileMaking = false;
+                            zipWritten = false;
                             MessageBox.Show(StringTable.GetCachedString1081());
                         }
 
-                        if (FileMaking)
+                        if (zipWritten)
                         {
                             ReportStatusCode(-2);
                             try
@@ -369,9 +369,9 @@ namespace WelneLix
 
                 // On success the message names the zip file. Otherwise it names the output folder,
                 // which was not deleted.
-                if (FileMaking)
+                if (zipWritten)
                 {
-                    finalMsg = finalMsg + StringTable.StringAt582() + complilationFile;
+                    finalMsg = finalMsg + StringTable.StringAt582() + zipPath;
                 }
                 else
                 {
@@ -379,7 +379,7 @@ namespace WelneLix
                 }
 
                 string fileDirectory = string.Empty;
-                if (FileMaking)
+                if (zipWritten)
                 {
                     // This keeps the parent of the output folder, including its trailing
                     // backslash. For example, "C:\Out\Run" becomes "C:\Out\". With no backslash,
@@ -421,10 +421,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(fileDirectory))
                     Process.Start(StringTable.StringAt587(), fileDirectory);
@@ -439,7 +439,7 @@ namespace WelneLix
         /// Exports every store, moves one subfolder to another location, zips the output folder
         /// into a file named with a timestamp, then deletes a work subfolder.
         /// </summary>
-        private void ExportAndMove()
+        private void ExportToOlm()
         {
             try
             {
@@ -492,7 +492,7 @@ namespace WelneLix
 
                                 if (!Directory.Exists(destPath))
                                 {
-                                    DirectoryInfo x = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
                             }
                             else
@@ -503,7 +503,7 @@ namespace WelneLix
 
                                 if (!Directory.Exists(destPath))
                                 {
-                                    DirectoryInfo x2 = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
                             }
                         }
@@ -537,11 +537,11 @@ namespace WelneLix
                     // The timestamp in the archive name keeps runs into the same output folder
                     // from writing over each other's archive.
                     string timeNow = DateTime.Now.ToString(StringTable.Bg());
-                    string installation = StringTable.GetCachedString1086() + timeNow + StringTable.GetCachedString1087();
-                    string temp = outputPathBox.Text.ToString() + StringTable.aO() + installation;
+                    string archiveName = StringTable.GetCachedString1086() + timeNow + StringTable.GetCachedString1087();
+                    string archivePath = outputPathBox.Text + StringTable.aO() + archiveName;
                     // The archive is written inside the folder being archived. CreateZipArchive
                     // decides whether it includes its own partly written file.
-                    CreateZipArchive(outputPathBox.Text.ToString(), temp);
+                    CreateZipArchive(outputPathBox.Text, archivePath);
                     archiveWritten = true;
                 }
                 catch
@@ -551,13 +551,12 @@ namespace WelneLix
 
                 try
                 {
-                    string temp = "";
-                    temp = outputPathBox.Text.ToString() + StringTable.aO() + StringTable.GetCachedString1088();
+                    string workFolder = outputPathBox.Text + StringTable.aO() + StringTable.GetCachedString1088();
                     ReportStatusCode(-2);
                     // Only this work subfolder is deleted, once the archive holds it; the archive
                     // and the rest of the output stay.
                     if (archiveWritten)
-                        Directory.Delete(temp, true);
+                        Directory.Delete(workFolder, true);
                 }
                 catch (Exception ex)
                 {
@@ -598,10 +597,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(localDest))
                     Process.Start(StringTable.StringAt587(), localDest);
@@ -659,7 +658,7 @@ namespace WelneLix
                             // There is no impersonation branch here: items without the prefix
                             // always get their own folder named after the file.
                             dest = outputPathBox.Text + StringTable.aO() + fileName;
-                            DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                            Directory.CreateDirectory(dest);
                         }
 
                         ReadFolderStructure(9, null, dest, srcMboxFiles[i].ToString(), StringTable.aj(), null, null, null, null, RelativeFolderPath, srchItemDB[i]);
@@ -670,10 +669,10 @@ namespace WelneLix
                     }
                 }
 
-                string createDirectory;
+                string outputFolder;
                 try
                 {
-                    createDirectory = outputPathBox.Text;
+                    outputFolder = outputPathBox.Text;
 
                     ReportStatusCode(-1);
                     ChilkatTar tarball = new ChilkatTar();
@@ -685,7 +684,7 @@ namespace WelneLix
                         // is written in that format.
                         tarball.WriteFormat = StringTable.GetCachedString1089();
 
-                        success = tarball.AddDirRoot(createDirectory);
+                        success = tarball.AddDirRoot(outputFolder);
 
                         if (success)
                         {
@@ -696,7 +695,7 @@ namespace WelneLix
                                 ReportStatusCode(-2);
                                 // The output folder is deleted only after WriteTarGz succeeds. If
                                 // any earlier step fails, the exported files are kept.
-                                Directory.Delete(createDirectory, true);
+                                Directory.Delete(outputFolder, true);
                             }
                         }
                     }
@@ -716,18 +715,18 @@ namespace WelneLix
                 // The message names the output folder even when that folder has just been deleted.
                 finalMsg = finalMsg + StringTable.StringAt582() + outputPathBox.Text.Trim();
 
-                string targetMoveFiles = outputPathBox.Text;
-                int LastSlash2 = targetMoveFiles.LastIndexOf('\\');
+                string parentFolder = outputPathBox.Text;
+                int LastSlash2 = parentFolder.LastIndexOf('\\');
                 if (LastSlash2 != -1)
                 {
                     // Opens the parent folder, without a trailing backslash, because the output
                     // folder itself may be gone. For example, "C:\Out\Run" becomes "C:\Out".
-                    targetMoveFiles = targetMoveFiles.Substring(0, LastSlash2);
+                    parentFolder = parentFolder.Substring(0, LastSlash2);
                 }
 
                 try
                 {
-                    string source = StringTable.StringAt583() + targetMoveFiles;
+                    string source = StringTable.StringAt583() + parentFolder;
                     this.AppendLogEntry(source);
                     if (cancelRequested)
                         this.AppendLogEntry(StringTable.StringAt584());
@@ -748,13 +747,13 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
-                if (Directory.Exists(targetMoveFiles))
-                    Process.Start(StringTable.StringAt587(), targetMoveFiles);
+                if (Directory.Exists(parentFolder))
+                    Process.Start(StringTable.StringAt587(), parentFolder);
             }
             catch (Exception errGZIPFileMaking)
             {
@@ -811,7 +810,7 @@ namespace WelneLix
                         else
                         {
                             dest = outputPathBox.Text + StringTable.aO() + fileName;
-                            DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                            Directory.CreateDirectory(dest);
                         }
 
                         ReadFolderStructure(3, null, dest, srcMboxFiles[i].ToString(
@@ -844,7 +843,7 @@ namespace WelneLix
                 {
                 }
 
-                string bin = outputPathBox.Text;
+                string localDest = outputPathBox.Text;
                 ResetControlState();
                 TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
 
@@ -854,13 +853,13 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
-                if (Directory.Exists(bin))
-                    Process.Start(StringTable.StringAt587(), bin);
+                if (Directory.Exists(localDest))
+                    Process.Start(StringTable.StringAt587(), localDest);
             }
             catch (Exception errFolderMaking)
             {
@@ -939,7 +938,7 @@ namespace WelneLix
                                 // are there from an earlier run: the file is then added to.
                                 if (!Directory.Exists(dest))
                                 {
-                                    DirectoryInfo createDest = Directory.CreateDirectory(dest);
+                                    Directory.CreateDirectory(dest);
                                 }
                                 currentMboxPath = outputPathBox.Text + StringTable.aO() +
                                     fileName;
@@ -1004,10 +1003,10 @@ namespace WelneLix
                     TopMostMessageBox.Show(finalMsg, MessageBoxTitle);
                 }
 
-                string installationPath = OutputDirectory + StringTable.BG();
+                string logPath = OutputDirectory + StringTable.BG();
 
-                if (File.Exists(installationPath))
-                    Process.Start(StringTable.StringAt587(), installationPath);
+                if (File.Exists(logPath))
+                    Process.Start(StringTable.StringAt587(), logPath);
 
                 if (Directory.Exists(localDest))
                     Process.Start(StringTable.StringAt587(), localDest);
@@ -1022,12 +1021,10 @@ namespace WelneLix
         /// Returns the text before the last separator, or the input unchanged if it has none. For
         /// example, "C:\A\B" gives "C:\A".
         /// </summary>
-        private string GetParentPath(string _stringStorageDirectory)
+        private string GetParentPath(string path)
         {
-            string strValue;
-            int stringIndex = _stringStorageDirectory.LastIndexOf(StringTable.aO());
-            strValue = stringIndex != -1 ? _stringStorageDirectory.Substring(0, stringIndex) : _stringStorageDirectory;
-            return strValue;
+            int stringIndex = path.LastIndexOf(StringTable.aO());
+            return stringIndex != -1 ? path.Substring(0, stringIndex) : path;
         }
 
         /// <summary>
@@ -1093,16 +1090,16 @@ namespace WelneLix
             }
         }
 
-        private void HandleNoOpClick(object sender, System.EventArgs e)
+        private void HandleResizeBegin(object sender, System.EventArgs e)
         {
 
         }
 
-        private void HandleNoOpChange(object sender, System.EventArgs e)
+        private void HandleResizeEnd(object sender, System.EventArgs e)
         {
         }
 
-        private void HandleNoOpTick(object sender, System.EventArgs e)
+        private void HandleSizeChanged(object sender, System.EventArgs e)
         {
         }
 
@@ -1133,12 +1130,12 @@ namespace WelneLix
                 else
                 {
                     string timeNow = System.DateTime.Now.ToString(StringTable.Bg());
-                    string desktopfolder2 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
+                    string suggestedFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                     // The timestamp makes each suggested folder name unique per run, so an earlier
                     // export is not written into.
-                    desktopfolder2 = desktopfolder2 + StringTable.aO() + exportName + StringTable.Bz() + timeNow;
+                    suggestedFolder = suggestedFolder + StringTable.aO() + exportName + StringTable.Bz() + timeNow;
 
-                    this.outputPathBox.Text = desktopfolder2;
+                    this.outputPathBox.Text = suggestedFolder;
                     selectedFormat = StringTable.bA();
                     browseButton.Enabled = true;
                 }
@@ -1153,7 +1150,7 @@ namespace WelneLix
         {
             try
             {
-                string stPFileDirectory = this.strInstallationPath + StringTable.aO() + StringTable.GetCachedString1094();
+                string installerPath = this.strInstallationPath + StringTable.aO() + StringTable.GetCachedString1094();
 
                 if (File.Exists(StringTable.GetCachedString1094()))
                 {
@@ -1166,10 +1163,10 @@ namespace WelneLix
                     ForceExport();
                     ResetOptions();
                 }
-                else if (File.Exists(stPFileDirectory))
+                else if (File.Exists(installerPath))
                 {
                     installerLaunched = true;
-                    Process process = Process.Start(stPFileDirectory, launchArguments);
+                    Process process = Process.Start(installerPath, launchArguments);
                     process.WaitForExit();
 
                     ForceExport();
@@ -1182,7 +1179,7 @@ namespace WelneLix
             }
         }
 
-        private void OnHelpClicked2(object sender, EventArgs e)
+        private void OnSourceHelpClicked(object sender, EventArgs e)
         {
             Process.Start(new ProcessStartInfo(StringTable.GetCachedString1095()));
         }
@@ -1192,7 +1189,7 @@ namespace WelneLix
         /// Adds a checked node and records it in lastAddedNode. Callers reach this through Invoke
         /// and read lastAddedNode straight afterwards. This works because Invoke is synchronous.
         /// </summary>
-        public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+        public void AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage)
         {
             statusLabel2.Text = strSource + StringTable.GetCachedString1096();
 
@@ -1218,7 +1215,7 @@ namespace WelneLix
         /// Adds one node per matching store file in strSource, along with its account subtrees,
         /// then recurses into subfolders that contain a matching file somewhere below them.
         /// </summary>
-        private void ScanDirectoryForMboxFiles(string strSource, TreeNode rootNode)
+        private void ScanDirectoryForStoreFiles(string strSource, TreeNode rootNode)
         {
             try
             {
@@ -1247,7 +1244,7 @@ namespace WelneLix
                     string shortFileNameNoExtension = Path.GetFileNameWithoutExtension(
                         matcher.DatabasePath);
 
-                    sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, shortFileNameNoExtension,
+                    sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, shortFileNameNoExtension,
                         22, 22 });
 
                     // The node is read right after the synchronous Invoke, so it is the node just
@@ -1261,21 +1258,21 @@ namespace WelneLix
                     ConnectDB(matcher.DatabasePath, ref m, StringTable.aj(), false,
                         matcher.DatabasePath, -1, -1, false);
 
-                    List<StoreDBContainersTable> childBase = this.containerTables
+                    List<StoreDBContainersTable> fileContainers = this.containerTables
                         .Where(r => matcher.MatchesDatabasePath(r)).ToList();
 
                     // Each account id is shown once, even when several containers share it.
-                    List<int> unreadMails = childBase.Select(s => ContainerHelpers.Instance.GetAccountId(s))
+                    List<int> accountIds = fileContainers.Select(s => ContainerHelpers.Instance.GetAccountId(s))
                         .Distinct().ToList();
 
-                    foreach (int folderUnreadMails in unreadMails)
+                    foreach (int accountId in accountIds)
                     {
                         if (scanStopRequested)
                         {
                             break;
                         }
 
-                        DisplayChildTreeView(node2, 0, folderUnreadMails);
+                        DisplayChildTreeView(node2, 0, accountId);
                     }
                 }
 
@@ -1290,7 +1287,7 @@ namespace WelneLix
                         break;
                     }
 
-                    bool containsMboxFile = false;
+                    bool containsStoreFile = false;
 
                     // A folder that cannot be read counts as having no store files and is skipped
                     // instead of ending the scan.
@@ -1308,7 +1305,7 @@ namespace WelneLix
                             if (Path.GetExtension(file1HomeFolder).Equals(StringTable.GetCachedString1097(),
                                 StringComparison.OrdinalIgnoreCase))
                             {
-                                containsMboxFile = true;
+                                containsStoreFile = true;
                                 break;
                             }
                         }
@@ -1318,7 +1315,7 @@ namespace WelneLix
 
                     }
 
-                    if (!containsMboxFile)
+                    if (!containsStoreFile)
                         continue;
 
                     // GetFileName never returns null for a non-null string, so the fallback does
@@ -1326,12 +1323,12 @@ namespace WelneLix
                     string shortFileName = Path.GetFileName(nextHomeFolder) ??
                             nextHomeFolder;
 
-                    sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, shortFileName, 6,
+                    sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, shortFileName, 6,
                         6 });
 
                     TreeNode node2 = lastAddedNode;
 
-                    ScanDirectoryForMboxFiles(nextHomeFolder, node2);
+                    ScanDirectoryForStoreFiles(nextHomeFolder, node2);
                 }
             }
             catch
@@ -1341,7 +1338,7 @@ namespace WelneLix
         }
 
         /// <summary>
-        /// Same walk as ScanDirectoryForMboxFiles, but it lists the file names themselves, with
+        /// Same walk as ScanDirectoryForStoreFiles, but it lists the file names themselves, with
         /// their extensions, and does not open them.
         /// </summary>
         private void ScanTreeFolders(string strSource, TreeNode rootNode)
@@ -1375,7 +1372,7 @@ namespace WelneLix
                         }
                         if (matchString.ToLower().EndsWith(StringTable.GetCachedString1097()))
                         {
-                            sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, newShortFileName
+                            sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, newShortFileName
                                 , 19, 20 });
                         }
                     }
@@ -1430,7 +1427,7 @@ namespace WelneLix
 
                     if (dirContMessages)
                     {
-                        sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, folderLabel,
+                        sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, folderLabel,
                             19, 20 });
 
                         TreeNode node2 = lastAddedNode;
@@ -1500,7 +1497,7 @@ namespace WelneLix
                     // being added twice.
                     if (!rootNode.Nodes.ContainsKey(name))
                     {
-                        sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, name, icon, icon });
+                        sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, name, icon, icon });
                         node = lastAddedNode;
                     }
                     else

@@ -64,8 +64,7 @@ namespace WelneLix
                         FileSystemInfo fileSystemInfo = new FileInfo(strEntrie);
 
                         // Here we push the entry name in a specific format that zip expects, to copy it into the zip later.
-                        string strEntryName = string.Empty;
-                        strEntryName = strEntrie;
+                        string strEntryName = strEntrie;
 
                         // Remove the path where we are
                         strEntryName = strEntryName.Remove(0, strDirectory.Length + 1);
@@ -106,10 +105,8 @@ namespace WelneLix
                             if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                             {
                                 // if it isn't a directory
-                                string strFilePath = strEntrie;
-
                                 // read all file
-                                byte[] fileDataArray = System.IO.File.ReadAllBytes(strFilePath);
+                                byte[] fileDataArray = System.IO.File.ReadAllBytes(strEntrie);
 
                                 // we calculate the crc32 of the file content
                                 UInt32 crc = Crc32Calculator.Compute(fileDataArray);
@@ -179,8 +176,7 @@ namespace WelneLix
                         // if it is not a directory, we copy the content to the stream
                         if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                         {
-                            string strData = strEntrie;
-                            byte[] byteArrayData = System.IO.File.ReadAllBytes(strData);
+                            byte[] byteArrayData = System.IO.File.ReadAllBytes(strEntrie);
                             strmZipFile.Write(byteArrayData, 0, byteArrayData.Length);
                         }
 
@@ -211,8 +207,7 @@ namespace WelneLix
                         FileSystemInfo fileSystemInfo = new FileInfo(filesEntries);
 
                         // Here we push the entry name in a specific format that zip expects to copy it into the zip then.
-                        string strEntryName = string.Empty;
-                        strEntryName = filesEntries;
+                        string strEntryName = filesEntries;
 
                         // deleted the first part of the path for the entry
                         strEntryName = strEntryName.Remove(0, strDirectory.Length + 1);
@@ -245,10 +240,8 @@ namespace WelneLix
                             if ((fileSystemInfo.Attributes & System.IO.FileAttributes.Directory) != System.IO.FileAttributes.Directory)
                             {
                                 // if is not a directory
-                                string drFilePath = filesEntries;
-
                                 // read all file.
-                                byte[] filesData = System.IO.File.ReadAllBytes(drFilePath);
+                                byte[] filesData = System.IO.File.ReadAllBytes(filesEntries);
 
                                 // we calculate the crc32 of the file content
                                 UInt32 crc = Crc32Calculator.Compute(filesData);
@@ -561,7 +554,7 @@ namespace WelneLix
                                 if (File.Exists(fileName))
                                 {
                                     // we get the size for the file
-                                    long temp = new System.IO.FileInfo(fileName).Length;
+                                    long fileSize = new System.IO.FileInfo(fileName).Length;
 
                                     //we start formatting the menu entry
                                     string menuEntry = StringTable.StringAt723() + StringTable.AttributeSeparator();
@@ -587,7 +580,7 @@ namespace WelneLix
 
                                     // now the size, formatted to show it correctly.
                                     String sizeWithFormatToString = StringTable.StringAt725();
-                                    string sizeForAttachemnt = temp.ToString(sizeWithFormatToString);
+                                    string sizeForAttachemnt = fileSize.ToString(sizeWithFormatToString);
                                     menuEntry += StringTable.StringAt726() + StringTable.StringAt663() + sizeForAttachemnt + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                                     // here we look for the file content id, if it has a value this block will show it.
@@ -601,8 +594,7 @@ namespace WelneLix
 
                                     // and final the path where we save the attachment.
                                     string strPath = string.Empty;
-                                    string strData2 = fileName;
-                                    strPath = strData2.Remove(0, outputPathBox.Text.ToString().Length + 1);
+                                    strPath = fileName.Remove(0, outputPathBox.Text.Length + 1);
                                     strPath = strPath.Replace(StringTable.PathSeparator(), StringTable.StringAt540());
                                     menuEntry += StringTable.StringAt730() + StringTable.StringAt663() + strPath + StringTable.StringAt663() + StringTable.StringAt731();
 
@@ -626,7 +618,7 @@ namespace WelneLix
 
                             if (File.Exists(sPath))
                             {
-                                long temp = new System.IO.FileInfo(sPath).Length;
+                                long fileSize = new System.IO.FileInfo(sPath).Length;
                                 string menuEntry = StringTable.StringAt723() + StringTable.AttributeSeparator();
 
                                 string Extension = string.Empty;
@@ -638,14 +630,13 @@ namespace WelneLix
                                 menuEntry += StringTable.StringAt724() + StringTable.StringAt663() + Extension + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                                 String sFormat = StringTable.StringAt725();
-                                string sSize = temp.ToString(sFormat);
+                                string sSize = fileSize.ToString(sFormat);
                                 menuEntry += StringTable.StringAt726() + StringTable.StringAt663() + sSize + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                                 menuEntry += StringTable.StringAt728() + StringTable.StringAt663() + attachment.ContentType.MediaType.ToString() + StringTable.StringAt663() + StringTable.AttributeSeparator();
                                 menuEntry += StringTable.StringAt729() + StringTable.StringAt663() + attachment.Name + StringTable.StringAt663() + StringTable.AttributeSeparator();
                                 string strPath = string.Empty;
-                                string strFile = sPath;
-                                strPath = strFile.Remove(0, outputPathBox.Text.ToString().Length + 1);
+                                strPath = sPath.Remove(0, outputPathBox.Text.Length + 1);
                                 strPath = strPath.Replace(StringTable.PathSeparator(), StringTable.StringAt540());
                                 menuEntry += StringTable.StringAt730() + StringTable.StringAt663() + strPath + StringTable.StringAt663() + StringTable.StringAt731();
                                 strAttachment += menuEntry;
@@ -704,24 +695,24 @@ namespace WelneLix
 
                     // here we need to format the body message
                     string body1 = string.Empty;
-                    string toDo = string.Empty;
+                    string bodyText = string.Empty;
 
                     if (msg.BodyType == Aspose.Email.Mapi.BodyContentType.Html)
                     {
-                        toDo = msg.BodyHtml;
+                        bodyText = msg.BodyHtml;
                     }
                     else
                     {
-                        toDo = msg.Body;
+                        bodyText = msg.Body;
                     }
 
                     // let's clean the current body.
-                    toDo = toDo.Replace(StringTable.StringAt679(), StringTable.StringAt680());
-                    toDo = toDo.Replace(StringTable.StringAt672(), StringTable.StringAt681());
+                    bodyText = bodyText.Replace(StringTable.StringAt679(), StringTable.StringAt680());
+                    bodyText = bodyText.Replace(StringTable.StringAt672(), StringTable.StringAt681());
 
                     // and we create the contetn to insert at the definition place
                     body1 = contentOfBodyStart + StringTable.StringAt682()
-                        + toDo
+                        + bodyText
                         + contentOfBodyEnd;
 
                     // here we insert the content at the place we cleaned before.
@@ -740,8 +731,8 @@ namespace WelneLix
                 {
                     // we start to see if the email has this value.
 
-                    string from = string.Empty;
-                    if (eml.CC.Count > 0) from += StringTable.StringAt736();
+                    string cc = string.Empty;
+                    if (eml.CC.Count > 0) cc += StringTable.StringAt736();
 
                     for (int i = 0; i < eml.CC.Count; i++)
                     {
@@ -750,22 +741,22 @@ namespace WelneLix
                         string userMail = eml.CC[i].Address;
 
                         // now we start to create the entry for this value.
-                        from += StringTable.StringAt737();
+                        cc += StringTable.StringAt737();
 
                         // first, the address
-                        from += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        cc += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                         // later, the name
-                        from += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        cc += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
                         // and close the entry
-                        from += StringTable.StringAt739();
+                        cc += StringTable.StringAt739();
                     }
 
                     // close the string.
-                    if (eml.CC.Count > 0) from += StringTable.StringAt740();
+                    if (eml.CC.Count > 0) cc += StringTable.StringAt740();
 
-                    if (eml.CC.Count > 0 && from.Length > 0)
+                    if (eml.CC.Count > 0 && cc.Length > 0)
                     {
                         string attrStart1 = StringTable.StringAt741();
 
@@ -773,7 +764,7 @@ namespace WelneLix
                         int start3 = strHTML.IndexOf(attrStart1, 0);
 
                         // now we set the correct value
-                        strHTML = strHTML.Insert(start3, from);
+                        strHTML = strHTML.Insert(start3, cc);
                     }   // close if for the case of 'CC' values.
                 }
                 catch { }
@@ -798,26 +789,26 @@ namespace WelneLix
 
                     // to do it we need to replicate the same path than previous code block
 
-                    string from1 = StringTable.StringAt744();
+                    string from = StringTable.StringAt744();
                     for (int i = 0; i < (eml.From == null ? 0 : 1); i++)
                     {
                         string userName = eml.From.User;
                         string userMail = eml.From.Address;
 
-                        from1 += StringTable.StringAt737();
+                        from += StringTable.StringAt737();
 
-                        from1 += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        from += StringTable.StringAt707() + StringTable.StringAt663() + userMail + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
-                        from1 += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
+                        from += StringTable.StringAt738() + StringTable.StringAt663() + userName + StringTable.StringAt663() + StringTable.AttributeSeparator();
 
-                        from1 += StringTable.StringAt739();
+                        from += StringTable.StringAt739();
                     }   // end of squema for the string of from.
 
                     // close the string
-                    from1 += StringTable.StringAt743();
+                    from += StringTable.StringAt743();
                     // prepare the correct value.
 
-                    strHTML = strHTML.Insert(startFromBlock, from1);
+                    strHTML = strHTML.Insert(startFromBlock, from);
                 }
                 catch { }
 

@@ -1247,7 +1247,7 @@ namespace WelneLix
                     string shortFileNameNoExtension = Path.GetFileNameWithoutExtension(
                         matcher.DatabasePath);
 
-                    sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, shortFileNameNoExtension,
+                    sourceTreeView.Invoke(new AddNodeHandler(Add1), new Object[] { rootNode, shortFileNameNoExtension,
                         22, 22 });
 
                     // The node is read right after the synchronous Invoke, so it is the node just
@@ -1326,7 +1326,7 @@ namespace WelneLix
                     string shortFileName = Path.GetFileName(nextHomeFolder) ??
                             nextHomeFolder;
 
-                    sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, shortFileName, 6,
+                    sourceTreeView.Invoke(new AddNodeHandler(Add1), new Object[] { rootNode, shortFileName, 6,
                         6 });
 
                     TreeNode node2 = lastAddedNode;
@@ -1375,7 +1375,7 @@ namespace WelneLix
                         }
                         if (matchString.ToLower().EndsWith(StringTable.GetCachedString1097()))
                         {
-                            sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, newShortFileName
+                            sourceTreeView.Invoke(new AddNodeHandler(Add1), new Object[] { rootNode, newShortFileName
                                 , 19, 20 });
                         }
                     }
@@ -1430,7 +1430,7 @@ namespace WelneLix
 
                     if (dirContMessages)
                     {
-                        sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, folderLabel,
+                        sourceTreeView.Invoke(new AddNodeHandler(Add1), new Object[] { rootNode, folderLabel,
                             19, 20 });
 
                         TreeNode node2 = lastAddedNode;
@@ -1500,7 +1500,7 @@ namespace WelneLix
                     // being added twice.
                     if (!rootNode.Nodes.ContainsKey(name))
                     {
-                        sourceTreeView.Invoke(new Add(Add1), new Object[] { rootNode, name, icon, icon });
+                        sourceTreeView.Invoke(new AddNodeHandler(Add1), new Object[] { rootNode, name, icon, icon });
                         node = lastAddedNode;
                     }
                     else

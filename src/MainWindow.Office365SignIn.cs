@@ -45,7 +45,7 @@ namespace WelneLix
     /// <summary>The main window form class contains all methods required for performing various conversion tasks requested by user.</summary>
     public partial class MainWindow : Form
     {
-        public delegate void Add(TreeNode treeNodes, string strSource, int iImage, int yImage);
+        public delegate void AddNodeHandler(TreeNode treeNodes, string strSource, int iImage, int yImage);
 
         public delegate void _FillTree();
 

@@ -112,7 +112,7 @@ namespace WelneLix
 
                 int image = parentContainerId == 0 ? 6 : 19;
                 int selectedImage = parentContainerId == 0 ? 6 : 20;
-                sourceTreeView.Invoke(new Add(Add1), new object[] { node, container.szLabel, image, selectedImage });
+                sourceTreeView.Invoke(new AddNodeHandler(Add1), new object[] { node, container.szLabel, image, selectedImage });
                 TreeNode added = lastAddedNode;
                 added.Tag = container;
 

@@ -189,7 +189,7 @@ namespace WelneLix
             {
                 if (sourceFolderOption.InvokeRequired)
                 {
-                    ResetHandler invoker = new ResetHandler(this.StartProcessingThread);
+                    ProcessingStartHandler invoker = new ProcessingStartHandler(this.StartProcessingThread);
                     this.Invoke(invoker);
                 }
                 else
@@ -403,7 +403,7 @@ namespace WelneLix
             {
                 if (sourceFolderOption.InvokeRequired)
                 {
-                    CompletionHandler invoker = new CompletionHandler(this.StartMailThread);
+                    MailStartHandler invoker = new MailStartHandler(this.StartMailThread);
                     this.Invoke(invoker);
                 }
                 else
@@ -1354,7 +1354,7 @@ namespace WelneLix
             {
                 if (sourceFolderOption.InvokeRequired)
                 {
-                    CancelHandler invoker = new CancelHandler(this.StartImportThread);
+                    ImportStartHandler invoker = new ImportStartHandler(this.StartImportThread);
                     this.Invoke(invoker);
                 }
                 else
@@ -1389,7 +1389,7 @@ namespace WelneLix
             {
                 if (sourceFolderOption.InvokeRequired)
                 {
-                    StartHandler invoker = new StartHandler(this.StartExportThread);
+                    ExportStartHandler invoker = new ExportStartHandler(this.StartExportThread);
                     this.Invoke(invoker);
                 }
                 else

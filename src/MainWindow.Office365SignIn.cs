@@ -69,13 +69,13 @@ namespace WelneLix
 
         private delegate void FolderTextSetter(string text);
 
-        private delegate void ResetHandler();
+        private delegate void ProcessingStartHandler();
 
-        private delegate void CompletionHandler();
+        private delegate void MailStartHandler();
 
-        private delegate void StartHandler();
+        private delegate void ExportStartHandler();
 
-        private delegate void CancelHandler();
+        private delegate void ImportStartHandler();
 
         private delegate void IndexHandler(int index);
 

@@ -1154,7 +1154,7 @@ namespace WelneLix
 				}
 				else
 				{
-					RefreshHandler d = new RefreshHandler(BringWindowToFront);
+					BringToFrontHandler d = new BringToFrontHandler(BringWindowToFront);
 					this.Invoke(d, new object[] { });
 				}
 			}
@@ -1210,7 +1210,7 @@ namespace WelneLix
 				}
 				else
 				{
-					SelectionHandler d = new SelectionHandler(ReportStatusMessage);
+					StatusMessageHandler d = new StatusMessageHandler(ReportStatusMessage);
 					this.Invoke(d, new object[] { progress });
 				}
 			}
@@ -1220,7 +1220,7 @@ namespace WelneLix
 			{
 				if (progressLabel.InvokeRequired == true)
 				{
-					SelectionHandler d = new SelectionHandler(ReportStatusMessage);
+					StatusMessageHandler d = new StatusMessageHandler(ReportStatusMessage);
 					this.Invoke(d, new object[] { progress });
 				}
 				else
@@ -1314,7 +1314,7 @@ namespace WelneLix
 				}
 				else
 				{
-					CountChangedHandler d = new CountChangedHandler(ReportStatusCode);
+					StatusCodeHandler d = new StatusCodeHandler(ReportStatusCode);
 					this.Invoke(d, new object[] { progress });
 				}
 			}
@@ -1324,7 +1324,7 @@ namespace WelneLix
 			{
 				if (progressLabel.InvokeRequired == true)
 				{
-					CountChangedHandler d = new CountChangedHandler(ReportStatusCode);
+					StatusCodeHandler d = new StatusCodeHandler(ReportStatusCode);
 					this.Invoke(d, new object[] { progress });
 				}
 				else

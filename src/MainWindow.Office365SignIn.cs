@@ -53,11 +53,11 @@ namespace WelneLix
 
         private delegate void ProgressChangedHandler(int value);
 
-        private delegate void SelectionHandler(int index);
+        private delegate void StatusMessageHandler(int progress);
 
-        private delegate void CountChangedHandler(int count);
+        private delegate void StatusCodeHandler(int progress);
 
-        private delegate void RefreshHandler();
+        private delegate void BringToFrontHandler();
 
         private delegate void ActionHandler();
 

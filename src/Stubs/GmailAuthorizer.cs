@@ -15,7 +15,7 @@ namespace Stubs
         /// Returns null on any failure, including a cancelled sign-in. The accessToken and
         /// credential out values are set only on success.
         /// </summary>
-        public static GmailService CreateGmailService(string applicationName, string clientId, string clientSecret, string unusedArg1, string user, string unusedArg2, string unusedArg3, ref string accessToken, ref UserCredential credential, string dataStorePath)
+        public static GmailService CreateGmailService(string applicationName, string clientId, string clientSecret, string unusedArg1, string user, string installationPath, string unusedArg3, ref string accessToken, ref UserCredential credential, string dataStorePath)
         {
             try
             {
@@ -28,12 +28,11 @@ namespace Stubs
                     ClientSecret = clientSecret
                 }, scopes, user, CancellationToken.None, new FileDataStore(dataStorePath, true)).Result;
                 accessToken = credential.Token.AccessToken;
-                GmailService gmailService = new GmailService(new BaseClientService.Initializer()
+                return new GmailService(new BaseClientService.Initializer()
                 {
                     HttpClientInitializer = credential,
                     ApplicationName = applicationName
                 });
-                return gmailService;
             }
             catch
             {

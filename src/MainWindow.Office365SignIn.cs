@@ -100,14 +100,14 @@ namespace WelneLix
         {
             try
             {
-                string str = string.Empty;
+                string message = string.Empty;
                 // Modes 23 and 25 need a user name before any sign-in is tried; empty or blank
                 // input stops here.
                 if ((conversionMode == 23 || conversionMode == 25) && userNameBox.Text.Trim() == string.Empty)
                 {
-                    str = ((conversionMode == 23) ? StringTable.GetString1590() : StringTable.GetString1589());
+                    message = conversionMode == 23 ? StringTable.GetString1590() : StringTable.GetString1589();
                     MessageBoxButtons buttons = MessageBoxButtons.OK;
-                    MessageBox.Show(str, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
+                    MessageBox.Show(message, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
                     ResetControlState();
                     return;
                 }
@@ -118,21 +118,20 @@ namespace WelneLix
                     // from '@' onward, including the '@'.
                     if ((conversionMode == 23 || conversionMode == 25) && chxAdvanceSetting.Checked && !ImpersonateUsersCheckBox.Checked)
                     {
-                        string text2 = userNameBox.Text;
-                        if (!text2.Contains(StringTable.GetString1591()))
+                        string userName = userNameBox.Text;
+                        if (!userName.Contains(StringTable.GetString1591()))
                         {
-                            str = StringTable.GetString1592();
+                            message = StringTable.GetString1592();
                             MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            MessageBox.Show(str, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
+                            MessageBox.Show(message, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
                             ResetControlState();
                             return;
                         }
-                        int num = text2.IndexOf('@');
-                        if (num != -1)
+                        int atIndex = userName.IndexOf('@');
+                        if (atIndex != -1)
                         {
-                            ExchangeAccountMatch = text2.Substring(num);
+                            ExchangeAccountMatch = userName.Substring(atIndex);
                         }
-                        text2 = null;
                     }
                     if (ImpersonateUsersCheckBox.Checked)
                     {
@@ -159,62 +158,57 @@ namespace WelneLix
                         {
                             pca = PublicClientApplicationBuilder.Create(publicClientId).WithRedirectUri(StringTable.GetString1593()).WithAuthority(AzureCloudInstance.AzurePublic, StringTable.StringAt531(), true)
                                 .Build();
-                            string[] array = new string[1] { StringTable.StringAt808() };
-                            AuthenticationResult result = await pca.AcquireTokenInteractive(array).ExecuteAsync();
+                            string[] scopes = new string[1] { StringTable.StringAt808() };
+                            AuthenticationResult result = await pca.AcquireTokenInteractive(scopes).ExecuteAsync();
                             string accessToken = result.AccessToken;
                             oauthCredential = new OAuthNetworkCredential(accessToken);
                             authClient = pca;
-                            pca = null;
-                            array = null;
-                            result = null;
-                            accessToken = null;
                         }
                         else
                         {
                             credentials = new NetworkCredential(userNameBox.Text, passwordBox.Text, StringTable.aj());
                         }
-                        List<string> list = new List<string>();
-                        list.Add(StringTable.ag());
-                        list.Add(StringTable.GetString1594());
-                        list.Add(StringTable.GetString1595());
-                        list.Add(StringTable.GetString1596());
-                        list.Add(StringTable.GetString1597());
-                        list.Add(StringTable.GetString1598());
+                        List<string> serviceUrls = new List<string>();
+                        serviceUrls.Add(StringTable.ag());
+                        serviceUrls.Add(StringTable.GetString1594());
+                        serviceUrls.Add(StringTable.GetString1595());
+                        serviceUrls.Add(StringTable.GetString1596());
+                        serviceUrls.Add(StringTable.GetString1597());
+                        serviceUrls.Add(StringTable.GetString1598());
                         // Each candidate endpoint is tried in order and the first one whose client
                         // builds wins. serviceUrl records it, and failures are swallowed so the
                         // next entry gets its turn.
-                        int num2 = 0;
-                        while (num2 < list.Count)
+                        int urlIndex = 0;
+                        while (urlIndex < serviceUrls.Count)
                         {
                             try
                             {
                                 if (conversionMode == 23 || conversionMode == 25)
                                 {
-                                    Client = EWSClient.GetEWSClient(list[num2], oauthCredential);
+                                    Client = EWSClient.GetEWSClient(serviceUrls[urlIndex], oauthCredential);
                                 }
                                 else
                                 {
-                                    Client = EWSClient.GetEWSClient(list[num2], credentials);
+                                    Client = EWSClient.GetEWSClient(serviceUrls[urlIndex], credentials);
                                 }
-                                serviceUrl = list[num2];
+                                serviceUrl = serviceUrls[urlIndex];
                                 break;
                             }
                             catch
                             {
                             }
-                            int num3 = num2;
-                            num2 = num3 + 1;
+                            urlIndex++;
                         }
                         // If no endpoint succeeded, Client may still be null here. This line then
                         // throws before the null check below, and the outer catch handles that
                         // case.
                         Client.UseSlashAsFolderSeparator = true;
                         mailboxInfo = Client.GetMailboxInfo(userNameBox.Text);
-                        if (object.ReferenceEquals(Client, null))
+                        if (Client == null)
                         {
-                            str = StringTable.GetString1599();
+                            message = StringTable.GetString1599();
                             MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            MessageBox.Show(str, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
+                            MessageBox.Show(message, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
                             ResetControlState();
                             return;
                         }
@@ -240,8 +234,6 @@ namespace WelneLix
                         {
                             rbTruAdminMbxLst = false;
                         }
-                        credentials = null;
-                        list = null;
                     }
                     else
                     {
@@ -271,64 +263,60 @@ namespace WelneLix
                                                 Constants.AdminTenantTargetID = value.ToString();
                                             }
                                         }
-                                        value = null;
                                     }
                                     catch
                                     {
                                     }
                                     registryKey.Close();
                                 }
-                                // flag is true only when a confidential client can be built from
+                                // tenantClientBuilt is true only when a confidential client can be built from
                                 // the cached tenant ID. Otherwise the external helper is run to
                                 // obtain one.
-                                bool flag = false;
+                                bool tenantClientBuilt = false;
                                 if (Constants.AdminTenantTargetID != string.Empty)
                                 {
                                     try
                                     {
-                                        string pattern = Constants.adminTenantName + Constants.AdminTenantTargetID;
-                                        IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(pattern))
+                                        string authority = Constants.adminTenantName + Constants.AdminTenantTargetID;
+                                        IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(authority))
                                             .WithRedirectUri(Constants.redirectUri)
                                             .WithClientSecret(graphAccessTarget.ClientSecret)
                                             .Build();
-                                        flag = true;
-                                        pattern = null;
-                                        client = null;
+                                        tenantClientBuilt = true;
                                     }
                                     catch
                                     {
-                                        flag = false;
+                                        tenantClientBuilt = false;
                                     }
                                 }
-                                if (!flag)
+                                if (!tenantClientBuilt)
                                 {
                                     string str2 = StringTable.GetString1601();
-                                    string str3 = StringTable.GetString1602();
-                                    string str4 = string.Empty;
-                                    string str5 = tenantDomain;
+                                    string urlBase = StringTable.GetString1602();
+                                    string urlDomain = string.Empty;
+                                    string domainArgument = tenantDomain;
                                     // When tenantDomain is empty or ShowSummaryMessage is set, a
                                     // fixed string from StringTable.GetString1603() replaces the
                                     // domain in both the URL and the argument.
                                     if (tenantDomain == string.Empty || ShowSummaryMessage)
                                     {
-                                        str4 = StringTable.GetString1603();
-                                        str5 = str4;
+                                        urlDomain = StringTable.GetString1603();
+                                        domainArgument = urlDomain;
                                     }
                                     else
                                     {
-                                        str4 = tenantDomain;
+                                        urlDomain = tenantDomain;
                                     }
-                                    string str6 = str3;
-                                    string str7 = str6 + StringTable.GetString1604() + Uri.EscapeDataString(str4) + StringTable.GetString1605() + Uri.EscapeDataString(userNameBox.Text);
+                                    string url = urlBase + StringTable.GetString1604() + Uri.EscapeDataString(urlDomain) + StringTable.GetString1605() + Uri.EscapeDataString(userNameBox.Text);
                                     try
                                     {
-                                        string str8 = strInstallationPath + StringTable.aO() + StringTable.an();
+                                        string helperPath = strInstallationPath + StringTable.aO() + StringTable.an();
                                         System.Diagnostics.Process process = new System.Diagnostics.Process();
-                                        process.StartInfo.FileName = str8;
+                                        process.StartInfo.FileName = helperPath;
                                         // Runs the helper from the install folder and blocks until
                                         // it exits. Only exit code 0 makes the registry be read
                                         // again for the tenant ID.
-                                        process.StartInfo.Arguments = StringTable.GetString1606() + StringTable.aP() + str7 + StringTable.aP() + str5 + StringTable.aP() + userNameBox.Text;
+                                        process.StartInfo.Arguments = StringTable.GetString1606() + StringTable.aP() + url + StringTable.aP() + domainArgument + StringTable.aP() + userNameBox.Text;
                                         process.Start();
                                         process.WaitForExit();
                                         int exitCode = process.ExitCode;
@@ -344,7 +332,6 @@ namespace WelneLix
                                                     {
                                                         Constants.AdminTenantTargetID = value.ToString();
                                                     }
-                                                    value = null;
                                                 }
                                                 catch
                                                 {
@@ -352,9 +339,7 @@ namespace WelneLix
                                                 registryKey.Close();
                                             }
                                         }
-                                        str8 = null;
                                         process.Dispose();
-                                        process = null;
                                     }
                                     catch
                                     {
@@ -362,23 +347,17 @@ namespace WelneLix
                                     // The helper may have taken focus, so the wizard window is
                                     // raised again.
                                     BringWindowToFront();
-                                    str2 = null;
-                                    str3 = null;
-                                    str4 = null;
-                                    str5 = null;
-                                    str6 = null;
-                                    str7 = null;
                                 }
                                 // This runs even when AdminTenantTargetID is still empty. Any
                                 // failure from here is handled by the catch below with a single
                                 // message.
-                                string pattern2 = Constants.adminTenantName + Constants.AdminTenantTargetID;
-                                IConfidentialClientApplication client2 = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(pattern2))
+                                string tenantAuthority = Constants.adminTenantName + Constants.AdminTenantTargetID;
+                                IConfidentialClientApplication adminClient = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(tenantAuthority))
                                     .WithRedirectUri(Constants.redirectUri)
                                     .WithClientSecret(graphAccessTarget.ClientSecret)
                                     .Build();
-                                AuthenticationResult result2 = await client2.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
-                                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(result2.AccessToken));
+                                AuthenticationResult adminResult = await adminClient.AcquireTokenForClient(Constants.scopes).ExecuteAsync();
+                                Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(adminResult.AccessToken));
                                 // Users are read in pages of 100, each awaited so the window stays
                                 // responsive. Paging follows OdataNextLink until it is absent or a
                                 // page request fails.
@@ -447,13 +426,12 @@ namespace WelneLix
                             Constants.clientTarget.ResourceId = StringTable.aj();
                             FolderInfoCollection folderInfoCollection = Constants.clientTarget.ListFolders();
                             Constants.graphClientTarget = StandIn.GraphEndpoint.Client(new AccessTokenCredential(Constants.resultTarget.AccessToken));
-                            folderInfoCollection = null;
                         }
                         catch
                         {
-                            string str9 = StringTable.GetString1599();
-                            MessageBoxButtons buttons2 = MessageBoxButtons.OK;
-                            MessageBox.Show(str9, MessageBoxTitle, buttons2, MessageBoxIcon.Exclamation);
+                            message = StringTable.GetString1599();
+                            MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            MessageBox.Show(message, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
                             ResetControlState();
                             return;
                         }
@@ -463,9 +441,9 @@ namespace WelneLix
                 {
                     // A failure once the client was built (its mailbox can't be read, or the mailboxes
                     // listed) stops the flow as a failed sign-in does.
-                    str = StringTable.GetString1599();
-                    MessageBoxButtons buttons2 = MessageBoxButtons.OK;
-                    MessageBox.Show(str, MessageBoxTitle, buttons2, MessageBoxIcon.Exclamation);
+                    message = StringTable.GetString1599();
+                    MessageBoxButtons buttons = MessageBoxButtons.OK;
+                    MessageBox.Show(message, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
                     ResetControlState();
                     return;
                 }
@@ -473,11 +451,10 @@ namespace WelneLix
             }
             catch (Exception)
             {
-                string text3 = StringTable.StringAt542();
-                MessageBoxButtons buttons3 = MessageBoxButtons.OK;
-                MessageBox.Show(text3, MessageBoxTitle, buttons3, MessageBoxIcon.Exclamation);
+                string message = StringTable.StringAt542();
+                MessageBoxButtons buttons = MessageBoxButtons.OK;
+                MessageBox.Show(message, MessageBoxTitle, buttons, MessageBoxIcon.Exclamation);
                 ResetControlState();
-                text3 = null;
             }
         }
 
@@ -489,8 +466,8 @@ namespace WelneLix
         {
             try
             {
-                string pattern = Constants.adminTenantName + Constants.AdminTenantTargetID;
-                IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(pattern)).WithRedirectUri(Constants.redirectUri)
+                string authority = Constants.adminTenantName + Constants.AdminTenantTargetID;
+                IConfidentialClientApplication client = ConfidentialClientApplicationBuilder.Create(graphAccessTarget.ClientId).WithAuthority(new Uri(authority)).WithRedirectUri(Constants.redirectUri)
                     .WithClientSecret(graphAccessTarget.ClientSecret)
                     .Build();
                 AuthenticationResult result = await client.AcquireTokenForClient(Constants.scopes).ExecuteAsync();

@@ -477,7 +477,7 @@ namespace WelneLix
                 int iPSTFileCount = 0;
                 // The one database that the entries named after the source root share.
                 Domino.NotesDatabase sess_db_root = null;
-                while (iPSTFileCount < (int)this.srcMboxFiles.Count)
+                while (iPSTFileCount < this.srcMboxFiles.Count)
                 {
                     try
                     {
@@ -683,7 +683,7 @@ namespace WelneLix
                                 mboxFileName = srcMboxFiles[iPSTFileCount].ToString().Substring(iLastIndexPosition + 1);
                             }
 
-                            string strDestinationDirectory = this.outputPathBox.Text.ToString();
+                            string strDestinationDirectory = this.outputPathBox.Text;
 
                             if (IncludeAllFiles == false)
                             {
@@ -785,7 +785,7 @@ namespace WelneLix
                                         mboxFileName = srcMboxFiles[iPSTFileCount].ToString().Substring(iLastIndexPosition + 1);
                                     }
 
-                                    string strDestinationDirectory = this.outputPathBox.Text.ToString();
+                                    string strDestinationDirectory = this.outputPathBox.Text;
 
                                     try
                                     {
@@ -804,7 +804,7 @@ namespace WelneLix
                                                     b_chilkat_imap_ClientLogin = chilkat_imap_Client.SelectMailbox(strDestinationDirectory) || chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
                                                     if (b_chilkat_imap_ClientLogin == false)
                                                     {
-                                                        strDestinationDirectory = StringTable.StringAt567() + this.outputPathBox.Text.ToString();
+                                                        strDestinationDirectory = StringTable.StringAt567() + this.outputPathBox.Text;
                                                         b_chilkat_imap_ClientLogin = chilkat_imap_Client.SelectMailbox(strDestinationDirectory) || chilkat_imap_Client.CreateMailbox(strDestinationDirectory);
 
                                                         if (b_chilkat_imap_ClientLogin == true)
@@ -899,7 +899,7 @@ namespace WelneLix
                         else
                         {
                             // Transfer to IMAP...
-                            string strDestinationDirectory = this.outputPathBox.Text.ToString();
+                            string strDestinationDirectory = this.outputPathBox.Text;
                             // With IncludeAllFiles, the relative source path drives the folder
                             // layout, and no per-file folder is created.
                             bool b_NotOutlookConversion = true;
@@ -1220,7 +1220,7 @@ namespace WelneLix
 
                 string PreviousUser = string.Empty;
 
-                for (int i = 0; i < (int)srcMboxFiles.Count; i++)
+                for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
                     try
                     {
@@ -1240,7 +1240,7 @@ namespace WelneLix
 
                         // By default a per-file folder is named under the output root. The
                         // prefixed or IncludeAllFiles case below replaces it with the root itself.
-                        String strDestinationDirectory = outputPathBox.Text.ToString() + StringTable.StringAt540() + mboxFileName;
+                        String strDestinationDirectory = outputPathBox.Text + StringTable.StringAt540() + mboxFileName;
 
                         RelativeFolderPath = string.Empty;
                         if (IncludeAllFiles ||
@@ -1254,7 +1254,7 @@ namespace WelneLix
 
                                 RelativeFolderPath = Entry.Substring(RootLength + 1);
 
-                                strDestinationDirectory = outputPathBox.Text.ToString();
+                                strDestinationDirectory = outputPathBox.Text;
                                 if (MergeIntoSingleFolderCheckBox.Checked == true)
                                 {
                                     // When merging, the first path segment is dropped. Entries
@@ -1324,7 +1324,7 @@ namespace WelneLix
                                     continue;
                                 }
 
-                                for (int ij = 0; ij < (int)FolderNames.Count; ij++)
+                                for (int ij = 0; ij < FolderNames.Count; ij++)
                                 {
                                     try
                                     {

@@ -495,7 +495,7 @@ namespace WelneLix
             {
                 yield return StringTable.GetString1586() + mailboxName + StringTable.GetString1584();
             }
-            if (Environment.Is64BitProcess ? false : IsRegistryKeyPresent(StringTable.GetString1587()))
+            if (!Environment.Is64BitProcess && IsRegistryKeyPresent(StringTable.GetString1587()))
             {
                 yield return StringTable.GetString1588() + mailboxName + StringTable.GetString1584();
             }

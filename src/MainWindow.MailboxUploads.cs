@@ -630,9 +630,9 @@ namespace WelneLix
 
                 // The log is opened only if the run produced one. The output folder is opened only
                 // if it exists.
-                String userprofile = OutputDirectory + StringTable.LogFileName();
-                if (System.IO.File.Exists(userprofile))
-                    System.Diagnostics.Process.Start(StringTable.StringAt587(), userprofile);
+                String logFilePath = OutputDirectory + StringTable.LogFileName();
+                if (System.IO.File.Exists(logFilePath))
+                    System.Diagnostics.Process.Start(StringTable.StringAt587(), logFilePath);
 
                 // Open the output directory...
                 if (System.IO.Directory.Exists(strDestinationPathStr))
@@ -1195,9 +1195,9 @@ namespace WelneLix
                     MainWindow.TopMostMessageBox.Show(strMessage, MessageBoxTitle);
                 }
 
-                String userprofile = OutputDirectory + StringTable.LogFileName();
-                if (System.IO.File.Exists(userprofile))
-                    System.Diagnostics.Process.Start(StringTable.StringAt587(), userprofile);
+                String logFilePath = OutputDirectory + StringTable.LogFileName();
+                if (System.IO.File.Exists(logFilePath))
+                    System.Diagnostics.Process.Start(StringTable.StringAt587(), logFilePath);
                 #endregion
             }
             catch (Exception ex)
@@ -1523,9 +1523,9 @@ namespace WelneLix
                     MainWindow.TopMostMessageBox.Show(strMessage, MessageBoxTitle);
                 }
 
-                String userprofile = OutputDirectory + StringTable.LogFileName();
-                if (System.IO.File.Exists(userprofile))
-                    System.Diagnostics.Process.Start(StringTable.StringAt587(), userprofile);
+                String logFilePath = OutputDirectory + StringTable.LogFileName();
+                if (System.IO.File.Exists(logFilePath))
+                    System.Diagnostics.Process.Start(StringTable.StringAt587(), logFilePath);
             }
             catch (Exception ex)
             {

@@ -1244,7 +1244,7 @@ namespace WelneLix
                     string shortFileNameNoExtension = Path.GetFileNameWithoutExtension(
                         matcher.DatabasePath);
 
-                    sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, shortFileNameNoExtension,
+                    sourceTreeView.Invoke(new AddNodeHandler(AddTreeNode), new Object[] { rootNode, shortFileNameNoExtension,
                         22, 22 });
 
                     // The node is read right after the synchronous Invoke, so it is the node just
@@ -1323,7 +1323,7 @@ namespace WelneLix
                     string shortFileName = Path.GetFileName(nextHomeFolder) ??
                             nextHomeFolder;
 
-                    sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, shortFileName, 6,
+                    sourceTreeView.Invoke(new AddNodeHandler(AddTreeNode), new Object[] { rootNode, shortFileName, 6,
                         6 });
 
                     TreeNode node2 = lastAddedNode;
@@ -1372,7 +1372,7 @@ namespace WelneLix
                         }
                         if (matchString.ToLower().EndsWith(StringTable.GetCachedString1097()))
                         {
-                            sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, newShortFileName
+                            sourceTreeView.Invoke(new AddNodeHandler(AddTreeNode), new Object[] { rootNode, newShortFileName
                                 , 19, 20 });
                         }
                     }
@@ -1427,7 +1427,7 @@ namespace WelneLix
 
                     if (dirContMessages)
                     {
-                        sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, folderLabel,
+                        sourceTreeView.Invoke(new AddNodeHandler(AddTreeNode), new Object[] { rootNode, folderLabel,
                             19, 20 });
 
                         TreeNode node2 = lastAddedNode;
@@ -1497,7 +1497,7 @@ namespace WelneLix
                     // being added twice.
                     if (!rootNode.Nodes.ContainsKey(name))
                     {
-                        sourceTreeView.Invoke(new Add(AddTreeNode), new Object[] { rootNode, name, icon, icon });
+                        sourceTreeView.Invoke(new AddNodeHandler(AddTreeNode), new Object[] { rootNode, name, icon, icon });
                         node = lastAddedNode;
                     }
                     else

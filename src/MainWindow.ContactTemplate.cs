@@ -247,7 +247,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
         /// Copies source to destination between a header and a footer, then deletes source. The
         /// header carries the current exportedCount.
         /// </summary>
-        public void FMove(string source, string destination)
+        public void MoveFileWithHeader(string source, string destination)
         {
             // The same 512K value serves as the stream buffer size and as the chunk size of each
             // read.
@@ -667,7 +667,7 @@ namespace WelneLix { public partial class MainWindow : System.Windows.Forms.Form
                         // writes UTF-8 without one, so created and appended parts share one
                         // encoding.
                         File.WriteAllBytes(outputPath, System.Text.Encoding.UTF8.GetBytes(document));
-                        // The count grows only after a write that did not throw. FMove later puts
+                        // The count grows only after a write that did not throw. MoveFileWithHeader later puts
                         // this count into the header it writes.
                         exportedCount++;
                     }

@@ -526,7 +526,7 @@ namespace WelneLix
                     string source2 = outputPathBox.Text + StringTable.GetCachedString1084();
                     string destination = outputPathBox.Text + StringTable.GetCachedString1085();
 
-                    FMove(source2, destination);
+                    MoveFileWithHeader(source2, destination);
                 }
                 catch
                 {

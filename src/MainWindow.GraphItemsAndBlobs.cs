@@ -498,7 +498,7 @@ namespace WelneLix
                             var attachment = new FileAttachment
                             {
                                 OdataType = "#microsoft.graph.fileAttachment",
-                                Name = att.Name + Startup.doubleSeperator + att.ContentId.Replace("<", "").Replace(">", ""),
+                                Name = att.Name + Startup.doubleSeparator + att.ContentId.Replace("<", "").Replace(">", ""),
                                 ContentBytes = ReadAttachmentBytes(att)
 
                             };
@@ -777,7 +777,7 @@ namespace WelneLix
                             var attachment = new FileAttachment
                             {
                                 OdataType = "#microsoft.graph.fileAttachment",
-                                Name = att.Name + Startup.doubleSeperator + att.ContentId.Replace("<", "").Replace(">", ""),
+                                Name = att.Name + Startup.doubleSeparator + att.ContentId.Replace("<", "").Replace(">", ""),
                                 ContentBytes = ReadAttachmentBytes(att)
 
                             };

@@ -231,11 +231,11 @@ namespace WelneLix
 
     /// <summary>
     /// Start-up options: copyMessageDates copies a message's date into the sent and received dates of an
-    /// uploaded message; doubleSeperator joins an attachment's name and its content id.
+    /// uploaded message; doubleSeparator joins an attachment's name and its content id.
     /// </summary>
     public static class Startup
     {
         public static bool copyMessageDates;
-        public static string doubleSeperator = "__";
+        public static string doubleSeparator = "__";
     }
 }

@@ -4,7 +4,9 @@
 # ("double free or corruption" in GdipDeleteFontFamily), after every test has finished and the report is written;
 # a runner still alive 20 seconds after its report is complete is stopped. The same libraries can also abort the
 # runner in the middle of the run (heap corruption while a worker thread's message box and the window paint at once);
-# a run that ends without a complete report is started once more.
+# a run that ends without a complete report is started once more. Such an abort can also leave the runner hanging in
+# Mono's crash reporter ("Telemetry Dumper"): a run still going after 10 minutes (a whole run takes about one) is
+# stopped and counts as one without a complete report.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build tests/WelneLix.Tests.csproj -nologo -v q
@@ -19,7 +21,12 @@ run() {
     rm -f "$report"
     setsid xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/net48/WelneLix.Tests.dll -parallel none -noshadow -xml "$report" "$@" &
     pid=$!
+    deadline=$((SECONDS + 600))
     while kill -0 "$pid" 2>/dev/null; do
+        if [ "$SECONDS" -ge "$deadline" ]; then
+            kill -9 -- "-$pid" 2>/dev/null || true
+            break
+        fi
         if [ -s "$report" ] && grep -q '</assemblies>' "$report"; then
             for _ in $(seq 200); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
             kill -9 -- "-$pid" 2>/dev/null || true
